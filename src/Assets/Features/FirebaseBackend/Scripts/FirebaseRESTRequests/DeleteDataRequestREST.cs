@@ -1,0 +1,37 @@
+using UnityEngine;
+
+using Action = ActionExtension.Action;
+using System;
+using UnityEngine.Networking;
+using Loggers;
+using ConfigData;
+
+public class DeleteDataRequestREST : FirebaseRESTRequest
+{
+    private FirebaseCredentials _credentials;
+    private string _jsonTarget;
+
+    public DeleteDataRequestREST(MonoBehaviour coroutineTarget, FirebaseCredentials credentials, Action onSuccess, Action<string> onFailure)
+        : base(coroutineTarget, onSuccess, onFailure)
+    {
+        this._credentials = credentials;
+    }
+
+    public void SetData(string jsonTarget)
+    {
+        _jsonTarget = jsonTarget;
+    }
+
+    public override void PerformRequest()
+    {
+        SendDeleteDataRequest();
+    }
+
+    private void SendDeleteDataRequest()
+    {
+        Debug.LogWarning("[DeleteDataRequestREST] SendDeleteDataRequest");
+
+        UnityWebRequest request = UnityWebRequest.Delete(string.Format("{0}{1}.json?auth={2}", "https://save-data.example/", _jsonTarget, _credentials.authToken));
+        PerformRequest(request, true); // Just sent and forget
+    }
+}

@@ -1,0 +1,9 @@
+public class ClearTutorialEvent : IEvent
+{
+    public const string NAME = "ClearTutorialEvent";
+
+    public string GetName()
+    {
+        return NAME;
+    }
+}

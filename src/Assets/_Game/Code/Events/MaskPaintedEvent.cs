@@ -1,0 +1,7 @@
+class MaskPaintedEvent : IEvent
+{
+    public string GetName()
+    {
+        return this.GetType().ToString();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+public static class NumberExtensions
+{
+    public static T Clamp<T>(this T val, T min, T max) where T : IComparable<T>
+    {
+        if (val.CompareTo(min) < 0) return min;
+        if (val.CompareTo(max) > 0) return max;
+        return val;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using DG.Tweening;
+
+namespace Fenletec
+{
+    public class AimArrow : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace UnityEngine.UI
+{
+    public enum ButtonAnimationType
+    {
+        EXPAND,
+        SHRINK,
+        NONE
+    }
+}

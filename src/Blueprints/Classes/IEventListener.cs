@@ -1,0 +1,3 @@
+public interface IEventListener {
+    bool HandleEvent(IEvent evt);
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Fenletec
+{
+    public enum GameState
+    {
+        WaitingForInput,
+        RunningTurn,
+        MovingTiles,
+        Aiming,
+        Menu
+    }
+}

@@ -1,0 +1,8 @@
+namespace PaintCraft.Tools.Filters.MaterialFilter
+{
+    public enum TextureName
+    {
+        Main,
+        Tile
+    }
+}

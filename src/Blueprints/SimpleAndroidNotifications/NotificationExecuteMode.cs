@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Assets.SimpleAndroidNotifications
+{
+    public enum NotificationExecuteMode
+    {
+        Inexact,
+        Exact,
+        ExactAndAllowWhileIdle
+    }
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace Assets.SimpleAndroidNotifications
+{
+    public enum NotificationIcon
+    {
+        Bell,
+        Biohazard,
+        Clock,
+        Cloud,
+        Coin,
+        Crown,
+        Diamond,
+        Dollar,
+        Event,
+        Gear,
+        Heart,
+        Message,
+        Power,
+        Return,
+        Save,
+        Search,
+        Skull,
+        Star,
+        Sync,
+        Wrench
+    }
+}

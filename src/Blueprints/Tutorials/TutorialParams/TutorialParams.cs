@@ -1,0 +1,4 @@
+namespace Tutorials
+{
+    public delegate object[] TutorialParamsGenerator();
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class LoadingHintModel
+{
+    public string sceneName;
+    public string bundleName;
+    public string spriteName;
+    public int hintsVariationAmount;
+}

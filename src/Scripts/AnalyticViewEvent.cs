@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class AnalyticViewEvent : IEvent
+{
+    public const string NAME = "AnalyticViewEvent";
+
+    public readonly string viewName;
+    public readonly bool opened;
+
+    public AnalyticViewEvent(string viewName, bool opened)
+    {
+        this.viewName = viewName;
+        this.opened = opened;
+    }
+
+    public string GetName()
+    {
+        return AnalyticViewEvent.NAME;
+    }
+}
