@@ -7,7 +7,7 @@ public class AnalyticViewEvent : IEvent
     public readonly string viewName;
     public readonly bool opened;
 
-    public AnalyticViewEvent(string viewName, bool opened)
+    public AnalyticViewEvent(string viewName, bool opened = true)
     {
         this.viewName = viewName;
         this.opened = opened;

@@ -9,10 +9,10 @@ public class FacebookAnalyticEvent : IEvent
     public readonly Dictionary<string, object> eventParameters;
     public readonly float? valueToSum;
 
-    public FacebookAnalyticEvent(AnalyticNames eventType, Dictionary<string, object> eventParameters, float? valueToSum = null)
+    public FacebookAnalyticEvent(AnalyticNames eventType, Dictionary<string, object> eventParameters = null, float? valueToSum = null)
     {
         this.eventType = eventType;
-        this.eventParameters = eventParameters;
+        this.eventParameters = eventParameters ?? new Dictionary<string, object>();
         this.valueToSum = valueToSum;
     }
 

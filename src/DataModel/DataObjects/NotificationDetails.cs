@@ -34,7 +34,7 @@ public class NotificationDetails
         return _messageList[Random.Range(0, _messageList.Count)];
     }
 
-    public void UpdateMessageKeys(object[] keys)
+    public void UpdateMessageKeys(params object[] keys)
     {
         _message = string.Format(GetRandomMessage(), keys);
     }

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Opencoding.CommandHandlerSystem;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
 
 public class MinigameTemplateGameController : AbstractMinigameInterface
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GAF;
 using GAF.Core;
 using System;
 using System.Collections.Generic;

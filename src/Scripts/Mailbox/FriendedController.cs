@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using Opencoding.CommandHandlerSystem;
 using Random = UnityEngine.Random;
 using System;
 

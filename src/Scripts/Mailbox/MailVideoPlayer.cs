@@ -1,6 +1,4 @@
-using Extensions.GameDesign.AbilitySystem;
 using UnityEngine;
-using UnityEngine.Video;
 
 public class MailVideoPlayer : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 using PaintCraft.Controllers;

@@ -1,8 +1,5 @@
 using System;
 using System.IO;
-using I2.Loc;
-using Opencoding.CommandHandlerSystem;
-using Opencoding.CommandHandlers;
 using UnityEngine;
 
 public class SaveArtController : MonoBehaviour{

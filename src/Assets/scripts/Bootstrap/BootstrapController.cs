@@ -5,7 +5,6 @@
   using System.Threading;
   using UnityEngine;
   using UnityEngine.SceneManagement;
-  using UnityEngine.Serialization;
 #endregion
 
 public class BootstrapController : MonoBehaviour

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using GAF.Assets;
 using GAF.Core;
 using System;
 using System.Collections.Generic;

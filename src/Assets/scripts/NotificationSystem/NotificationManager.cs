@@ -112,8 +112,8 @@ public class NotificationManager
     {
         _seenNotifications = new List<string>(PersistanceSystem.GetValueFor(PersistanceKey.NOTIFICATIONS_VIEWED)
                                                   .Split(new []{','}, StringSplitOptions.RemoveEmptyEntries));
-        _lastLaunched = DateTime.Now;
-        DateTime.TryParse(PersistanceSystem.GetValueFor(PersistanceKey.LAST_LAUNCHED), out _lastLaunched);
+        if (!DateTime.TryParse(PersistanceSystem.GetValueFor(PersistanceKey.LAST_LAUNCHED), out _lastLaunched))
+            _lastLaunched = DateTime.Now;
         _pendingNotifications = new List<string>(PersistanceSystem.GetValueFor(PersistanceKey.PENDING_NOTIFICATIONS)
                                                      .Split(new []{','}, StringSplitOptions.RemoveEmptyEntries));
         _seenRegistrationOptIn = bool.Parse(PersistanceSystem.GetValueFor(PersistanceKey.SEEN_NOTIFICATION_REGISTRATION));

@@ -3,7 +3,6 @@ using UnityEngine;
 
 using System;
 using SimpleJSON;
-using LockedContent;
 using Tutorials;
 
 public class CloudDataCompression

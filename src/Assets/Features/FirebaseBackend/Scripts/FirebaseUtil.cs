@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using SimpleJSON;
-using Loggers;
-using ConfigData;
-using GoogleAnalytics;
 
 public class FirebaseUtil
 {

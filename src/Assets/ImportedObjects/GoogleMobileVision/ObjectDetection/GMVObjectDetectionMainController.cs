@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using Deftly.Domain;
 
 public class GMVObjectDetectionMainController : MonoBehaviour
 {

@@ -41,4 +41,15 @@ public static class CollectionExtensions
         int size = theKey.Count;
         return theKey[Random.Range(0, size)];
     }
+
+    public static void Shuffle<T>(this IList<T> list)
+    {
+        for (int i = list.Count - 1; i > 0; i--)
+        {
+            int j = Random.Range(0, i + 1);
+            T item = list[i];
+            list[i] = list[j];
+            list[j] = item;
+        }
+    }
 }

@@ -112,7 +112,7 @@ namespace Seasonal {
                 _flickNMixTrackConfigs.Add(flickNMixTrackConfigs[i]["track"].Value, flickNMixTrackConfigs[i].ToString());
             }
 
-            PersistanceSystem.PersistData<string>(PersistanceKey.CURRENT_SEASONAL_EVENT, _seasonId);
+            PersistanceSystem.PersistData(PersistanceKey.CURRENT_SEASONAL_EVENT, _seasonId);
         }
 
         public string GetEventName()

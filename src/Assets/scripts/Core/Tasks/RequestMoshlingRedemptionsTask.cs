@@ -1,4 +1,3 @@
-using OpenCode.TaskQueue;
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Glossary;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -430,7 +429,7 @@ public class MoshlingLibrary {
 				// If this is NOT the last instance of this Favourite Moshling, then we need to make sure the Treehouse model removes it from any rooms!
 				int moshlingCountInTreehouse = 0;
 				if( _treehouseModel != null ) {
-					_treehouseModel.GetMoshlingAmountInAllRooms( moshlingInfo.moshlingID );
+					moshlingCountInTreehouse = _treehouseModel.GetMoshlingAmountInAllRooms( moshlingInfo.moshlingID );
 				}
 
 				if( moshlingCountInTreehouse == moshlingCount ) {

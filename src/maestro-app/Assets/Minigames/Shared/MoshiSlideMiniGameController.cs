@@ -1,7 +1,5 @@
-using MaestroScripts.Scripts.Models;
 using UnityEngine;
 using UnityEngine.UI;
-using WingSCore;
 
 public class MoshiSlideMiniGameController : AbstractMinigameInterface
 {

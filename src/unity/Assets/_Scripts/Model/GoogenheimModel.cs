@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
-using FirebaseUtil;
 using SimpleJSON;
 using UnityEngine;
 
@@ -109,7 +108,7 @@ public class GoogenheimModel {
         if (_previousCompetitionCacheTime.AddMinutes(MINUTES_TO_CACHE) < DateTimeController.ServerTime) {
             Debug.LogWarning("[GoogenheimModel] FetchCompetitionContent");
 
-            FirebaseGoogenheimController.GetGoogenheimCompetitionData(
+            FirebaseUtil.FirebaseGoogenheimController.GetGoogenheimCompetitionData(
                 delegate (string rawJsonValue) {
                     PersistanceSystem.PersistData(PersistanceKey.GOOGENHEIM_COMPETITION_OFF_LINE_DATA, rawJsonValue);
                     ParseCompetition(rawJsonValue);
@@ -139,7 +138,7 @@ public class GoogenheimModel {
         if (_previousGalleryCacheTime.AddMinutes(MINUTES_TO_CACHE) < DateTimeController.ServerTime) {
             Debug.LogWarning("[GoogenheimModel] InitGalleryContent");
 
-            FirebaseGoogenheimController.GetGoogenheimGalleryData(
+            FirebaseUtil.FirebaseGoogenheimController.GetGoogenheimGalleryData(
                 delegate (string rawJsonValue) {
                     PersistanceSystem.PersistData(PersistanceKey.GOOGENHEIM_OFF_LINE_DATA, rawJsonValue);
                     ParsePaintingLibrary(rawJsonValue);
@@ -201,9 +200,9 @@ public class GoogenheimModel {
     }
 
     private void UpdateRatingOnFirebase(int id) {
-        FirebaseGoogenheimController.GetGoogenheimPaintingRating(id, (rating) => {
+        FirebaseUtil.FirebaseGoogenheimController.GetGoogenheimPaintingRating(id, (rating) => {
             Debug.LogWarning("[GoogenheimModel] GetGoogenheimPaintingRating  " + rating);
-            FirebaseGoogenheimController.UpdateGoogenheimPaintingRating(id, rating + 1);
+            FirebaseUtil.FirebaseGoogenheimController.UpdateGoogenheimPaintingRating(id, rating + 1);
         });
     }
 

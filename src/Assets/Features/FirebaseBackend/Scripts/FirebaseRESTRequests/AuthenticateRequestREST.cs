@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SimpleJSON;
-using Action = ActionExtension.Action;
 using UnityEngine;
 using UnityEngine.Networking;
 

@@ -1,18 +1,15 @@
 using UnityEngine;
 
-using Action = ActionExtension.Action;
 using System;
 using UnityEngine.Networking;
-using Loggers;
-using ConfigData;
 
 public class DeleteDataRequestREST : FirebaseRESTRequest
 {
     private FirebaseCredentials _credentials;
     private string _jsonTarget;
 
-    public DeleteDataRequestREST(MonoBehaviour coroutineTarget, FirebaseCredentials credentials, Action onSuccess, Action<string> onFailure)
-        : base(coroutineTarget, onSuccess, onFailure)
+    public DeleteDataRequestREST(MonoBehaviour coroutineTarget, FirebaseCredentials credentials, Action success, Action<string> error)
+        : base(coroutineTarget, success, error)
     {
         this._credentials = credentials;
     }

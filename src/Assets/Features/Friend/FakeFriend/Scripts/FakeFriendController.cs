@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Data;
-using Loggers;
 using UnityEngine;
-using GoogleAnalytics;
 
 public class FakeFriendController
 {

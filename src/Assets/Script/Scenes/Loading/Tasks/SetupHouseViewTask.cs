@@ -1,5 +1,4 @@
 using Debug = UnityEngine.Debug;
-using UI.Widgets;
 using UnityEngine;
 using UnityEngine.UI;
 

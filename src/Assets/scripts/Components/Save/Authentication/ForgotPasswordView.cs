@@ -68,7 +68,7 @@ public class ForgotPasswordView : MonoBehaviour
 	{
 		if (success) {
 			_entryGroup.SetActive(false);
-			_confirmationLabel.RefreshLabel(_emailInput.text);
+			_confirmationLabel.RefreshLabel(new object[] { _emailInput.text });
 			_successGroup.SetActive(true);
 			_continueButtonLabel.SetKey("ui_button_ok");
 			_continueButton.onClick.RemoveListener(OnContinuePressed);

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityEngineInternal;
 using DG.Tweening;
-using GAF.Core;
 
 public class MoshlingDragController : MonoBehaviour
 {

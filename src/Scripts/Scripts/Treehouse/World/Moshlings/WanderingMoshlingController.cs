@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using GAF.Core;
-using GAF;
-using GAFInternal.Utils;
 using UnityEngine;
 using DG.Tweening;
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Common.managers;
 using DG.Tweening;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Achievements;
 using Seasonal;
 using SimpleJSON;
 using UnityEngine;

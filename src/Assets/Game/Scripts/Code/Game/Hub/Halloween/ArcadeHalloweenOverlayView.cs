@@ -1,6 +1,5 @@
 using UnityEngine;
 using GAF.Core;
-using GAF.Assets;
 
 public class ArcadeHalloweenOverlayView : MonoBehaviour
 {

@@ -1,0 +1,156 @@
+// The host's part of the Bootstrap scene: its root objects with their serialized fields, and the shared_base prefabs
+// the bootstrap loads, made of the game's own components.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using static SceneHost;
+
+public static class BootstrapScene
+{
+    public const string ServiceBinding =
+        "{ \"service\": \"https://licence.example/v1/licence/check\", \"product\": \"com.example.treehouse\" }";
+
+    private static readonly string[] AudioChannels =
+        { "Button", "SFX", "MusicA", "MusicB", "VO", "MuffledSfx", "LoopingSfx", "Video", "Moshling" };
+
+    public static void Register()
+    {
+        Engine.RegisterScene("Bootstrap", Build);
+        RegisterSharedBasePrefabs();
+    }
+
+    private static void Build()
+    {
+        AudioMixer mixer = new AudioMixer { name = "Master" };
+        GameObject audioRoot = Root("AudioManager");
+        AudioSource[] sources = new AudioSource[AudioChannels.Length];
+        for (int i = 0; i < AudioChannels.Length; i++)
+        {
+            sources[i] = Child(audioRoot, AudioChannels[i], false).AddComponent<AudioSource>();
+            sources[i].playOnAwake = false;
+            sources[i].outputAudioMixerGroup = mixer.FindMatchingGroups(AudioChannels[i])[0];
+            sources[i].loop = AudioChannels[i].StartsWith("Music") || AudioChannels[i] == "LoopingSfx";
+            if (AudioChannels[i].StartsWith("Music")) sources[i].volume = 0f;
+        }
+        AudioManager audioManager = audioRoot.AddComponent<AudioManager>();
+        Set(audioManager, "_audioMixer", mixer);
+        Set(audioManager, "_enumeratedAudioClips", new List<EnumeratedAudioClip>
+        {
+            new EnumeratedAudioClip { clipEnum = AudioClipEnum.BUTTON, audioClipName = "button" },
+            new EnumeratedAudioClip { clipEnum = AudioClipEnum.BUTTON_PRESS_GENERIC, audioClipName = "button_press_generic" },
+            new EnumeratedAudioClip { clipEnum = AudioClipEnum.BUTTON_PRESS_SECONDARY, audioClipName = "button_press_secondary" }
+        });
+        List<MoshlingAudioClipCount> clipCounts = new List<MoshlingAudioClipCount>();
+        foreach (MoshlingAudioClipEnum clip in System.Enum.GetValues(typeof(MoshlingAudioClipEnum)))
+            clipCounts.Add(new MoshlingAudioClipCount { moshlingClip = clip, numberOfAudioFiles = 3 });
+        Set(audioManager, "_moshlingClipCounts", clipCounts.ToArray());
+
+        GameObject videoRoot = Root("VideoManager", true);
+        videoRoot.AddComponent<Canvas>().sortingOrder = 100;
+        videoRoot.AddComponent<CanvasScaler>();
+        VideoManager videoManager = videoRoot.AddComponent<VideoManager>();
+        Set(videoManager, "_audioSource", sources[7]);
+
+        GameObject canvasRoot = Root("BootstrapCanvas", true);
+        Canvas canvas = canvasRoot.AddComponent<Canvas>();
+        canvasRoot.AddComponent<CanvasScaler>();
+        canvasRoot.AddComponent<GraphicRaycaster>();
+
+        GameObject eventSystem = Root("EventSystem");
+        eventSystem.AddComponent<EventSystem>();
+
+        GameObject controllerRoot = Root("BootstrapController");
+        BootstrapController controller = controllerRoot.AddComponent<BootstrapController>();
+        Set(controller, "_serviceBinding", new TextAsset(ServiceBinding) { name = "ServiceBinding" });
+        Set(controller, "_audioManager", audioManager);
+        Set(controller, "_videoManager", videoManager);
+        Set(controller, "_bootstrapCanvas", canvas);
+        controller.streamingAssetsBundleList = BundleList("shared_base", "shared_configs");
+        controller.permanentAssetsBundleList = BundleList("shared_base", "shared_configs");
+        controller.bundleToCacheList = BundleList();
+        SceneBundlesDependencies dependencies = ScriptableObject.CreateInstance<SceneBundlesDependencies>();
+        dependencies.scenesList = new List<BundlesDependencies>();
+        Set(controller, "_sceneBundlesDependenciesModel", dependencies);
+
+        Activate(audioRoot, videoRoot, canvasRoot, eventSystem, controllerRoot);
+    }
+
+    private static BundleListModel BundleList(params string[] sceneBundles)
+    {
+        BundleListModel list = ScriptableObject.CreateInstance<BundleListModel>();
+        list.scenesBundleNames.AddRange(sceneBundles);
+        return list;
+    }
+
+    private static Text Label(GameObject parent, string name, string text = "")
+    {
+        Text label = Add<Text>(parent, name);
+        label.text = text;
+        return label;
+    }
+
+    private static Button TextButton(GameObject parent, string name)
+    {
+        Button button = Add<Button>(parent, name);
+        Label(button.gameObject, "Label", name);
+        return button;
+    }
+
+    private static void RegisterSharedBasePrefabs()
+    {
+        Prefab("shared_base", "loadingscreen", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            LoadingScreenView view = prefab.AddComponent<LoadingScreenView>();
+            LoadingHintsModel hints = ScriptableObject.CreateInstance<LoadingHintsModel>();
+            hints.loadingHintModelArray = new[]
+            {
+                new LoadingHintModel { sceneName = "Map", bundleName = "shared_base", spriteName = "Buster", hintsVariationAmount = 2 },
+                new LoadingHintModel { sceneName = "Treehouse", bundleName = "shared_base", spriteName = "Buster", hintsVariationAmount = 2 }
+            };
+            GameObject screen = Child(prefab, "LoadingScreen");
+            Set(view, "_loadingHintsModel", hints);
+            Set(view, "_loadingScreen", (RectTransform)screen.transform);
+            Set(view, "_loadingBar", Add<Image>(screen, "LoadingBar"));
+            Set(view, "_hintImage", Add<Image>(screen, "Hint"));
+            Set(view, "_titleLabel", Label(screen, "Title"));
+            Set(view, "_descriptionLabel", Label(screen, "Description"));
+            Set(view, "_pourcentageLabel", Label(screen, "Percentage"));
+        });
+        Prefab("shared_base", "OfflineGroup", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            OfflineView view = prefab.AddComponent<OfflineView>();
+            Set(view, "_messageLabel", Label(prefab, "Message", "You are offline"));
+            Set(view, "_retryButton", TextButton(prefab, "Retry"));
+            Set(view, "_cancelButton", TextButton(prefab, "Cancel"));
+        });
+        Prefab("shared_base", "ErrorPopUp", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            ErrorPopUpView view = prefab.AddComponent<ErrorPopUpView>();
+            Set(view, "_titleLabel", Label(prefab, "Title"));
+            Set(view, "_messageLabel", Label(prefab, "Message"));
+            Set(view, "_okButton", TextButton(prefab, "Ok"));
+        });
+        Prefab("shared_base", "fullscreenvideoplayer", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            GameObject background = Child(prefab, "Background");
+            background.AddComponent<Image>().color = Color.black;
+            VideoPlayer videoPlayer = prefab.AddComponent<VideoPlayer>();
+            FullScreenVideoPlayer view = prefab.AddComponent<FullScreenVideoPlayer>();
+            GameObject loader = Child(prefab, "Loader");
+            Image progress = Add<Image>(loader, "Progress");
+            loader.SetActive(false);
+            Set(view, "_videoPlayer", videoPlayer);
+            Set(view, "_videoImage", Add<RawImage>(prefab, "Video"));
+            Set(view, "_background", background);
+            Set(view, "_videoLoader", loader);
+            Set(view, "_videoLoaderProgressBar", progress);
+        });
+    }
+}

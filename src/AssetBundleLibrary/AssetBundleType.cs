@@ -1,0 +1,8 @@
+public enum AssetBundleType
+{
+    ALPHABET,
+    HOUSES,
+    ITEMS,
+    MOSHLING,
+    SCENES
+}

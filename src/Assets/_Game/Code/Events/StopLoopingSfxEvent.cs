@@ -1,0 +1,9 @@
+public class StopLoopingSfxEvent : IEvent
+{
+    public const string NAME = "StopLoopingSfxEvent";
+
+    public string GetName()
+    {
+        return NAME;
+    }
+}

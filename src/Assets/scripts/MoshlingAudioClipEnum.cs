@@ -1,0 +1,11 @@
+public enum MoshlingAudioClipEnum
+{
+    Cheer,
+    Eating,
+    Gasp,
+    Giggle,
+    Groan,
+    Hello,
+    Hungry,
+    Ooh
+}

@@ -1,0 +1,7 @@
+public enum MoshlingSource
+{
+    UNKNOWN,
+    EGG,
+    BOOK,
+    TV
+}

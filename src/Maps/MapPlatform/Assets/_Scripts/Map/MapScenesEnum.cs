@@ -1,0 +1,6 @@
+public enum MapScenesEnum
+{
+    Arcade,
+    ShoppingCentre,
+    Treehouse
+}

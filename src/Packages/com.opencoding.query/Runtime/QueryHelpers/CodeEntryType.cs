@@ -1,0 +1,5 @@
+public enum CodeEntryType
+{
+    CUSTOM_MOSHLING,
+    ONE_USE_CARD
+}

@@ -1,0 +1,7 @@
+public enum MoshlingAnimation
+{
+    IDLE,
+    TAP,
+    LEFT,
+    RIGHT
+}

@@ -1,0 +1,8 @@
+public enum MoshlingMood
+{
+    SAD,
+    HUNGRY,
+    OK,
+    HAPPY,
+    EXCITED
+}

@@ -1,0 +1,6 @@
+public enum MoshlingNeed
+{
+    NONE,
+    HUNGRY,
+    DIRTY
+}

@@ -1,0 +1,8 @@
+public enum ItemRarety
+{
+    COMMON,
+    UNCOMMON,
+    RARE,
+    UTLRA_RARE,
+    LOCKED
+}

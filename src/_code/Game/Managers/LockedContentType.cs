@@ -1,0 +1,19 @@
+public enum LockedContentType
+{
+    ArcadeButton,
+    BumbletronFreeSpoon,
+    Cleaning,
+    EggFinderButton,
+    EggHunting,
+    IceCreamGame,
+    Map,
+    MoshlingCleaning,
+    MoshlingCollectionBackButton,
+    PotionCommotion,
+    Potions,
+    SanctuaryIntro,
+    Shop,
+    TreehouseBackButton,
+    TreehouseDecorations,
+    TreehouseFurniture
+}

@@ -1,0 +1,9 @@
+public enum MonstarLevelType
+{
+    BASIC,
+    BRONZE,
+    SILVER,
+    GOLD,
+    SAPPHIRE,
+    RUBY
+}
