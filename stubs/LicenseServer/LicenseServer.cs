@@ -2,47 +2,24 @@
 // Bootstrap scene's service binding (https://licence.example/v1/licence/check). Written for this project.
 // It grants no licence: every check (GET <CheckPath>?product=&version=&device=) is answered
 // 403 {"licensed": false, "reason": "..."}; a check naming no product is answered 400, another path 404, another method 405.
-// Run it on 127.0.0.1 (Start: a plain HTTP/1.1 listener that takes any Host header), or let the front server that
-// receives every request (GAME_SERVER_URL) hand it those whose Host header names the licence service (Handles, Answer).
+// The server stand-in that receives every request (GAME_SERVER_URL) hands it those whose Host header names it.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace Servers
 {
-    public sealed class LicenseServer : IDisposable
+    public static class LicenseServer
     {
         public const string Host = "licence.example";
         public const string CheckPath = "/v1/licence/check";
 
         private static int _checksAnswered;
-        private readonly TcpListener _listener;
-        private readonly CancellationTokenSource _stop = new CancellationTokenSource();
-        private Task _loop;
 
         /// <summary>How many licence checks were answered (every one refused).</summary>
         public static int ChecksAnswered { get { return _checksAnswered; } }
-
-        /// <summary>The base address it listens on once started, e.g. http://127.0.0.1:5081/</summary>
-        public string Url { get; private set; }
-
-        /// <summary>A listener on 127.0.0.1 at the port (0: a free port, see Url once started).</summary>
-        public LicenseServer(int port = 0)
-        {
-            _listener = new TcpListener(IPAddress.Loopback, port);
-        }
-
-        public void Start()
-        {
-            _listener.Start();
-            Url = string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)_listener.LocalEndpoint).Port);
-            _loop = Task.Run(AcceptLoop);
-        }
 
         /// <summary>Whether a request with this Host header is meant for the licence service.</summary>
         public static bool Handles(string hostHeader)
@@ -123,67 +100,6 @@ namespace Servers
             return parameters;
         }
 
-        private async Task AcceptLoop()
-        {
-            while (!_stop.IsCancellationRequested)
-            {
-                TcpClient client;
-                try
-                {
-                    client = await _listener.AcceptTcpClientAsync(_stop.Token);
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                _ = Task.Run(() => Serve(client));
-            }
-        }
-
-        // One request a connection: the request line and headers are read (a check has no body), the answer is
-        // written with Connection: close.
-        private static void Serve(TcpClient client)
-        {
-            using (client)
-            using (NetworkStream stream = client.GetStream())
-            {
-                try
-                {
-                    stream.ReadTimeout = 10000;
-                    StreamReader reader = new StreamReader(stream, Encoding.ASCII);
-                    string requestLine = reader.ReadLine();
-                    if (string.IsNullOrEmpty(requestLine)) return;
-                    string line;
-                    while (!string.IsNullOrEmpty(line = reader.ReadLine())) { }
-                    string[] parts = requestLine.Split(' ');
-                    int status;
-                    string body = parts.Length >= 2 ? Answer(parts[0], parts[1], out status) : Answer("", "", out status);
-                    byte[] bodyBytes = Encoding.UTF8.GetBytes(body);
-                    string head = string.Format(
-                        "HTTP/1.1 {0} {1}\r\nContent-Type: application/json\r\nContent-Length: {2}\r\nConnection: close\r\n\r\n",
-                        status, Reason(status), bodyBytes.Length);
-                    byte[] headBytes = Encoding.ASCII.GetBytes(head);
-                    stream.Write(headBytes, 0, headBytes.Length);
-                    stream.Write(bodyBytes, 0, bodyBytes.Length);
-                }
-                catch (IOException)
-                {
-                }
-            }
-        }
-
-        private static string Reason(int status)
-        {
-            switch (status)
-            {
-                case 400: return "Bad Request";
-                case 403: return "Forbidden";
-                case 404: return "Not Found";
-                case 405: return "Method Not Allowed";
-                default: return "OK";
-            }
-        }
-
         private static string Escape(string text)
         {
             StringBuilder sb = new StringBuilder();
@@ -194,13 +110,6 @@ namespace Servers
                 else sb.Append(c);
             }
             return sb.ToString();
-        }
-
-        public void Dispose()
-        {
-            _stop.Cancel();
-            _listener.Stop();
-            try { _loop?.Wait(1000); } catch (AggregateException) { }
         }
     }
 }
