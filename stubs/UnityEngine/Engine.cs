@@ -64,6 +64,8 @@ namespace UnityEngine
         {
             Time.Advance(FrameStep);
             foreach (MonoBehaviour b in LiveBehaviours()) if (IsRunning(b) && _started.Add(b)) Call(b, "Start");
+            foreach (MonoBehaviour b in LiveBehaviours()) if (IsRunning(b)) Call(b, "FixedUpdate");
+            Physics2D.Simulate(Time.deltaTime);
             foreach (MonoBehaviour b in LiveBehaviours()) if (IsRunning(b)) Call(b, "Update");
             RunInvokes();
             foreach (Coroutine c in _coroutines.ToArray()) if (!c.WaitsForEndOfFrame && c.Ready()) Resume(c);

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's 2D physics (colliders, rigidbodies, Physics2D queries): state holders and
-// overlap tests on the colliders' bounds; nothing is simulated. Written for this project from its callers.
+// Stand-in for the Unity engine's 2D physics (colliders, rigidbodies, Physics2D queries), written for this project
+// from its callers. Bodies move by their velocity and gravity each frame, and contacts are the overlaps of the
+// colliders' bounds, reported as trigger and collision messages; there is no collision response (nothing bounces).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -111,6 +112,47 @@ namespace UnityEngine
     public static class Physics2D
     {
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+        private static HashSet<(Collider2D, Collider2D)> _contacts = new HashSet<(Collider2D, Collider2D)>();
+
+        /// <summary>One physics step of the frame loop: moves the bodies, then sends the contact messages.</summary>
+        internal static void Simulate(float deltaTime)
+        {
+            foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
+            {
+                if (!body.simulated || body.bodyType == RigidbodyType2D.Static) continue;
+                if (!body.isKinematic && body.bodyType == RigidbodyType2D.Dynamic)
+                    body.velocity = (body.velocity + gravity * body.gravityScale * deltaTime) * (1f / (1f + body.drag * deltaTime));
+                body.transform.position += (Vector3)(body.velocity * deltaTime);
+            }
+            Collider2D[] colliders = Colliders().ToArray();
+            HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < colliders.Length; i++)
+                for (int j = i + 1; j < colliders.Length; j++)
+                {
+                    Collider2D a = colliders[i], b = colliders[j];
+                    Rigidbody2D bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
+                    if ((bodyA == null && bodyB == null) || bodyA == bodyB || !a.IsTouching(b)) continue;
+                    contacts.Add((a, b));
+                    Send(a, b, _contacts.Contains((a, b)) ? "Stay2D" : "Enter2D");
+                }
+            foreach ((Collider2D a, Collider2D b) in _contacts)
+                if (!contacts.Contains((a, b)) && a != null && b != null) Send(a, b, "Exit2D");
+            _contacts = contacts;
+        }
+
+        private static void Send(Collider2D a, Collider2D b, string phase)
+        {
+            bool trigger = a.isTrigger || b.isTrigger;
+            Deliver(a, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)b : new Collision2D { collider = b, otherCollider = a });
+            Deliver(b, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)a : new Collision2D { collider = a, otherCollider = b });
+        }
+
+        private static void Deliver(Collider2D to, string message, object argument)
+        {
+            if (to == null || !to.isActiveAndEnabled) return;
+            foreach (MonoBehaviour behaviour in to.GetComponents<MonoBehaviour>())
+                if (behaviour.isActiveAndEnabled) Engine.CallMessage(behaviour, message, argument);
+        }
 
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2) { IgnoreCollision(collider1, collider2, true); }
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore)
