@@ -119,6 +119,8 @@ namespace UnityEngine
         public byte[] EncodeToJPG(int quality) { return PngCodec.Encode(_pixels, width, height); }
     }
 
+    public enum RenderTextureFormat { Default = 7 }
+
     public class RenderTexture : Texture
     {
         internal Texture2D Pixels;
@@ -126,6 +128,7 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; Pixels = new Texture2D(width, height); }
         public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return new RenderTexture(width, height, depthBuffer); }
         public static void ReleaseTemporary(RenderTexture temp) { }
         public void Release() { }
     }

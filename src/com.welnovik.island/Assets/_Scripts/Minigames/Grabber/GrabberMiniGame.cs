@@ -69,7 +69,7 @@ public class GrabberMiniGame : MonoBehaviour
                         }
                     }
 
-                    _ui.ToggleDragging(DragMode.CLAW); //clicked on claw so drag claw
+                    _ui.ToggleDragging(DragMode.POINTER); //clicked on claw so drag claw
                 }
                 else if (Input.touches[0].phase == TouchPhase.Ended) //on finger up
                 {
