@@ -1,0 +1,279 @@
+// Egg hunt and hidden eggs (job 33): the eggs hidden on the map found by taps, and the egg hunt level played and
+// celebrated, in scenes the test registers, the rewards caught as the game's award events. The views are set up as
+// MapPlayAreaController and EggHuntMiniGameController set them up (both need the Game scene's classes).
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static SceneHost;
+
+public class EggHuntTests
+{
+    private static readonly HiddenEggSpot[] MapSpots =
+        { HiddenEggSpot.MAP_SPOT_1, HiddenEggSpot.MAP_SPOT_2, HiddenEggSpot.MAP_SPOT_3, HiddenEggSpot.MAP_SPOT_4 };
+
+    // The animation clips: a trigger plays a clip whose event the AnimationEventReciever beside the animator gets.
+    private static readonly Dictionary<string, string> ClipEvents = new Dictionary<string, string>
+    {
+        { "show", "addEgg" }, { "addEgg", "hide" }, { "hide", "done" }, { "lastEggFound", "lastEggFoundDone" }, { "Play", "OnAnimEnd" }
+    };
+
+    private readonly AwardListener _awards = new AwardListener();
+    private GameModel _gameModel;
+
+    public EggHuntTests()
+    {
+        GameHost.FreshStart();
+    }
+
+    private class AwardListener : IEventListener
+    {
+        public readonly List<IEvent> events = new List<IEvent>();
+
+        public bool HandleEvent(IEvent evt)
+        {
+            events.Add(evt);
+            AwardMonstarEvent monstars = evt as AwardMonstarEvent;
+            if (monstars != null) monstars.onComplete();
+            return true;
+        }
+    }
+
+    [Fact]
+    public void AHiddenEggTappedOnTheMapIsCollectedAsAMoshlingToHatch()
+    {
+        StartGame();
+        HiddenEggsModel hiddenEggs = _gameModel.HiddenEggsModel;
+        HiddenEggView[] views = SetUpMap(hiddenEggs);
+        Assert.True(views.Length >= 2);
+        Assert.All(views, v => Assert.True(hiddenEggs.DoEggSpotHaveHiddenEgg(Spot(v))));
+
+        TapAt(Vector3.one * 20f);
+        Assert.False(hiddenEggs.IsEggCollectionLocked());
+        TapAt(Camera.main.WorldToScreenPoint(views[0].transform.position));
+        Engine.Run(10);
+        PlayAnimations();
+        Engine.Run(2);
+
+        MoshlingRedeemedEvent redeemed = Assert.Single(_awards.events.OfType<MoshlingRedeemedEvent>());
+        Assert.NotNull(_gameModel.MoshlingLibrary.GetMoshlingModel(redeemed.moshlingID));
+        Assert.NotNull(redeemed.eggInstance.GetComponent<EggView>());
+        Assert.Equal(1, hiddenEggs.HiddenEggsFoundAmount);
+        Assert.False(hiddenEggs.DoEggSpotHaveHiddenEgg(Spot(views[0])));
+        Assert.DoesNotContain(((int)Spot(views[0])).ToString(), PersistanceSystem.GetValueFor(PersistanceKey.HIDDEN_EGGS).Split(','));
+        Assert.Empty(_awards.events.OfType<AwardMonstarEvent>());
+        Assert.Null(Object.FindObjectOfType<EggsFoundBar>());
+
+        TapAt(Camera.main.WorldToScreenPoint(views[1].transform.position));
+        Engine.Run(10);
+        Assert.Single(_awards.events.OfType<MoshlingRedeemedEvent>());
+    }
+
+    [Fact]
+    public void TheLastEggOfTheDayAwardsMonstarsBeforeItIsCollected()
+    {
+        StartGame(() =>
+        {
+            PersistanceSystem.PersistData(PersistanceKey.HIDDEN_EGGS, ((int)HiddenEggSpot.MAP_SPOT_3).ToString());
+            PersistanceSystem.PersistData(PersistanceKey.HIDDEN_EGGS_DATE, DateTimeController.ServerTime.AddDays(1).ToString());
+        });
+        HiddenEggsModel hiddenEggs = _gameModel.HiddenEggsModel;
+        Assert.Equal(3, hiddenEggs.HiddenEggsFoundAmount);
+        HiddenEggView view = Assert.Single(SetUpMap(hiddenEggs));
+
+        TapAt(Camera.main.WorldToScreenPoint(view.transform.position));
+        Engine.Run(10);
+        PlayAnimations();
+
+        AwardMonstarEvent monstars = Assert.Single(_awards.events.OfType<AwardMonstarEvent>());
+        Assert.Equal(75, monstars.amount);
+        Assert.True(_awards.events.IndexOf(monstars) < _awards.events.FindIndex(e => e is MoshlingRedeemedEvent));
+        Assert.Contains(_awards.events.OfType<TutorialEvent>(), t => t.Request.TutorialID == "tutorial_monstars_egg_hunt_completed");
+        Assert.Equal(4, hiddenEggs.HiddenEggsFoundAmount);
+        Assert.Equal("", PersistanceSystem.GetValueFor(PersistanceKey.HIDDEN_EGGS));
+    }
+
+    [Fact]
+    public void EggHuntEggFoundByATapIsCelebratedWithAnEgg()
+    {
+        StartGame();
+        Engine.RegisterScene("EggHunt", BuildEggHuntScene);
+        SceneManager.LoadScene("EggHunt");
+        _gameModel.EggInventory.GenerateMoshlingEggs(1, true);
+        EggModel egg = _gameModel.EggInventory.potentialMoshlingEgg;
+        GameObject level = Object.Instantiate(Singleton<AssetBundleLibrary>.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_egghunt", "BkgEggHunt11"));
+        EggHuntMinigame hunt = level.GetComponent<EggHuntMinigame>();
+        int found = 0;
+        hunt.Setup(Application.persistentDataPath + "/MiniGames/EggHunt", "BkgEggHunt11", egg, () => found++);
+
+        Transform locations = level.transform.Find("EggLocations");
+        Assert.Equal(new[] { false, false, false, true, false }, Enumerable.Range(0, 5).Select(i => locations.GetChild(i).gameObject.activeSelf));
+        EggView eggView = Object.FindObjectsOfType<EggView>().Single(v => v.transform.parent == null);
+        Assert.Equal("Egg" + egg.eggColorIndex, eggView.Body.GetComponent<SpriteRenderer>().sprite.name);
+        Vector3 eggOnScreen = Camera.main.WorldToScreenPoint(eggView.transform.position);
+        Assert.True(((Vector2)eggOnScreen - new Vector2(0.675f * Screen.width, 0.3f * Screen.height)).magnitude < 0.1f);
+
+        hunt.ShowEgg();
+        TapAt(eggOnScreen + new Vector3(80, 0), hunt);
+        Assert.Equal(0, found);
+        TapAt(eggOnScreen, hunt);
+        Assert.Equal(1, found);
+        Assert.False(eggView.gameObject.activeSelf);
+
+        EggHuntCelebration celebration = GameObject.Find("Canvas-Camera").GetComponentInChildren<EggHuntCelebration>(true);
+        GameObject prize = Object.Instantiate(Singleton<AssetBundleLibrary>.Instance.LoadEgg(egg.eggSpritePath));
+        celebration.Setup(prize, egg.eggColorIndex);
+        celebration.gameObject.SetActive(true);
+        celebration.EggFound();
+        Engine.Run(15);
+        PlayAnimations();
+        Assert.True(Assert.Single(_awards.events.OfType<AwardEggEvent>()).isRandom);
+    }
+
+    private void StartGame(System.Action earlierToday = null)
+    {
+        GameHost.BootstrapBehindTheLicence();
+        RegisterEggControllerPrefabs();
+        if (earlierToday != null) earlierToday();
+        _gameModel = new GameModel();
+        bool loaded = false;
+        Singleton<AssetBundleManager>.Instance.LoadBundleGroup(AssetBundleType.SCENES,
+            new List<string> { "shared_eggcontroller", "shared_egghunt" }, () => loaded = true);
+        Assert.True(Engine.RunUntil(() => loaded, 200));
+        foreach (System.Type award in new[] { typeof(MoshlingRedeemedEvent), typeof(AwardMonstarEvent), typeof(AwardEggEvent), typeof(TutorialEvent) })
+            Singleton<EventManager>.Instance.AddListener(_awards, award == typeof(TutorialEvent) ? TutorialEvent.NAME : award.ToString());
+    }
+
+    private static HiddenEggSpot Spot(HiddenEggView view)
+    {
+        return (HiddenEggSpot)typeof(HiddenEggView).GetField("_eggSpot", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
+    }
+
+    /// <summary>The map's hidden egg views, set up as MapPlayAreaController does; the views of spots without an egg go.</summary>
+    private static HiddenEggView[] SetUpMap(HiddenEggsModel hiddenEggs)
+    {
+        Engine.RegisterScene("Map", BuildMapScene);
+        SceneManager.LoadScene("Map");
+        Canvas canvas = GameObject.Find("PopUpCanvas").GetComponent<Canvas>();
+        foreach (HiddenEggView view in Object.FindObjectsOfType<HiddenEggView>()) view.Setup(hiddenEggs, canvas);
+        Engine.Step();
+        return Object.FindObjectsOfType<HiddenEggView>();
+    }
+
+    private static void TapAt(Vector3 screenPosition, EggHuntMinigame hunt = null)
+    {
+        Input.mousePosition = screenPosition;
+        Input.SetMouseButton(0, true);
+        Engine.Step();
+        Input.SetMouseButton(0, false);
+        if (hunt != null) hunt.HandleUpdate();
+        Engine.Step();
+    }
+
+    private static void PlayAnimations()
+    {
+        for (int round = 0; round < 10; round++)
+        {
+            foreach (Animator animator in Object.FindObjectsOfType<Animator>())
+            {
+                foreach (string trigger in animator.SetTriggers.ToList())
+                {
+                    animator.ResetTrigger(trigger);
+                    string clipEvent;
+                    AnimationEventReciever reciever = animator.GetComponent<AnimationEventReciever>();
+                    if (reciever != null && ClipEvents.TryGetValue(trigger, out clipEvent)) reciever.OnAnimationEvent(clipEvent);
+                }
+            }
+            Engine.Step();
+        }
+    }
+
+    private static void BuildMapScene()
+    {
+        GameObject camera = Root("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        GameObject canvas = Root("PopUpCanvas", true);
+        canvas.AddComponent<Canvas>();
+        GameObject map = Root("Map");
+        for (int i = 0; i < MapSpots.Length; i++)
+        {
+            GameObject spot = Child(map, MapSpots[i].ToString(), false);
+            spot.transform.position = new Vector3(i * 2f - 3f, -2f, 0f);
+            HiddenEggView view = spot.AddComponent<HiddenEggView>();
+            Set(view, "_eggSpot", MapSpots[i]);
+            Set(view, "_animator", spot.AddComponent<Animator>());
+            GameObject container = Child(spot, "EggContainer", false);
+            container.AddComponent<BoxCollider2D>();
+            Set(view, "_eggContainer", container);
+            GameObject shadow = Child(spot, "Shadow", false);
+            shadow.SetActive(false);
+            Set(view, "_shadow", shadow);
+        }
+        Activate(camera, canvas, map);
+    }
+
+    private static void BuildEggHuntScene()
+    {
+        GameObject camera = Root("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        GameObject canvas = Root("Canvas-Camera", true);
+        canvas.AddComponent<Canvas>();
+        GameObject celebrationObject = Child(canvas, "Celebration");
+        EggHuntCelebration celebration = celebrationObject.AddComponent<EggHuntCelebration>();
+        Set(celebration, "_fadeOverlay", Add<Image>(celebrationObject, "Fade"));
+        Set(celebration, "_animator", celebrationObject.AddComponent<Animator>());
+        Set(celebration, "_eventReciever", celebrationObject.AddComponent<AnimationEventReciever>());
+        celebrationObject.SetActive(false);
+        Activate(camera, canvas);
+    }
+
+    private static void RegisterEggControllerPrefabs()
+    {
+        Prefab("shared_eggcontroller", "MoshlingEgg", prefab =>
+        {
+            EggView egg = prefab.AddComponent<EggView>();
+            GameObject body = Child(prefab, "Body", false);
+            Set(egg, "_body", body);
+            Set(egg, "_bodyRenderer", body.AddComponent<SpriteRenderer>());
+            Set(egg, "_colourSprites", Enumerable.Range(0, EggInventory.EGG_COLOURS).Select(i => Placeholder("Egg" + i)).ToArray());
+            Set(egg, "_outline", Child(prefab, "Outline", false));
+        });
+        Prefab("shared_eggcontroller", "EggsFoundBar", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            EggsFoundBar bar = prefab.AddComponent<EggsFoundBar>();
+            Set(bar, "_barAnimator", prefab.AddComponent<Animator>());
+            Set(bar, "_barEventReciever", prefab.AddComponent<AnimationEventReciever>());
+            Image[] eggs = Enumerable.Range(0, 4).Select(i => Add<Image>(prefab, "Egg" + i)).ToArray();
+            Set(bar, "_eggImages", eggs);
+            Set(bar, "_eggAnimator", eggs.Select(e => { e.gameObject.AddComponent<AnimationEventReciever>(); return e.gameObject.AddComponent<Animator>(); }).ToArray());
+            Set(bar, "_darkClickBlocker", Add<Image>(prefab, "ClickBlocker"));
+        });
+        Prefab("shared_egghunt", "BkgEggHunt11", prefab =>
+        {
+            EggHuntMinigame hunt = prefab.AddComponent<EggHuntMinigame>();
+            GameObject locations = Child(prefab, "EggLocations");
+            for (int i = 0; i < 5; i++)
+            {
+                Image location = Add<Image>(locations, "Location" + i);
+                location.rectTransform.anchorMin = new Vector2(0.1f + i * 0.175f, 0.2f);
+                location.rectTransform.anchorMax = new Vector2(0.2f + i * 0.175f, 0.4f);
+            }
+            Set(hunt, "_eggLocations", locations);
+            RawImageFromFile background = Add<RawImageFromFile>(prefab, "Background");
+            Set(background, "_rawImage", background.gameObject.AddComponent<RawImage>());
+            Set(hunt, "_rawImageFromFile", background);
+        });
+    }
+
+    private static Sprite Placeholder(string name)
+    {
+        Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        sprite.name = name;
+        return sprite;
+    }
+}
