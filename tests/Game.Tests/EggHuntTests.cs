@@ -148,7 +148,7 @@ public class EggHuntTests
 
     private static HiddenEggSpot Spot(HiddenEggView view)
     {
-        return (HiddenEggSpot)typeof(HiddenEggView).GetField("_eggSpot", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
+        return (HiddenEggSpot)System.Enum.Parse(typeof(HiddenEggSpot), view.name);
     }
 
     /// <summary>The map's hidden egg views, set up as MapPlayAreaController does; the views of spots without an egg go.</summary>
