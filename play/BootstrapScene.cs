@@ -68,7 +68,7 @@ public static class BootstrapScene
         Set(controller, "_audioManager", audioManager);
         Set(controller, "_videoManager", videoManager);
         Set(controller, "_bootstrapCanvas", canvas);
-        controller.streamingAssetsBundleList = BundleList("shared_base", "shared_configs");
+        controller.streamingAssetsBundleList = BundleList("shared_base", "shared_configs", "shared_halloween", "shared_twistmas");
         controller.permanentAssetsBundleList = BundleList("shared_base", "shared_configs");
         controller.bundleToCacheList = BundleList();
         SceneBundlesDependencies dependencies = ScriptableObject.CreateInstance<SceneBundlesDependencies>();
