@@ -1,0 +1,6 @@
+public enum IngredientType
+{
+    ICE_CREAM,
+    SAUCE,
+    TOPPING
+}
