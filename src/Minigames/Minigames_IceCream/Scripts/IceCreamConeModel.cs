@@ -10,10 +10,10 @@ public class IceCreamConeModel
     public int sauceType { get; private set; }
     public int toppingType { get; private set; }
 
-    // A scoop goes on an empty cone; sauce and topping go on a scoop.
+    // One scoop on the cone; then one sauce and one topping on the scoop.
     public bool CanSetIceCream => iceCreamType == NONE;
-    public bool CanSetSauce => iceCreamType != NONE;
-    public bool CanSetTopping => iceCreamType != NONE;
+    public bool CanSetSauce => iceCreamType != NONE && sauceType == NONE;
+    public bool CanSetTopping => iceCreamType != NONE && toppingType == NONE;
 
     public IceCreamConeModel()
     {
@@ -32,15 +32,14 @@ public class IceCreamConeModel
         iceCreamType = iceCreamID;
     }
 
-    // Sauce and topping switch like the cone's view: the same one again takes it off.
     public void SetSauce(int sauceID)
     {
-        sauceType = sauceType == sauceID ? NONE : sauceID;
+        sauceType = sauceID;
     }
 
     public void SetTopping(int toppingID)
     {
-        toppingType = toppingType == toppingID ? NONE : toppingID;
+        toppingType = toppingID;
     }
 
     /// <summary>The number of ingredients on the cone.</summary>
