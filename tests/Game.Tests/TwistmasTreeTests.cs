@@ -89,6 +89,12 @@ public class TwistmasTreeTests
         Engine.Step();
     }
 
+    // The launch speed, less what gravity took in the frames since the launch.
+    private static void AssertLaunchedAt(float launchSpeed, Rigidbody2D ball)
+    {
+        Assert.InRange(ball.velocity.y, launchSpeed - 4f * -Physics2D.gravity.y * Engine.FrameStep, launchSpeed);
+    }
+
     private static Rigidbody2D LoadedBall(TreeScene scene)
     {
         return scene.ballContainer.GetChild(scene.ballContainer.childCount - 1).GetComponent<Rigidbody2D>();
@@ -113,11 +119,11 @@ public class TwistmasTreeTests
         Press(350f, true);
         Assert.Equal(0.55f, scene.spring.localScale.y, 3);
         Press(350f, false);
-        Assert.Equal((7500f + 2000f * 150f / 300f) * Time.fixedDeltaTime, ball.velocity.y, 2);
+        AssertLaunchedAt((7500f + 2000f * 150f / 300f) * Time.fixedDeltaTime, ball);
 
-        ball.transform.localPosition = new Vector3(0f, 4f, 0f);
+        Assert.True(Engine.RunUntil(() => ball.transform.localPosition.y > 0f, 400));
         Engine.Step();
-        Assert.Equal(4f, scene.camera.localPosition.y, 3);
+        Assert.Equal(ball.transform.localPosition.y, scene.camera.localPosition.y, 3);
 
         ball.SendMessage("OnTriggerEnter2D", scene.targets[2]);
         BallLandedEvent landed = (BallLandedEvent)log.events.Find(e => e is BallLandedEvent);
@@ -149,7 +155,7 @@ public class TwistmasTreeTests
 
         Press(500f, true);
         Press(500f, false);
-        Assert.Equal(7500f * Time.fixedDeltaTime, ball.velocity.y, 2);
+        AssertLaunchedAt(7500f * Time.fixedDeltaTime, ball);
         ball.SendMessage("OnTriggerEnter2D", scene.ground);
         BallLandedEvent landed = Assert.IsType<BallLandedEvent>(Assert.Single(log.events));
         Assert.False(landed.success);
