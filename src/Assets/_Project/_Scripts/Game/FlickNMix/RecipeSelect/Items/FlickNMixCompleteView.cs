@@ -256,7 +256,7 @@ public class FlickNMixCompleteView : MonoBehaviour
         if (!string.IsNullOrEmpty(textID))
         {
             textID = $"tutorial_flick_n_mix_{textID}";
-            Singleton<EventManager>.Instance.TriggerEvent(new TutorialEvent(textID, null, null, false, isWalkAway: true));
+            Singleton<EventManager>.Instance.TriggerEvent(new TutorialEvent(textID, null, null, false, repeatOnPlayerWait: true));
         }
     }
 }

@@ -45,7 +45,7 @@ public class MoreIngredientPopUpView : MonoBehaviour
 
         if (tutorialName != null)
         {
-            Singleton<EventManager>.Instance.TriggerEvent(new TutorialEvent("tutorial_flick_n_mix_missing_ingredients", null, null, false, isWalkAway: true));
+            Singleton<EventManager>.Instance.TriggerEvent(new TutorialEvent("tutorial_flick_n_mix_missing_ingredients", null, null, false, repeatOnPlayerWait: true));
         }
     }
 

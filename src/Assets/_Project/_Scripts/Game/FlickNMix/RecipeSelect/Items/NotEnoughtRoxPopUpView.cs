@@ -17,7 +17,7 @@ public class NotEnoughtRoxPopUpView : MonoBehaviour
         _confirmButton.onClick.AddListener(Close);
 
         gameObject.SetActive(true);
-        Singleton<EventManager>.Instance.TriggerEvent(new TutorialEvent("tutorial_flick_n_mix_need_rox", null, null, false, isWalkAway: true));
+        Singleton<EventManager>.Instance.TriggerEvent(new TutorialEvent("tutorial_flick_n_mix_need_rox", null, null, false, repeatOnPlayerWait: true));
     }
 
 

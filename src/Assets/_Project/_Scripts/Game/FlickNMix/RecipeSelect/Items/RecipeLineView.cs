@@ -219,7 +219,7 @@ public class RecipeLineView : MonoBehaviour
     {
         if(IsRecipeLocked())
         {
-            Singleton<EventManager>.Instance.TriggerEvent(new TutorialEvent("tutorial_flick_n_mix_need_stars", null, null, false, isWalkAway: true));
+            Singleton<EventManager>.Instance.TriggerEvent(new TutorialEvent("tutorial_flick_n_mix_need_stars", null, null, false, repeatOnPlayerWait: true));
             return;
         }
         
