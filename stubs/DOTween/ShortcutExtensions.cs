@@ -45,6 +45,11 @@ namespace DG.Tweening
         {
             return DOTween.To(() => target.localScale, x => target.localScale = x, endValue, duration).SetTarget(target);
         }
+        /// <summary>The same scale on all three axes.</summary>
+        public static Tweener DOScale(this Transform target, float endValue, float duration)
+        {
+            return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
+        }
         public static Tweener DOScaleX(this Transform target, float endValue, float duration)
         {
             return DOTween.To(() => target.localScale.x, x => target.localScale = WithX(target.localScale, x), endValue, duration).SetTarget(target);

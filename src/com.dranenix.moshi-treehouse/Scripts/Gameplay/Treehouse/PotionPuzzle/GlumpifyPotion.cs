@@ -8,7 +8,7 @@ public class GlumpifyPotion : AbstractPotion {
     private MeshRenderer _moshlingRenderer;
 
     protected override void ResetEffects(TweenCallback onComplete) {
-        Destroy(_glump);
+        GameObject.Destroy(_glump);
         _moshlingRenderer.enabled = true;
         onComplete();
     }

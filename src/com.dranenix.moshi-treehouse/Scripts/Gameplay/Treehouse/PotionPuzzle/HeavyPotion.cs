@@ -17,7 +17,7 @@ public class HeavyPotion : AbstractPotion {
     private float _timeSinceLastStomp;
 
     protected override void ResetEffects(TweenCallback onComplete) {
-        Destroy(_animator);
+        GameObject.Destroy(_animator);
 
         _floorMaterial = _treehouseFloor.sharedMaterial;
         _floorMaterial.bounciness = _startingBounce;
