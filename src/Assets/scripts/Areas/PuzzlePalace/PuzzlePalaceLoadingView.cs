@@ -8,6 +8,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Shown between the menu and a round: loads the pictures of the round's questions (downloaded from the minigame
 /// files, or taken from the puzzle palace bundle for "internal:" ones), then offers the play button.
+/// Every picture question gets a sprite, which QuestionController.Dispose destroys after the round.
 /// </summary>
 public class PuzzlePalaceLoadingView : MonoBehaviour
 {
@@ -67,17 +68,14 @@ public class PuzzlePalaceLoadingView : MonoBehaviour
 		{
 			yield return request.SendWebRequest();
 
+			// A picture that can't be had is left blank, as a missing bundle asset is (AssetBundleLibrary.LoadSprite)
 			Texture2D texture = new Texture2D(2, 2);
-			if (request.result == UnityWebRequest.Result.Success && texture.LoadImage(request.downloadHandler.data))
-			{
-				texture.name = question.fileName;
-				question.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-			}
-			else
+			if (request.result != UnityWebRequest.Result.Success || !texture.LoadImage(request.downloadHandler.data))
 			{
 				Debug.LogErrorFormat("[PuzzlePalaceLoadingView] Could not load the picture {0} : {1}", url, request.error);
-				Destroy(texture);
 			}
+			texture.name = question.fileName;
+			question.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 		}
 		_imagesLoaded++;
 		UpdateProgress();
