@@ -72,6 +72,12 @@ namespace UnityEngine
             if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = color;
         }
         public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
+        /// <summary>The pixels of a mip level; only level 0 (the texture itself) is kept.</summary>
+        public Color[] GetPixels(int miplevel)
+        {
+            if (miplevel != 0) throw new ArgumentException("Invalid mip level " + miplevel + ": the texture keeps no mip chain");
+            return GetPixels();
+        }
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             Color[] block = new Color[blockWidth * blockHeight];

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 
-public abstract class AbstractPlayAreaInterface : MonoBehaviour {
+public abstract class AbstractPlayAreaInterface : AbstractEnvironmentInterface {
     private List<ITask> _setupTasks = new List<ITask>();
     protected LoadingScreenView _loadingScreenView;
     protected Action _onAreaLoaded;
