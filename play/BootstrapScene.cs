@@ -16,6 +16,13 @@ public static class BootstrapScene
     private static readonly string[] AudioChannels =
         { "Button", "SFX", "MusicA", "MusicB", "VO", "MuffledSfx", "LoopingSfx", "Video", "Moshling" };
 
+    /// <summary>The scene bundles each play area needs loaded before it opens (the SceneBundlesDependencies asset).</summary>
+    public static readonly Dictionary<string, string[]> SceneBundles = new Dictionary<string, string[]>
+    {
+        { "Sanctuary", new[] { "scene_sanctuary" } },
+        { "MinigameTemplate", new[] { "scene_minigametemplate" } }
+    };
+
     public static void Register()
     {
         Engine.RegisterScene("Bootstrap", Build);
@@ -69,10 +76,12 @@ public static class BootstrapScene
         Set(controller, "_videoManager", videoManager);
         Set(controller, "_bootstrapCanvas", canvas);
         controller.streamingAssetsBundleList = BundleList(ShippedBundles());
-        controller.permanentAssetsBundleList = BundleList("shared_base", "shared_configs");
+        controller.permanentAssetsBundleList = BundleList("shared_base", "shared_configs", "shared_audio_moshling", "shared_monstarrating");
         controller.bundleToCacheList = BundleList();
         SceneBundlesDependencies dependencies = ScriptableObject.CreateInstance<SceneBundlesDependencies>();
         dependencies.scenesList = new List<BundlesDependencies>();
+        foreach (KeyValuePair<string, string[]> scene in SceneBundles)
+            dependencies.scenesList.Add(new BundlesDependencies { sceneName = scene.Key, bundlesList = new List<string>(scene.Value) });
         Set(controller, "_sceneBundlesDependenciesModel", dependencies);
 
         Activate(audioRoot, videoRoot, canvasRoot, eventSystem, controllerRoot);
@@ -107,25 +116,7 @@ public static class BootstrapScene
 
     private static void RegisterSharedBasePrefabs()
     {
-        Prefab("shared_base", "loadingscreen", prefab =>
-        {
-            prefab.AddComponent<RectTransform>();
-            LoadingScreenView view = prefab.AddComponent<LoadingScreenView>();
-            LoadingHintsModel hints = ScriptableObject.CreateInstance<LoadingHintsModel>();
-            hints.loadingHintModelArray = new[]
-            {
-                new LoadingHintModel { sceneName = "Map", bundleName = "shared_base", spriteName = "Buster", hintsVariationAmount = 2 },
-                new LoadingHintModel { sceneName = "Treehouse", bundleName = "shared_base", spriteName = "Buster", hintsVariationAmount = 2 }
-            };
-            GameObject screen = Child(prefab, "LoadingScreen");
-            Set(view, "_loadingHintsModel", hints);
-            Set(view, "_loadingScreen", (RectTransform)screen.transform);
-            Set(view, "_loadingBar", Add<Image>(screen, "LoadingBar"));
-            Set(view, "_hintImage", Add<Image>(screen, "Hint"));
-            Set(view, "_titleLabel", Label(screen, "Title"));
-            Set(view, "_descriptionLabel", Label(screen, "Description"));
-            Set(view, "_pourcentageLabel", Label(screen, "Percentage"));
-        });
+        Prefab("shared_base", "loadingscreen", BuildLoadingScreen);
         Prefab("shared_base", "OfflineGroup", prefab =>
         {
             prefab.AddComponent<RectTransform>();
@@ -158,5 +149,26 @@ public static class BootstrapScene
             Set(view, "_videoLoader", loader);
             Set(view, "_videoLoaderProgressBar", progress);
         });
+    }
+
+    /// <summary>The shared_base "loadingscreen" prefab (the Game scene's PlayAreaController also references it).</summary>
+    public static void BuildLoadingScreen(GameObject prefab)
+    {
+        prefab.AddComponent<RectTransform>();
+        LoadingScreenView view = prefab.AddComponent<LoadingScreenView>();
+        LoadingHintsModel hints = ScriptableObject.CreateInstance<LoadingHintsModel>();
+        hints.loadingHintModelArray = new[]
+        {
+            new LoadingHintModel { sceneName = "Map", bundleName = "shared_base", spriteName = "Buster", hintsVariationAmount = 2 },
+            new LoadingHintModel { sceneName = "Treehouse", bundleName = "shared_base", spriteName = "Buster", hintsVariationAmount = 2 }
+        };
+        GameObject screen = Child(prefab, "LoadingScreen");
+        Set(view, "_loadingHintsModel", hints);
+        Set(view, "_loadingScreen", (RectTransform)screen.transform);
+        Set(view, "_loadingBar", Add<Image>(screen, "LoadingBar"));
+        Set(view, "_hintImage", Add<Image>(screen, "Hint"));
+        Set(view, "_titleLabel", Label(screen, "Title"));
+        Set(view, "_descriptionLabel", Label(screen, "Description"));
+        Set(view, "_pourcentageLabel", Label(screen, "Percentage"));
     }
 }

@@ -186,6 +186,7 @@ namespace UnityEngine
 
         public static event LowMemoryCallback lowMemory;
         public delegate void LowMemoryCallback();
+        internal static void ForgetListeners() { lowMemory = null; QuitRequested = false; }
 
         public static bool HasUserAuthorization(UserAuthorization mode) { return _authorized.Contains(mode); }
         public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)

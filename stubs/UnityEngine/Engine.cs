@@ -102,6 +102,8 @@ namespace UnityEngine
             _endOfFrame.Clear();
             _awoken.Clear();
             _started.Clear();
+            SceneManagement.SceneManager.ForgetListeners();
+            Application.ForgetListeners();
         }
         #endregion
 

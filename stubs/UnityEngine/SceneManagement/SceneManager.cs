@@ -38,6 +38,8 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
 
+        internal static void ForgetListeners() { sceneLoaded = null; sceneUnloaded = null; }
+
         internal static string NameOf(int handle) { string n; return _names.TryGetValue(handle, out n) ? n : (handle == -1 ? "DontDestroyOnLoad" : null); }
 
         /// <summary>The scenes the host registered, in the order it registered them.</summary>

@@ -1,0 +1,334 @@
+// The host's part of the Game scene, shared by every area's tests.
+//   GameScene.Start(beforeGame)    from GameHost.FreshStart() to the started Game scene: the bootstrap behind the
+//                                  licence, beforeGame (if any: the save or settings a test starts from), then the
+//                                  bootstrap's last step, which loads "Game"; GameController builds its GameModel,
+//                                  PlayAreaController loads the permanent bundles, InitGameController registers the
+//                                  listeners, and the game asks for its first play area. Returns the GameController.
+//   GameScene.LoadPlayArea(name)   a play area or minigame loaded as the game loads one (LoadPlayAreaEvent); returns
+//                                  its AbstractPlayAreaInterface once set up and started.
+//   GameScene.ReturningPlayer      as beforeGame: a player past the intro (an adopted moshling, Flumpy the favourite),
+//                                  whose first play area is the Sanctuary (GameScene.WaitForPlayArea).
+// Register() (called by Start) provides the scenes "Game", "EmptyScene" and "Sanctuary" and the app-wide prefabs
+// (shared_base MinigameSettings and ParentalGuidancePopUp, shared_gdpr, shared_monstarrating, shared_map Settings).
+// A play area's scene is registered by its own area's tests (Engine.RegisterScene) and its bundles listed in
+// BootstrapScene.SceneBundles. Game scene roots are DontDestroyOnLoad, as the scene keeps them while areas load.
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Tutorials;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using static SceneHost;
+
+public static class GameScene
+{
+    public const int FavouriteMoshling = 1;
+
+    public static void Register()
+    {
+        Engine.RegisterScene("Game", Build);
+        Engine.RegisterScene("EmptyScene", () => { });
+        Engine.RegisterScene("Sanctuary", BuildSanctuary);
+        RegisterAppWidePrefabs();
+        ServeMoshlingBundles();
+    }
+
+    public static GameController Start(System.Action beforeGame = null)
+    {
+        Register();
+        GameHost.BootstrapBehindTheLicence();
+        if (beforeGame != null) beforeGame();
+        BootstrapController bootstrap = Object.FindObjectOfType<BootstrapController>();
+        typeof(BootstrapController).GetMethod("HandleBootstrapComplete", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bootstrap, null);
+        Engine.RunUntil(() => Object.FindObjectOfType<GameController>() != null, 400);
+        GameController game = Object.FindObjectOfType<GameController>();
+        Engine.RunUntil(() => game.GameModel != null && Loading(game) != null, 1200);
+        return game;
+    }
+
+    /// <summary>The scene the PlayAreaController is loading, or null once the area is set up.</summary>
+    public static string Loading(GameController game)
+    {
+        PlayAreaController playAreas = Object.FindObjectOfType<PlayAreaController>();
+        FieldInfo loading = typeof(PlayAreaController).GetField("_isCurrentlyLoading", BindingFlags.Instance | BindingFlags.NonPublic);
+        FieldInfo scene = typeof(PlayAreaController).GetField("_sceneToLoad", BindingFlags.Instance | BindingFlags.NonPublic);
+        return playAreas != null && (bool)loading.GetValue(playAreas) ? (string)scene.GetValue(playAreas) : null;
+    }
+
+    public static T LoadPlayArea<T>(string sceneName, params object[] sceneParams) where T : AbstractPlayAreaInterface
+    {
+        Singleton<EventManager>.Instance.TriggerEvent(new LoadPlayAreaEvent(sceneName, sceneParams));
+        return WaitForPlayArea<T>();
+    }
+
+    public static T WaitForPlayArea<T>() where T : AbstractPlayAreaInterface
+    {
+        GameController game = Object.FindObjectOfType<GameController>();
+        Engine.RunUntil(() => Loading(game) == null, 1200);
+        Engine.Run(10);
+        return Object.FindObjectOfType<T>();
+    }
+
+    /// <summary>A grown-up answers the parental gate on screen: the numbers its question names, tapped in order (or,
+    /// with a wrong answer, the first number they don't name).</summary>
+    public static void AnswerParentalGate(bool rightly = true)
+    {
+        ParentalGateView gate = Object.FindObjectOfType<ParentalGateView>();
+        string question = gate.transform.Find("Question").GetComponent<Text>().text;
+        List<int> asked = new List<int>();
+        string template = LocalizationManager.GetText("ui_parental_gate_question");
+        foreach (string word in question.Substring(template.IndexOf("{0}")).Split(", "))
+            for (int n = 0; n < 10; n++) if (LocalizationManager.GetText("ui_number_" + n) == word) asked.Add(n);
+        if (!rightly) asked = new List<int> { (asked[0] + 1) % 10, asked[1], asked[2] };
+        foreach (int n in asked) gate.transform.Find("Number" + n).GetComponent<Button>().onClick.Invoke();
+    }
+
+    /// <summary>The bundle server holds a bundle for every moshling of the moshlings config, and the returning
+    /// player's adopted moshling (model 1, first colour).</summary>
+    private static void ServeMoshlingBundles()
+    {
+        SimpleJSON.JSONNode config = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "shared_configs", "moshlings.json")));
+        foreach (SimpleJSON.JSONNode set in config["moshlingSets"].AsArray)
+            foreach (SimpleJSON.JSONNode moshling in set["moshlings"].AsArray) ServeMoshlingBundle(MoshlingLoader.FormatFileName(moshling["name"]));
+        ServeMoshlingBundle("custom1-1");
+    }
+
+    /// <summary>A moshling's bundle on the bundle server, holding its animation prefab.</summary>
+    public static void ServeMoshlingBundle(string bundle)
+    {
+        string folder = Path.Combine(GameHost.Server.BundleFolder, bundle);
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "manifest.json"), "{}");
+        Prefab(bundle, bundle + "_baked", prefab => prefab.AddComponent<GAF.Core.GAFBakedMovieClip>());
+    }
+
+    public static void ReturningPlayer()
+    {
+        GameModel model = new GameModel();
+        MoshlingLibrary moshlings = model.MoshlingLibrary;
+        int adopted = moshlings.AddCustomMoshling("Bubbles", 1, 2, 1, 0, 1, 2, "ADOPTED");
+        moshlings.UnlockNewMoshling(adopted, model, false);
+        moshlings.UnlockNewMoshling(FavouriteMoshling, model, false);
+        moshlings.ChangeFavouriteMoshling(moshlings.GetMoshlingInfo(FavouriteMoshling));
+        GameHost.Restart();
+        PersistanceSystem.LoadAllData();
+    }
+
+    private static void Build()
+    {
+        GameObject camera = Root("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        GameObject eventSystem = Root("EventSystem");
+        eventSystem.AddComponent<EventSystem>();
+        Canvas gameCanvas = NewCanvas("Canvas", 10);
+        Canvas constantRatio = NewCanvas("CanvasConstantRatio", 20);
+        Canvas tutorialCanvas = NewCanvas("TutorialCanvas", 30);
+
+        GameObject controllerRoot = Root("GameController");
+        GameController game = controllerRoot.AddComponent<GameController>();
+        PlayAreaController playAreas = Child(controllerRoot, "PlayAreaController", false).AddComponent<PlayAreaController>();
+        GameObject loadingScreen = Engine.CreatePrefab("loadingscreen");
+        BootstrapScene.BuildLoadingScreen(loadingScreen);
+        MaterialsListModel fonts = ScriptableObject.CreateInstance<MaterialsListModel>();
+        fonts.materials = new[] { new Material((Shader)null) { name = "Font Material" } };
+        Set(playAreas, "_loadingScreenPrefab", loadingScreen.GetComponent<LoadingScreenView>());
+        Set(playAreas, "_canvas", gameCanvas);
+        Set(playAreas, "_canvasConstantRatio", constantRatio);
+        Set(playAreas, "_fontMaterialsListModel", fonts);
+
+        TutorialController tutorials = Child(controllerRoot, "TutorialController", false).AddComponent<TutorialController>();
+        Set(tutorials, "_tutorialViewPrefab", TutorialViewPrefab());
+        GameObject mailBox = Child(controllerRoot, "MailBoxController", false);
+        MailBoxController mailBoxController = mailBox.AddComponent<MailBoxController>();
+        Set(mailBoxController, "_giftingController", mailBox.AddComponent<GiftCollectionController>());
+        Set(mailBoxController, "_friendedController", mailBox.AddComponent<FriendedController>());
+
+        Set(game, "_playAreaController", playAreas);
+        Set(game, "_tutorialController", tutorials);
+        Set(game, "_mailBoxController", mailBoxController);
+        Set(game, "_gameCanvas", gameCanvas);
+        Set(game, "_canvasConstantRatio", constantRatio);
+        Set(game, "_tutorialCanvas", tutorialCanvas);
+        Set(game, "_awardView", RoxAwardView(constantRatio.gameObject));
+
+        GameObject[] roots = { camera, eventSystem, gameCanvas.gameObject, constantRatio.gameObject, tutorialCanvas.gameObject, controllerRoot };
+        foreach (GameObject root in roots) Object.DontDestroyOnLoad(root);
+        Activate(roots);
+    }
+
+    private static Canvas NewCanvas(string name, int sortingOrder)
+    {
+        GameObject root = Root(name, true);
+        Canvas canvas = root.AddComponent<Canvas>();
+        canvas.sortingOrder = sortingOrder;
+        root.AddComponent<CanvasScaler>();
+        root.AddComponent<GraphicRaycaster>();
+        return canvas;
+    }
+
+    private static RoxAwardView RoxAwardView(GameObject canvas)
+    {
+        RoxAwardView view = Add<RoxAwardView>(canvas, "RoxAward");
+        GameObject group = Child(view.gameObject, "Award");
+        Set(view, "_awardGroup", group);
+        Set(view, "_amountLabel", Add<Text>(group, "Amount"));
+        Set(view, "_counterLabel", Add<Text>(view.gameObject, "Counter"));
+        return view;
+    }
+
+    public static TutorialView TutorialViewPrefab()
+    {
+        GameObject prefab = Engine.CreatePrefab("TutorialView");
+        prefab.AddComponent<RectTransform>();
+        TutorialView view = prefab.AddComponent<TutorialView>();
+        GameObject vignette = Child(prefab, "Vignette");
+        TutorialVignetteView vignetteView = vignette.AddComponent<TutorialVignetteView>();
+        foreach (string side in new[] { "_top", "_bottom", "_left", "_right" }) Set(vignetteView, side, Add<RawImage>(vignette, side));
+        Set(vignetteView, "_highlight", Add<Image>(vignette, "Highlight"));
+        Set(view, "_vignetteView", vignetteView);
+        Set(view, "_imageGroup", Child(prefab, "ImageGroup").GetComponent<RectTransform>());
+        Set(view, "_customImageGroup", Child(prefab, "CustomImageGroup").GetComponent<RectTransform>());
+        GameObject messageGroup = Child(prefab, "MessageGroup");
+        Set(view, "_messageGroup", messageGroup.GetComponent<RectTransform>());
+        Set(view, "_messageText", Add<LocaleText>(messageGroup, "MessageText"));
+        Set(view, "_customImage", Add<Image>(prefab, "CustomImage"));
+        return view;
+    }
+
+    /// <summary>The Sanctuary scene: the world with the pedestal and its egg, the favourite moshling, the UI buttons
+    /// and the hatch animation, all under SanctuaryPlayArea, whose controller is the scene's play area.</summary>
+    private static void BuildSanctuary()
+    {
+        GameObject root = Root("SanctuaryPlayArea");
+        SanctuaryPlayArea area = root.AddComponent<SanctuaryPlayArea>();
+        SanctuaryPlayAreaController controller = root.AddComponent<SanctuaryPlayAreaController>();
+        Set(controller, "_playArea", area);
+        Set(area, "_sanctuaryPlayAreaController", controller);
+        GameObject ui = Child(root, "UI");
+        Set(area, "_zooAnimationIcon", Add<Image>(ui, "ZooIcon"));
+        Set(area, "_moshlingCollectionButton", Add<AudioButton>(ui, "ZooButton"));
+        Set(area, "_mapButton", Add<Button>(ui, "MapButton"));
+        Set(area, "_eggHuntButton", Add<Button>(ui, "EggHuntButton"));
+        Set(area, "_navigationGroup", Child(ui, "Navigation"));
+        CurrencyCounter counter = Add<CurrencyCounter>(ui, "CurrencyCounter");
+        Set(counter, "_currencyLabel", Add<Text>(counter.gameObject, "Rox"));
+        Set(counter, "_roxCounter", counter.gameObject);
+        Set(area, "_currencyCounter", counter);
+
+        GameObject world = Child(root, "World", false);
+        Set(area, "_world", world);
+        Set(area, "_favoriteMoshlingContainer", Child(world, "FavouriteMoshling", false));
+        Set(area, "_animator", Child(world, "Zoo", false).AddComponent<Animator>());
+        Set(area, "_cameraAnimator", Child(world, "Camera", false).AddComponent<Animator>());
+        GameObject pedestal = Child(world, "Pedestal", false);
+        Set(area, "_pedestalAnimator", pedestal.AddComponent<Animator>());
+        Set(area, "_pedestalAnimationEventReciever", pedestal.AddComponent<AnimationEventReciever>());
+        GameObject egg = Child(pedestal, "Egg", false);
+        Set(area, "_eggAnimator", egg.AddComponent<Animator>());
+        Set(area, "_eggAnimationEventReciever", egg.AddComponent<AnimationEventReciever>());
+        Set(area, "_eggTarget", egg.transform);
+        egg.AddComponent<PolygonCollider2D>();
+        EggHatchController hatch = egg.AddComponent<EggHatchController>();
+        Set(hatch, "_midSectionCollider", Child(egg, "MidSection", false).AddComponent<PolygonCollider2D>());
+        Set(area, "_hatchController", hatch);
+        EggHatchTimer timer = Add<EggHatchTimer>(ui, "EggTimer");
+        Set(timer, "_timerGroup", Child(timer.gameObject, "Group"));
+        Set(timer, "_timeLabel", Add<Text>(timer.gameObject, "Time"));
+        Set(area, "_eggHatchTimer", timer);
+
+        GameObject reveal = Child(ui, "HatchAnimation");
+        MoshlingHatchAnimation animation = reveal.AddComponent<MoshlingHatchAnimation>();
+        GameObject reward = Child(reveal, "Reward");
+        reward.AddComponent<Animator>();
+        reward.AddComponent<AnimationEventReciever>();
+        Set(animation, "_rewardTarget", reward);
+        Set(animation, "_rewardName", Add<Text>(reveal, "Name"));
+        Set(animation, "_rewardDescription", Add<Text>(reveal, "Description"));
+        Set(animation, "_colouredBackground", Child(reveal, "ColouredBackground"));
+        Set(animation, "_whiteBackground", Add<Image>(reveal, "WhiteBackground"));
+        Set(animation, "_moshlingParticles", Child(reveal, "Particles").AddComponent<ParticleSystem>());
+        Set(animation, "_playArea", area);
+        reveal.SetActive(false);
+        Set(controller, "_moshlingHatchAnimation", animation);
+        Activate(root);
+    }
+
+    private static void RegisterAppWidePrefabs()
+    {
+        Prefab("shared_base", "MinigameSettings", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            MinigameSettingsView view = prefab.AddComponent<MinigameSettingsView>();
+            GameObject panel = Child(prefab, "Panel");
+            Set(view, "_panelGroup", panel);
+            Set(view, "_inputBlocker", Child(prefab, "InputBlocker"));
+            Set(view, "_continueButton", Add<Button>(panel, "Continue"));
+            Set(view, "_retryButton", Add<Button>(panel, "Retry"));
+            Set(view, "_exitButton", Add<Button>(panel, "Exit"));
+        });
+        Prefab("shared_base", "ParentalGuidancePopUp", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            ParentalGateView view = prefab.AddComponent<ParentalGateView>();
+            Set(view, "_questionLabel", Add<Text>(prefab, "Question"));
+            Set(view, "_answerLabel", Add<Text>(prefab, "Answer"));
+            Button[] numbers = new Button[10];
+            for (int i = 0; i < numbers.Length; i++) numbers[i] = Add<Button>(prefab, "Number" + i);
+            Set(view, "_numberButtons", numbers);
+            Set(view, "_closeButton", Add<Button>(prefab, "Close"));
+        });
+        Prefab("shared_gdpr", "GDPR_PopUp", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            GdprView view = prefab.AddComponent<GdprView>();
+            Set(view, "_playButton", Add<Button>(prefab, "Play"));
+            Set(view, "_contactButton", Add<Button>(prefab, "ReadMore"));
+            Set(view, "_rafflesEyes", Child(prefab, "RafflesEyes"));
+        });
+        Prefab("shared_gdpr", "Membership_Removal_PopUp", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            MembershipRemovalPopUp view = prefab.AddComponent<MembershipRemovalPopUp>();
+            GameObject main = Child(prefab, "Main");
+            GameObject message = Child(main, "Message");
+            Set(view, "_mainPanel", main.GetComponent<RectTransform>());
+            Set(view, "_messagePanel", message.GetComponent<RectTransform>());
+            Set(view, "_playButton", Add<Button>(message, "Play"));
+            Set(view, "_contactButton", Add<Button>(message, "Contact"));
+            Set(view, "_headerLabel", Add<Text>(message, "Header"));
+            Set(view, "_mainTxt", Add<Text>(message, "Text"));
+            Set(view, "_giftPanel", Child(main, "Gift").GetComponent<RectTransform>());
+        });
+        Prefab("shared_monstarrating", "MonstarRatingView", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            MonstarRatingView view = prefab.AddComponent<MonstarRatingView>();
+            MonstarsSpritesModel sprites = ScriptableObject.CreateInstance<MonstarsSpritesModel>();
+            sprites.monstarsSpritesData = new[] { new MonstarsSpritesData { monstarLevelType = MonstarLevelType.BASIC } };
+            Set(view, "_animator", prefab.AddComponent<Animator>());
+            Set(view, "_monstarsSpritesModel", sprites);
+            Set(view, "_pointsStarIcon", Add<Image>(prefab, "Star"));
+            Set(view, "_pointsAwarded", Add<TMPro.TextMeshProUGUI>(prefab, "Awarded"));
+            Set(view, "_totalPoints", Add<TMPro.TextMeshProUGUI>(prefab, "Total"));
+            Set(view, "_levelUpLabel", Add<TMPro.TextMeshProUGUI>(prefab, "LevelUp"));
+            Set(view, "_levelNumberLabel", Add<TMPro.TextMeshProUGUI>(prefab, "Level"));
+            Set(view, "_previousStarIcon", Add<Image>(prefab, "PreviousStar"));
+            Set(view, "_newStarIcon", Add<Image>(prefab, "NewStar"));
+            Set(view, "_starPieces", new Image[0]);
+        });
+        Prefab("shared_map", "Settings", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            SettingsView view = prefab.AddComponent<SettingsView>();
+            Set(view, "_toggleParent", Child(prefab, "Toggles"));
+            foreach (string toggle in new[] { "_musicToggle", "_sfxToggle", "_tutorialTextToggle" }) Set(view, toggle, Add<Toggle>(prefab, toggle));
+            foreach (string button in new[] { "_saveButton", "_contactButton", "_faqButton", "_privacyButton", "_backButton", "_clickOutside" })
+                Set(view, button, Add<Button>(prefab, button));
+            Set(view, "_upsellBanner", Child(prefab, "Upsell"));
+            Set(view, "_title", Add<LocaleText>(prefab, "Title"));
+            Set(view, "_versionText", Add<Text>(prefab, "Version"));
+        });
+    }
+}

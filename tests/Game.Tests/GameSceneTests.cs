@@ -1,0 +1,174 @@
+using System;
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static SceneHost;
+
+public class GameSceneTests
+{
+    private const string GdprOn =
+        "{\"version\": \"1\", \"features\": {\"gdprActivated\": true, \"androidUnityVideoPlayer\": true}}";
+
+    public GameSceneTests()
+    {
+        GameHost.FreshStart();
+        FB.LoggedEvents.Clear();
+    }
+
+    private static void Trigger(IEvent evt)
+    {
+        Singleton<EventManager>.Instance.TriggerEvent(evt);
+    }
+
+    private static float MixerVolume(string name)
+    {
+        float volume;
+        GameObject.Find("AudioManager").GetComponentInChildren<AudioSource>().outputAudioMixerGroup.audioMixer.GetFloat(name, out volume);
+        return volume;
+    }
+
+    // Job 5: the Game scene on a fresh save
+
+    [Fact]
+    public void GameControllerBuildsTheModelRegistersItsListenersAndAsksForTheIntroOnAFreshSave()
+    {
+        GameController game = GameScene.Start(() => PersistanceSystem.PersistData(PersistanceKey.MUSIC_ON, "0"));
+
+        Assert.Equal(20, game.GameModel.CurrencyModelRox.totalCurrency);
+        Assert.Null(game.GameModel.MoshlingLibrary.GetAdoptedMoshling());
+        Assert.Equal("Introduction", GameScene.Loading(game));
+        Assert.Contains(FB.LoggedEvents, e => e.name == "STARTUP");
+        Assert.Equal(-80f, MixerVolume("MusicVolume"));
+        Assert.Null(GameObject.Find("BootstrapCanvas"));
+
+        int food = game.GameModel.InventoryModel.items[ItemType.FOOD].Count;
+        Trigger(new AwardItemEvent(ItemType.FOOD, 6));
+        Assert.Equal(food + 1, game.GameModel.InventoryModel.items[ItemType.FOOD].Count);
+    }
+
+    [Fact]
+    public void PlayAreaControllerLoadsTheFirstPlayAreaThenAMinigameAndBack()
+    {
+        Engine.RegisterScene("MinigameTemplate", () =>
+        {
+            GameObject root = Root("MinigameTemplate");
+            Set(root.AddComponent<MinigameTemplateGameController>(), "_exitButton", Add<Button>(root, "Exit"));
+            Activate(root);
+        });
+        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        SanctuaryPlayAreaController sanctuary = GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        Assert.NotNull(GameObject.Find("FavouriteMoshling").GetComponentInChildren<MoshlingView>());
+        Assert.Equal("20", sanctuary.GetComponentInChildren<CurrencyCounter>(true).GetComponentInChildren<Text>(true).text);
+
+        MinigameTemplateGameController minigame = GameScene.LoadPlayArea<MinigameTemplateGameController>("MinigameTemplate", null, "Sanctuary");
+        Assert.Null(GameObject.Find("SanctuaryPlayArea"));
+        MinigameSettingsView settings = GameObject.Find("CanvasConstantRatio").GetComponentInChildren<MinigameSettingsView>(true);
+        Assert.Contains(FB.LoggedEvents, e => e.name == "VIEW" && (string)e.parameters["view"] == "MinigameTemplate");
+
+        GameObject.Find("Exit").GetComponent<Button>().onClick.Invoke();
+        Engine.Run(10);
+        settings.transform.Find("Panel/Exit").GetComponent<Button>().onClick.Invoke();
+        Assert.NotNull(GameScene.WaitForPlayArea<SanctuaryPlayAreaController>());
+        Assert.Null(GameObject.Find("MinigameTemplate"));
+        Assert.Empty(GameObject.Find("CanvasConstantRatio").GetComponentsInChildren<MinigameSettingsView>(true));
+        Assert.Same(game, UnityEngine.Object.FindObjectOfType<GameController>());
+    }
+
+    // The app-wide views
+
+    [Fact]
+    public void SettingsTogglesPersistAndMuteTheAudioAndItsLinksOpenPastTheParentalGate()
+    {
+        GameController game = GameScene.Start();
+        bool loaded = false;
+        Singleton<AssetBundleManager>.Instance.LoadIndividualBundle(AssetBundleType.SCENES, "shared_map", () => loaded = true);
+        Engine.RunUntil(() => loaded);
+        GameObject prefab = Singleton<AssetBundleLibrary>.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_map", "Settings");
+        SettingsView settings = UnityEngine.Object.Instantiate(prefab.GetComponent<SettingsView>(), game.GetPopUpCanvas().transform);
+        bool closed = false;
+        settings.Setup(game.GameModel, "ADOPTED", () => closed = true, game.GetPopUpConstantRatioCanvas());
+
+        settings.transform.Find("_sfxToggle").GetComponent<Toggle>().isOn = true;
+        Assert.Equal("0", PersistanceSystem.GetValueFor(PersistanceKey.SFX_ON));
+        Assert.Equal("1", PersistanceSystem.GetValueFor(PersistanceKey.MUSIC_ON));
+        Assert.Equal(-80f, MixerVolume("SFXVolume"));
+
+        int opened = Application.OpenedUrls.Count;
+        settings.transform.Find("_faqButton").GetComponent<Button>().onClick.Invoke();
+        GameScene.AnswerParentalGate();
+        Engine.Run(1);
+        Assert.Equal(UrlValues.FAQ, Application.OpenedUrls.Last());
+        settings.transform.Find("_privacyButton").GetComponent<Button>().onClick.Invoke();
+        GameScene.AnswerParentalGate(rightly: false);
+        Engine.Run(2);
+        Assert.Equal(opened + 1, Application.OpenedUrls.Count);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<ParentalGateView>());
+
+        settings.transform.Find("_backButton").GetComponent<Button>().onClick.Invoke();
+        Assert.True(closed);
+        GameHost.Restart();
+        PersistanceSystem.LoadAllData();
+        Assert.Equal("0", PersistanceSystem.GetValueFor(PersistanceKey.SFX_ON));
+    }
+
+    [Fact]
+    public void GdprPopUpAcceptedPastTheParentalGateIsRememberedAndBeginsTheGame()
+    {
+        GameController game = GameScene.Start(() => VersionManager.Init(GdprOn));
+        Engine.Run(20);
+        GdprView gdpr = game.GetPopUpConstantRatioCanvas().GetComponentInChildren<GdprView>();
+        Assert.Null(GameScene.Loading(game));
+
+        gdpr.transform.Find("Play").GetComponent<Button>().onClick.Invoke();
+        GameScene.AnswerParentalGate();
+        Engine.Run(2);
+        Assert.Equal("True", PersistanceSystem.GetValueFor(PersistanceKey.GDPR_SEEN));
+        Assert.Contains(FB.LoggedEvents, e => e.name == "GDPRaccepted");
+        Assert.Null(UnityEngine.Object.FindObjectOfType<GdprView>());
+        Assert.Equal("Introduction", GameScene.Loading(game));
+    }
+
+    [Fact]
+    public void MembershipRemovalPopUpShowsOnceBeforeTheGameBegins()
+    {
+        GameController game = GameScene.Start(() => PersistanceSystem.PersistData(PersistanceKey.MEMBERSHIP_REMOVAL_POPUP, "member"));
+        Engine.Run(20);
+        MembershipRemovalPopUp popUp = UnityEngine.Object.FindObjectOfType<MembershipRemovalPopUp>();
+        Assert.Equal("Memberships have ended", popUp.GetComponentsInChildren<Text>().First(t => t.name == "Header").text);
+        Assert.Null(GameScene.Loading(game));
+
+        popUp.GetComponentsInChildren<Button>().First(b => b.name == "Play").onClick.Invoke();
+        Engine.Run(2);
+        Assert.Equal("", PersistanceSystem.GetValueFor(PersistanceKey.MEMBERSHIP_REMOVAL_POPUP));
+        Assert.Equal("Introduction", GameScene.Loading(game));
+    }
+
+    [Fact]
+    public void ExitConfirmQuitsOnYesAndHandsBackOnNoAndTheReconnectPopUpSaysSo()
+    {
+        GameHost.BootstrapBehindTheLicence();
+        GameObject root = Root("ExitConfirm", true);
+        ExitConfirmView exit = root.AddComponent<ExitConfirmView>();
+        Button yes = Add<Button>(root, "Yes"), no = Add<Button>(root, "No");
+        Set(exit, "_yesButton", yes);
+        Set(exit, "_noButton", no);
+        bool cancelled = false;
+
+        exit.Show(() => cancelled = true);
+        no.onClick.Invoke();
+        Assert.True(cancelled);
+        Assert.False(root.activeSelf);
+        Assert.False(Application.QuitRequested);
+        exit.Show(() => { });
+        yes.onClick.Invoke();
+        Assert.True(Application.QuitRequested);
+
+        GameObject reconnect = Root("Reconnect", true);
+        Text label = Add<Text>(reconnect, "Label");
+        Set(reconnect.AddComponent<ReconnectPopUpView>(), "_reconnectingLabel", label);
+        Activate(reconnect);
+        Assert.Equal("TRYING TO RECONNECT...", label.text);
+    }
+}
