@@ -4,12 +4,14 @@
 //                                  bootstrap's last step, which loads "Game"; GameController builds its GameModel,
 //                                  PlayAreaController loads the permanent bundles, InitGameController registers the
 //                                  listeners, and the game asks for its first play area. Returns the GameController.
-//   GameScene.LoadPlayArea(name)   a play area or minigame loaded as the game loads one (LoadPlayAreaEvent); returns
-//                                  its AbstractPlayAreaInterface once set up and started.
+//   GameScene.LoadPlayArea<T>(name, params)  a play area or minigame loaded as the game loads one (LoadPlayAreaEvent);
+//                                  returns its AbstractPlayAreaInterface once set up and started (WaitForPlayArea<T>).
+//   GameScene.Loading()            the scene PlayAreaController is loading, null when idle.
+//   GameScene.AnswerParentalGate() a grown-up taps the numbers the parental gate on screen asks (or a wrong one).
 //   GameScene.ReturningPlayer      as beforeGame: a player past the intro (an adopted moshling, Flumpy the favourite),
 //                                  whose first play area is the Sanctuary (GameScene.WaitForPlayArea).
 // Register() (called by Start) provides the scenes "Game", "EmptyScene" and "Sanctuary" and the app-wide prefabs
-// (shared_base MinigameSettings and ParentalGuidancePopUp, shared_gdpr, shared_monstarrating, shared_map Settings).
+// (shared_base MinigameSettings and ParentalGuidancePopUp, shared_gdpr's, shared_monstarrating's, shared_map Settings).
 // A play area's scene is registered by its own area's tests (Engine.RegisterScene) and its bundles listed in
 // BootstrapScene.SceneBundles. Game scene roots are DontDestroyOnLoad, as the scene keeps them while areas load.
 using System.Collections.Generic;
@@ -43,12 +45,12 @@ public static class GameScene
         typeof(BootstrapController).GetMethod("HandleBootstrapComplete", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bootstrap, null);
         Engine.RunUntil(() => Object.FindObjectOfType<GameController>() != null, 400);
         GameController game = Object.FindObjectOfType<GameController>();
-        Engine.RunUntil(() => game.GameModel != null && Loading(game) != null, 1200);
+        Engine.RunUntil(() => game.GameModel != null && Loading() != null, 1200);
         return game;
     }
 
     /// <summary>The scene the PlayAreaController is loading, or null once the area is set up.</summary>
-    public static string Loading(GameController game)
+    public static string Loading()
     {
         PlayAreaController playAreas = Object.FindObjectOfType<PlayAreaController>();
         FieldInfo loading = typeof(PlayAreaController).GetField("_isCurrentlyLoading", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -64,8 +66,7 @@ public static class GameScene
 
     public static T WaitForPlayArea<T>() where T : AbstractPlayAreaInterface
     {
-        GameController game = Object.FindObjectOfType<GameController>();
-        Engine.RunUntil(() => Loading(game) == null, 1200);
+        Engine.RunUntil(() => Loading() == null, 1200);
         Engine.Run(10);
         return Object.FindObjectOfType<T>();
     }
@@ -317,6 +318,15 @@ public static class GameScene
             Set(view, "_previousStarIcon", Add<Image>(prefab, "PreviousStar"));
             Set(view, "_newStarIcon", Add<Image>(prefab, "NewStar"));
             Set(view, "_starPieces", new Image[0]);
+        });
+        Prefab("shared_monstarrating", "MonstarTutorialPopUp", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            MonstarTutorialPopUpView view = prefab.AddComponent<MonstarTutorialPopUpView>();
+            Set(view, "_closeButton", Add<Button>(prefab, "Close"));
+            Set(view, "_continueButton", Add<Button>(prefab, "Continue"));
+            Set(view, "_titleText", Add<Text>(prefab, "Title"));
+            Set(view, "_instructionsText", Add<Text>(prefab, "Instructions"));
         });
         Prefab("shared_map", "Settings", prefab =>
         {

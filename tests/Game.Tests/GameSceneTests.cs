@@ -38,7 +38,7 @@ public class GameSceneTests
 
         Assert.Equal(20, game.GameModel.CurrencyModelRox.totalCurrency);
         Assert.Null(game.GameModel.MoshlingLibrary.GetAdoptedMoshling());
-        Assert.Equal("Introduction", GameScene.Loading(game));
+        Assert.Equal("Introduction", GameScene.Loading());
         Assert.Contains(FB.LoggedEvents, e => e.name == "STARTUP");
         Assert.Equal(-80f, MixerVolume("MusicVolume"));
         Assert.Null(GameObject.Find("BootstrapCanvas"));
@@ -48,8 +48,7 @@ public class GameSceneTests
         Assert.Equal(food + 1, game.GameModel.InventoryModel.items[ItemType.FOOD].Count);
     }
 
-    [Fact]
-    public void PlayAreaControllerLoadsTheFirstPlayAreaThenAMinigameAndBack()
+    private static void RegisterMinigameTemplateScene()
     {
         Engine.RegisterScene("MinigameTemplate", () =>
         {
@@ -57,6 +56,12 @@ public class GameSceneTests
             Set(root.AddComponent<MinigameTemplateGameController>(), "_exitButton", Add<Button>(root, "Exit"));
             Activate(root);
         });
+    }
+
+    [Fact]
+    public void PlayAreaControllerLoadsTheFirstPlayAreaThenAMinigameAndBack()
+    {
+        RegisterMinigameTemplateScene();
         GameController game = GameScene.Start(GameScene.ReturningPlayer);
         SanctuaryPlayAreaController sanctuary = GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
         Assert.NotNull(GameObject.Find("FavouriteMoshling").GetComponentInChildren<MoshlingView>());
@@ -67,8 +72,9 @@ public class GameSceneTests
         MinigameSettingsView settings = GameObject.Find("CanvasConstantRatio").GetComponentInChildren<MinigameSettingsView>(true);
         Assert.Contains(FB.LoggedEvents, e => e.name == "VIEW" && (string)e.parameters["view"] == "MinigameTemplate");
 
-        GameObject.Find("Exit").GetComponent<Button>().onClick.Invoke();
+        minigame.transform.Find("Exit").GetComponent<Button>().onClick.Invoke();
         Engine.Run(10);
+        Assert.True(settings.transform.Find("Panel").gameObject.activeSelf);
         settings.transform.Find("Panel/Exit").GetComponent<Button>().onClick.Invoke();
         Assert.NotNull(GameScene.WaitForPlayArea<SanctuaryPlayAreaController>());
         Assert.Null(GameObject.Find("MinigameTemplate"));
@@ -119,7 +125,7 @@ public class GameSceneTests
         GameController game = GameScene.Start(() => VersionManager.Init(GdprOn));
         Engine.Run(20);
         GdprView gdpr = game.GetPopUpConstantRatioCanvas().GetComponentInChildren<GdprView>();
-        Assert.Null(GameScene.Loading(game));
+        Assert.Null(GameScene.Loading());
 
         gdpr.transform.Find("Play").GetComponent<Button>().onClick.Invoke();
         GameScene.AnswerParentalGate();
@@ -127,7 +133,7 @@ public class GameSceneTests
         Assert.Equal("True", PersistanceSystem.GetValueFor(PersistanceKey.GDPR_SEEN));
         Assert.Contains(FB.LoggedEvents, e => e.name == "GDPRaccepted");
         Assert.Null(UnityEngine.Object.FindObjectOfType<GdprView>());
-        Assert.Equal("Introduction", GameScene.Loading(game));
+        Assert.Equal("Introduction", GameScene.Loading());
     }
 
     [Fact]
@@ -137,12 +143,12 @@ public class GameSceneTests
         Engine.Run(20);
         MembershipRemovalPopUp popUp = UnityEngine.Object.FindObjectOfType<MembershipRemovalPopUp>();
         Assert.Equal("Memberships have ended", popUp.GetComponentsInChildren<Text>().First(t => t.name == "Header").text);
-        Assert.Null(GameScene.Loading(game));
+        Assert.Null(GameScene.Loading());
 
         popUp.GetComponentsInChildren<Button>().First(b => b.name == "Play").onClick.Invoke();
         Engine.Run(2);
         Assert.Equal("", PersistanceSystem.GetValueFor(PersistanceKey.MEMBERSHIP_REMOVAL_POPUP));
-        Assert.Equal("Introduction", GameScene.Loading(game));
+        Assert.Equal("Introduction", GameScene.Loading());
     }
 
     [Fact]
@@ -170,5 +176,73 @@ public class GameSceneTests
         Set(reconnect.AddComponent<ReconnectPopUpView>(), "_reconnectingLabel", label);
         Activate(reconnect);
         Assert.Equal("TRYING TO RECONNECT...", label.text);
+    }
+
+    // The rules the jobs rest on
+
+    [Fact]
+    public void AwardedRoxAreCountedForTheNextDaysStatsAndShownOnlyWhenAsked()
+    {
+        GameController game = GameScene.Start(() =>
+        {
+            PersistanceSystem.PersistData(PersistanceKey.LAST_LAUNCHED, DateTime.Now.AddDays(-1).ToString());
+            PersistanceSystem.PersistData(PersistanceKey.ROX_OBTAINED_YESTERDAY, "12");
+        });
+        Assert.Contains(FB.LoggedEvents, e => e.name == "YESTERDAY_STATS" && e.valueToSum == 12f);
+        Transform award = game.GetPopUpConstantRatioCanvas().transform.Find("RoxAward");
+        Text counter = award.Find("Counter").GetComponent<Text>();
+        bool shown = false, counted = false;
+
+        Trigger(new AwardRoxEvent(7, "Test", true, true, () => shown = true));
+        Assert.Equal("+7", award.Find("Award/Amount").GetComponent<Text>().text);
+        Assert.False(shown);
+        Assert.True(Engine.RunUntil(() => shown, 60));
+        Assert.Equal("27", counter.text);
+        Assert.False(award.Find("Award").gameObject.activeSelf);
+
+        Trigger(new AwardRoxEvent(3, "Test", false, false, () => counted = true));
+        Assert.True(counted);
+        Assert.Equal("27", counter.text);
+        Assert.Equal(30, game.GameModel.CurrencyModelRox.totalCurrency);
+        Assert.Equal("10", PersistanceSystem.GetValueFor(PersistanceKey.ROX_OBTAINED_YESTERDAY));
+    }
+
+    [Fact]
+    public void AwardedMonstarsRaiseTheLevelAndCompleteWhenTheRatingAnimationEnds()
+    {
+        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        MonstarModel monstars = game.GameModel.MonstarModel;
+        int level = monstars.monstarsLevel;
+        bool completed = false;
+
+        Trigger(new AwardMonstarEvent(monstars.GetMonstarPointsForLevel(level + 1) - monstars.monstars, "Test", () => completed = true));
+        MonstarRatingView rating = game.GetPopUpConstantRatioCanvas().GetComponentInChildren<MonstarRatingView>();
+        Assert.Equal(level + 1, monstars.monstarsLevel);
+        Assert.Equal(monstars.monstars.ToString(), PersistanceSystem.GetValueFor(PersistanceKey.MONSTARS));
+        Assert.Contains("play_pointsAward", rating.GetComponent<Animator>().SetTriggers);
+
+        rating.OnPointsAwardAnimFinished();
+        Assert.Contains("play_basicLevelUp", rating.GetComponent<Animator>().SetTriggers);
+        Assert.False(completed);
+        rating.OnLevelUpAnimFinished();
+        Engine.Run(1);
+        Assert.True(completed);
+        Assert.False(monstars.showTutorialPopUp);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<MonstarTutorialPopUpView>());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MonstarRatingView>());
+    }
+
+    [Fact]
+    public void ALoadAskedForWhileAPlayAreaLoadsIsIgnored()
+    {
+        RegisterMinigameTemplateScene();
+        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        Assert.Equal("Sanctuary", GameScene.Loading());
+
+        Trigger(new LoadPlayAreaEvent("MinigameTemplate"));
+        Assert.NotNull(GameScene.WaitForPlayArea<SanctuaryPlayAreaController>());
+        Engine.Run(40);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MinigameTemplateGameController>());
+        Assert.Null(GameScene.Loading());
     }
 }
