@@ -28,7 +28,7 @@ namespace UnityEngine
             get
             {
                 Vector3 s = Vector3.Scale(transform.lossyScale, LocalSize);
-                return new Bounds(transform.position + (Vector3)offset, new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), 0f));
+                return new Bounds(transform.TransformPoint(offset), new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), 0f));
             }
         }
         public bool OverlapPoint(Vector2 point) { return bounds.Contains(new Vector3(point.x, point.y, bounds.center.z)); }
