@@ -29,6 +29,9 @@ namespace UnityEngine
             deltaTime = step * timeScale;
             time += deltaTime;
         }
+
+        /// <summary>Inside a fixed update deltaTime is the fixed step, as in the engine; the frame's own delta after it.</summary>
+        internal static void SetDeltaTime(float delta) { deltaTime = delta; }
     }
 
     public enum LogType { Error, Assert, Warning, Log, Exception }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's player loop: the frame loop, the component messages (Awake, OnEnable, Start,
-// Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, Destroy and Instantiate. Engine is the stand-in's
+// FixedUpdate with the 2D physics step, Update, LateUpdate, OnDisable, OnDestroy), coroutines, Invoke, Destroy and Instantiate. Engine is the stand-in's
 // own API, used by the host's part (play/ and the tests) and never by the game's code.
 using System;
 using System.Collections;
@@ -64,6 +64,7 @@ namespace UnityEngine
         {
             Time.Advance(FrameStep);
             foreach (MonoBehaviour b in LiveBehaviours()) if (IsRunning(b) && _started.Add(b)) Call(b, "Start");
+            RunFixedSteps();
             foreach (MonoBehaviour b in LiveBehaviours()) if (IsRunning(b)) Call(b, "Update");
             RunInvokes();
             foreach (Coroutine c in _coroutines.ToArray()) if (!c.WaitsForEndOfFrame && c.Ready()) Resume(c);
@@ -74,6 +75,25 @@ namespace UnityEngine
             RunDestroys();
             foreach (Action action in _endOfFrame.ToArray()) { _endOfFrame.Remove(action); action(); }
             Input.EndFrame();
+        }
+
+        /// <summary>Game time the fixed updates have reached; they catch up with the frame's time, as many steps as fit.</summary>
+        private static double _fixedTime;
+        private const float MaximumDeltaTime = 0.3333333f;
+
+        /// <summary>FixedUpdate of every running script, then the 2D physics step, once per fixed step of game time.</summary>
+        private static void RunFixedSteps()
+        {
+            float frameDelta = Time.deltaTime, step = Time.fixedDeltaTime;
+            if (Time.time - _fixedTime > MaximumDeltaTime) _fixedTime = Time.time - MaximumDeltaTime;
+            while (Time.time - _fixedTime >= step - 1e-4f)
+            {
+                _fixedTime += step;
+                Time.SetDeltaTime(step);
+                foreach (MonoBehaviour b in LiveBehaviours()) if (IsRunning(b)) Call(b, "FixedUpdate");
+                Physics2D.Simulate(step);
+            }
+            Time.SetDeltaTime(frameDelta);
         }
 
         public static void Run(int frames) { for (int i = 0; i < frames; i++) Step(); }
@@ -100,6 +120,7 @@ namespace UnityEngine
             _endOfFrame.Clear();
             _awoken.Clear();
             _started.Clear();
+            _fixedTime = Time.time;
         }
         #endregion
 

@@ -1,5 +1,7 @@
-// Stand-in for the Unity engine's 2D physics (colliders, rigidbodies, Physics2D queries): state holders and
-// overlap tests on the colliders' bounds; nothing is simulated. Written for this project from its callers.
+// Stand-in for the Unity engine's 2D physics (colliders, rigidbodies, Physics2D queries): overlap tests on the
+// colliders' bounds, and a plain step each fixed update: bodies move by their velocity (gravity, drag), contacts are
+// found by bounds overlap, bounced (restitution, masses; no friction or rotation) and reported through
+// OnCollisionEnter2D/Exit2D and OnTriggerEnter2D/Exit2D. Written for this project from its callers.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -132,11 +134,24 @@ namespace UnityEngine
         {
             return CircleCast(origin, 0f, direction, distance);
         }
+        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction)
+        {
+            return CircleCast(origin, radius, direction, Mathf.Infinity);
+        }
         public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance)
         {
             Vector2 d = direction.normalized;
             const float step = 0.05f;
             Collider2D[] all = Colliders().ToArray();
+            // Past the farthest corner of every collider nothing more can be met: an endless cast stops there.
+            float reach = radius;
+            foreach (Collider2D c in all)
+            {
+                Bounds b = c.bounds;
+                reach = Mathf.Max(reach, radius + Mathf.Max(Mathf.Abs(b.min.x - origin.x), Mathf.Abs(b.max.x - origin.x))
+                    + Mathf.Max(Mathf.Abs(b.min.y - origin.y), Mathf.Abs(b.max.y - origin.y)));
+            }
+            distance = Mathf.Min(distance, reach);
             for (float t = 0f; t <= distance; t += step)
             {
                 Vector2 p = origin + d * t;
@@ -149,5 +164,85 @@ namespace UnityEngine
             }
             return new RaycastHit2D();
         }
+
+        #region Simulation (the engine runs it after each fixed update)
+        private static HashSet<(Collider2D, Collider2D)> _contacts = new HashSet<(Collider2D, Collider2D)>();
+
+        private static bool IsDynamic(Rigidbody2D body)
+        {
+            return body != null && body.simulated && !body.isKinematic && body.bodyType == RigidbodyType2D.Dynamic;
+        }
+
+        internal static void Simulate(float dt)
+        {
+            foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
+            {
+                if (!body.simulated || body.bodyType == RigidbodyType2D.Static) continue;
+                if (IsDynamic(body)) body.velocity = (body.velocity + gravity * body.gravityScale * dt) / (1f + body.drag * dt);
+                body.transform.position += (Vector3)(body.velocity * dt);
+            }
+
+            Collider2D[] all = Colliders().ToArray();
+            HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < all.Length; i++)
+                for (int j = i + 1; j < all.Length; j++)
+                {
+                    Collider2D a = all[i], b = all[j];
+                    Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    bool trigger = a.isTrigger || b.isTrigger;
+                    if (ra == rb && ra != null) continue;
+                    if (trigger ? ra == null && rb == null : !IsDynamic(ra) && !IsDynamic(rb)) continue;
+                    if (!a.IsTouching(b)) continue;
+                    var pair = _contacts.Contains((b, a)) ? (b, a) : (a, b);
+                    touching.Add(pair);
+                    if (_contacts.Contains(pair)) continue;
+                    if (!trigger) Bounce(a, b);
+                    Report(a, b, trigger ? "OnTriggerEnter2D" : "OnCollisionEnter2D");
+                }
+            foreach (var (a, b) in _contacts)
+                if (!touching.Contains((a, b))) Report(a, b, a.isTrigger || b.isTrigger ? "OnTriggerExit2D" : "OnCollisionExit2D");
+            _contacts = touching;
+        }
+
+        /// <summary>Pushes the bodies apart along the shallower overlap and exchanges the impulse of a restitution collision.</summary>
+        private static void Bounce(Collider2D a, Collider2D b)
+        {
+            Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+            float ia = IsDynamic(ra) ? 1f / ra.mass : 0f, ib = IsDynamic(rb) ? 1f / rb.mass : 0f;
+            Bounds ba = a.bounds, bb = b.bounds;
+            float ox = Mathf.Min(ba.max.x, bb.max.x) - Mathf.Max(ba.min.x, bb.min.x);
+            float oy = Mathf.Min(ba.max.y, bb.max.y) - Mathf.Max(ba.min.y, bb.min.y);
+            Vector2 n = ox < oy ? new Vector2(ba.center.x >= bb.center.x ? 1f : -1f, 0f) : new Vector2(0f, ba.center.y >= bb.center.y ? 1f : -1f);
+            float depth = Mathf.Min(ox, oy);
+            if (ia > 0f) ra.transform.position += (Vector3)(n * depth * ia / (ia + ib));
+            if (ib > 0f) rb.transform.position -= (Vector3)(n * depth * ib / (ia + ib));
+            Vector2 va = ra != null ? ra.velocity : Vector2.zero, vb = rb != null ? rb.velocity : Vector2.zero;
+            float closing = Vector2.Dot(va - vb, n);
+            if (closing >= 0f) return;
+            float e = Mathf.Max(a.sharedMaterial != null ? a.sharedMaterial.bounciness : 0f, b.sharedMaterial != null ? b.sharedMaterial.bounciness : 0f);
+            float impulse = -(1f + e) * closing / (ia + ib);
+            if (ia > 0f) ra.velocity = va + n * impulse * ia;
+            if (ib > 0f) rb.velocity = vb - n * impulse * ib;
+        }
+
+        /// <summary>The message goes to the scripts of each collider's object and of its rigidbody's object.</summary>
+        private static void Report(Collider2D a, Collider2D b, string message)
+        {
+            bool trigger = message.StartsWith("OnTrigger");
+            Send(a, message, trigger ? (object)b : new Collision2D { collider = b, otherCollider = a });
+            Send(b, message, trigger ? (object)a : new Collision2D { collider = a, otherCollider = b });
+        }
+
+        private static void Send(Collider2D own, string message, object value)
+        {
+            if (own._destroyed || own.gameObject._destroyed) return;
+            Rigidbody2D body = own.attachedRigidbody;
+            List<GameObject> targets = new List<GameObject> { own.gameObject };
+            if (body != null && body.gameObject != own.gameObject) targets.Add(body.gameObject);
+            foreach (GameObject go in targets)
+                foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
+                    if (!script._destroyed) Engine.CallMessage(script, message, value);
+        }
+        #endregion
     }
 }

@@ -4,6 +4,7 @@ namespace UnityEngine.UI
     {
         EXPAND,
         SHRINK,
-        NONE
+        NONE,
+        PUNCH
     }
 }
