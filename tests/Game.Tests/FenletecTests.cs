@@ -187,11 +187,9 @@ public class FenletecTests
         return go;
     }
 
-    private static T Box<T>(GameObject go, Vector2 size) where T : Collider2D
+    private static void Box(GameObject go, float width, float height)
     {
-        T collider = go.AddComponent<T>();
-        if (collider is BoxCollider2D box) box.size = size;
-        return collider;
+        go.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
     }
 
     private static HealthBar Bar(GameObject parent)
@@ -220,7 +218,7 @@ public class FenletecTests
     private static Fenletec.Tile TilePrefab(string name, EnemyBullet bullet, bool shooter = false, bool exploder = false, bool tough = false, bool boss = false)
     {
         GameObject go = Engine.CreatePrefab(name);
-        Box<BoxCollider2D>(go, boss ? new Vector2(2f, 2f) : new Vector2(0.9f, 0.9f));
+        Box(go, boss ? 2f : 0.9f, boss ? 2f : 0.9f);
         Fenletec.Tile tile = go.AddComponent<Fenletec.Tile>();
         tile.isShooter = shooter;
         tile.isExploder = exploder;
@@ -275,11 +273,11 @@ public class FenletecTests
         game.playerMax = 4.5f;
 
         GameObject bounds = Thing(root, "Bounds", Vector3.zero);
-        Box<BoxCollider2D>(Thing(bounds, "Top", new Vector3(4f, 6f, 0f)), new Vector2(20f, 1f));
-        Box<BoxCollider2D>(Thing(bounds, "Bottom", new Vector3(4f, -1f, 0f)), new Vector2(20f, 1f));
-        Box<BoxCollider2D>(Thing(bounds, "Right", new Vector3(9.5f, 2.5f, 0f)), new Vector2(1f, 20f));
+        Box(Thing(bounds, "Top", new Vector3(4f, 6f, 0f)), 20f, 1f);
+        Box(Thing(bounds, "Bottom", new Vector3(4f, -1f, 0f)), 20f, 1f);
+        Box(Thing(bounds, "Right", new Vector3(9.5f, 2.5f, 0f)), 1f, 20f);
         GameObject kill = Thing(bounds, "KillBoundry", new Vector3(-2.5f, 2.5f, 0f));
-        Box<BoxCollider2D>(kill, new Vector2(1f, 20f));
+        Box(kill, 1f, 20f);
         kill.AddComponent<KillBoundry>();
 
         Wall wall = Thing(root, "Wall", new Vector3(-0.5f, 2.5f, 0f)).AddComponent<Wall>();
@@ -293,7 +291,7 @@ public class FenletecTests
         GameObject mouseMin = Thing(root, "MouseMin", new Vector3(0f, 0f, 0f));
         Set(game, "_mouseMin", mouseMin.transform);
         GameObject playerGo = Thing(root, "Player", new Vector3(-1f, 2.5f, 0f));
-        Box<BoxCollider2D>(playerGo, new Vector2(1f, 1f));
+        Box(playerGo, 1f, 1f);
         FenletecPlayer player = playerGo.AddComponent<FenletecPlayer>();
         player.fireballPrefab = FireballPrefab();
         player.gameController = game;
