@@ -68,7 +68,7 @@ public static class BootstrapScene
         Set(controller, "_audioManager", audioManager);
         Set(controller, "_videoManager", videoManager);
         Set(controller, "_bootstrapCanvas", canvas);
-        controller.streamingAssetsBundleList = BundleList("shared_base", "shared_configs");
+        controller.streamingAssetsBundleList = BundleList(ShippedBundles());
         controller.permanentAssetsBundleList = BundleList("shared_base", "shared_configs");
         controller.bundleToCacheList = BundleList();
         SceneBundlesDependencies dependencies = ScriptableObject.CreateInstance<SceneBundlesDependencies>();
@@ -76,6 +76,12 @@ public static class BootstrapScene
         Set(controller, "_sceneBundlesDependenciesModel", dependencies);
 
         Activate(audioRoot, videoRoot, canvasRoot, eventSystem, controllerRoot);
+    }
+
+    /// <summary>The bundles the build ships in StreamingAssets: one folder each.</summary>
+    private static string[] ShippedBundles()
+    {
+        return System.Array.ConvertAll(System.IO.Directory.GetDirectories(Application.streamingAssetsPath), System.IO.Path.GetFileName);
     }
 
     private static BundleListModel BundleList(params string[] sceneBundles)

@@ -1,7 +1,7 @@
-// Stand-in for the Unity engine's 2D physics (colliders, rigidbodies, Physics2D queries): overlap tests on the
-// colliders' bounds, and a plain step each fixed update: bodies move by their velocity (gravity, drag), contacts are
-// found by bounds overlap, bounced (restitution, masses; no friction or rotation) and reported through
-// OnCollisionEnter2D/Exit2D and OnTriggerEnter2D/Exit2D. Written for this project from its callers.
+// Stand-in for the Unity engine's 2D physics (colliders, rigidbodies, Physics2D queries), written for this project
+// from its callers. Each fixed step bodies move by their velocity and gravity, and contacts are the overlaps of the
+// colliders' bounds, reported as trigger and collision messages; a new collision with a dynamic body bounces it
+// (restitution and masses along the shallower overlap; no friction or rotation).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -29,7 +29,7 @@ namespace UnityEngine
             get
             {
                 Vector3 s = Vector3.Scale(transform.lossyScale, LocalSize);
-                return new Bounds(transform.position + (Vector3)offset, new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), 0f));
+                return new Bounds(transform.TransformPoint(offset), new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), 0f));
             }
         }
         public bool OverlapPoint(Vector2 point) { return bounds.Contains(new Vector3(point.x, point.y, bounds.center.z)); }
@@ -113,6 +113,76 @@ namespace UnityEngine
     public static class Physics2D
     {
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
+        private static HashSet<(Collider2D, Collider2D)> _contacts = new HashSet<(Collider2D, Collider2D)>();
+
+        /// <summary>One physics step, after each fixed update: moves the bodies, then bounces and sends the contact messages.</summary>
+        internal static void Simulate(float deltaTime)
+        {
+            foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
+            {
+                if (!body.simulated || body.bodyType == RigidbodyType2D.Static) continue;
+                if (!body.isKinematic && body.bodyType == RigidbodyType2D.Dynamic)
+                    body.velocity = (body.velocity + gravity * body.gravityScale * deltaTime) * (1f / (1f + body.drag * deltaTime));
+                body.transform.position += (Vector3)(body.velocity * deltaTime);
+            }
+            Collider2D[] colliders = Colliders().ToArray();
+            HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
+            for (int i = 0; i < colliders.Length; i++)
+                for (int j = i + 1; j < colliders.Length; j++)
+                {
+                    Collider2D a = colliders[i], b = colliders[j];
+                    Rigidbody2D bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
+                    if ((bodyA == null && bodyB == null) || bodyA == bodyB || !a.IsTouching(b)) continue;
+                    contacts.Add((a, b));
+                    bool entered = !_contacts.Contains((a, b));
+                    if (entered && !a.isTrigger && !b.isTrigger) Bounce(a, b);
+                    Send(a, b, entered ? "Enter2D" : "Stay2D");
+                }
+            foreach ((Collider2D a, Collider2D b) in _contacts)
+                if (!contacts.Contains((a, b)) && a != null && b != null) Send(a, b, "Exit2D");
+            _contacts = contacts;
+        }
+
+        private static bool IsDynamic(Rigidbody2D body)
+        {
+            return body != null && body.simulated && !body.isKinematic && body.bodyType == RigidbodyType2D.Dynamic;
+        }
+
+        /// <summary>Pushes the bodies apart along the shallower overlap and exchanges the impulse of a restitution collision.</summary>
+        private static void Bounce(Collider2D a, Collider2D b)
+        {
+            Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+            float ia = IsDynamic(ra) ? 1f / ra.mass : 0f, ib = IsDynamic(rb) ? 1f / rb.mass : 0f;
+            if (ia + ib == 0f) return;
+            Bounds ba = a.bounds, bb = b.bounds;
+            float ox = Mathf.Min(ba.max.x, bb.max.x) - Mathf.Max(ba.min.x, bb.min.x);
+            float oy = Mathf.Min(ba.max.y, bb.max.y) - Mathf.Max(ba.min.y, bb.min.y);
+            Vector2 n = ox < oy ? new Vector2(ba.center.x >= bb.center.x ? 1f : -1f, 0f) : new Vector2(0f, ba.center.y >= bb.center.y ? 1f : -1f);
+            float depth = Mathf.Min(ox, oy);
+            if (ia > 0f) ra.transform.position += (Vector3)(n * depth * ia / (ia + ib));
+            if (ib > 0f) rb.transform.position -= (Vector3)(n * depth * ib / (ia + ib));
+            Vector2 va = ra != null ? ra.velocity : Vector2.zero, vb = rb != null ? rb.velocity : Vector2.zero;
+            float closing = Vector2.Dot(va - vb, n);
+            if (closing >= 0f) return;
+            float e = Mathf.Max(a.sharedMaterial != null ? a.sharedMaterial.bounciness : 0f, b.sharedMaterial != null ? b.sharedMaterial.bounciness : 0f);
+            float impulse = -(1f + e) * closing / (ia + ib);
+            if (ia > 0f) ra.velocity = va + n * impulse * ia;
+            if (ib > 0f) rb.velocity = vb - n * impulse * ib;
+        }
+
+        private static void Send(Collider2D a, Collider2D b, string phase)
+        {
+            bool trigger = a.isTrigger || b.isTrigger;
+            Deliver(a, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)b : new Collision2D { collider = b, otherCollider = a });
+            Deliver(b, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)a : new Collision2D { collider = a, otherCollider = b });
+        }
+
+        private static void Deliver(Collider2D to, string message, object argument)
+        {
+            if (to == null || !to.isActiveAndEnabled) return;
+            foreach (MonoBehaviour behaviour in to.GetComponents<MonoBehaviour>())
+                if (behaviour.isActiveAndEnabled) Engine.CallMessage(behaviour, message, argument);
+        }
 
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2) { IgnoreCollision(collider1, collider2, true); }
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore)
@@ -164,85 +234,5 @@ namespace UnityEngine
             }
             return new RaycastHit2D();
         }
-
-        #region Simulation (the engine runs it after each fixed update)
-        private static HashSet<(Collider2D, Collider2D)> _contacts = new HashSet<(Collider2D, Collider2D)>();
-
-        private static bool IsDynamic(Rigidbody2D body)
-        {
-            return body != null && body.simulated && !body.isKinematic && body.bodyType == RigidbodyType2D.Dynamic;
-        }
-
-        internal static void Simulate(float dt)
-        {
-            foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
-            {
-                if (!body.simulated || body.bodyType == RigidbodyType2D.Static) continue;
-                if (IsDynamic(body)) body.velocity = (body.velocity + gravity * body.gravityScale * dt) / (1f + body.drag * dt);
-                body.transform.position += (Vector3)(body.velocity * dt);
-            }
-
-            Collider2D[] all = Colliders().ToArray();
-            HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
-            for (int i = 0; i < all.Length; i++)
-                for (int j = i + 1; j < all.Length; j++)
-                {
-                    Collider2D a = all[i], b = all[j];
-                    Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    bool trigger = a.isTrigger || b.isTrigger;
-                    if (ra == rb && ra != null) continue;
-                    if (trigger ? ra == null && rb == null : !IsDynamic(ra) && !IsDynamic(rb)) continue;
-                    if (!a.IsTouching(b)) continue;
-                    var pair = _contacts.Contains((b, a)) ? (b, a) : (a, b);
-                    touching.Add(pair);
-                    if (_contacts.Contains(pair)) continue;
-                    if (!trigger) Bounce(a, b);
-                    Report(a, b, trigger ? "OnTriggerEnter2D" : "OnCollisionEnter2D");
-                }
-            foreach (var (a, b) in _contacts)
-                if (!touching.Contains((a, b))) Report(a, b, a.isTrigger || b.isTrigger ? "OnTriggerExit2D" : "OnCollisionExit2D");
-            _contacts = touching;
-        }
-
-        /// <summary>Pushes the bodies apart along the shallower overlap and exchanges the impulse of a restitution collision.</summary>
-        private static void Bounce(Collider2D a, Collider2D b)
-        {
-            Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-            float ia = IsDynamic(ra) ? 1f / ra.mass : 0f, ib = IsDynamic(rb) ? 1f / rb.mass : 0f;
-            Bounds ba = a.bounds, bb = b.bounds;
-            float ox = Mathf.Min(ba.max.x, bb.max.x) - Mathf.Max(ba.min.x, bb.min.x);
-            float oy = Mathf.Min(ba.max.y, bb.max.y) - Mathf.Max(ba.min.y, bb.min.y);
-            Vector2 n = ox < oy ? new Vector2(ba.center.x >= bb.center.x ? 1f : -1f, 0f) : new Vector2(0f, ba.center.y >= bb.center.y ? 1f : -1f);
-            float depth = Mathf.Min(ox, oy);
-            if (ia > 0f) ra.transform.position += (Vector3)(n * depth * ia / (ia + ib));
-            if (ib > 0f) rb.transform.position -= (Vector3)(n * depth * ib / (ia + ib));
-            Vector2 va = ra != null ? ra.velocity : Vector2.zero, vb = rb != null ? rb.velocity : Vector2.zero;
-            float closing = Vector2.Dot(va - vb, n);
-            if (closing >= 0f) return;
-            float e = Mathf.Max(a.sharedMaterial != null ? a.sharedMaterial.bounciness : 0f, b.sharedMaterial != null ? b.sharedMaterial.bounciness : 0f);
-            float impulse = -(1f + e) * closing / (ia + ib);
-            if (ia > 0f) ra.velocity = va + n * impulse * ia;
-            if (ib > 0f) rb.velocity = vb - n * impulse * ib;
-        }
-
-        /// <summary>The message goes to the scripts of each collider's object and of its rigidbody's object.</summary>
-        private static void Report(Collider2D a, Collider2D b, string message)
-        {
-            bool trigger = message.StartsWith("OnTrigger");
-            Send(a, message, trigger ? (object)b : new Collision2D { collider = b, otherCollider = a });
-            Send(b, message, trigger ? (object)a : new Collision2D { collider = a, otherCollider = b });
-        }
-
-        private static void Send(Collider2D own, string message, object value)
-        {
-            if (own._destroyed || own.gameObject._destroyed) return;
-            Rigidbody2D body = own.attachedRigidbody;
-            List<GameObject> targets = new List<GameObject> { own.gameObject };
-            if (body != null && body.gameObject != own.gameObject) targets.Add(body.gameObject);
-            foreach (GameObject go in targets)
-                foreach (MonoBehaviour script in go.GetComponents<MonoBehaviour>())
-                    if (!script._destroyed) Engine.CallMessage(script, message, value);
-        }
-        #endregion
     }
 }
