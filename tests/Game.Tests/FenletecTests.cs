@@ -151,16 +151,16 @@ public class FenletecTests
         return Engine.RunUntil(done, 400);
     }
 
-    /// <summary>A point on the way to the target with no collider under it (releasing over one does not fire).</summary>
+    /// <summary>A point on the way to the target clear of the (moving) colliders: releasing over one does not fire.</summary>
     private Vector3 Aim(Vector3 target)
     {
         Vector3 from = GameObject.Find("Player").transform.position;
         for (float k = 0.9f; k > 0.1f; k -= 0.1f)
         {
             Vector3 p = from + (target - from) * k;
-            if (p.x > 0.3f && Physics2D.OverlapPoint(p) == null) return p;
+            if (p.x > 0.3f && new[] { -0.5f, 0f, 0.5f }.All(dx => Physics2D.OverlapPoint(p + new Vector3(dx, 0f, 0f)) == null)) return p;
         }
-        return target;
+        return new Vector3(0.5f, from.y, 0f);
     }
 
     private static void Drag(Vector3 screenPoint)
