@@ -418,8 +418,8 @@ public class InventoryView : MonoBehaviour, IEventListener
 
     private void SetPanelUICustomizations()
     {
-        _nextButton.GetComponentInChildren<Image>().sprite = _currentTab.paginationSprite;
-        _previousButton.GetComponentInChildren<Image>().sprite = _currentTab.paginationSprite;
+        _nextButton.GetComponentInChildren<Image>(true).sprite = _currentTab.paginationSprite;
+        _previousButton.GetComponentInChildren<Image>(true).sprite = _currentTab.paginationSprite;
         _backgroundView.color = _currentTab.BackgroundTint;
     }
 
