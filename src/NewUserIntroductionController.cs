@@ -187,9 +187,8 @@ public class NewUserIntroductionController : AbstractPlayAreaInterface, IEventLi
                                     new TutorialEvent("tutorial_new_user_egg_selection_cycle1", 
                                         null, 
                                         null, 
-                                        reapeatOnPlayerWait: true, 
-                                        reapeatWaitDelay: 5.0f, 
-                                        toucheable:true));
+                                        repeatOnPlayerWait: true, 
+                                        repeatWaitDelay: 5.0f));
                             }));
                 }
                 else if(_currentPickCycle == 1)
@@ -198,9 +197,8 @@ public class NewUserIntroductionController : AbstractPlayAreaInterface, IEventLi
                         new TutorialEvent("tutorial_new_user_egg_selection_cycle2", 
                             null, 
                             null, 
-                            reapeatOnPlayerWait: true, 
-                            reapeatWaitDelay: 5.0f, 
-                            toucheable:true));
+                            repeatOnPlayerWait: true, 
+                            repeatWaitDelay: 5.0f));
                 }
                 else
                 {
@@ -208,9 +206,8 @@ public class NewUserIntroductionController : AbstractPlayAreaInterface, IEventLi
                         new TutorialEvent("tutorial_new_user_egg_selection_cycle3", 
                             null, 
                             null, 
-                            reapeatOnPlayerWait: true, 
-                            reapeatWaitDelay: 5.0f, 
-                            toucheable:true));
+                            repeatOnPlayerWait: true, 
+                            repeatWaitDelay: 5.0f));
                 }
             });
     }
@@ -435,7 +432,7 @@ public class NewUserIntroductionController : AbstractPlayAreaInterface, IEventLi
     {
         yield return new WaitForSeconds(delay);
         Singleton<EventManager>.Instance.TriggerEvent(new EndCurrentRepeatingTutorialEvent());
-        Singleton<EventManager>.Instance.TriggerEvent(new TutorialEvent(tutorialID, tutorialsParams, onComplete, reapeatOnPlayerWait: reapeatOnPlayerWait, reapeatWaitDelay: reapeatWaitDelay));
+        Singleton<EventManager>.Instance.TriggerEvent(new TutorialEvent(tutorialID, tutorialsParams, onComplete, repeatOnPlayerWait: reapeatOnPlayerWait, repeatWaitDelay: reapeatWaitDelay));
         _currentTutorialRoutine = null;
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the servers the game talks to over HTTP, written for this project: the game's own servers named by
-// UrlValues (game-api.example: server date, redemption counts, what a moshling code gives; moshling-bundles.example:
+// UrlValues (game-api.example: server date, redemption counts, what a moshling code gives, custom moshlings registered; moshling-bundles.example:
 // downloadable asset bundles; minigame-assets.example, moshimail.example, videos.example, save-files.example: files;
 // gallery-assets.example: the Googenheim gallery store) and Firebase (firebase-auth.example: Auth REST API,
 // save-data.example: Realtime Database REST API, see FirebaseAuthService and FirebaseDatabaseService).
@@ -37,6 +37,9 @@ namespace Servers
         private readonly FirebaseAuthService _auth;
         private readonly FirebaseDatabaseService _database;
         private readonly Dictionary<string, string> _moshlingCodes = new Dictionary<string, string>(StringComparer.Ordinal);
+        /// <summary>The digits of the code a registered custom moshling is given.</summary>
+        public const int CustomCodeLength = 8;
+
         private readonly Dictionary<string, int> _redemptionCounts = new Dictionary<string, int>(StringComparer.Ordinal);
         private readonly Dictionary<string, string> _saveFiles = new Dictionary<string, string>(StringComparer.Ordinal);
         private readonly Dictionary<string, byte[]> _galleryFiles = new Dictionary<string, byte[]>(StringComparer.Ordinal);
@@ -274,7 +277,7 @@ namespace Servers
             }
         }
 
-        // game-api.example: GET /date, GET /redemptions/{code}, GET /moshling/{code}, POST /moshling/redeem/{code}
+        // game-api.example: GET /date, GET /redemptions/{code}, GET /moshling/{code}, POST /moshling/register, POST /moshling/redeem/{code}
         private ServerResponse AnswerGameApi(ServerRequest request)
         {
             string[] segments = request.Segments;
@@ -295,6 +298,10 @@ namespace Servers
                 }
                 return ServerResponse.Json(404, "{\"error\":\"Unknown code\"}");
             }
+            if (request.Method == "POST" && segments.Length == 2 && segments[0] == "moshling" && segments[1] == "register")
+            {
+                return RegisterCustomMoshling(request);
+            }
             if (request.Method == "POST" && segments.Length == 3 && segments[0] == "moshling" && segments[1] == "redeem")
             {
                 lock (_lock)
@@ -306,6 +313,35 @@ namespace Servers
                 }
             }
             return ServerResponse.Json(404, "{\"error\":" + ServerResponse.Quote("no such endpoint: " + request.Method + " " + request.Path) + "}");
+        }
+
+        // A player's new custom moshling ({"customMoshling":{..}}) kept under a new code of CustomCodeLength digits, which
+        // GET /moshling/{code} then gives to whoever enters it
+        private ServerResponse RegisterCustomMoshling(ServerRequest request)
+        {
+            System.Text.Json.Nodes.JsonNode body;
+            try
+            {
+                body = System.Text.Json.Nodes.JsonNode.Parse(request.BodyText);
+            }
+            catch (System.Text.Json.JsonException)
+            {
+                body = null;
+            }
+            if (!(body is System.Text.Json.Nodes.JsonObject) || !(body["customMoshling"] is System.Text.Json.Nodes.JsonObject))
+                return ServerResponse.Json(400, "{\"error\":\"A customMoshling object is expected\"}");
+            lock (_lock)
+            {
+                string code;
+                do
+                {
+                    StringBuilder digits = new StringBuilder(CustomCodeLength);
+                    for (int i = 0; i < CustomCodeLength; i++) digits.Append((char)('0' + RandomNumberGenerator.GetInt32(10)));
+                    code = digits.ToString();
+                } while (_moshlingCodes.ContainsKey(code));
+                _moshlingCodes[code] = body.ToJsonString();
+                return ServerResponse.Json(200, "{\"code\":" + ServerResponse.Quote(code) + "}");
+            }
         }
 
         // moshling-bundles.example/{version}/{platform}/{bundle}: a bundle folder as a zip archive of that folder, or a file

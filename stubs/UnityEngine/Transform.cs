@@ -54,7 +54,8 @@ namespace UnityEngine
         public Vector3 lossyScale { get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); } }
 
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
+        /// <summary>Setting it turns the object by the shortest rotation that takes its up axis onto the value.</summary>
+        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = FromToRotation(Vector3.up, value); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 point)
@@ -67,6 +68,15 @@ namespace UnityEngine
             Vector3 inParent = _parent == null ? point : _parent.InverseTransformPoint(point);
             Vector3 unrotated = Quaternion.Inverse(_localRotation) * (inParent - _localPosition);
             return new Vector3(Div(unrotated.x, _localScale.x), Div(unrotated.y, _localScale.y), Div(unrotated.z, _localScale.z));
+        }
+        private static Quaternion FromToRotation(Vector3 from, Vector3 to)
+        {
+            if (to.sqrMagnitude < 1e-10f) return Quaternion.identity;
+            Vector3 f = from.normalized, t = to.normalized;
+            float dot = Mathf.Clamp(Vector3.Dot(f, t), -1f, 1f);
+            Vector3 axis = Vector3.Cross(f, t);
+            if (axis.sqrMagnitude < 1e-10f) axis = dot > 0f ? Vector3.forward : (Mathf.Abs(f.x) < 0.9f ? Vector3.Cross(f, Vector3.right) : Vector3.Cross(f, Vector3.up));
+            return Quaternion.AngleAxis((float)System.Math.Acos(dot) * Mathf.Rad2Deg, axis);
         }
         private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }

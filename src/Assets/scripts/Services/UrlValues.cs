@@ -10,6 +10,9 @@ public static class UrlValues
     // What a moshling code gives : {0} = code (FriendlyInfoService, ShapeCodeRedeemer)
     public const string MOSHLING_GET_URL = REDEMPTION_ENDPOINT + "/moshling/{0}";
 
+    // A new custom moshling registered (POST {"customMoshling":{..}}), answered with the unique code it is kept under (CodeGenerator)
+    public const string MOSHLING_REGISTER_URL = REDEMPTION_ENDPOINT + "/moshling/register";
+
     // Downloadable asset bundles : {0} = app version, {1} = platform (android/ios), {2} = bundle name
     public const string MOSHLINGS_ASSET_BUNDLE_URL = "https://moshling-bundles.example/{0}/{1}/{2}";
 

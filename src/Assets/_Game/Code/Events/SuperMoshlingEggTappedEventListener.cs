@@ -21,7 +21,7 @@ public class SuperMoshlingEggTappedEventListener : IEventListener
             _animation.SetTrigger("SuckUpEgg");
             _animation.GetComponent<AnimationEventReciever>().AddEventListener("Complete", () =>
             {
-                Singleton<EventManager>.Instance.TriggerEvent(new LoadPlayAreaEvent("Bumbletron", eggEvent.moshlingModel.moshlingInfo.moshlingID.ToString()));
+                Singleton<EventManager>.Instance.TriggerEvent(new LoadPlayAreaEvent("Bumbletron", new object[] { eggEvent.moshlingModel.moshlingInfo.moshlingID.ToString() }));
             });
         });
 

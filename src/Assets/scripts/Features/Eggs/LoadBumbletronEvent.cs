@@ -42,7 +42,7 @@ public class LoadBumbletronEventListener : IEventListener
         else
         {
             string tipType = string.Format("tutorial_collection_supermoshling_crack_{0}", Random.Range(0, 2));
-            EventManager.Instance.TriggerEvent(new TutorialEvent(tipType, null, () => EventManager.Instance.TriggerEvent(new ShowSpoonsPopupEvent())));
+            EventManager.Instance.TriggerEvent(new TutorialEvent(tipType, null, () => EventManager.Instance.TriggerEvent(new ShowSpoonsPopupEvent(false))));
         }
         return true;
     }
