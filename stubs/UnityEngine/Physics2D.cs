@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's 2D physics (colliders, rigidbodies, Physics2D queries), written for this project
-// from its callers. Bodies move by their velocity and gravity each frame, and contacts are the overlaps of the
-// colliders' bounds, reported as trigger and collision messages; there is no collision response (nothing bounces).
+// from its callers. Each fixed step bodies move by their velocity and gravity, and contacts are the overlaps of the
+// colliders' bounds, reported as trigger and collision messages; a new collision with a dynamic body bounces it
+// (restitution and masses along the shallower overlap; no friction or rotation).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -114,7 +115,7 @@ namespace UnityEngine
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
         private static HashSet<(Collider2D, Collider2D)> _contacts = new HashSet<(Collider2D, Collider2D)>();
 
-        /// <summary>One physics step of the frame loop: moves the bodies, then sends the contact messages.</summary>
+        /// <summary>One physics step, after each fixed update: moves the bodies, then bounces and sends the contact messages.</summary>
         internal static void Simulate(float deltaTime)
         {
             foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
@@ -133,11 +134,40 @@ namespace UnityEngine
                     Rigidbody2D bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
                     if ((bodyA == null && bodyB == null) || bodyA == bodyB || !a.IsTouching(b)) continue;
                     contacts.Add((a, b));
-                    Send(a, b, _contacts.Contains((a, b)) ? "Stay2D" : "Enter2D");
+                    bool entered = !_contacts.Contains((a, b));
+                    if (entered && !a.isTrigger && !b.isTrigger) Bounce(a, b);
+                    Send(a, b, entered ? "Enter2D" : "Stay2D");
                 }
             foreach ((Collider2D a, Collider2D b) in _contacts)
                 if (!contacts.Contains((a, b)) && a != null && b != null) Send(a, b, "Exit2D");
             _contacts = contacts;
+        }
+
+        private static bool IsDynamic(Rigidbody2D body)
+        {
+            return body != null && body.simulated && !body.isKinematic && body.bodyType == RigidbodyType2D.Dynamic;
+        }
+
+        /// <summary>Pushes the bodies apart along the shallower overlap and exchanges the impulse of a restitution collision.</summary>
+        private static void Bounce(Collider2D a, Collider2D b)
+        {
+            Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+            float ia = IsDynamic(ra) ? 1f / ra.mass : 0f, ib = IsDynamic(rb) ? 1f / rb.mass : 0f;
+            if (ia + ib == 0f) return;
+            Bounds ba = a.bounds, bb = b.bounds;
+            float ox = Mathf.Min(ba.max.x, bb.max.x) - Mathf.Max(ba.min.x, bb.min.x);
+            float oy = Mathf.Min(ba.max.y, bb.max.y) - Mathf.Max(ba.min.y, bb.min.y);
+            Vector2 n = ox < oy ? new Vector2(ba.center.x >= bb.center.x ? 1f : -1f, 0f) : new Vector2(0f, ba.center.y >= bb.center.y ? 1f : -1f);
+            float depth = Mathf.Min(ox, oy);
+            if (ia > 0f) ra.transform.position += (Vector3)(n * depth * ia / (ia + ib));
+            if (ib > 0f) rb.transform.position -= (Vector3)(n * depth * ib / (ia + ib));
+            Vector2 va = ra != null ? ra.velocity : Vector2.zero, vb = rb != null ? rb.velocity : Vector2.zero;
+            float closing = Vector2.Dot(va - vb, n);
+            if (closing >= 0f) return;
+            float e = Mathf.Max(a.sharedMaterial != null ? a.sharedMaterial.bounciness : 0f, b.sharedMaterial != null ? b.sharedMaterial.bounciness : 0f);
+            float impulse = -(1f + e) * closing / (ia + ib);
+            if (ia > 0f) ra.velocity = va + n * impulse * ia;
+            if (ib > 0f) rb.velocity = vb - n * impulse * ib;
         }
 
         private static void Send(Collider2D a, Collider2D b, string phase)
@@ -174,11 +204,24 @@ namespace UnityEngine
         {
             return CircleCast(origin, 0f, direction, distance);
         }
+        public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction)
+        {
+            return CircleCast(origin, radius, direction, Mathf.Infinity);
+        }
         public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance)
         {
             Vector2 d = direction.normalized;
             const float step = 0.05f;
             Collider2D[] all = Colliders().ToArray();
+            // Past the farthest corner of every collider nothing more can be met: an endless cast stops there.
+            float reach = radius;
+            foreach (Collider2D c in all)
+            {
+                Bounds b = c.bounds;
+                reach = Mathf.Max(reach, radius + Mathf.Max(Mathf.Abs(b.min.x - origin.x), Mathf.Abs(b.max.x - origin.x))
+                    + Mathf.Max(Mathf.Abs(b.min.y - origin.y), Mathf.Abs(b.max.y - origin.y)));
+            }
+            distance = Mathf.Min(distance, reach);
             for (float t = 0f; t <= distance; t += step)
             {
                 Vector2 p = origin + d * t;
