@@ -20,7 +20,10 @@ public static class BootstrapScene
     public static readonly Dictionary<string, string[]> SceneBundles = new Dictionary<string, string[]>
     {
         { "Sanctuary", new[] { "scene_sanctuary" } },
-        { "MinigameTemplate", new[] { "scene_minigametemplate" } }
+        { "MinigameTemplate", new[] { "scene_minigametemplate" } },
+        { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
+        { "MoshlingCollection", new[] { "scene_moshlingcollection" } },
+        { "Bumbletron", new[] { "scene_bumbletron" } }
     };
 
     public static void Register()
