@@ -19,6 +19,9 @@ public static class UrlValues
     // Mails : the "moshimail.json" feed and the images it names
     public const string MOSHIMAILS = "https://moshimail.example/";
 
+    // The images the cloud config names ("external-images": banners, promos), kept beside the mail images
+    public const string EXTERNAL_IMAGES = MOSHIMAILS;
+
     // Videos, followed by the video file name
     public const string VIDEOS = "https://videos.example/";
 
@@ -33,5 +36,6 @@ public static class UrlValues
     public const string TERMS_AND_CONDITIONS = "https://legal.example/terms";
     public const string PRIVACY_POLICY = "https://legal.example/privacy";
     public const string FAQ = "https://help.example/faq";
-    public const string TOYS_WEBSITE = "https://toys.example/";
+    // The toy of a moshling from a trading card : {0} = its code, {1} = its type (from 0), {2} = its colour map
+    public const string TOYS_WEBSITE = "https://toys.example/{0}?type={1}&colour={2}";
 }
