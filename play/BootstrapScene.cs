@@ -20,7 +20,8 @@ public static class BootstrapScene
     public static readonly Dictionary<string, string[]> SceneBundles = new Dictionary<string, string[]>
     {
         { "Sanctuary", new[] { "scene_sanctuary" } },
-        { "MinigameTemplate", new[] { "scene_minigametemplate" } }
+        { "MinigameTemplate", new[] { "scene_minigametemplate" } },
+        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } }
     };
 
     public static void Register()

@@ -297,7 +297,7 @@ public class ShopView : MonoBehaviour {
         _shelvesGroup.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
         _itemPanelBackground.color = itemList.colorTheme;
         for(int i=0; i<_shelves.Count; i++) {
-            _shelves[i].GetComponentInChildren<Image>().color = itemList.colorTheme;
+            _shelves[i].GetComponentInChildren<Image>(true).color = itemList.colorTheme;
         }
 
         _activeTab = _shopTabs[itemList];

@@ -1,0 +1,249 @@
+// Shop, rox trees, map and monstars (jobs 14, 15, 16): the shop scene's items bought with rox, rox picked from the
+// map's trees, the map's buttons, the monstar level and the content it locks, all through the Game scene.
+using System.Collections.Generic;
+using System.Linq;
+using GAF.Core;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static SceneHost;
+
+public class ShopMapTests
+{
+    public ShopMapTests()
+    {
+        GameHost.FreshStart();
+    }
+
+    private static GameController ReturningPlayerWithRox(int rox)
+    {
+        GameController game = GameScene.Start(() =>
+        {
+            GameScene.ReturningPlayer();
+            PersistanceSystem.PersistData(PersistanceKey.CURRENCY, rox.ToString());
+        });
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        return game;
+    }
+
+    // Job 14: the shop
+
+    [Fact]
+    public void AnItemAndASpoonAreBoughtWithRox()
+    {
+        GameModel model = ReturningPlayerWithRox(112).GameModel;
+        ShopPlayAreaController shop = OpenShop();
+        ItemModel apple = model.InventoryModel.GetItemModel(ItemType.FOOD, 0);
+        int apples = model.InventoryModel.ItemQuantity(apple);
+
+        Buy(ShownItems()[0]);
+        Assert.Equal(107, model.CurrencyModelRox.totalCurrency);
+        Assert.Equal(apples + 1, model.InventoryModel.ItemQuantity(apple));
+
+        Tab(1).onClick.Invoke();
+        ShopItemView spoon = Assert.Single(ShownItems());
+        Buy(spoon);
+        Engine.Run(20);
+        Assert.Equal(7, model.CurrencyModelRox.totalCurrency);
+        Assert.Equal(1, model.CurrencyModelSpoons.totalCurrency);
+        Assert.Equal("7", shop.transform.Find("Counter/Rox").GetComponent<Text>().text);
+        GameHost.Restart();
+        PersistanceSystem.LoadAllData();
+        Assert.Equal("7", PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY));
+        Assert.Equal("1", PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY_SPOONS));
+    }
+
+    [Fact]
+    public void WhatCostsMoreThanTheRoxHeldCannotBeBoughtAndAMonstarLockedItemShowsItsLevel()
+    {
+        GameModel model = ReturningPlayerWithRox(7).GameModel;
+        ShopPlayAreaController shop = OpenShop();
+        ShopItemView[] items = ShownItems();
+        Assert.Equal(new[] { "5", "5", "10", "10", "15", "15" }, items.Select(Price));
+
+        Tap(items[2]);
+        Transform popUp = shop.transform.Find("ConfirmationPopUp");
+        Assert.True(popUp.gameObject.activeSelf);
+        Assert.Equal("Cheese", popUp.Find("Group/Name").GetComponent<Text>().text);
+        Assert.False(popUp.Find("Group/Confirm").GetComponent<Button>().interactable);
+        popUp.Find("Group/Cancel").GetComponent<Button>().onClick.Invoke();
+        Engine.Run(10);
+        Assert.False(popUp.gameObject.activeSelf);
+        Assert.Equal(7, model.CurrencyModelRox.totalCurrency);
+
+        // Sugar opens at monstar level 2: padlocked for a level 0 player, its tap shows the level to reach
+        Assert.True(items[5].transform.Find("Lock").gameObject.activeSelf);
+        Tap(items[5]);
+        Assert.False(popUp.gameObject.activeSelf);
+        MonstarLockedPopUp locked = Object.FindObjectOfType<MonstarLockedPopUp>();
+        Assert.Equal("Reach Monstar level 2 to unlock this.", locked.transform.Find("Body").GetComponent<Text>().text);
+    }
+
+    // The shop scene, its tabs and item views
+
+    private static ShopPlayAreaController OpenShop()
+    {
+        Engine.RegisterScene("ShopGrossery", BuildShopScene);
+        Prefab("shared_monstarrating", "MonstarLockedPopUp", BuildMonstarLockedPopUp);
+        Prefab("shared_miscellaneous", "emoshiview", BuildEmoshiView);
+        return GameScene.LoadPlayArea<ShopPlayAreaController>("ShopGrossery", null, "Map");
+    }
+
+    private static ShopItemView[] ShownItems()
+    {
+        return GameObject.Find("ShopGrossery").transform.Find("Shelves").GetComponentsInChildren<ShopItemView>().ToArray();
+    }
+
+    private static Button Tab(int index)
+    {
+        return GameObject.Find("ShopGrossery").transform.Find("Tabs/Tab" + index).GetComponent<Button>();
+    }
+
+    private static string Price(ShopItemView item)
+    {
+        return item.transform.Find("Price/Cost").GetComponent<Text>().text;
+    }
+
+    private static void Tap(ShopItemView item)
+    {
+        item.GetComponent<Button>().onClick.Invoke();
+        Engine.Run(10);
+    }
+
+    private static void Buy(ShopItemView item)
+    {
+        Tap(item);
+        Button confirm = GameObject.Find("ShopGrossery").transform.Find("ConfirmationPopUp/Group/Confirm").GetComponent<Button>();
+        Assert.True(confirm.interactable);
+        confirm.onClick.Invoke();
+        Engine.Run(10);
+    }
+
+    private static void BuildShopScene()
+    {
+        GameObject root = Root("ShopGrossery", true);
+        root.AddComponent<Canvas>();
+        ShopPlayAreaController controller = root.AddComponent<ShopPlayAreaController>();
+        GrosseryShopView view = root.AddComponent<GrosseryShopView>();
+        Set(controller, "_shopType", "ShopGrossery");
+        Set(controller, "_shopView", view);
+
+        GameObject keeper = Child(root, "ShopKeeper", false);
+        GAFBakedMovieClip clip = keeper.AddComponent<GAFBakedMovieClip>();
+        clip.setSequence("idle", true);
+        ShopKeeperView keeperView = keeper.AddComponent<ShopKeeperView>();
+        Set(keeperView, "_shopKeeperMovieClip", clip);
+        Set(keeperView, "_phrases", new[] { new AudioClip { name = "phrase" } });
+        Set(keeperView, "_welcomePhrase", new AudioClip { name = "welcome" });
+        Set(controller, "_shopKeeperView", keeperView);
+
+        Set(view, "_exitButton", Add<Button>(root, "Exit"));
+        CurrencyCounter counter = Add<CurrencyCounter>(root, "Counter");
+        Set(counter, "_currencyLabel", Add<Text>(counter.gameObject, "Rox"));
+        Set(view, "_currencyCounter", counter);
+        Set(view, "_shelvesGroup", Add<VerticalLayoutGroup>(root, "Shelves"));
+        Set(view, "_itemPanelBackground", Add<Image>(root, "ItemPanel"));
+        Set(view, "_itemViewPrefab", ShopItemPrefab());
+        GameObject tabs = Child(root, "Tabs");
+        ShopTabView[] tabViews = new ShopTabView[3];
+        for (int i = 0; i < tabViews.Length; i++)
+        {
+            GameObject tab = Child(tabs, "Tab" + i);
+            tab.AddComponent<Button>();
+            tabViews[i] = tab.AddComponent<ShopTabView>();
+            Set(tabViews[i], "_iconImage", Add<Image>(tab, "Icon"));
+            Set(tabViews[i], "_tabBackground", tab.AddComponent<Image>());
+        }
+        Set(view, "_tabs", tabViews);
+        SpriteAtlasModel tabIcons = ScriptableObject.CreateInstance<SpriteAtlasModel>();
+        tabIcons.spriteNames = new Sprite[0];
+        Set(view, "_tabsIconModel", tabIcons);
+        Set(view, "_moshlingTarget", Child(root, "Moshling", false).transform);
+        Set(view, "_inactiveTabsGroup", tabs.transform);
+        Set(view, "_activeTabGroup", Child(root, "ActiveTab").transform);
+        Set(view, "_confirmationPopUp", ConfirmationPopUp(root));
+        GameObject shelf = Engine.CreatePrefab("Shelf");
+        shelf.AddComponent<RectTransform>();
+        shelf.AddComponent<Image>();
+        Set(view, "_shelfPrefab", shelf.AddComponent<GridLayoutGroup>());
+        Set(view, "_scrollRect", Add<ScrollRect>(root, "Scroll"));
+
+        ExternalShopUpsellView upsell = Add<ExternalShopUpsellView>(root, "ToysUpsell");
+        Set(upsell, "_visitShopButton", Add<Button>(upsell.gameObject, "Visit"));
+        ExternalImageLoader loader = Add<ExternalImageLoader>(upsell.gameObject, "Image");
+        Set(loader, "_image", loader.gameObject.AddComponent<RawImage>());
+        Set(loader, "_spinner", Child(upsell.gameObject, "Spinner"));
+        Set(upsell, "_externalImageLoader", loader);
+        Set(view, "_externalShopUpsellView", upsell);
+        Activate(root);
+    }
+
+    private static ShopConfirmationPopUp ConfirmationPopUp(GameObject root)
+    {
+        ShopConfirmationPopUp popUp = Add<ShopConfirmationPopUp>(root, "ConfirmationPopUp");
+        GameObject group = Child(popUp.gameObject, "Group");
+        Set(popUp, "_fadePanel", popUp.gameObject.AddComponent<Image>());
+        Set(popUp, "_popUpGroup", group.transform);
+        Set(popUp, "_confirmButton", Add<Button>(group, "Confirm"));
+        Set(popUp, "_cancelButton", Add<Button>(group, "Cancel"));
+        Set(popUp, "_nameLabel", Add<Text>(group, "Name"));
+        Set(popUp, "_roxLabel", Add<Text>(group, "Price"));
+        Set(popUp, "_itemImage", Add<Image>(group, "Item"));
+        popUp.gameObject.SetActive(false);
+        return popUp;
+    }
+
+    private static ShopItemView ShopItemPrefab()
+    {
+        GameObject prefab = Engine.CreatePrefab("ShopItem");
+        prefab.AddComponent<RectTransform>();
+        prefab.AddComponent<Button>();
+        ShopItemView item = prefab.AddComponent<ShopItemView>();
+        GameObject price = Child(prefab, "Price");
+        Set(item, "_singlePriceGroup", price);
+        Set(item, "_singleCostLabel", Add<Text>(price, "Cost"));
+        Set(item, "_image", Add<Image>(prefab, "Image"));
+        GameObject padlock = Child(prefab, "Lock");
+        MonstarsLockIcon lockIcon = padlock.AddComponent<MonstarsLockIcon>();
+        Set(lockIcon, "_levelLabel", Add<TMPro.TextMeshProUGUI>(padlock, "Level"));
+        Set(item, "_monstarsLockIcon", lockIcon);
+        Set(item, "_newBadge", Add<Image>(prefab, "New"));
+        return item;
+    }
+
+    /// <summary>The happiness meter shown over a moshling (MoshlingView.AddEmoshiView).</summary>
+    private static void BuildEmoshiView(GameObject prefab)
+    {
+        EmoshiView view = prefab.AddComponent<EmoshiView>();
+        GameObject container = Child(prefab, "Container", false);
+        Set(view, "_emoshiContainer", container);
+        Set(view, "_emoshiMarker", Child(container, "Marker", false));
+        Set(view, "_animatorMeterView", container.AddComponent<Animator>());
+        Set(view, "_animatorMeterCounter", Child(container, "Counter", false).AddComponent<Animator>());
+        Set(view, "_eventReciever", container.AddComponent<AnimationEventReciever>());
+        Set(view, "_pointsAmount", Add<Text>(container, "Points"));
+        GameObject sun = Child(container, "Sun", false);
+        EmoshiSunBakedAnim sunAnim = sun.AddComponent<EmoshiSunBakedAnim>();
+        Set(sunAnim, "_animator", sun.AddComponent<Animator>());
+        Set(sunAnim, "_sprites", new SpriteRenderer[0]);
+        Set(view, "_sun", sunAnim);
+        Set(view, "_changedToHappy", new[] { new AudioClip { name = "happy" } });
+        Set(view, "_changedToSad", new[] { new AudioClip { name = "sad" } });
+        Set(view, "_happinessMarkerSprite", container.AddComponent<SpriteRenderer>());
+        Set(view, "_happinessMeterSprite", Child(container, "Meter", false).AddComponent<SpriteRenderer>());
+    }
+
+    private static void BuildMonstarLockedPopUp(GameObject prefab)
+    {
+        prefab.AddComponent<RectTransform>();
+        MonstarLockedPopUp popUp = prefab.AddComponent<MonstarLockedPopUp>();
+        MonstarsSpritesModel sprites = ScriptableObject.CreateInstance<MonstarsSpritesModel>();
+        sprites.monstarsSpritesData = new[] { new MonstarsSpritesData { monstarLevelType = MonstarLevelType.BASIC } };
+        Set(popUp, "_monstarsSpritesModel", sprites);
+        Set(popUp, "_closeBtn", Add<Button>(prefab, "Close"));
+        Set(popUp, "_headerLabel", Add<Text>(prefab, "Header"));
+        Set(popUp, "_bodyLabel", Add<Text>(prefab, "Body"));
+        Set(popUp, "_startImage", Add<Image>(prefab, "Star"));
+        Set(popUp, "_levelLabel", Add<Text>(prefab, "Level"));
+    }
+}
