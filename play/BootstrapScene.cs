@@ -23,7 +23,8 @@ public static class BootstrapScene
         { "MinigameTemplate", new[] { "scene_minigametemplate" } },
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
         { "MoshlingCollection", new[] { "scene_moshlingcollection" } },
-        { "Bumbletron", new[] { "scene_bumbletron" } }
+        { "Bumbletron", new[] { "scene_bumbletron" } },
+        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } }
     };
 
     public static void Register()
