@@ -67,7 +67,7 @@ public class MailVideoPlayer : MonoBehaviour
         {
             _windowedVideoPlayer.updateVideoLoaderProgress(progress);
         }
-        else if (status == VideoManager.VideoDownloadStatus.DONE)
+        else if (status == VideoManager.VideoDownloadStatus.BEGIN)
         {
             _windowedVideoPlayer.InitVideoLoader();
         }

@@ -177,7 +177,7 @@ public class MailBoxPopUpItemCollectionAnimationView : MonoBehaviour
 	private void GotoZoo()
 	{
 		Debug.Log("[MailBoxPopUpItemCollectionAnimationView] GotoZoo");
-		EventManager.Instance.TriggerEvent(new LoadPlayAreaEvent("MoshlingCollection", null, SceneManager.GetActiveScene().name)); 
+		EventManager.Instance.TriggerEvent(new LoadPlayAreaEvent("MoshlingCollection", new object[] { null, SceneManager.GetActiveScene().name })); 
 		_onClosePressed.Invoke(true);
 	}
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
 using System;
 
 public class MailBoxButtonView : MonoBehaviour
