@@ -1,9 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// A mail's video played in a window over the mail (MailVideoPlayer instantiates one from its prefab for each video):
-/// a UnityVideoPlayer whose picture can be faded, kept see-through until its first frame is ready, and which removes
-/// itself once its video has ended or been stopped.
+/// A mail's video played in a window of the mailbox (MailVideoPlayer): a UnityVideoPlayer whose picture stays
+/// transparent while the video downloads and prepares, and shows once the video plays.
 /// </summary>
 public class WindowedVideoPlayer : UnityVideoPlayer
 {
@@ -14,12 +13,7 @@ public class WindowedVideoPlayer : UnityVideoPlayer
             SetWindowVideoAlpha(1f);
             if (prepareCompletedCallback != null)
                 prepareCompletedCallback();
-        }, () =>
-        {
-            if (videoEndCallback != null)
-                videoEndCallback();
-            Destroy(gameObject);
-        }, streamFromUrl);
+        }, videoEndCallback, streamFromUrl);
     }
 
     public void SetWindowVideoAlpha(float alpha)

@@ -1,31 +1,32 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
-/// The panel the mailbox shows in place of the tiles when the gifts tab or the friends tab has nothing to show.
+/// The mailbox pop-up's message in place of an empty tab: no gift yet, or no friend yet.
 /// </summary>
 public class MailBoxPopUpEmptyView : MonoBehaviour
 {
-    [SerializeField] private Text _messageLabel;
+    [SerializeField] private GameObject _noGiftMessage;
+    [SerializeField] private GameObject _noFriendMessage;
 
     public void ShowNoGift()
     {
-        Show("ui_mailbox_popup_no_gifts");
+        Show(_noGiftMessage);
     }
 
     public void ShowNoFriend()
     {
-        Show("ui_mailbox_popup_no_friends");
-    }
-
-    private void Show(string messageKey)
-    {
-        _messageLabel.text = LocalizationManager.GetText(messageKey);
-        gameObject.SetActive(true);
+        Show(_noFriendMessage);
     }
 
     public void Hide()
     {
         gameObject.SetActive(false);
+    }
+
+    private void Show(GameObject message)
+    {
+        _noGiftMessage.SetActive(message == _noGiftMessage);
+        _noFriendMessage.SetActive(message == _noFriendMessage);
+        gameObject.SetActive(true);
     }
 }
