@@ -1,0 +1,212 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Xunit;
+using static SceneHost;
+
+public class MailboxTests
+{
+    private const string Me = "ADOPTED";
+    private readonly string _mailFolder;
+
+    public MailboxTests()
+    {
+        GameHost.FreshStart();
+        _mailFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"))).FullName;
+        GameHost.Server.MailFolder = _mailFolder;
+    }
+
+    // ---- The host's part: the server's mails and friends, the shared_mailbox "MailBoxPopUp" prefab ----------------
+
+    private void ServeMail(string feed, params string[] images)
+    {
+        File.WriteAllText(Path.Combine(_mailFolder, "moshimail.json"), feed);
+        Texture2D picture = new Texture2D(4, 4);
+        foreach (string image in images) File.WriteAllBytes(Path.Combine(_mailFolder, image), picture.EncodeToPNG());
+    }
+
+    private static void ServeFriend(string code, string name)
+    {
+        GameHost.Server.AddRedemptionCode(code, "{\"customMoshling\":{\"name\":\"" + name
+            + "\",\"species1\":1,\"species2\":2,\"moshling\":0,\"colorMap\":0,\"likes\":[1],\"dislikes\":[2]}}");
+    }
+
+    /// <summary>The game of a returning player in the Sanctuary, with the mailbox's news, gifts and friends fetched as a
+    /// play area's setup task fetches them.</summary>
+    private static GameController StartGame()
+    {
+        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        bool updated = false;
+        new UpdateMailBoxTask(game.MailBoxController).RunTask(() => updated = true);
+        Engine.RunUntil(() => updated, 400);
+        return game;
+    }
+
+    /// <summary>The mail button's tap: ShowMailPopUpEvent, once the play area has loaded the shared_mailbox bundle.</summary>
+    private static MailBoxPopUpView OpenMailbox(Action onDismissed)
+    {
+        RegisterMailBoxPopUp();
+        bool loaded = false;
+        Singleton<AssetBundleManager>.Instance.LoadIndividualBundle(AssetBundleType.SCENES, "shared_mailbox", () => loaded = true);
+        Engine.RunUntil(() => loaded, 200);
+        Singleton<EventManager>.Instance.TriggerEvent(new ShowMailPopUpEvent(onDismissed));
+        MailBoxPopUpView popUp = UnityEngine.Object.FindObjectOfType<MailBoxPopUpView>();
+        Engine.RunUntil(() => !popUp.transform.Find("News/Download").gameObject.activeSelf, 400);
+        return popUp;
+    }
+
+    /// <summary>Each named serialized field set to a new child named after it, holding the field's component.</summary>
+    private static void Children(Component owner, params string[] fields)
+    {
+        foreach (string field in fields)
+        {
+            FieldInfo f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            GameObject child = Child(owner.gameObject, field.TrimStart('_'));
+            Set(owner, field, f.FieldType == typeof(GameObject) ? child : (object)(child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType)));
+        }
+    }
+
+    private static T Part<T>(GameObject parent, string name, params string[] fields) where T : Component
+    {
+        T part = Add<T>(parent, name);
+        Children(part, fields);
+        return part;
+    }
+
+    private static RawImageFromFile RawImage(GameObject parent, string name)
+    {
+        RawImageFromFile image = Add<RawImageFromFile>(parent, name);
+        Set(image, "_rawImage", image.gameObject.AddComponent<RawImage>());
+        return image;
+    }
+
+    private static MailBoxPopUpTabView Tab(GameObject parent, string name)
+    {
+        return Part<MailBoxPopUpTabView>(parent, name, "_button", "_notification", "_counterLabel", "_icon", "_tabBackground");
+    }
+
+    private static MailBoxPopUpGridPanelScroller Grid(GameObject panel)
+    {
+        MailBoxPopUpGridPanelScroller grid = Part<MailBoxPopUpGridPanelScroller>(panel, "Grid", "_pageCounteContainer", "_navLeftButton", "_navRightButton");
+        GameObject counters = grid.transform.Find("pageCounteContainer").gameObject;
+        Set(grid, "_pageCounter", Part<MailBoxPopUpPageCounter>(counters, "Counter", "_pageCounterImg"));
+        MailBoxPopUpGridPage page = Add<MailBoxPopUpGridPage>(grid.gameObject, "Page");
+        Set(page, "_rectTransform", page.transform);
+        Set(page, "_gridLayoutGroup", page.gameObject.AddComponent<GridLayoutGroup>());
+        Set(grid, "_gridLayoutGroup", page);
+        return grid;
+    }
+
+    /// <summary>A tile's two flip sides: adding the sender as a friend, and the claimed notice.</summary>
+    private static void FlipSides(Component tile)
+    {
+        Set(tile, "_addFriendTile", Part<MailBoxPopUpAddFriendTile>(tile.gameObject, "AddFriend", "_animator", "_friendNameLabel", "_notYourFriendLabel", "_friendPortrait"));
+        Set(tile, "_claimedTile", Part<MailBoxPopUpClaimedTile>(tile.gameObject, "Claimed", "_animator", "_claimedLabel"));
+    }
+
+    private static void RegisterMailBoxPopUp()
+    {
+        Prefab("shared_mailbox", "MailBoxPopUp", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            MailBoxPopUpView view = prefab.AddComponent<MailBoxPopUpView>();
+            Children(view, "_closeButton", "_loadingSpinner");
+            Set(view, "_itemCollectionAnimationView", Part<MailBoxPopUpItemCollectionAnimationView>(prefab, "Collection",
+                "_blackOverlay", "_moshlingAnimation", "_itemCollectedContainer", "_iconsAnimator", "_zooIcon", "_chestIcon"));
+
+            MailBoxPopUpNewsView news = Part<MailBoxPopUpNewsView>(prefab, "News", "_newsPanel", "_iconContainer", "_loadingBar");
+            Set(news, "_newsTab", Tab(prefab, "NewsTab"));
+            Set(news, "_downloadView", Child(news.gameObject, "Download"));
+            GameObject newsPanel = news.transform.Find("newsPanel").gameObject;
+            MailMainArticleView article = Part<MailMainArticleView>(newsPanel, "Article", "_titleHeaderText", "_playIcon", "_clickableZone");
+            Set(article, "_rawImageFromFile", RawImage(article.gameObject, "MainImage"));
+            Set(article, "_mailVideoPlayer", Add<MailVideoPlayer>(article.gameObject, "Video"));
+            Set(news, "_mailMainArticleView", article);
+            var buttons = new System.Collections.Generic.List<MailButtonView>();
+            for (int i = 0; i < MoshiMailModel.MAX_MAIL; i++)
+            {
+                MailButtonView button = Part<MailButtonView>(news.transform.Find("iconContainer").gameObject, "Mail" + i,
+                    "_iconNotification", "_counterNotification", "_counterLabel", "_audioButton", "_shadow", "_outline");
+                Set(button, "_rawImageFromFile", RawImage(button.gameObject, "Icon"));
+                buttons.Add(button);
+            }
+            Set(news, "_mailButtonList", buttons);
+            Set(view, "_newsPanel", news);
+
+            MailBoxPopUpGiftView gifts = Part<MailBoxPopUpGiftView>(prefab, "Gifts", "_headerLabel");
+            Set(gifts, "_giftTab", Tab(prefab, "GiftsTab"));
+            Set(gifts, "_gridPanelScroller", Grid(gifts.gameObject));
+            GameObject giftTile = Engine.CreatePrefab("GiftTile");
+            giftTile.AddComponent<RectTransform>();
+            MailBoxPopUpGiftTile gift = giftTile.AddComponent<MailBoxPopUpGiftTile>();
+            Children(gift, "_button", "_giftTileAnimator", "_giftNameLabel", "_giftImage", "_fromLabel", "_senderNameLabel");
+            FlipSides(gift);
+            Set(gifts, "_mailBoxGiftTilePrefab", gift);
+            Set(view, "_giftsPanel", gifts);
+
+            MailBoxPopUpFriendView friends = Part<MailBoxPopUpFriendView>(prefab, "Friends", "_headerLabel");
+            Set(friends, "_friendTab", Tab(prefab, "FriendsTab"));
+            Set(friends, "_gridPanelScroller", Grid(friends.gameObject));
+            GameObject friendTile = Engine.CreatePrefab("FriendTile");
+            friendTile.AddComponent<RectTransform>();
+            MailBoxPopUpFriendedTile friended = friendTile.AddComponent<MailBoxPopUpFriendedTile>();
+            Children(friended, "_button", "_friendedTileAnimator", "_otherPlayerNameLabel", "_addedYourMoshlingLabel", "_otherPlayerPortrait");
+            FlipSides(friended);
+            Set(friends, "_mailBoxPopUpFriendedTilePrefab", friended);
+            Set(view, "_friendsPanel", friends);
+
+            Set(view, "_emptyPanel", Part<MailBoxPopUpEmptyView>(prefab, "Empty", "_noGiftMessage", "_noFriendMessage"));
+        });
+    }
+
+    private static Text Label(Component view, string path)
+    {
+        return view.transform.Find(path).GetComponent<Text>();
+    }
+
+    private static void Tap(Component view, string path)
+    {
+        view.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
+    // ---- Job 17: the mailbox ----------------------------------------------------------------------------------------
+
+    [Fact]
+    public void TheMailboxListsTheServersNewsAndPlaysAMailVideo()
+    {
+        ServeMail("{\"clear-cache\": false, \"mails\": ["
+            + "{\"header-title\": \"Moshi news\", \"main-image\": \"news.png\", \"icon-image\": \"news_icon.png\", \"video-name\": \"news.mp4\"},"
+            + "{\"header-title\": \"Gift room\", \"main-image\": \"gifts.png\", \"icon-image\": \"gifts_icon.png\", \"filters\": {\"tutorials\": [\"tutorial_gifting_room_entered\"]}}]}",
+            "news.png", "news_icon.png", "gifts.png", "gifts_icon.png");
+        GameController game = StartGame();
+        bool dismissed = false;
+        MailBoxPopUpView popUp = OpenMailbox(() => dismissed = true);
+
+        Assert.Equal("MOSHI NEWS", Label(popUp, "News/newsPanel/Article/titleHeaderText").text);
+        Assert.NotNull(popUp.transform.Find("News/newsPanel/Article/MainImage").GetComponent<RawImage>().texture);
+        Assert.True(File.Exists(game.GameModel.MoshiMailModel.CachedFolderPath + "MoshiMailAssets/gifts_icon.png"));
+        Assert.True(popUp.transform.Find("News/iconContainer/Mail0").gameObject.activeSelf);
+        Assert.False(popUp.transform.Find("News/iconContainer/Mail1").gameObject.activeSelf);
+
+        Tap(popUp, "News/newsPanel/Article/clickableZone");
+        Engine.Run(3);
+        VideoPlayer video = UnityEngine.Object.FindObjectOfType<FullScreenVideoPlayer>().GetComponentInChildren<VideoPlayer>();
+        Assert.Equal(UrlValues.VIDEOS + "news.mp4", video.url);
+        Assert.True(video.isPlaying);
+        MailVideoPlayer mailVideo = popUp.GetComponentInChildren<MailVideoPlayer>();
+        Engine.RunUntil(() => !mailVideo.IsVideoPlaying, 100);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<FullScreenVideoPlayer>());
+
+        Tap(popUp, "closeButton");
+        Engine.Run(2);
+        Assert.True(dismissed);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MailBoxPopUpView>());
+        GameHost.Restart();
+        Assert.True(new MoshiMailModel().MailList[0].isRead);
+        Assert.False(new MoshiMailModel().MailList[1].isRead);
+    }
+}
