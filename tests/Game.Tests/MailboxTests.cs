@@ -17,6 +17,11 @@ public class MailboxTests
         GameHost.FreshStart();
         _mailFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"))).FullName;
         GameHost.Server.MailFolder = _mailFolder;
+        // What a new start of the app forgets: when the Firebase gift and friend controllers last fetched (static)
+        foreach (Type controller in new[] { typeof(FirebaseGiftController), typeof(FirebaseFriendedController) })
+            controller.GetField("_previousCacheStartTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, default(DateTime));
+        GameHost.Server.WriteDatabase("gifts", "null");
+        GameHost.Server.WriteDatabase("friends", "null");
     }
 
     // ---- The host's part: the server's mails and friends, the shared_mailbox "MailBoxPopUp" prefab ----------------
@@ -26,6 +31,11 @@ public class MailboxTests
         File.WriteAllText(Path.Combine(_mailFolder, "moshimail.json"), feed);
         Texture2D picture = new Texture2D(4, 4);
         foreach (string image in images) File.WriteAllBytes(Path.Combine(_mailFolder, image), picture.EncodeToPNG());
+    }
+
+    private void ServeOneMail()
+    {
+        ServeMail("{\"mails\": [{\"header-title\": \"Hello\", \"main-image\": \"hello.png\", \"icon-image\": \"hello.png\"}]}", "hello.png");
     }
 
     private static void ServeFriend(string code, string name)
@@ -160,6 +170,7 @@ public class MailboxTests
             Set(view, "_friendsPanel", friends);
 
             Set(view, "_emptyPanel", Part<MailBoxPopUpEmptyView>(prefab, "Empty", "_noGiftMessage", "_noFriendMessage"));
+            foreach (string panel in new[] { "Gifts", "Friends", "Empty" }) prefab.transform.Find(panel).gameObject.SetActive(false);
         });
     }
 
@@ -208,5 +219,67 @@ public class MailboxTests
         GameHost.Restart();
         Assert.True(new MoshiMailModel().MailList[0].isRead);
         Assert.False(new MoshiMailModel().MailList[1].isRead);
+    }
+
+    [Fact]
+    public void AGiftOnTheSecondPageIsClaimedAndItsSenderAddedAsAFriendByCode()
+    {
+        ServeOneMail();
+        ServeFriend("PAL", "Pal");
+        string[] gifts = new string[9];
+        for (int i = 0; i < gifts.Length; i++) gifts[i] = "\"t" + i + "\":\"PAL|" + (int)ItemType.FOOD + "|6\"";
+        GameHost.Server.WriteDatabase("gifts/" + Me, "{" + string.Join(",", gifts) + "}");
+        GameController game = StartGame();
+        int food = game.GameModel.InventoryModel.items[ItemType.FOOD].Count;
+        MailBoxPopUpView popUp = OpenMailbox(() => { });
+
+        Assert.True(popUp.transform.Find("Gifts").gameObject.activeSelf);
+        Assert.Equal("9", Label(popUp, "GiftsTab/counterLabel").text);
+        Transform firstPage = popUp.transform.Find("Gifts/Grid/Page");
+        Transform secondPage = popUp.transform.Find("Gifts/Grid/Page(Clone)");
+        Assert.Equal(8, firstPage.childCount);
+        Assert.Equal("Pal", Label(firstPage.GetChild(0), "senderNameLabel").text);
+        Tap(popUp, "Gifts/Grid/navRightButton");
+        Engine.Run(15);
+        Assert.False(firstPage.gameObject.activeSelf);
+        Assert.True(secondPage.gameObject.activeSelf);
+
+        Transform lastGift = secondPage.GetChild(0);
+        Tap(lastGift, "button");
+        Engine.RunUntil(() => GameHost.Server.ReadDatabase("gifts/" + Me + "/t8") == "null", 200);
+        Engine.Run(15);
+        Assert.Equal(food + 1, game.GameModel.InventoryModel.items[ItemType.FOOD].Count);
+        Assert.Equal("8", Label(popUp, "GiftsTab/counterLabel").text);
+        Assert.Equal("Pal", Label(lastGift, "AddFriend/friendNameLabel").text);
+
+        Tap(lastGift, "button");
+        Engine.RunUntil(() => game.GameModel.MoshlingLibrary.IsInFriendlies("PAL"), 200);
+        Engine.RunUntil(() => GameHost.Server.ReadDatabase("friends/PAL").Contains(Me), 200);
+        Assert.Equal(1, GameHost.Server.GetRedemptionCount("PAL"));
+    }
+
+    // ---- Job 18: friends and gifts ----------------------------------------------------------------------------------
+
+    [Fact]
+    public void AFriendWhoAddedThePlayerIsListedAndTheirMonstarsClaimed()
+    {
+        ServeOneMail();
+        ServeFriend("BUDDY", "Buddy");
+        GameHost.Server.WriteDatabase("friends/" + Me, "{\"BUDDY\":\"1\",\"UNKNOWN\":\"1\"}");
+        GameController game = StartGame();
+        int monstars = game.GameModel.MonstarModel.monstars;
+        MailBoxPopUpView popUp = OpenMailbox(() => { });
+
+        Assert.True(popUp.transform.Find("Friends").gameObject.activeSelf);
+        Assert.Equal("1", Label(popUp, "FriendsTab/counterLabel").text);
+        Transform tile = popUp.transform.Find("Friends/Grid/Page").GetChild(0);
+        Assert.Equal("Buddy", Label(tile, "otherPlayerNameLabel").text);
+
+        Tap(tile, "button");
+        Engine.RunUntil(() => GameHost.Server.ReadDatabase("friends/" + Me) == "{\"UNKNOWN\":\"1\"}", 200);
+        Engine.Run(15);
+        Assert.Equal(monstars + 50, game.GameModel.MonstarModel.monstars);
+        Assert.Equal("0", Label(popUp, "FriendsTab/counterLabel").text);
+        Assert.Equal("Buddy", Label(tile, "AddFriend/friendNameLabel").text);
     }
 }
