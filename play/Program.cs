@@ -15,6 +15,7 @@ public static class Program
         {
             server.BundleFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "treehouse-bundles")).FullName;
             server.Start();
+            AddSharedFirebaseAccount(server);
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
             BootstrapScene.Register();
             SceneManager.LoadScene("Bootstrap");
@@ -22,5 +23,17 @@ public static class Program
             Engine.Run(frames);
         }
         return 0;
+    }
+
+    /// <summary>
+    /// The Firebase project's shared account, which a player without a save backup signs in with: the "firebase"
+    /// entry of the codes config ([user, domain, password]), as FirebaseAuthController reads it.
+    /// </summary>
+    public static void AddSharedFirebaseAccount(GameServer server)
+    {
+        string config = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "shared_configs", "codes.json"));
+        System.Text.Json.Nodes.JsonNode login = System.Text.Json.Nodes.JsonNode.Parse(config)["firebase"];
+        string email = (string)login[0] + "@" + (string)login[1];
+        if (!server.HasAccount(email)) server.AddAccount(email, (string)login[2]);
     }
 }

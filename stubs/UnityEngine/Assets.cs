@@ -133,14 +133,44 @@ namespace UnityEngine
         public void Release() { }
     }
 
+    /// <summary>
+    /// The device's camera. What it sees is the host's part (PointCameraAt: a picture held up to it); while playing, each
+    /// frame is that picture, 16 x 16 and blank until there is one, as a camera is before its first frame.
+    /// </summary>
     public class WebCamTexture : Texture
     {
+        private static Color32[] _view;
+        private static int _viewWidth, _viewHeight;
+
+        /// <summary>The host's part: what the camera sees from now on, rows from the bottom up (as GetPixels32 gives them).</summary>
+        public static void PointCameraAt(Color32[] pixels, int width, int height)
+        {
+            if (pixels.Length != width * height) throw new ArgumentException("The picture holds " + pixels.Length + " pixels, not " + width + " x " + height);
+            _view = (Color32[])pixels.Clone();
+            _viewWidth = width;
+            _viewHeight = height;
+        }
+
         public bool isPlaying { get; private set; }
-        public bool didUpdateThisFrame { get { return isPlaying; } }
+        public bool didUpdateThisFrame { get { return isPlaying && _view != null; } }
+        public float requestedFPS { get; set; }
+        public int videoRotationAngle { get { return 0; } }
+        public bool videoVerticallyMirrored { get { return false; } }
+        public override int width { get { return isPlaying && _view != null ? _viewWidth : 16; } set { } }
+        public override int height { get { return isPlaying && _view != null ? _viewHeight : 16; } set { } }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
-        public Color32[] GetPixels32() { return new Color32[width * height]; }
+        public Color32[] GetPixels32() { return GetPixels32(null); }
+        /// <summary>The current frame, written into colors when it is given and large enough.</summary>
+        public Color32[] GetPixels32(Color32[] colors)
+        {
+            int size = width * height;
+            if (colors == null || colors.Length < size) colors = new Color32[size];
+            if (isPlaying && _view != null) Array.Copy(_view, colors, size);
+            else Array.Clear(colors, 0, size);
+            return colors;
+        }
     }
 
     public class Sprite : Object

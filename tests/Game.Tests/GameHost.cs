@@ -35,6 +35,7 @@ public static class GameHost
             _server.VideoFolder = Directory.CreateDirectory(Path.Combine(serverFiles, "videos")).FullName;
             File.WriteAllBytes(Path.Combine(_server.VideoFolder, "Intro.mp4"), new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 });
             _server.Start();
+            Program.AddSharedFirebaseAccount(_server);
         }
         Environment.SetEnvironmentVariable("GAME_SERVER_URL", _server.Url);
         BootstrapScene.Register();

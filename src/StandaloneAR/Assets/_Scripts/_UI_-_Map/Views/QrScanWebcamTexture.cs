@@ -16,7 +16,7 @@ public class QrScanWebcamTexture : MonoBehaviour
 
     private WebCamTexture _webcamTexture;
     private Color32[] _webcamData;
-    private IBarcodeReader _barcodeReader;
+    private IBarcodeReaderGeneric _barcodeReader;
 
     private int _webcamTextureHeight;
     private int _webcamTextureWidth;
@@ -32,7 +32,7 @@ public class QrScanWebcamTexture : MonoBehaviour
     {
         Debug.Log("[QrScanWebcamTexture] InitWebCam");
 
-        _barcodeReader = new BarcodeReader();
+        _barcodeReader = new BarcodeReaderGeneric();
         _webcamTexture = new WebCamTexture();
         _webcamTexture.requestedFPS = 12;
         _preview.texture = _webcamTexture;
@@ -128,7 +128,7 @@ public class QrScanWebcamTexture : MonoBehaviour
     private void ScanForCode()
     {
         var pixels = _webcamTexture.GetPixels32(_webcamData);
-        var result = _barcodeReader.Decode(pixels, _webcamTextureWidth, _webcamTextureHeight);
+        var result = _barcodeReader.Decode(System.Runtime.InteropServices.MemoryMarshal.AsBytes<Color32>(pixels).ToArray(), _webcamTextureWidth, _webcamTextureHeight, RGBLuminanceSource.BitmapFormat.RGBA32);
         
         if (result != null)
         {
