@@ -1,7 +1,20 @@
+using System;
+using System.Linq;
+using Servers;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using static SceneHost;
 
 public class SaveFirebaseTests
 {
+    private const string Password = "secret1";
+
+    public SaveFirebaseTests()
+    {
+        GameHost.FreshStart();
+    }
+
     [Theory]
     [InlineData("player.one@mail.co.uk", true)]
     [InlineData("player one@mail.com", false)]
@@ -9,5 +22,285 @@ public class SaveFirebaseTests
     public void EmailAddressValidatorAcceptsOnlyAddressesTheRegisterFormTakes(string address, bool valid)
     {
         Assert.Equal(valid, new EmailAddressValidator().IsValid(address));
+    }
+
+    private static string NewEmail()
+    {
+        return "player" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
+    }
+
+    private static GameController StartReturningPlayer()
+    {
+        RegisterSaveBackupPrefab();
+        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        return game;
+    }
+
+    private static void Tap(Component root, string path)
+    {
+        root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+        Engine.Run(2);
+    }
+
+    private static void Type(Component root, string path, string text)
+    {
+        root.transform.Find(path).GetComponent<InputField>().text = text;
+    }
+
+    private static T WaitFor<T>() where T : UnityEngine.Object
+    {
+        Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 400);
+        return UnityEngine.Object.FindObjectOfType<T>();
+    }
+
+    /// <summary>The settings opened as the map opens them, then their save button tapped: the save backup menu.</summary>
+    private static SaveBackupOptInController OpenSaveBackup(GameController game)
+    {
+        SettingsView settings = UnityEngine.Object.FindObjectOfType<SettingsView>();
+        if (settings == null)
+        {
+            bool loaded = false;
+            Singleton<AssetBundleManager>.Instance.LoadIndividualBundle(AssetBundleType.SCENES, "shared_map", () => loaded = true);
+            Engine.RunUntil(() => loaded);
+            SettingsView prefab = AssetBundleLibrary.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_map", "Settings").GetComponent<SettingsView>();
+            settings = UnityEngine.Object.Instantiate(prefab, game.GetPopUpConstantRatioCanvas().transform);
+            settings.Setup(game.GameModel, game.GameModel.MoshlingLibrary.GetAdoptedMoshling().moshlingInfo.code, () => { }, game.GetPopUpConstantRatioCanvas());
+        }
+        Tap(settings, "_saveButton");
+        return WaitFor<SaveBackupOptInController>();
+    }
+
+    private static string ErrorShown()
+    {
+        ErrorPopUpView error = WaitFor<ErrorPopUpView>();
+        return error == null ? null : error.transform.Find("Message").GetComponent<Text>().text;
+    }
+
+    private static void Register(GameController game, string email)
+    {
+        Tap(OpenSaveBackup(game), "Register");
+        GameScene.AnswerParentalGate();
+        Tap(WaitFor<SaveLegalOptInView>(), "Accept");
+        RegisterView register = WaitFor<RegisterView>();
+        Type(register, "Email/Input", email);
+        Tap(register, "Continue");
+        Type(register, "Password/Input", Password);
+        Type(register, "Password/Confirm", Password);
+        Tap(register, "Continue");
+    }
+
+    private static void LogIn(GameController game, string email, string password)
+    {
+        Tap(OpenSaveBackup(game), "Login");
+        LoginView login = WaitFor<LoginView>();
+        Type(login, "Email/Input", email);
+        Type(login, "Password/Input", password);
+        Tap(login, "Continue");
+    }
+
+    // Job 19: register, email checked, backup written; logged in on another device, the backup is read back and restored
+
+    [Fact]
+    public void RegisteringBacksUpTheGameOnceTheEmailIsCheckedAndLoggingInElsewhereRestoresIt()
+    {
+        GameController game = StartReturningPlayer();
+        Assert.True(FirebaseUtil.AuthController.credentials.isAnonymous);
+        game.GameModel.CurrencyModelRox.AddCurrency(480);
+        string email = NewEmail();
+
+        Register(game, email);
+        SaveBackupConfirmationScreen registered = WaitFor<SaveBackupConfirmationScreen>();
+        Assert.Equal(LocalizationManager.GetText("ui_save_registration_complete"), registered.transform.Find("Status").GetComponent<Text>().text);
+        Assert.True(GameHost.Server.HasAccount(email));
+        SentEmail verification = GameHost.Server.SentEmails.Last(e => e.Email == email);
+        Assert.Equal("VERIFY_EMAIL", verification.RequestType);
+        Assert.Equal(SaveBackupStatus.PENDING_VERIFICATION, FirebaseUtil.AuthController.saveBackupStatus);
+        Tap(registered, "Finish");
+        Engine.Run(20);
+        Assert.Equal(SaveBackupStatus.PENDING_VERIFICATION, FirebaseUtil.AuthController.saveBackupStatus);
+
+        Assert.True(GameHost.Server.ConfirmEmail(verification.OobCode));
+        SaveBackupOptInController menu = OpenSaveBackup(game);
+        Engine.RunUntil(() => GameHost.Server.ReadDatabase("moshlingdata/ADOPTED/backup") != "null", 400);
+        Assert.Equal(SaveBackupStatus.ENABLED, FirebaseUtil.AuthController.saveBackupStatus);
+        Assert.Equal(LocalizationManager.GetText("ui_save_enabled"), menu.transform.Find("Status").GetComponent<Text>().text);
+        Assert.Equal("[\"ADOPTED\"]", GameHost.Server.ReadDatabase("registrations/" + FirebaseUtil.AuthController.credentials.userId));
+        string rox = PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY);
+
+        GameHost.FreshStart();
+        game = StartReturningPlayer();
+        Assert.NotEqual(rox, PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY));
+        LogIn(game, email, Password);
+        SaveBackupConfirmationScreen restored = WaitFor<SaveBackupConfirmationScreen>();
+        Assert.Equal(LocalizationManager.GetText("ui_save_data_restore_confirmation"), restored.transform.Find("Status").GetComponent<Text>().text);
+        Assert.Equal(rox, PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY));
+        Assert.Equal(email, PersistanceSystem.GetValueFor(PersistanceKey.SAVE_USER));
+        Assert.Equal(SaveBackupStatus.ENABLED, FirebaseUtil.AuthController.saveBackupStatus);
+        Tap(restored, "Finish");
+        Assert.True(Application.QuitRequested);
+    }
+
+    [Fact]
+    public void ForgotPasswordSendsTheResetEmailToAKnownAddressAndSaysSoOfAnUnknownOne()
+    {
+        GameController game = StartReturningPlayer();
+        string email = NewEmail();
+        GameHost.Server.AddAccount(email, Password);
+        Tap(OpenSaveBackup(game), "Login");
+        Tap(WaitFor<LoginView>(), "ForgotPassword");
+        ForgotPasswordView forgot = WaitFor<ForgotPasswordView>();
+
+        Type(forgot, "Entry/Email", NewEmail());
+        Tap(forgot, "Continue");
+        Assert.Equal(LocalizationManager.GetText("ui_save_error_email_not_found"), ErrorShown());
+        Tap(UnityEngine.Object.FindObjectOfType<ErrorPopUpView>(), "Ok");
+
+        Type(forgot, "Entry/Email", email);
+        Tap(forgot, "Continue");
+        Engine.RunUntil(() => forgot.transform.Find("Success").gameObject.activeSelf, 400);
+        Assert.Equal("PASSWORD_RESET", GameHost.Server.SentEmails.Last(e => e.Email == email).RequestType);
+        Assert.Contains(email, forgot.transform.Find("Success/Confirmation").GetComponent<Text>().text);
+        Assert.False(forgot.transform.Find("Entry").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void LoggingInWithAWrongPasswordOrWithoutABackupFailsAndKeepsTheSharedLogin()
+    {
+        GameController game = StartReturningPlayer();
+        string email = NewEmail();
+        GameHost.Server.AddAccount(email, Password);
+
+        LogIn(game, email, "wrong-password");
+        Assert.Equal(LocalizationManager.GetText("ui_save_passwords_dont_match"), ErrorShown());
+        Assert.True(FirebaseUtil.AuthController.credentials.isAnonymous);
+        Tap(UnityEngine.Object.FindObjectOfType<ErrorPopUpView>(), "Ok");
+        Tap(UnityEngine.Object.FindObjectOfType<LoginView>(), "Cancel");
+        Tap(UnityEngine.Object.FindObjectOfType<SaveBackupOptInController>(), "Cancel");
+
+        LogIn(game, email, Password);
+        Assert.Equal(LocalizationManager.GetText("ui_save_error_no_save_data"), ErrorShown());
+        Assert.Equal(SaveBackupStatus.DISABLED, FirebaseUtil.AuthController.saveBackupStatus);
+        Assert.NotEqual(email, FirebaseUtil.AuthController.credentials.email);
+        Assert.Equal("", PersistanceSystem.GetValueFor(PersistanceKey.SAVE_USER));
+    }
+
+    [Fact]
+    public void RegisteringAnEmailThatHasABackupAlreadySaysSo()
+    {
+        GameController game = StartReturningPlayer();
+        string email = NewEmail();
+        GameHost.Server.AddAccount(email, Password);
+
+        Register(game, email);
+        Assert.Equal(LocalizationManager.GetText("ui_save_error_email_exists"), ErrorShown());
+        Assert.Equal(SaveBackupStatus.DISABLED, FirebaseUtil.AuthController.saveBackupStatus);
+    }
+
+    // The save backup menu in shared_base, with the prefabs of its views, as the game's prefab holds them
+
+    private static void RegisterSaveBackupPrefab()
+    {
+        Prefab("shared_base", "SaveOptInController", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            SaveBackupOptInController controller = prefab.AddComponent<SaveBackupOptInController>();
+            SaveBackupMenuView view = prefab.AddComponent<SaveBackupMenuView>();
+            foreach (string button in new[] { "Register", "Login", "Cancel", "DeleteBackups", "ChangeEmail" })
+                Set(view, "_" + char.ToLower(button[0]) + button.Substring(1) + "Button", Add<Button>(prefab, button));
+            GameObject resend = Child(prefab, "ResendVerification");
+            Set(view, "_resendVerificationGroup", resend);
+            Set(view, "_resendVerificationButton", Add<Button>(resend, "Resend"));
+            Set(view, "_statusMessage", Add<Text>(prefab, "Status"));
+            foreach (string group in new[] { "BackupEnabled", "BackupDisabled", "BackupEnabledSignUp" })
+                Set(view, "_" + char.ToLower(group[0]) + group.Substring(1) + "Group", Child(prefab, group));
+            Set(view, "_confirmationViewPrefab", ConfirmationPrefab());
+            Set(controller, "_menuView", view);
+            Set(controller, "_registrationViewPrefab", RegisterViewPrefab());
+            Set(controller, "_loginViewPrefab", LoginViewPrefab());
+            Set(controller, "_legalOptInPrefab", LegalOptInPrefab());
+            Set(controller, "_confirmationPrefab", BackupConfirmationPrefab());
+        });
+    }
+
+    private static GameObject UiPrefab(string name)
+    {
+        GameObject prefab = Engine.CreatePrefab(name);
+        prefab.AddComponent<RectTransform>();
+        return prefab;
+    }
+
+    private static void CredentialFields(CredentialsView view, GameObject emailGroup, GameObject passwordGroup)
+    {
+        GameObject prefab = view.gameObject;
+        Set(view, "_emailInput", Add<InputField>(emailGroup, "Input"));
+        Set(view, "_passwordInput", Add<InputField>(passwordGroup, "Input"));
+        Set(view, "_continueButton", Add<Button>(prefab, "Continue"));
+        Set(view, "_cancelButton", Add<Button>(prefab, "Cancel"));
+        Set(view, "_warningText", Add<Text>(prefab, "Warning"));
+        Set(view, "_processingAnimation", Child(prefab, "Processing"));
+    }
+
+    private static RegisterView RegisterViewPrefab()
+    {
+        RegisterView view = UiPrefab("RegisterView").AddComponent<RegisterView>();
+        GameObject emailGroup = Child(view.gameObject, "Email");
+        GameObject passwordGroup = Child(view.gameObject, "Password");
+        CredentialFields(view, emailGroup, passwordGroup);
+        Set(view, "_confirmPasswordInput", Add<InputField>(passwordGroup, "Confirm"));
+        Set(view, "_emailGroup", emailGroup);
+        Set(view, "_passwordGroup", passwordGroup);
+        return view;
+    }
+
+    private static LoginView LoginViewPrefab()
+    {
+        LoginView view = UiPrefab("LoginView").AddComponent<LoginView>();
+        CredentialFields(view, Child(view.gameObject, "Email"), Child(view.gameObject, "Password"));
+        Set(view, "_forgotPasswordButton", Add<Button>(view.gameObject, "ForgotPassword"));
+
+        ForgotPasswordView forgot = UiPrefab("ForgotPasswordView").AddComponent<ForgotPasswordView>();
+        GameObject entry = Child(forgot.gameObject, "Entry");
+        GameObject success = Child(forgot.gameObject, "Success");
+        Set(forgot, "_cancelButton", Add<Button>(forgot.gameObject, "Cancel"));
+        Button continueButton = Add<Button>(forgot.gameObject, "Continue");
+        Set(forgot, "_continueButton", continueButton);
+        Set(forgot, "_emailInput", Add<InputField>(entry, "Email"));
+        Set(forgot, "_warningLabel", Add<Text>(entry, "Warning"));
+        Set(forgot, "_confirmationLabel", Set(Add<LocaleText>(success, "Confirmation"), "m_TextKey", "ui_save_password_reset_sent"));
+        Set(forgot, "_continueButtonLabel", Set(Add<LocaleText>(continueButton.gameObject, "Label"), "m_TextKey", "ui_button_continue"));
+        Set(forgot, "_entryGroup", entry);
+        Set(forgot, "_successGroup", success);
+        Set(view, "_forgotPasswordPrefab", forgot);
+        return view;
+    }
+
+    private static SaveLegalOptInView LegalOptInPrefab()
+    {
+        SaveLegalOptInView view = UiPrefab("SaveLegalOptInView").AddComponent<SaveLegalOptInView>();
+        foreach (string button in new[] { "Accept", "Cancel", "TermsAndConditions", "PrivacyPolicy" })
+            Set(view, "_" + char.ToLower(button[0]) + button.Substring(1) + "Button", Add<Button>(view.gameObject, button));
+        return view;
+    }
+
+    private static SaveBackupConfirmationScreen BackupConfirmationPrefab()
+    {
+        SaveBackupConfirmationScreen view = UiPrefab("SaveBackupConfirmationScreen").AddComponent<SaveBackupConfirmationScreen>();
+        GameObject marketing = Child(view.gameObject, "Marketing");
+        Set(view, "_finishButton", Add<Button>(view.gameObject, "Finish"));
+        Set(view, "_marketingGroup", marketing);
+        Set(view, "_statusMessage", Add<Text>(view.gameObject, "Status"));
+        Set(view, "_marketingOptInToggle", Add<Toggle>(marketing, "OptIn"));
+        return view;
+    }
+
+    private static GenericConfirmationView ConfirmationPrefab()
+    {
+        GenericConfirmationView view = UiPrefab("GenericConfirmationView").AddComponent<GenericConfirmationView>();
+        Set(view, "_titleLabel", Add<Text>(view.gameObject, "Title"));
+        Set(view, "_messageLabel", Add<Text>(view.gameObject, "Message"));
+        Set(view, "_confirmButton", Add<Button>(view.gameObject, "Confirm"));
+        Set(view, "_cancelButton", Add<Button>(view.gameObject, "Cancel"));
+        return view;
     }
 }
