@@ -469,7 +469,7 @@ public class TreehousePlayAreaController : AbstractPlayAreaInterface, IEventList
         {
             if(!_treehouseModel.IsVisiting)
             {
-                if (roomLockStatus == RoomLockStatus.MOSHLING_LOCKED)
+                if (roomLockStatus == RoomLockStatus.MOSHLINGS)
                 {
                     EventManager.Instance.TriggerEvent(new TutorialEvent("tutorial_treehouse_roomlock_moshlings", null, null, false, false, 5f, true));
                     int moshlingsObtained = _moshlingLibrary.GetMoshlingsObtainedAmount();

@@ -16,7 +16,7 @@ public class KitchenView : MonoBehaviour {
     _iceCreamGameDoor.Setup(OnIceCreamGameClicked);
     _favMoshling.Setup(treehouseModel.FavouriteMoshling.moshlingInfo);
 
-    EventManager.Instance.TriggerEvent(new TutorialEvent("tutorial_treehouse_kitchen_intro", onComplete: () => {
+    EventManager.Instance.TriggerEvent(new TutorialEvent("tutorial_treehouse_kitchen_intro", onTutorialCompleted: () => {
       EventManager.Instance.TriggerEvent(new TutorialEvent("tutorial_treehouse_exit"));
     }));
   }

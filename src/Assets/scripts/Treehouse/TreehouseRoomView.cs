@@ -28,7 +28,7 @@ public class TreehouseRoomView : MonoBehaviour
 	private List<TreehouseDirt> _dirtInstances;
 	private bool _highlightedInventory;
 	private Sprite[] _pooSprites;
-	private Action _onLoadFinishedCallBack;
+	private System.Action _onLoadFinishedCallBack;
 	private InventoryView _inventoryView;
 	private bool _isVisiting;
 
@@ -42,7 +42,7 @@ public class TreehouseRoomView : MonoBehaviour
 	/// <param name="inventoryView">  InventoryView of the current player.</param>
 	/// <param name="isVisiting">Boolean variable for whether or not the player is visiting a player.
 	/// If so, then all items in the room cannot be changed.</param>
-	public void Setup(InventoryView inventoryView, bool isVisiting, TreehouseRoomModel model, InventoryModel itemInventory, Sprite[] pooSprites, Action onLoadFinishedCallBack)
+	public void Setup(InventoryView inventoryView, bool isVisiting, TreehouseRoomModel model, InventoryModel itemInventory, Sprite[] pooSprites, System.Action onLoadFinishedCallBack)
 	{
 		_inventoryView = inventoryView;
 		_isVisiting = isVisiting;

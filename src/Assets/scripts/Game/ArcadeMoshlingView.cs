@@ -1,0 +1,18 @@
+using UnityEngine;
+
+// The favourite moshling standing in a ground room (kitchen, entrance hall).
+public class ArcadeMoshlingView : MonoBehaviour {
+  [SerializeField] private Transform _moshlingTarget;
+  [SerializeField] private float _moshlingScale = 0.0125f;
+
+  private MoshlingView _moshlingView;
+
+  public void Setup(MoshlingInfo moshlingInfo) {
+    if (_moshlingView != null) {
+      Destroy(_moshlingView.gameObject);
+    }
+    _moshlingView = MoshlingLoader.Load(moshlingInfo, _moshlingTarget, _moshlingScale).GetComponent<MoshlingView>();
+    _moshlingView.SetLayer(-2, "Foreground");
+    _moshlingView.ChangeAnimation(MoshlingAnimation.IDLE);
+  }
+}
