@@ -178,7 +178,7 @@ public class TreehouseRoomController : MonoBehaviour, IEventListener {
 
 		}
 		_inventoryView.RefreshItemViews(InventoryAnimation.NONE);
-		_inventoryView.MinimizeInventory(animate: false, clearSelection: true);
+		_inventoryView.MinimizeInventory(animate: false, hideOnMinimize: true);
 		_openInventoryButton.SetClose ();
 
 		RefreshUnlockedUI(_lockedContentManager);
