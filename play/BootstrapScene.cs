@@ -24,7 +24,8 @@ public static class BootstrapScene
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
         { "MoshlingCollection", new[] { "scene_moshlingcollection" } },
         { "Bumbletron", new[] { "scene_bumbletron" } },
-        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } }
+        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } },
+        { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous" } }
     };
 
     public static void Register()

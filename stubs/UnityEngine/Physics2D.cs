@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's 2D physics (colliders, rigidbodies, Physics2D queries), written for this project
 // from its callers. Each fixed step bodies move by their velocity and gravity, and contacts are the overlaps of the
 // colliders' bounds, reported as trigger and collision messages; a new collision with a dynamic body bounces it
-// (restitution and masses along the shallower overlap; no friction or rotation).
+// (restitution and masses along the shortest way out of the overlap; no friction or rotation), and a lasting one keeps
+// it out (a body resting on a floor stays on it).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -135,7 +136,7 @@ namespace UnityEngine
                     if ((bodyA == null && bodyB == null) || bodyA == bodyB || !a.IsTouching(b)) continue;
                     contacts.Add((a, b));
                     bool entered = !_contacts.Contains((a, b));
-                    if (entered && !a.isTrigger && !b.isTrigger) Bounce(a, b);
+                    if (!a.isTrigger && !b.isTrigger) Bounce(a, b, entered);
                     Send(a, b, entered ? "Enter2D" : "Stay2D");
                 }
             foreach ((Collider2D a, Collider2D b) in _contacts)
@@ -148,23 +149,27 @@ namespace UnityEngine
             return body != null && body.simulated && !body.isKinematic && body.bodyType == RigidbodyType2D.Dynamic;
         }
 
-        /// <summary>Pushes the bodies apart along the shallower overlap and exchanges the impulse of a restitution collision.</summary>
-        private static void Bounce(Collider2D a, Collider2D b)
+        /// <summary>Pushes the bodies apart along the shortest way out of the overlap and takes away their closing speed:
+        /// a new contact exchanges the impulse of a restitution collision, a lasting one (resting) none.</summary>
+        private static void Bounce(Collider2D a, Collider2D b, bool entered)
         {
             Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
             float ia = IsDynamic(ra) ? 1f / ra.mass : 0f, ib = IsDynamic(rb) ? 1f / rb.mass : 0f;
             if (ia + ib == 0f) return;
             Bounds ba = a.bounds, bb = b.bounds;
-            float ox = Mathf.Min(ba.max.x, bb.max.x) - Mathf.Max(ba.min.x, bb.min.x);
-            float oy = Mathf.Min(ba.max.y, bb.max.y) - Mathf.Max(ba.min.y, bb.min.y);
-            Vector2 n = ox < oy ? new Vector2(ba.center.x >= bb.center.x ? 1f : -1f, 0f) : new Vector2(0f, ba.center.y >= bb.center.y ? 1f : -1f);
-            float depth = Mathf.Min(ox, oy);
+            // how far a moves out of b by each side: right, left, up, down
+            float[] exits = { bb.max.x - ba.min.x, ba.max.x - bb.min.x, bb.max.y - ba.min.y, ba.max.y - bb.min.y };
+            Vector2[] normals = { Vector2.right, Vector2.left, Vector2.up, Vector2.down };
+            int side = 0;
+            for (int i = 1; i < exits.Length; i++) if (exits[i] < exits[side]) side = i;
+            Vector2 n = normals[side];
+            float depth = exits[side];
             if (ia > 0f) ra.transform.position += (Vector3)(n * depth * ia / (ia + ib));
             if (ib > 0f) rb.transform.position -= (Vector3)(n * depth * ib / (ia + ib));
             Vector2 va = ra != null ? ra.velocity : Vector2.zero, vb = rb != null ? rb.velocity : Vector2.zero;
             float closing = Vector2.Dot(va - vb, n);
             if (closing >= 0f) return;
-            float e = Mathf.Max(a.sharedMaterial != null ? a.sharedMaterial.bounciness : 0f, b.sharedMaterial != null ? b.sharedMaterial.bounciness : 0f);
+            float e = !entered ? 0f : Mathf.Max(a.sharedMaterial != null ? a.sharedMaterial.bounciness : 0f, b.sharedMaterial != null ? b.sharedMaterial.bounciness : 0f);
             float impulse = -(1f + e) * closing / (ia + ib);
             if (ia > 0f) ra.velocity = va + n * impulse * ia;
             if (ib > 0f) rb.velocity = vb - n * impulse * ib;

@@ -172,6 +172,7 @@ public static class GameScene
     private static RoxAwardView RoxAwardView(GameObject canvas)
     {
         RoxAwardView view = Add<RoxAwardView>(canvas, "RoxAward");
+        view.transform.localPosition = new Vector3(Screen.width / 2f - 60f, Screen.height / 2f - 60f, 0f); // the top right corner
         GameObject group = Child(view.gameObject, "Award");
         Set(view, "_awardGroup", group);
         Set(view, "_amountLabel", Add<Text>(group, "Amount"));
@@ -194,7 +195,9 @@ public static class GameScene
         GameObject messageGroup = Child(prefab, "MessageGroup");
         Set(view, "_messageGroup", messageGroup.GetComponent<RectTransform>());
         Set(view, "_messageText", Add<LocaleText>(messageGroup, "MessageText"));
-        Set(view, "_customImage", Add<Image>(prefab, "CustomImage"));
+        Image customImage = Add<Image>(prefab, "CustomImage");
+        customImage.gameObject.SetActive(false);
+        Set(view, "_customImage", customImage);
         return view;
     }
 
