@@ -19,7 +19,7 @@ public static class BootstrapScene
     /// <summary>The scene bundles each play area needs loaded before it opens (the SceneBundlesDependencies asset).</summary>
     public static readonly Dictionary<string, string[]> SceneBundles = new Dictionary<string, string[]>
     {
-        { "Sanctuary", new[] { "scene_sanctuary" } },
+        { "Sanctuary", new[] { "scene_sanctuary", "shared_eggcontroller" } },
         { "MinigameTemplate", new[] { "scene_minigametemplate" } },
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
         { "MoshlingCollection", new[] { "scene_moshlingcollection" } },

@@ -199,10 +199,12 @@ public static class GameScene
     }
 
     /// <summary>The Sanctuary scene: the world with the pedestal and its egg, the favourite moshling, the UI buttons
-    /// and the hatch animation, all under SanctuaryPlayArea, whose controller is the scene's play area.</summary>
+    /// and the hatch animation, all under SanctuaryPlayArea (in the scene's canvas), whose controller is the scene's
+    /// play area.</summary>
     private static void BuildSanctuary()
     {
-        GameObject root = Root("SanctuaryPlayArea");
+        GameObject scene = Root("Sanctuary");
+        GameObject root = Child(Child(scene, "Canvas", false), "SanctuaryPlayArea", false);
         SanctuaryPlayArea area = root.AddComponent<SanctuaryPlayArea>();
         SanctuaryPlayAreaController controller = root.AddComponent<SanctuaryPlayAreaController>();
         Set(controller, "_playArea", area);
@@ -233,6 +235,11 @@ public static class GameScene
         egg.AddComponent<PolygonCollider2D>();
         EggHatchController hatch = egg.AddComponent<EggHatchController>();
         Set(hatch, "_midSectionCollider", Child(egg, "MidSection", false).AddComponent<PolygonCollider2D>());
+        GameObject crack = Engine.CreatePrefab("Crack");
+        crack.AddComponent<SpriteRenderer>();
+        Set(hatch, "_centralCrackPrefabs", new[] { crack });
+        Set(hatch, "_edgeCrackPrefabs", new[] { crack });
+        Set(hatch, "_crackSounds", new[] { new AudioClip { name = "crack" } });
         Set(area, "_hatchController", hatch);
         EggHatchTimer timer = Add<EggHatchTimer>(ui, "EggTimer");
         Set(timer, "_timerGroup", Child(timer.gameObject, "Group"));
@@ -251,9 +258,11 @@ public static class GameScene
         Set(animation, "_whiteBackground", Add<Image>(reveal, "WhiteBackground"));
         Set(animation, "_moshlingParticles", Child(reveal, "Particles").AddComponent<ParticleSystem>());
         Set(animation, "_playArea", area);
+        Set(animation, "_zooAnimationEndTarget", area.GetZooTargetTransform());
+        Set(animation, "_moshlingFlyToZooSfx", new AudioClip { name = "fly_to_zoo" });
         reveal.SetActive(false);
         Set(controller, "_moshlingHatchAnimation", animation);
-        Activate(root);
+        Activate(scene);
     }
 
     private static void RegisterAppWidePrefabs()

@@ -9,19 +9,25 @@ using UnityEngine.UI;
 using Xunit;
 using static SceneHost;
 
-public class MoshlingsTests
+public class MoshlingsTests : System.IDisposable
 {
     // The animation clips: a trigger plays a clip whose events the AnimationEventReciever beside the animator gets.
     private static readonly Dictionary<string, string[]> ClipEvents = new Dictionary<string, string[]>
     {
         { "SuckerDown", new[] { "SuckerLowered" } }, { "Sucked", new[] { "SuckUpEgg" } }, { "SuckerUp", new[] { "SuckerUp" } },
         { "SuckerSpitOut", new[] { "DropL", "DropC", "DropR" } }, { "Dropped", new[] { "EggLand" } }, { "Hatch", new[] { "HatchComplete" } },
-        { "SuckMoshling", new[] { "SuckUpMoshling" } }, { "SprayPaint", new[] { "SwitchMoshling" } }
+        { "SuckMoshling", new[] { "SuckUpMoshling" } }, { "SprayPaint", new[] { "SwitchMoshling" } },
+        { "PlayHatch", new[] { "FlashWhite", "HideEgg", "HatchComplete" } }, { "FlyToZoo", new[] { "GoToDoor" } }
     };
 
     public MoshlingsTests()
     {
         GameHost.FreshStart();
+    }
+
+    public void Dispose()
+    {
+        GameHost.Server.Time = null;
     }
 
     private static void PlayAnimations(int frames = 10)
@@ -110,6 +116,121 @@ public class MoshlingsTests
         Assert.Same(library.GetAdoptedMoshling(), library.favouriteMoshling);
         Assert.Equal(MoshlingLibrary.CUSTOM_MOSHLING_START_INDEX.ToString(), PersistanceSystem.GetValueFor(PersistanceKey.FAVOURITE_MOSHLING));
         Assert.Equal(GameServer.CustomCodeLength, adopted.code.Length);
+    }
+
+    // Job 7: eggs
+
+    [Fact]
+    public void AnEggWonIsHatchedTheNextDayIntoAMoshlingAddedToTheCollection()
+    {
+        RegisterEggPrefabs();
+        GameModel model = GameScene.Start(GameScene.ReturningPlayer).GameModel;
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        Singleton<EventManager>.Instance.TriggerEvent(new AwardEggEvent());
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        Assert.True(model.EggInventory.HasDailyEgg);
+        Assert.False(model.EggInventory.DailyEggIsReadyToHatch());
+
+        GameHost.Server.Time = DateTimeController.ServerTime.AddDays(1);
+        bool refreshed = false;
+        DateTimeController.Refresh(() => refreshed = true);
+        Engine.RunUntil(() => refreshed, 400);
+        SanctuaryPlayAreaController sanctuary = GameScene.LoadPlayArea<SanctuaryPlayAreaController>("Sanctuary");
+        int obtained = model.MoshlingLibrary.GetMoshlingsObtainedAmount();
+        HatchTheDailyEgg(sanctuary);
+
+        Assert.True(Engine.RunUntil(() => { PlayAnimations(1); return model.MoshlingLibrary.newlyUnlockedMoshling != -1; }, 1200));
+        Assert.True(model.MoshlingLibrary.HasUnlockedMoshling(model.MoshlingLibrary.newlyUnlockedMoshling));
+        Assert.Equal(obtained + 1, model.MoshlingLibrary.GetMoshlingsObtainedAmount());
+        Assert.False(model.EggInventory.HasDailyEgg);
+        Assert.Equal("", PersistanceSystem.GetValueFor(PersistanceKey.EGG_INVENTORY));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ADuplicateHatchedIsKeptInTheZooOrSwappedForAnItem(bool swap)
+    {
+        RegisterEggPrefabs();
+        foreach (string type in System.Enum.GetNames(typeof(ItemType)))
+        {
+            string folder = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(GameHost.Server.BundleFolder, "items-" + type.ToLower())).FullName;
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "manifest.json"), "{}");
+        }
+        GameModel model = GameScene.Start(() =>
+        {
+            GameScene.ReturningPlayer();
+            GameModel everyEggMoshling = new GameModel();
+            SimpleJSON.JSONNode config = SimpleJSON.JSON.Parse(Singleton<AssetBundleLibrary>.Instance.GetConfigText("moshlings"));
+            foreach (string source in new[] { "eggs", "tv-codes", "book-codes" })
+                foreach (SimpleJSON.JSONNode id in config[source].AsArray) everyEggMoshling.MoshlingLibrary.UnlockNewMoshling(id.AsInt, everyEggMoshling, false);
+            PersistanceSystem.PersistData(PersistanceKey.EGG_INVENTORY,
+                new EggModel(System.DateTime.UtcNow.AddDays(-1), EggInventory.MOSHLING_EGG_SPRITE_PATH, 0, ItemType.MOSHLING).SerializeSaveData());
+            GameHost.Restart();
+            PersistanceSystem.LoadAllData();
+        }).GameModel;
+        SanctuaryPlayAreaController sanctuary = GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        int obtained = model.MoshlingLibrary.GetMoshlingsObtainedAmount();
+        int items = Items(model);
+        HatchTheDailyEgg(sanctuary);
+
+        Assert.True(Engine.RunUntil(() => { PlayAnimations(1); return Object.FindObjectOfType<KeepDuplicatePopup>() != null; }, 1200));
+        KeepDuplicatePopup popup = Object.FindObjectOfType<KeepDuplicatePopup>();
+        popup.transform.Find(swap ? "Choice/swapButton" : "Choice/keepButton").GetComponent<Button>().onClick.Invoke();
+        if (swap)
+        {
+            Engine.RunUntil(() => popup.transform.Find("Swap").gameObject.activeSelf, 200);
+            Engine.Run(20);
+            popup.transform.Find("Swap/okButton").GetComponent<Button>().onClick.Invoke();
+        }
+        GameObject reveal = sanctuary.GetComponentInChildren<MoshlingHatchAnimation>(true).gameObject;
+        Assert.True(Engine.RunUntil(() => { PlayAnimations(1); return !reveal.activeSelf; }, 600));
+
+        Assert.False(model.EggInventory.HasDailyEgg);
+        Assert.Equal(swap ? obtained : obtained + 1, model.MoshlingLibrary.GetMoshlingsObtainedAmount());
+        Assert.Equal(swap ? items + 1 : items, Items(model));
+    }
+
+    private static int Items(GameModel model)
+    {
+        return model.InventoryModel.items.Where(type => type.Key != ItemType.MOSHLING)
+            .Sum(type => type.Value.Sum(item => model.InventoryModel.ItemQuantity(item)));
+    }
+
+    private static void HatchTheDailyEgg(SanctuaryPlayAreaController sanctuary)
+    {
+        EggHatchController egg = sanctuary.GetComponentInChildren<EggHatchController>();
+        for (int tap = 0; tap < 21; tap++) TapAt(egg.transform.position);
+    }
+
+    private static void RegisterEggPrefabs()
+    {
+        Prefab("shared_eggcontroller", "MoshlingEgg", prefab =>
+        {
+            EggView egg = prefab.AddComponent<EggView>();
+            GameObject body = Child(prefab, "Body", false);
+            Set(egg, "_body", body);
+            Set(egg, "_bodyRenderer", body.AddComponent<SpriteRenderer>());
+            Set(egg, "_colourSprites", new Sprite[EggInventory.EGG_COLOURS]);
+            Set(egg, "_outline", Child(prefab, "Outline", false));
+        });
+        Prefab("shared_eggcontroller", "KeepDuplicatePopup", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            KeepDuplicatePopup popup = prefab.AddComponent<KeepDuplicatePopup>();
+            Set(popup, "_canvas", prefab.AddComponent<Canvas>());
+            GameObject choice = Child(prefab, "Choice");
+            Set(popup, "_choicePopUp", choice);
+            Set(popup, "_moshlingName", Add<Text>(choice, "Name"));
+            Set(popup, "_moshlingThumbnail", Add<Image>(choice, "Thumbnail"));
+            foreach (string button in new[] { "_keepButton", "_sendButton", "_swapButton" }) Set(popup, button, Add<Button>(choice, button.TrimStart('_')));
+            GameObject swap = Child(prefab, "Swap");
+            Set(popup, "_swapPopUp", swap);
+            Set(popup, "_smoke", Child(prefab, "Smoke"));
+            Set(popup, "_okButton", Add<Button>(swap, "okButton"));
+            Set(popup, "_rewardName", Add<Text>(swap, "RewardName"));
+            Set(popup, "_rewardThumbnail", Add<Image>(swap, "RewardThumbnail"));
+        });
     }
 
     private class EventLog : IEventListener
