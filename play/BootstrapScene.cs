@@ -81,6 +81,7 @@ public static class BootstrapScene
         Set(controller, "_bootstrapCanvas", canvas);
         controller.streamingAssetsBundleList = BundleList(ShippedBundles());
         controller.permanentAssetsBundleList = BundleList("shared_base", "shared_configs", "shared_audio_moshling", "shared_monstarrating");
+        controller.permanentAssetsBundleList.moshlingBundleNames.Add("thumbnails");
         controller.bundleToCacheList = BundleList();
         SceneBundlesDependencies dependencies = ScriptableObject.CreateInstance<SceneBundlesDependencies>();
         dependencies.scenesList = new List<BundlesDependencies>();

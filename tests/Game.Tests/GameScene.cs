@@ -85,14 +85,20 @@ public static class GameScene
         foreach (int n in asked) gate.transform.Find("Number" + n).GetComponent<Button>().onClick.Invoke();
     }
 
-    /// <summary>The bundle server holds a bundle for every moshling of the moshlings config, and the returning
-    /// player's adopted moshling (model 1, first colour).</summary>
+    /// <summary>The bundle server holds a bundle for every moshling of the moshlings config, the returning player's
+    /// adopted moshling (model 1, first colour), and the thumbnails bundle (a picture for every moshling and for each
+    /// custom model's first colour).</summary>
     private static void ServeMoshlingBundles()
     {
         SimpleJSON.JSONNode config = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "shared_configs", "moshlings.json")));
+        List<string> moshlings = new List<string>();
         foreach (SimpleJSON.JSONNode set in config["moshlingSets"].AsArray)
-            foreach (SimpleJSON.JSONNode moshling in set["moshlings"].AsArray) ServeMoshlingBundle(MoshlingLoader.FormatFileName(moshling["name"]));
+            foreach (SimpleJSON.JSONNode moshling in set["moshlings"].AsArray) moshlings.Add(MoshlingLoader.FormatFileName(moshling["name"]));
+        foreach (string moshling in moshlings) ServeMoshlingBundle(moshling);
         ServeMoshlingBundle("custom1-1");
+        string thumbnails = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, "thumbnails")).FullName;
+        for (int model = 1; model <= 30; model++) moshlings.Add("custom" + model + "-1");
+        foreach (string moshling in moshlings) File.WriteAllBytes(Path.Combine(thumbnails, moshling + "_thumbnail.png"), new byte[0]);
     }
 
     /// <summary>A moshling's bundle on the bundle server, holding its animation prefab.</summary>

@@ -124,6 +124,8 @@ public class MoshlingsTests : System.IDisposable
     public void AnEggWonIsHatchedTheNextDayIntoAMoshlingAddedToTheCollection()
     {
         RegisterEggPrefabs();
+        ServeCollectionBundles();
+        Engine.RegisterScene("MoshlingCollection", BuildMoshlingCollectionScene);
         GameModel model = GameScene.Start(GameScene.ReturningPlayer).GameModel;
         GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
         Singleton<EventManager>.Instance.TriggerEvent(new AwardEggEvent());
@@ -140,10 +142,23 @@ public class MoshlingsTests : System.IDisposable
         HatchTheDailyEgg(sanctuary);
 
         Assert.True(Engine.RunUntil(() => { PlayAnimations(1); return model.MoshlingLibrary.newlyUnlockedMoshling != -1; }, 1200));
-        Assert.True(model.MoshlingLibrary.HasUnlockedMoshling(model.MoshlingLibrary.newlyUnlockedMoshling));
+        MoshlingInfo hatched = model.MoshlingLibrary.GetMoshlingInfo(model.MoshlingLibrary.newlyUnlockedMoshling);
+        Assert.True(model.MoshlingLibrary.HasUnlockedMoshling(hatched.moshlingID));
         Assert.Equal(obtained + 1, model.MoshlingLibrary.GetMoshlingsObtainedAmount());
         Assert.False(model.EggInventory.HasDailyEgg);
         Assert.Equal("", PersistanceSystem.GetValueFor(PersistanceKey.EGG_INVENTORY));
+
+        int monstars = model.MonstarModel.monstars;
+        MoshlingCollectionView collection = GameScene.LoadPlayArea<MoshlingCollectionPlayAreaController>("MoshlingCollection", null, "Sanctuary")
+            .GetComponentInChildren<MoshlingCollectionView>();
+        Transform entry = collection.transform.Find("ScrollGroup/Sets/" + hatched.setName + "/" + hatched.filename);
+        Assert.NotEqual(Color.white, entry.Find("Moshling").GetComponent<Image>().color);
+        Engine.Run(20);
+        ScrollRect scroll = collection.GetComponentInChildren<ScrollRect>();
+        Assert.False(scroll.enabled);
+        Assert.True(entry.GetComponent<Animator>().enabled);
+        entry.GetComponent<AnimationEventReciever>().OnAnimationEvent("complete");
+        Assert.Equal(monstars + (int)MonstarAwards.THEEGG, model.MonstarModel.monstars);
     }
 
     [Theory]
@@ -159,15 +174,13 @@ public class MoshlingsTests : System.IDisposable
         }
         GameModel model = GameScene.Start(() =>
         {
-            GameScene.ReturningPlayer();
-            GameModel everyEggMoshling = new GameModel();
             SimpleJSON.JSONNode config = SimpleJSON.JSON.Parse(Singleton<AssetBundleLibrary>.Instance.GetConfigText("moshlings"));
+            List<int> hatchable = new List<int>();
             foreach (string source in new[] { "eggs", "tv-codes", "book-codes" })
-                foreach (SimpleJSON.JSONNode id in config[source].AsArray) everyEggMoshling.MoshlingLibrary.UnlockNewMoshling(id.AsInt, everyEggMoshling, false);
+                foreach (SimpleJSON.JSONNode id in config[source].AsArray) hatchable.Add(id.AsInt);
             PersistanceSystem.PersistData(PersistanceKey.EGG_INVENTORY,
                 new EggModel(System.DateTime.UtcNow.AddDays(-1), EggInventory.MOSHLING_EGG_SPRITE_PATH, 0, ItemType.MOSHLING).SerializeSaveData());
-            GameHost.Restart();
-            PersistanceSystem.LoadAllData();
+            ReturningPlayerWith(hatchable.ToArray());
         }).GameModel;
         SanctuaryPlayAreaController sanctuary = GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
         int obtained = model.MoshlingLibrary.GetMoshlingsObtainedAmount();
@@ -231,6 +244,266 @@ public class MoshlingsTests : System.IDisposable
             Set(popup, "_rewardName", Add<Text>(swap, "RewardName"));
             Set(popup, "_rewardThumbnail", Add<Image>(swap, "RewardThumbnail"));
         });
+    }
+
+    // Job 8: the moshling collection
+
+    [Fact]
+    public void TheCollectionListsTheLibrarysSetsAndItsInfoPopupMakesAMoshlingTheFavourite()
+    {
+        ServeCollectionBundles();
+        Engine.RegisterScene("MoshlingCollection", BuildMoshlingCollectionScene);
+        GameModel model = GameScene.Start(() => ReturningPlayerWith(2)).GameModel;
+        MoshlingLibrary library = model.MoshlingLibrary;
+        SanctuaryPlayAreaController sanctuary = GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        sanctuary.transform.Find("UI/ZooButton").GetComponent<Button>().onClick.Invoke();
+        MoshlingCollectionView view = GameScene.WaitForPlayArea<MoshlingCollectionPlayAreaController>().GetComponentInChildren<MoshlingCollectionView>();
+
+        Transform sets = view.transform.Find("ScrollGroup/Sets");
+        List<string> setNames = library.MoshlingSets.Keys.Where(set => set != "Friendlies").OrderBy(set => set, System.StringComparer.Ordinal).ToList();
+        Assert.Equal(new[] { "Friendlies" }.Concat(setNames), sets.Cast<Transform>().Select(set => set.name));
+        foreach (MoshlingModel moshling in library.MoshlingDictionary.Values.Where(m => m.moshlingInfo.setName != "Friendlies"))
+        {
+            MoshlingCollectionAbstractView entry = sets.Find(moshling.moshlingInfo.setName).GetComponentsInChildren<MoshlingCollectionAbstractView>(true)
+                .Single(e => e.name == moshling.moshlingInfo.filename);
+            if (moshling.moshlingInfo.isSuperMoshling) Assert.True(entry.transform.Find("NotFound").gameObject.activeSelf);
+            else Assert.Equal(moshling.Obtained, entry.transform.Find("Moshling").GetComponent<Image>().color == Color.white);
+        }
+        Assert.Equal(library.GetMoshlingsObtainedAmount().ToString(), view.transform.Find("Count").GetComponent<Text>().text);
+
+        MoshlingCollectionAbstractView cutiePie = sets.Find("Fluffies/cutiepie").GetComponent<MoshlingCollectionAbstractView>();
+        cutiePie.transform.Find("MoreInfo").GetComponent<Button>().onClick.Invoke();
+        Transform popup = view.moshlingCollectionInfoPopup.transform;
+        Assert.True(popup.gameObject.activeSelf);
+        Assert.Equal("CUTIE PIE", popup.Find("Name").GetComponent<Text>().text);
+        Assert.Equal("#2", popup.Find("moshlingNumberText").GetComponent<Text>().text);
+        popup.Find("Favourite").GetComponent<Button>().onClick.Invoke();
+        popup.Find("ChangeFavourite/Confirm").GetComponent<Button>().onClick.Invoke();
+        Assert.Same(library.GetMoshlingModel(2), library.favouriteMoshling);
+        Assert.Equal("2", PersistanceSystem.GetValueFor(PersistanceKey.FAVOURITE_MOSHLING));
+        Assert.True(cutiePie.transform.Find("Favourite").gameObject.activeSelf);
+        Assert.False(sets.Find("Fluffies/flumpy/Favourite").gameObject.activeSelf);
+    }
+
+    /// <summary>A player past the intro (GameScene.ReturningPlayer) who also has the given moshlings.</summary>
+    private static void ReturningPlayerWith(params int[] moshlings)
+    {
+        GameScene.ReturningPlayer();
+        GameModel model = new GameModel();
+        foreach (int moshling in moshlings) model.MoshlingLibrary.UnlockNewMoshling(moshling, model, false);
+        GameHost.Restart();
+        PersistanceSystem.LoadAllData();
+    }
+
+    private static void ServeCollectionBundles()
+    {
+        string sets = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(GameHost.Server.BundleFolder, "sets")).FullName;
+        System.IO.File.WriteAllText(System.IO.Path.Combine(sets, "manifest.json"), "{}");
+    }
+
+    private static void BuildMoshlingCollectionScene()
+    {
+        GameObject canvas = Root("GameCanvas", true);
+        canvas.AddComponent<Canvas>();
+        GameObject root = Child(canvas, "MoshlingCollection");
+        MoshlingCollectionPlayAreaController controller = root.AddComponent<MoshlingCollectionPlayAreaController>();
+        MoshlingCollectionView view = root.AddComponent<MoshlingCollectionView>();
+        Set(controller, "_view", view);
+        Set(controller, "_musicZoo", Clip("zoo"));
+        Set(view, "_friendliesBannerContainer", Child(root, "FriendliesBanner"));
+        Set(view, "_setViewPrefab", SingleSetPrefab());
+        Set(view, "_specialSetViewPrefab", StackedSetPrefab());
+        Set(view, "_moshlingViewPrefab", EntryPrefab<MoshlingCollectionMoshlingView>("MoshlingEntry"));
+        Set(view, "_adoptedMoshlingPrefab", EntryPrefab<MoshlingCollectionAdoptedMoshlingView>("AdoptedEntry"));
+        Set(view, "_superMoshlingPrefab", EntryPrefab<MoshlingCollectionSuperMoshlingView>("SuperMoshlingEntry"));
+        Set(view, "_superMoshlingEggAnimation", EggFoundPrefab());
+
+        GameObject scroll = Child(root, "ScrollGroup");
+        scroll.AddComponent<Animator>();
+        Set(view, "_scrollRect", scroll.AddComponent<ScrollRect>());
+        Set(view, "_setViewTarget", Add<VerticalLayoutGroup>(scroll, "Sets"));
+        Set(view, "_exitButton", Add<Button>(root, "Exit"));
+        Set(view, "_moshlingsCountLabel", Add<Text>(root, "Count"));
+        CurrencyCounter counter = Add<CurrencyCounter>(root, "CurrencyCounter");
+        Set(counter, "_currencyLabel", Add<Text>(counter.gameObject, "Rox"));
+        Set(counter, "_roxCounter", Child(counter.gameObject, "RoxCounter"));
+        Set(view, "_currencyCounter", counter);
+        ItemUnlockedInShopPopUp wallpaper = Add<ItemUnlockedInShopPopUp>(root, "NewWallpaper");
+        Set(wallpaper, "_animator", wallpaper.gameObject.AddComponent<Animator>());
+        Set(wallpaper, "_itemImage", Add<Image>(wallpaper.gameObject, "Item"));
+        Set(wallpaper, "_itemName", Add<Text>(wallpaper.gameObject, "Name"));
+        Set(wallpaper, "_okBtn", Add<Button>(wallpaper.gameObject, "Ok"));
+        Set(wallpaper, "_panel", Child(wallpaper.gameObject, "Panel").transform);
+        wallpaper.gameObject.SetActive(false);
+        Set(view, "_newWallpaperPopUp", wallpaper);
+        foreach (string clip in new[] { "_scrollStart", "_scrollLoop", "_scrollEnd", "_uiScroll" }) Set(view, clip, Clip(clip.TrimStart('_')));
+        var sucker = Animated(root, "Sucker");
+        SuckerAnimation suckerAnimation = sucker.Item1.AddComponent<SuckerAnimation>();
+        suckerAnimation.sucker = sucker.Item1;
+        suckerAnimation.eggHolder = Child(sucker.Item1, "EggHolder", false).transform;
+        suckerAnimation.animator = sucker.Item2;
+        Set(view, "_suckerAnimation", sucker.Item2);
+        Set(view, "_animationEggHolder", Child(root, "AnimationEggHolder").transform);
+        Set(view, "_popup", InfoPopup(root));
+        Activate(canvas);
+    }
+
+    private static MoshlingCollectionSingleSetView SingleSetPrefab()
+    {
+        GameObject prefab = Engine.CreatePrefab("SingleSet");
+        prefab.AddComponent<RectTransform>();
+        MoshlingCollectionSingleSetView set = prefab.AddComponent<MoshlingCollectionSingleSetView>();
+        Set(set, "_setLabel", Add<Text>(prefab, "Label"));
+        Set(set, "_setBackground", Add<Image>(prefab, "Background"));
+        Set(set, "_setBackgroundAnimation", Add<Image>(prefab, "BackgroundAnimation"));
+        Set(set, "_shelfImage", Add<Image>(prefab, "Shelf"));
+        Set(set, "_backgroundTexturesToHide", new List<Image> { Add<Image>(prefab, "Texture") });
+        Set(set, "_particleHolder", Add<ParticleSystem>(prefab, "Particles").gameObject);
+        Set(set, "_setCompletedSound", Clip("set_completed"));
+        return set;
+    }
+
+    private static MoshlingCollectionStackedSetView StackedSetPrefab()
+    {
+        GameObject prefab = Engine.CreatePrefab("StackedSet");
+        prefab.AddComponent<RectTransform>();
+        prefab.AddComponent<VerticalLayoutGroup>();
+        prefab.AddComponent<LayoutElement>();
+        MoshlingCollectionStackedSetView set = prefab.AddComponent<MoshlingCollectionStackedSetView>();
+        Set(set, "_setLabel", Add<Text>(prefab, "Label"));
+        GameObject background = Engine.CreatePrefab("SetBackground");
+        MoshlingCollectionStackedSetViewBG backgroundView = background.AddComponent<MoshlingCollectionStackedSetViewBG>();
+        Set(backgroundView, "_backgroundPattern", Add<Image>(background, "Pattern"));
+        Set(set, "_backgroundPrefab", backgroundView);
+        GameObject shelf = Engine.CreatePrefab("Shelf");
+        Add<Image>(shelf, "Shelf");
+        Set(set, "_shelfPrefab", shelf);
+        Set(set, "_backgroundTarget", Child(prefab, "Backgrounds").transform);
+        Set(set, "_shelfTarget", Child(prefab, "Shelves").transform);
+        GameObject addFriend = Engine.CreatePrefab("AddFriend");
+        AddFriendShelfView addFriendView = addFriend.AddComponent<AddFriendShelfView>();
+        Set(addFriendView, "_button", Add<Button>(addFriend, "Button"));
+        Set(addFriendView, "_moshlingImage", Add<Image>(addFriend, "Moshling"));
+        Set(addFriendView, "_offLineIcon", Child(addFriend, "OffLine"));
+        Set(set, "_addFriendShelfViewPrefab", addFriendView);
+        return set;
+    }
+
+    private static T EntryPrefab<T>(string name) where T : MoshlingCollectionAbstractView
+    {
+        GameObject prefab = Engine.CreatePrefab(name);
+        prefab.AddComponent<RectTransform>();
+        T entry = prefab.AddComponent<T>();
+        Set(entry, "_moshlingTarget", Add<Image>(prefab, "Moshling"));
+        GameObject favourite = Child(prefab, "Favourite");
+        favourite.SetActive(false);
+        Set(entry, "_favouriteImage", favourite.AddComponent<Image>());
+        Set(entry, "_moreInfoButton", Add<Button>(prefab, "MoreInfo"));
+        prefab.AddComponent<AnimationEventReciever>();
+        Set(entry, "_animator", prefab.AddComponent<Animator>());
+        if (entry is MoshlingCollectionMoshlingView)
+        {
+            Set(entry, "_shadow", Add<Image>(prefab, "Shadow"));
+            Set(entry, "_counter", Add<Image>(prefab, "Counter"));
+            Set(entry, "_counterLabel", Add<Text>(prefab, "CounterLabel"));
+        }
+        if (!(entry is MoshlingCollectionSuperMoshlingView)) Set(entry, "_codeLocationImage", Add<Image>(prefab, "CodeLocation"));
+        else
+        {
+            Set(entry, "_notFoundImage", Add<Image>(prefab, "NotFound"));
+            Transform eggs = Child(prefab, "Eggs").transform;
+            Set(entry, "_eggsHolder", eggs);
+            Image uncleaned = Add<Image>(eggs.gameObject, "UncleanedEgg");
+            Image cleaned = Add<Image>(eggs.gameObject, "CleanedEgg");
+            Set(entry, "_uncleanedEgg", uncleaned.gameObject);
+            Set(entry, "_cleanedEgg", cleaned.gameObject);
+            Set(entry, "_uncleanedEggImg", uncleaned);
+            Set(entry, "_cleanedEggImg", cleaned);
+            Set(entry, "_eggSilhouetteButton", Add<Button>(prefab, "Silhouette"));
+            Set(entry, "_eggTappedButton", Add<Button>(prefab, "EggButton"));
+            Set(entry, "_offLineIcon", Child(prefab, "OffLine"));
+        }
+        return entry;
+    }
+
+    private static SuperMoshlingEggFoundAnimation EggFoundPrefab()
+    {
+        GameObject prefab = Engine.CreatePrefab("EggFound");
+        prefab.AddComponent<RectTransform>();
+        SuperMoshlingEggFoundAnimation animation = prefab.AddComponent<SuperMoshlingEggFoundAnimation>();
+        Set(animation, "_clawSegments", new[] { Child(prefab, "Segment").transform });
+        Set(animation, "_claw", Add<Image>(prefab, "Claw"));
+        Set(animation, "_chainParent", Child(prefab, "Chain").transform);
+        Set(animation, "_eggHolder", Child(prefab, "EggHolder").transform);
+        foreach (string clip in new[] { "_grabberStart", "_grabberEnd", "_grabberLoop", "_grabberGrab", "_eggDrop" }) Set(animation, clip, Clip(clip.TrimStart('_')));
+        return animation;
+    }
+
+    private static MoshlingCollectionInfoPopup InfoPopup(GameObject root)
+    {
+        GameObject go = Child(root, "InfoPopup");
+        go.SetActive(false);
+        MoshlingCollectionInfoPopup popup = go.AddComponent<MoshlingCollectionInfoPopup>();
+        foreach (string child in new[] { "_loadingSpinnerBlocker", "_decorations", "_unhatchedSection", "_scrollSection", "_loadingSpinner", "_statsContainer",
+            "_moshlingNumber", "_moshlingCollected", "_arcadeRating", "_moshlingKept", "_moshlingGift" })
+            Set(popup, child, Child(go, child.TrimStart('_')));
+        foreach (string label in new[] { "_moshlingNumberText", "_moshlingCollectedText", "_moshlingKeptText", "_speciesLabel" }) Set(popup, label, Add<Text>(go, label.TrimStart('_')));
+        Set(popup, "_nameLabel", Add<Text>(go, "Name"));
+        Set(popup, "_background", Add<Image>(go, "Background"));
+        Set(popup, "_closeButton", Add<Button>(go, "Close"));
+        Set(popup, "_moshlingHolder", Child(go, "MoshlingHolder").transform);
+        Set(popup, "_lockedMoshlingImage", Add<Image>(go, "LockedMoshling"));
+        Set(popup, "_favouriteImage", Placeholder("favourite"));
+        Set(popup, "_unfavouriteImage", Placeholder("unfavourite"));
+        Button favourite = Add<Button>(go, "Favourite");
+        favourite.image = favourite.gameObject.AddComponent<Image>();
+        Set(popup, "_favouriteButton", favourite);
+        GameObject change = Child(go, "ChangeFavourite");
+        change.SetActive(false);
+        ChangeFavouritePromptView changeView = change.AddComponent<ChangeFavouritePromptView>();
+        Set(changeView, "_confirmButton", Add<Button>(change, "Confirm"));
+        Set(changeView, "_cancelButton", Add<Button>(change, "Cancel"));
+        Set(changeView, "_previousMoshlingImage", Add<Image>(change, "Previous"));
+        Set(changeView, "_newMoshlingImage", Add<Image>(change, "New"));
+        Set(popup, "_changeFavouritePopUpView", changeView);
+        foreach (string button in new[] { "_visitHomeButton", "_visitZooButton", "_sendGiftButton", "_removeFriendButton" })
+        {
+            FriendliesZooButton friendButton = Add<FriendliesZooButton>(go, button.TrimStart('_'));
+            friendButton.button = friendButton.gameObject.AddComponent<Button>();
+            Set(friendButton, "_label", Add<LocaleText>(friendButton.gameObject, "Label"));
+            Set(friendButton, "_offLineIcon", Child(friendButton.gameObject, "OffLine"));
+            Set(popup, button, friendButton);
+        }
+        RemoveFriendPromptView remove = Add<RemoveFriendPromptView>(go, "RemoveFriend");
+        Set(remove, "_yesButton", Add<Button>(remove.gameObject, "Yes"));
+        Set(remove, "_noButton", Add<Button>(remove.gameObject, "No"));
+        Set(popup, "_removeFriendPromptView", remove);
+        InfoPopupMonstarsStat monstars = Add<InfoPopupMonstarsStat>(go, "Monstars");
+        MonstarsSpritesModel sprites = ScriptableObject.CreateInstance<MonstarsSpritesModel>();
+        sprites.monstarsSpritesData = new[] { new MonstarsSpritesData { monstarLevelType = MonstarLevelType.BASIC } };
+        Set(monstars, "_monstarsSpritesModel", sprites);
+        Set(monstars, "_starIcon", Add<Image>(monstars.gameObject, "Star"));
+        Set(monstars, "_levelLabel", Add<TMPro.TextMeshProUGUI>(monstars.gameObject, "Level"));
+        Set(monstars, "_pointsLabel", Add<TMPro.TextMeshProUGUI>(monstars.gameObject, "Points"));
+        Set(popup, "_monstarStat", monstars);
+        foreach (string section in new[] { "_code", "_likes", "_dislikes" })
+        {
+            MoshlingCollectionInfoPopupSection sectionView = Add<MoshlingCollectionInfoPopupSection>(go, section.TrimStart('_'));
+            Set(sectionView, "_header", Child(sectionView.gameObject, "Header"));
+            Set(sectionView, "_headerText", Add<Text>(sectionView.gameObject, "HeaderText"));
+            Set(sectionView, "_details", Add<Text>(sectionView.gameObject, "Details"));
+            Set(sectionView, "_seedSprites", new Sprite[10]);
+            Set(sectionView, "_codeImages", Enumerable.Range(0, 10).Select(i => Add<Image>(sectionView.gameObject, "Seed" + i)).ToArray());
+            Set(popup, section, sectionView);
+        }
+        return popup;
+    }
+
+    private static Sprite Placeholder(string name)
+    {
+        Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+        sprite.name = name;
+        return sprite;
     }
 
     private class EventLog : IEventListener
