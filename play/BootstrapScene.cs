@@ -22,7 +22,7 @@ public static class BootstrapScene
         { "Sanctuary", new[] { "scene_sanctuary", "shared_eggcontroller" } },
         { "MinigameTemplate", new[] { "scene_minigametemplate" } },
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
-        { "MoshlingCollection", new[] { "scene_moshlingcollection" } },
+        { "MoshlingCollection", new[] { "scene_moshlingcollection", "shared_miscellaneous" } },
         { "Bumbletron", new[] { "scene_bumbletron" } },
         { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } }
     };

@@ -17,7 +17,8 @@ public class MoshlingsTests : System.IDisposable
         { "SuckerDown", new[] { "SuckerLowered" } }, { "Sucked", new[] { "SuckUpEgg" } }, { "SuckerUp", new[] { "SuckerUp" } },
         { "SuckerSpitOut", new[] { "DropL", "DropC", "DropR" } }, { "Dropped", new[] { "EggLand" } }, { "Hatch", new[] { "HatchComplete" } },
         { "SuckMoshling", new[] { "SuckUpMoshling" } }, { "SprayPaint", new[] { "SwitchMoshling" } },
-        { "PlayHatch", new[] { "FlashWhite", "HideEgg", "HatchComplete" } }, { "FlyToZoo", new[] { "GoToDoor" } }
+        { "PlayHatch", new[] { "FlashWhite", "HideEgg", "HatchComplete" } }, { "FlyToZoo", new[] { "GoToDoor" } },
+        { "SuckUpEgg", new[] { "Complete" } }, { "DropEgg", new[] { "Complete" } }, { "HatchComplete", new[] { "Complete" } }
     };
 
     public MoshlingsTests()
@@ -25,9 +26,12 @@ public class MoshlingsTests : System.IDisposable
         GameHost.FreshStart();
     }
 
+    private readonly string _mailFolder = GameHost.Server == null ? null : GameHost.Server.MailFolder;
+
     public void Dispose()
     {
         GameHost.Server.Time = null;
+        GameHost.Server.MailFolder = _mailFolder;
     }
 
     private static void PlayAnimations(int frames = 10)
@@ -293,6 +297,127 @@ public class MoshlingsTests : System.IDisposable
         foreach (int moshling in moshlings) model.MoshlingLibrary.UnlockNewMoshling(moshling, model, false);
         GameHost.Restart();
         PersistanceSystem.LoadAllData();
+    }
+
+    // Jobs 7 and 40: a super moshling's egg found and hatched in the Bumbletron
+
+    [Fact]
+    public void ACompletedSetFindsItsSuperMoshlingsEggWhichTheBumbletronCleansAndHatchesOnAFreeSpoon()
+    {
+        SetUpBumbletron();
+        GameModel model = GameScene.Start(() => ReturningPlayerWith(5, 6, 7, 8)).GameModel;
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        MoshlingCollectionView collection = GameScene.LoadPlayArea<MoshlingCollectionPlayAreaController>("MoshlingCollection", null, "Sanctuary")
+            .GetComponentInChildren<MoshlingCollectionView>();
+        SuperMoshlingEggModel egg = model.EggInventory.GetSuperMoshlingEgg(9);
+        Assert.False(egg.isCleaned || egg.isHatched);
+        Transform superSnoodle = collection.transform.Find("ScrollGroup/Sets/Puppies/supersnoodle");
+        Assert.True(superSnoodle.Find("Eggs/UncleanedEgg").gameObject.activeSelf);
+
+        superSnoodle.Find("EggButton").GetComponent<Button>().onClick.Invoke();
+        Assert.True(Engine.RunUntil(() => { PlayAnimations(1); return GameScene.Loading() == "Bumbletron"; }, 200));
+        BumbletronPlayAreaController bumbletron = GameScene.WaitForPlayArea<BumbletronPlayAreaController>();
+        Assert.True(Engine.RunUntil(() => egg.isCleaned, 400));
+        Assert.Equal(1, model.CurrencyModelSpoons.totalCurrency);
+        Assert.True(model.LockedContentManager.IsUnlocked(LockedContentType.BumbletronFreeSpoon));
+
+        SuperMoshlingEggHatchController hatch = bumbletron.GetComponentInChildren<SuperMoshlingEggHatchController>();
+        for (int tap = 0; tap < 10; tap++) TapAt(hatch.transform.position);
+        Assert.True(model.MoshlingLibrary.HasUnlockedMoshling(9));
+        Assert.True(egg.isHatched);
+        Assert.Equal("9#True#True", PersistanceSystem.GetValueFor(PersistanceKey.SUPER_MOSHLING_EGGS));
+        Assert.Equal(0, model.CurrencyModelSpoons.totalCurrency);
+
+        Assert.True(Engine.RunUntil(() => { PlayAnimations(1); return GameScene.Loading() == "MoshlingCollection"; }, 1200));
+        collection = GameScene.WaitForPlayArea<MoshlingCollectionPlayAreaController>().GetComponentInChildren<MoshlingCollectionView>();
+        PlayAnimations();
+        Assert.True(collection.transform.Find("ScrollGroup/Sets/Puppies/supersnoodle/Moshling").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AnEggLeftCleanedInTheBumbletronWaitsForAGoldenSpoonOnceTheFreeOneIsSpent()
+    {
+        SetUpBumbletron();
+        GameModel model = GameScene.Start(() =>
+        {
+            ReturningPlayerWith(5, 6, 7, 8);
+            new GameModel().LockedContentManager.UnlockContent(LockedContentType.BumbletronFreeSpoon);
+        }).GameModel;
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        Transform superSnoodle = GameScene.LoadPlayArea<MoshlingCollectionPlayAreaController>("MoshlingCollection", null, "Sanctuary")
+            .transform.Find("ScrollGroup/Sets/Puppies/supersnoodle");
+        superSnoodle.Find("EggButton").GetComponent<Button>().onClick.Invoke();
+        Assert.True(Engine.RunUntil(() => { PlayAnimations(1); return GameScene.Loading() == "Bumbletron"; }, 200));
+        BumbletronPlayAreaController bumbletron = GameScene.WaitForPlayArea<BumbletronPlayAreaController>();
+        Assert.True(Engine.RunUntil(() => model.EggInventory.GetSuperMoshlingEgg(9).isCleaned, 400));
+        Assert.Equal(0, model.CurrencyModelSpoons.totalCurrency);
+
+        bumbletron.transform.Find("UI/Exit").GetComponent<Button>().onClick.Invoke();
+        superSnoodle = GameScene.WaitForPlayArea<MoshlingCollectionPlayAreaController>().transform.Find("ScrollGroup/Sets/Puppies/supersnoodle");
+        PlayAnimations();
+        Assert.True(superSnoodle.Find("Eggs/CleanedEgg").gameObject.activeSelf);
+        Assert.Equal("9#True#False", PersistanceSystem.GetValueFor(PersistanceKey.SUPER_MOSHLING_EGGS));
+
+        EventLog spoons = new EventLog(typeof(ShowSpoonsPopupEvent).ToString());
+        superSnoodle.Find("EggButton").GetComponent<Button>().onClick.Invoke();
+        PlayAnimations(40);
+        Assert.False(((ShowSpoonsPopupEvent)Assert.Single(spoons.events)).useSpoon);
+        Assert.Null(GameScene.Loading());
+        Assert.False(model.MoshlingLibrary.HasUnlockedMoshling(9));
+    }
+
+    /// <summary>The collection and Bumbletron scenes, the Bumbletron's video, and an empty mail feed (the game online).</summary>
+    private static void SetUpBumbletron()
+    {
+        ServeCollectionBundles();
+        Engine.RegisterScene("MoshlingCollection", BuildMoshlingCollectionScene);
+        Engine.RegisterScene("Bumbletron", BuildBumbletronScene);
+        System.IO.File.WriteAllBytes(System.IO.Path.Combine(GameHost.Server.VideoFolder, "Bumbletron.mp4"), new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 });
+        GameHost.Server.MailFolder = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(GameHost.Server.BundleFolder, "..", "mails")).FullName;
+        System.IO.File.WriteAllText(System.IO.Path.Combine(GameHost.Server.MailFolder, "moshimail.json"), "{\"mails\": []}");
+    }
+
+    private static void BuildBumbletronScene()
+    {
+        GameObject root = Root("Bumbletron");
+        BumbletronPlayAreaController controller = root.AddComponent<BumbletronPlayAreaController>();
+        BumbletronPlayArea area = root.AddComponent<BumbletronPlayArea>();
+        Set(controller, "_playArea", area);
+        Set(area, "_bumbletronPlayAreaController", controller);
+        GameObject ui = Child(root, "UI");
+        Set(area, "_canvasUI", ui);
+        Set(area, "_exitButton", Add<Button>(ui, "Exit"));
+        GameObject world = Child(root, "World", false);
+        Set(area, "_world", world);
+        var machine = Animated(world, "Machine");
+        Set(area, "_bumbletronAnimator", machine.Item2);
+        Set(area, "_bumbletronAnimationEventReciever", machine.Item3);
+        GameObject egg = Child(machine.Item1, "Egg", false);
+        egg.AddComponent<PolygonCollider2D>();
+        SuperMoshlingEggHatchController hatch = egg.AddComponent<SuperMoshlingEggHatchController>();
+        Set(hatch, "_midSectionCollider", Child(egg, "MidSection", false).AddComponent<PolygonCollider2D>());
+        GameObject crack = Engine.CreatePrefab("Crack");
+        crack.AddComponent<SpriteRenderer>();
+        Set(hatch, "_centralCrackPrefabs", new[] { crack });
+        Set(hatch, "_edgeCrackPrefabs", new[] { crack });
+        Set(hatch, "_crackSounds", new[] { Clip("crack") });
+        Set(hatch, "_eggMaskMaterial", new Material((Shader)null) { name = "EggMask" });
+        Set(area, "_hatchController", hatch);
+        Set(area, "_tapsToCrack", 8);
+        foreach (string clip in new[] { "_music", "_eggTappedSound", "_eggHatchSound" }) Set(area, clip, Clip(clip.TrimStart('_')));
+
+        GameObject reveal = Child(ui, "HatchAnimation");
+        SuperMoshlingHatchAnimation animation = reveal.AddComponent<SuperMoshlingHatchAnimation>();
+        var reward = Animated(reveal, "Reward");
+        Set(animation, "_rewardTarget", reward.Item1);
+        Set(animation, "_rewardName", Add<Text>(reveal, "Name"));
+        Set(animation, "_rewardDescription", Add<Text>(reveal, "Description"));
+        Set(animation, "_colouredBackground", Child(reveal, "ColouredBackground"));
+        Set(animation, "_whiteBackground", Add<Image>(reveal, "WhiteBackground"));
+        Set(animation, "_moshlingParticles", Child(reveal, "Particles").AddComponent<ParticleSystem>());
+        Set(animation, "_bumbletronAnimator", machine.Item2);
+        Set(controller, "_moshlingHatchAnimation", animation);
+        Activate(root);
     }
 
     private static void ServeCollectionBundles()
