@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using DG.Tweening;
 using TMPro;
-using UI.Uncategorized.TextView;
 using UnityEngine;
 using UnityEngine.UI;
 
