@@ -20,6 +20,7 @@ public static class BootstrapScene
     public static readonly Dictionary<string, string[]> SceneBundles = new Dictionary<string, string[]>
     {
         { "Sanctuary", new[] { "scene_sanctuary" } },
+        { "Googenheim", new[] { "scene_googenheim" } },
         { "MinigameTemplate", new[] { "scene_minigametemplate" } },
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
         { "MoshlingCollection", new[] { "scene_moshlingcollection" } },
