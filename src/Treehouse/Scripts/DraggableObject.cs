@@ -53,10 +53,14 @@ public class DraggableObject : MonoBehaviour, IPointerDownHandler
         }
         else if (_pressed)
         {
-            if (!Input.GetMouseButton(0))
+            if (Input.GetMouseButtonUp(0))
             {
                 _pressed = false;
                 onTap.Invoke();
+            }
+            else if (!Input.GetMouseButton(0))
+            {
+                _pressed = false;
             }
             else if (globalDraggingEnabled && localDraggingEnabled
                      && Vector2.Distance(_pressPosition, Input.mousePosition) >= DRAG_THRESHOLD)
