@@ -9,11 +9,12 @@ using static SceneHost;
 
 public static class TreehouseRoomScene
 {
-    public static readonly string[] Glumps = { "blackjack", "bloopy", "fabio", "mustachio", "ned", "piratepong", "podge", "rocko", "squiff" };
+    private static readonly string[] Glumps = { "blackjack", "bloopy", "fabio", "mustachio", "ned", "piratepong", "podge", "rocko", "squiff" };
 
     /// <summary>
-    /// As GameScene.Start's beforeGame: a returning player who has been in the treehouse rooms before (the sanctuary and room intros
-    /// seen, moshling cleaning and potions unlocked, so no first-visit tutorial or grant), and what more adds to the save.
+    /// As GameScene.Start's beforeGame: a returning player who has been in the treehouse rooms before (the sanctuary
+    /// and room intros seen, moshling cleaning and potions unlocked, so no first-visit tutorial or grant), and what
+    /// more adds to the save.
     /// </summary>
     public static void Regular(System.Action<GameModel> more = null)
     {
@@ -61,7 +62,7 @@ public static class TreehouseRoomScene
         GameObject inventoryButton = Child(canvas, "InventoryButton");
         ChestInventoryButton chest = inventoryButton.AddComponent<ChestInventoryButton>();
         Set(chest, "_button", inventoryButton.AddComponent<AudioButton>());
-        Set(chest, "_buttonImage", inventoryButton.GetComponent<Image>() ?? inventoryButton.AddComponent<Image>());
+        Set(chest, "_buttonImage", inventoryButton.AddComponent<Image>());
         Set(chest, "_openSprite", Placeholder("chest_open"));
         Set(chest, "_closeSprite", Placeholder("chest_closed"));
         Set(room, "_openInventoryButton", chest);
