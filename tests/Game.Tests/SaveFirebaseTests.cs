@@ -29,10 +29,10 @@ public class SaveFirebaseTests
         return "player" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
     }
 
-    private static GameController StartReturningPlayer()
+    private static GameController StartReturningPlayer(Action player = null)
     {
         RegisterSaveBackupPrefab();
-        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        GameController game = GameScene.Start(player ?? GameScene.ReturningPlayer);
         GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
         return game;
     }
@@ -99,6 +99,20 @@ public class SaveFirebaseTests
         Tap(login, "Continue");
     }
 
+    private static string Json(string text)
+    {
+        return System.Text.Json.JsonSerializer.Serialize(text);
+    }
+
+    /// <summary>As beforeGame: another player past the intro, with an adopted moshling of their own (another code).</summary>
+    private static void PlayerOnAnotherDevice()
+    {
+        GameModel model = new GameModel();
+        model.MoshlingLibrary.UnlockNewMoshling(model.MoshlingLibrary.AddCustomMoshling("Pip", 2, 1, 1, 0, 2, 1, "ELSEWHERE"), model, false);
+        GameHost.Restart();
+        PersistanceSystem.LoadAllData();
+    }
+
     // Job 19: register, email checked, backup written; logged in on another device, the backup is read back and restored
 
     [Fact]
@@ -122,14 +136,15 @@ public class SaveFirebaseTests
 
         Assert.True(GameHost.Server.ConfirmEmail(verification.OobCode));
         SaveBackupOptInController menu = OpenSaveBackup(game);
-        Engine.RunUntil(() => GameHost.Server.ReadDatabase("moshlingdata/ADOPTED/backup") != "null", 400);
+        string rox = PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY);
+        string backedUpRox = "moshlingdata/ADOPTED/backup/" + (int)PersistanceKey.CURRENCY;
+        Assert.True(Engine.RunUntil(() => GameHost.Server.ReadDatabase(backedUpRox) == Json(CloudDataCompression.GetCompressedValue(PersistanceKey.CURRENCY)), 400));
         Assert.Equal(SaveBackupStatus.ENABLED, FirebaseUtil.AuthController.saveBackupStatus);
         Assert.Equal(LocalizationManager.GetText("ui_save_enabled"), menu.transform.Find("Status").GetComponent<Text>().text);
         Assert.Equal("[\"ADOPTED\"]", GameHost.Server.ReadDatabase("registrations/" + FirebaseUtil.AuthController.credentials.userId));
-        string rox = PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY);
 
         GameHost.FreshStart();
-        game = StartReturningPlayer();
+        game = StartReturningPlayer(PlayerOnAnotherDevice);
         Assert.NotEqual(rox, PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY));
         LogIn(game, email, Password);
         SaveBackupConfirmationScreen restored = WaitFor<SaveBackupConfirmationScreen>();
