@@ -10,6 +10,9 @@ public static class UrlValues
     // What a moshling code gives : {0} = code (FriendlyInfoService, ShapeCodeRedeemer)
     public const string MOSHLING_GET_URL = REDEMPTION_ENDPOINT + "/moshling/{0}";
 
+    // A new custom moshling registered (POST {"customMoshling":{..}}), answered with the unique code it is kept under (CodeGenerator)
+    public const string MOSHLING_REGISTER_URL = REDEMPTION_ENDPOINT + "/moshling/register";
+
     // Downloadable asset bundles : {0} = app version, {1} = platform (android/ios), {2} = bundle name
     public const string MOSHLINGS_ASSET_BUNDLE_URL = "https://moshling-bundles.example/{0}/{1}/{2}";
 
@@ -18,6 +21,9 @@ public static class UrlValues
 
     // Mails : the "moshimail.json" feed and the images it names
     public const string MOSHIMAILS = "https://moshimail.example/";
+
+    // The images the cloud config names ("external-images": banners, promos), kept beside the mail images
+    public const string EXTERNAL_IMAGES = MOSHIMAILS;
 
     // Videos, followed by the video file name
     public const string VIDEOS = "https://videos.example/";
@@ -33,5 +39,6 @@ public static class UrlValues
     public const string TERMS_AND_CONDITIONS = "https://legal.example/terms";
     public const string PRIVACY_POLICY = "https://legal.example/privacy";
     public const string FAQ = "https://help.example/faq";
-    public const string TOYS_WEBSITE = "https://toys.example/";
+    // The toy of a moshling from a trading card : {0} = its code, {1} = its type (from 0), {2} = its colour map
+    public const string TOYS_WEBSITE = "https://toys.example/{0}?type={1}&colour={2}";
 }
