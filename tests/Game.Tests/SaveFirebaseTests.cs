@@ -212,6 +212,61 @@ public class SaveFirebaseTests
         Assert.Equal(SaveBackupStatus.DISABLED, FirebaseUtil.AuthController.saveBackupStatus);
     }
 
+    // Job 20: a friend's treehouse, as their game saved it, read for a visit
+
+    private static T Visit<T>(Action<string, Action<T>, Action<string>> load, string friendCode, out string error) where T : class
+    {
+        T result = null;
+        string failure = null;
+        load(friendCode, r => result = r, e => failure = e);
+        Engine.RunUntil(() => result != null || failure != null, 400);
+        error = failure;
+        return result;
+    }
+
+    [Fact]
+    public void AFriendsTreehouseIsReadForAVisitAsTheirGameSavedIt()
+    {
+        GameController friend = StartReturningPlayer();
+        FirebaseUtil.SaveController.AutoSaveUserData();
+        string savedTreehouse = "moshlingdata/ADOPTED/visiting/" + (int)PersistanceKey.TREEHOUSE_MODEL;
+        Assert.True(Engine.RunUntil(() => GameHost.Server.ReadDatabase(savedTreehouse) == Json(CloudDataCompression.GetCompressedValue(PersistanceKey.TREEHOUSE_MODEL)), 400));
+        string treehouse = PersistanceSystem.GetValueFor(PersistanceKey.TREEHOUSE_MODEL);
+        int floors = friend.GameModel.TreehouseModel.GetTotalFloors();
+
+        GameHost.FreshStart();
+        StartReturningPlayer(PlayerOnAnotherDevice);
+        string error;
+        VisitingPreviewDataCloudResult preview = Visit<VisitingPreviewDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingPreviewDataFromCloud, "ADOPTED", out error);
+        VisitingDataCloudResult visit = Visit<VisitingDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingDataFromCloud, "ADOPTED", out error);
+        Assert.Null(error);
+        visit.SetVisitingPreviewData(preview);
+
+        Assert.Equal(2, visit.TotalMoshlings);
+        Assert.Equal(MonstarLevelType.BASIC, visit.MonstarModel.monstarsLevelType);
+        Assert.Equal(treehouse, visit.TreehouseModel);
+        Assert.Equal(floors, visit.TotalFloors);
+        VisitingMoshlingLibrary friendsMoshlings = new VisitingMoshlingLibrary(visit.CustomMoshlings, visit.FavoriteMoshling);
+        friendsMoshlings.Init(visit.MoshlingData);
+        Assert.Equal("Bubbles", VisitingDataCloudResult.GetVisitingAdoptedMoshling(friendsMoshlings, "ADOPTED").moshlingInfo.moshlingName);
+        Assert.Equal(GameScene.FavouriteMoshling, VisitingDataCloudResult.GetVisitingHouseFavoriteMoshling(friendsMoshlings, visit.FavoriteMoshling, "ADOPTED").moshlingInfo.moshlingID);
+    }
+
+    [Fact]
+    public void AVisitToAPlayerWithoutSavedTreehouseDataIsRefused()
+    {
+        StartReturningPlayer();
+        GameHost.Server.WriteDatabase("moshlingdata/PREVIEWONLY/preview", "{\"" + (int)PersistanceKey.TOTAL_MOSHLINGS + "\":\"3\"}");
+        string error;
+
+        Assert.Null(Visit<VisitingPreviewDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingPreviewDataFromCloud, "NOBODY", out error));
+        Assert.Equal("ui_cloud_collection_data_error_no_collection_data", error);
+        Assert.Null(Visit<VisitingPreviewDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingPreviewDataFromCloud, "PREVIEWONLY", out error));
+        Assert.Equal("ui_cloud_collection_data_error_no_collection_data", error);
+        Assert.Null(Visit<VisitingDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingDataFromCloud, "PREVIEWONLY", out error));
+        Assert.Equal("ui_cloud_collection_data_error_no_collection_data", error);
+    }
+
     // The save backup menu in shared_base, with the prefabs of its views, as the game's prefab holds them
 
     private static void RegisterSaveBackupPrefab()
