@@ -104,13 +104,16 @@ public class SaveFirebaseTests
         return System.Text.Json.JsonSerializer.Serialize(text);
     }
 
-    /// <summary>As beforeGame: another player past the intro, with an adopted moshling of their own (another code).</summary>
-    private static void PlayerOnAnotherDevice()
+    /// <summary>As beforeGame: a player past the intro, whose adopted moshling has a code of its own.</summary>
+    private static Action PlayerAdopting(string name, string code)
     {
-        GameModel model = new GameModel();
-        model.MoshlingLibrary.UnlockNewMoshling(model.MoshlingLibrary.AddCustomMoshling("Pip", 2, 1, 1, 0, 2, 1, "ELSEWHERE"), model, false);
-        GameHost.Restart();
-        PersistanceSystem.LoadAllData();
+        return () =>
+        {
+            GameModel model = new GameModel();
+            model.MoshlingLibrary.UnlockNewMoshling(model.MoshlingLibrary.AddCustomMoshling(name, 2, 1, 1, 0, 2, 1, code), model, false);
+            GameHost.Restart();
+            PersistanceSystem.LoadAllData();
+        };
     }
 
     // Job 19: register, email checked, backup written; logged in on another device, the backup is read back and restored
@@ -118,10 +121,11 @@ public class SaveFirebaseTests
     [Fact]
     public void RegisteringBacksUpTheGameOnceTheEmailIsCheckedAndLoggingInElsewhereRestoresIt()
     {
-        GameController game = StartReturningPlayer();
+        string email = NewEmail();
+        string code = email.Substring(6, 8);
+        GameController game = StartReturningPlayer(PlayerAdopting("Bubbles", code));
         Assert.True(FirebaseUtil.AuthController.credentials.isAnonymous);
         game.GameModel.CurrencyModelRox.AddCurrency(480);
-        string email = NewEmail();
 
         Register(game, email);
         SaveBackupConfirmationScreen registered = WaitFor<SaveBackupConfirmationScreen>();
@@ -137,14 +141,14 @@ public class SaveFirebaseTests
         Assert.True(GameHost.Server.ConfirmEmail(verification.OobCode));
         SaveBackupOptInController menu = OpenSaveBackup(game);
         string rox = PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY);
-        string backedUpRox = "moshlingdata/ADOPTED/backup/" + (int)PersistanceKey.CURRENCY;
+        string backedUpRox = "moshlingdata/" + code + "/backup/" + (int)PersistanceKey.CURRENCY;
         Assert.True(Engine.RunUntil(() => GameHost.Server.ReadDatabase(backedUpRox) == Json(CloudDataCompression.GetCompressedValue(PersistanceKey.CURRENCY)), 400));
         Assert.Equal(SaveBackupStatus.ENABLED, FirebaseUtil.AuthController.saveBackupStatus);
         Assert.Equal(LocalizationManager.GetText("ui_save_enabled"), menu.transform.Find("Status").GetComponent<Text>().text);
-        Assert.Equal("[\"ADOPTED\"]", GameHost.Server.ReadDatabase("registrations/" + FirebaseUtil.AuthController.credentials.userId));
+        Assert.Equal("[\"" + code + "\"]", GameHost.Server.ReadDatabase("registrations/" + FirebaseUtil.AuthController.credentials.userId));
 
         GameHost.FreshStart();
-        game = StartReturningPlayer(PlayerOnAnotherDevice);
+        game = StartReturningPlayer(PlayerAdopting("Pip", NewEmail()));
         Assert.NotEqual(rox, PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY));
         LogIn(game, email, Password);
         SaveBackupConfirmationScreen restored = WaitFor<SaveBackupConfirmationScreen>();
@@ -227,29 +231,31 @@ public class SaveFirebaseTests
     [Fact]
     public void AFriendsTreehouseIsReadForAVisitAsTheirGameSavedIt()
     {
-        GameController friend = StartReturningPlayer();
+        string code = NewEmail().Substring(6, 8);
+        GameController friend = StartReturningPlayer(PlayerAdopting("Zak", code));
         FirebaseUtil.SaveController.AutoSaveUserData();
-        string savedTreehouse = "moshlingdata/ADOPTED/visiting/" + (int)PersistanceKey.TREEHOUSE_MODEL;
+        string savedTreehouse = "moshlingdata/" + code + "/visiting/" + (int)PersistanceKey.TREEHOUSE_MODEL;
         Assert.True(Engine.RunUntil(() => GameHost.Server.ReadDatabase(savedTreehouse) == Json(CloudDataCompression.GetCompressedValue(PersistanceKey.TREEHOUSE_MODEL)), 400));
         string treehouse = PersistanceSystem.GetValueFor(PersistanceKey.TREEHOUSE_MODEL);
         int floors = friend.GameModel.TreehouseModel.GetTotalFloors();
 
         GameHost.FreshStart();
-        StartReturningPlayer(PlayerOnAnotherDevice);
+        StartReturningPlayer(PlayerAdopting("Pip", NewEmail()));
         string error;
-        VisitingPreviewDataCloudResult preview = Visit<VisitingPreviewDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingPreviewDataFromCloud, "ADOPTED", out error);
-        VisitingDataCloudResult visit = Visit<VisitingDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingDataFromCloud, "ADOPTED", out error);
+        VisitingPreviewDataCloudResult preview = Visit<VisitingPreviewDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingPreviewDataFromCloud, code, out error);
+        VisitingDataCloudResult visit = Visit<VisitingDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingDataFromCloud, code, out error);
         Assert.Null(error);
         visit.SetVisitingPreviewData(preview);
 
-        Assert.Equal(2, visit.TotalMoshlings);
+        Assert.Equal(1, visit.TotalMoshlings);
         Assert.Equal(MonstarLevelType.BASIC, visit.MonstarModel.monstarsLevelType);
         Assert.Equal(treehouse, visit.TreehouseModel);
         Assert.Equal(floors, visit.TotalFloors);
         VisitingMoshlingLibrary friendsMoshlings = new VisitingMoshlingLibrary(visit.CustomMoshlings, visit.FavoriteMoshling);
         friendsMoshlings.Init(visit.MoshlingData);
-        Assert.Equal("Bubbles", VisitingDataCloudResult.GetVisitingAdoptedMoshling(friendsMoshlings, "ADOPTED").moshlingInfo.moshlingName);
-        Assert.Equal(GameScene.FavouriteMoshling, VisitingDataCloudResult.GetVisitingHouseFavoriteMoshling(friendsMoshlings, visit.FavoriteMoshling, "ADOPTED").moshlingInfo.moshlingID);
+        MoshlingModel adopted = VisitingDataCloudResult.GetVisitingAdoptedMoshling(friendsMoshlings, code);
+        Assert.Equal("Zak", adopted.moshlingInfo.moshlingName);
+        Assert.Same(adopted, VisitingDataCloudResult.GetVisitingHouseFavoriteMoshling(friendsMoshlings, visit.FavoriteMoshling, code));
     }
 
     [Fact]
