@@ -20,7 +20,10 @@ public static class BootstrapScene
     public static readonly Dictionary<string, string[]> SceneBundles = new Dictionary<string, string[]>
     {
         { "Sanctuary", new[] { "scene_sanctuary" } },
-        { "MinigameTemplate", new[] { "scene_minigametemplate" } }
+        { "MinigameTemplate", new[] { "scene_minigametemplate" } },
+        { "PuzzlePalace", new[] { "scene_puzzlepalace" } },
+        { "EggMatch", new[] { "scene_eggmatch" } },
+        { "EggHunt", new[] { "scene_egghunt", "shared_egghunt", "shared_eggcontroller" } }
     };
 
     public static void Register()

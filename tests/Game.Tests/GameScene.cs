@@ -328,6 +328,19 @@ public static class GameScene
             Set(view, "_titleText", Add<Text>(prefab, "Title"));
             Set(view, "_instructionsText", Add<Text>(prefab, "Instructions"));
         });
+        Prefab("shared_monstarrating", "MonstarLockedPopUp", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            MonstarLockedPopUp view = prefab.AddComponent<MonstarLockedPopUp>();
+            MonstarsSpritesModel sprites = ScriptableObject.CreateInstance<MonstarsSpritesModel>();
+            sprites.monstarsSpritesData = new[] { new MonstarsSpritesData { monstarLevelType = MonstarLevelType.BASIC } };
+            Set(view, "_monstarsSpritesModel", sprites);
+            Set(view, "_closeBtn", Add<Button>(prefab, "Close"));
+            Set(view, "_headerLabel", Add<Text>(prefab, "Header"));
+            Set(view, "_bodyLabel", Add<Text>(prefab, "Body"));
+            Set(view, "_startImage", Add<Image>(prefab, "Star"));
+            Set(view, "_levelLabel", Add<Text>(prefab, "Level"));
+        });
         Prefab("shared_map", "Settings", prefab =>
         {
             prefab.AddComponent<RectTransform>();

@@ -1,9 +1,11 @@
-// Puzzle palace (job 37). PuzzlePalaceController needs the Game scene's AbstractMinigameInterface and ITask (issue 4);
-// until they land, these tests drive the palace's views and models as the controller does, in a PuzzlePalace scene
-// built from the game's own components, by taps.
+// Puzzle palace (job 37): PuzzlePalaceController loaded in the Game scene as the game loads it, its menu, rounds
+// played by taps on the answers until time runs out (or the back button), scored, rewarded through the game's
+// events, and the daily challenge's way back to the menu through a reload of the palace; then the palace's views
+// and models on their own, in the PuzzlePalace scene built from the game's own components.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
@@ -12,43 +14,124 @@ using UnityEngine.UI;
 using Xunit;
 using static SceneHost;
 
-public class PuzzlePalaceTests
+public class PuzzlePalaceTests : IDisposable
 {
+    private readonly List<IEvent> _events = new List<IEvent>();
+    private GameController _game;
+    private PuzzlePalaceController _palace;
+
     public PuzzlePalaceTests()
     {
         GameHost.FreshStart();
         Engine.RegisterScene("PuzzlePalace", BuildScene);
     }
 
-    [Fact]
-    public void MenuOffersTheShippedPuzzlesAndATapChoosesOne()
+    /// <summary>The shipped CountEyes config again, once a test has emptied it (registered assets outlive a test).</summary>
+    public void Dispose()
     {
-        GameHost.BootstrapBehindTheLicence();
-        SceneManager.LoadScene("PuzzlePalace");
-        PuzzlesModel model = new PuzzlesModel(Singleton<AssetBundleLibrary>.Instance.GetConfigText("puzzle-palace-puzzles"));
-        PuzzleMenuView menu = Find<PuzzleMenuView>();
-        LessonButtonView daily = Field<LessonButtonView>(menu, "_dailyChallengeButton");
-        LessonButtonView[] lessons = Field<LessonButtonView[]>(menu, "_lessonButtons");
-        string chosen = null;
-        bool dailyChosen = false;
+        Engine.RegisterAsset("shared_configs", "CountEyes", () => null);
+    }
 
-        menu.Setup(() => dailyChosen = true, puzzle => chosen = puzzle, model, new Dictionary<string, Sprite>(), new MonstarModel(0));
+    private class Recorder : IEventListener
+    {
+        private readonly List<IEvent> _events;
+        public Recorder(List<IEvent> events) { _events = events; }
+        public bool HandleEvent(IEvent evt) { _events.Add(evt); return true; }
+    }
 
-        Assert.Equal("DAILY CHALLENGE", Field<Text>(daily, "_titleLabel").text);
+    [Fact]
+    public void ADailyChallengePlayedByTapsUntilTimeRunsOutIsRewardedThreefoldAndDoneForTheDay()
+    {
+        StartPalace();
+        LessonButtonView daily = Field<LessonButtonView>(Find<PuzzleMenuView>(), "_dailyChallengeButton");
         Assert.Equal("3", Field<Text>(daily, "_multiplierLabel").text);
-        Assert.Equal("MATH COMBO", Field<Text>(lessons[2], "_titleLabel").text);
-        Assert.True(Field<MonstarsLockIcon>(lessons[6], "_monstarsLockIcon").gameObject.activeSelf);
-        Assert.False(Field<MonstarsLockIcon>(lessons[2], "_monstarsLockIcon").gameObject.activeSelf);
-        Assert.False(Field<Image>(lessons[7], "_icon").enabled);
-        Tap(Field<Button>(lessons[2], "_playButton"));
-        Tap(Field<Button>(daily, "_playButton"));
-        Assert.Equal("MathCombo", chosen);
-        Assert.True(dailyChosen);
+        Assert.NotNull(Find<PuzzleMoshlingView>().GetComponentInChildren<MoshlingView>(true));
+        int rox = _game.GameModel.CurrencyModelRox.totalCurrency;
+        int happiness = _game.GameModel.HappinessModel.TotalHappiness;
 
-        PersistanceSystem.PersistData(PersistanceKey.CompletedDailyChallenge, DateTimeController.ServerTime.Date.ToShortDateString());
-        menu.Setup(() => { }, puzzle => { }, model, new Dictionary<string, Sprite>(), new MonstarModel(0));
+        Tap(Field<Button>(daily, "_playButton"));
+        PuzzleGameView round = StartRound();
+        for (int i = 0; i < 5; i++) Answer(round, i != 2);
+        PuzzleResultsView results = Find<PuzzleResultsView>();
+        Assert.True(Engine.RunUntil(() => results.gameObject.activeSelf, 1200));
+
+        Assert.Equal(12, _events.OfType<AwardRoxEvent>().Single().amount);
+        Assert.Equal(rox + 12, _game.GameModel.CurrencyModelRox.totalCurrency);
+        Assert.Equal("12", Field<Text>(results, "_roxLabel").text);
+        Assert.False(Field<Button>(results, "_replayButton").gameObject.activeSelf);
+        Assert.Equal(1, _events.OfType<HappinessIncreasedEvent>().Single().amount);
+        Assert.Equal(happiness + 1, _game.GameModel.HappinessModel.TotalHappiness);
+        Assert.Equal("0-4", PersistanceSystem.GetValueFor(PersistanceKey.PUZZLE_PALACE_SCORES));
+        Assert.Equal(DateTimeController.ServerTime.Date.ToShortDateString(), PersistanceSystem.GetValueFor(PersistanceKey.CompletedDailyChallenge));
+
+        Tap(Field<Button>(results, "_menuButton"));
+        PuzzlePalaceController reloaded = GameScene.WaitForPlayArea<PuzzlePalaceController>();
+        Assert.True(_palace == null);
+        Assert.NotNull(reloaded);
+        daily = Field<LessonButtonView>(Find<PuzzleMenuView>(), "_dailyChallengeButton");
         Assert.False(Field<Button>(daily, "_playButton").gameObject.activeSelf);
         Assert.True(Field<LocaleText>(daily, "_complete").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void APuzzleRoundEndedByTheBackButtonAwardsItsScoreALockedPuzzleAsksForMonstarsAndAnEmptyConfigDropsOut()
+    {
+        Engine.RegisterAsset("shared_configs", "CountEyes", () => new TextAsset(""));
+        string log = GameHost.CaptureLog(StartPalace);
+        Assert.Contains("Could not load Puzzle config CountEyes", log);
+        LessonButtonView[] lessons = Field<LessonButtonView[]>(Find<PuzzleMenuView>(), "_lessonButtons");
+        Assert.Equal("SPOOKY COUNT", Field<Text>(lessons[5], "_titleLabel").text);
+        Assert.True(Field<MonstarsLockIcon>(lessons[5], "_monstarsLockIcon").gameObject.activeSelf);
+        Assert.False(Field<Image>(lessons[6], "_icon").enabled);
+        Assert.Equal(5, Field<Image>(lessons[2], "_icon").sprite.texture.width);
+
+        Tap(Field<Button>(lessons[5], "_playButton"));
+        MonstarLockedPopUp locked = GameObject.Find("CanvasConstantRatio").GetComponentInChildren<MonstarLockedPopUp>();
+        Assert.Equal("Reach Monstar level 3 to play this.", Field<Text>(locked, "_bodyLabel").text);
+        Assert.True(Find<PuzzleMenuView>().gameObject.activeSelf);
+
+        Tap(Field<Button>(lessons[2], "_playButton"));
+        PuzzleGameView round = StartRound();
+        Assert.Equal("MATH COMBO", Field<Text>(Find<PuzzlePalaceLoadingView>(), "_titleLabel").text);
+        for (int i = 0; i < 10; i++) Answer(round, true);
+        Tap(Field<Button>(_palace, "_backButton"));
+
+        Assert.Equal(10, _events.OfType<AwardRoxEvent>().Single().amount);
+        Assert.Equal(2, _events.OfType<HappinessIncreasedEvent>().Single().amount);
+        Assert.Equal("4-10", PersistanceSystem.GetValueFor(PersistanceKey.PUZZLE_PALACE_SCORES));
+        Assert.True(Find<PuzzleMenuView>().gameObject.activeSelf);
+        Assert.False(Find<PuzzleResultsView>().gameObject.activeSelf);
+        Assert.True(Field<Button>(_palace, "_pauseButton").gameObject.activeSelf);
+    }
+
+    /// <summary>The returning player in the Sanctuary goes to the palace; the minigame files hold the MathCombo icon.</summary>
+    private void StartPalace()
+    {
+        string files = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(files, "puzzlepalace", "icons"));
+        File.WriteAllBytes(Path.Combine(files, "puzzlepalace", "icons", "MathCombo.png"), new Texture2D(5, 4).EncodeToPNG());
+        GameHost.Server.MinigameFolder = files;
+        _game = GameScene.Start(GameScene.ReturningPlayer);
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        foreach (Type award in new[] { typeof(AwardRoxEvent), typeof(HappinessIncreasedEvent) })
+            Singleton<EventManager>.Instance.AddListener(new Recorder(_events), award.ToString());
+        _palace = GameScene.LoadPlayArea<PuzzlePalaceController>("PuzzlePalace");
+    }
+
+    private static PuzzleGameView StartRound()
+    {
+        Button play = Field<Button>(Find<PuzzlePalaceLoadingView>(), "_playButton");
+        Assert.True(Engine.RunUntil(() => play.gameObject.activeSelf, 100));
+        Tap(play);
+        return Find<PuzzleGameView>();
+    }
+
+    /// <summary>Taps the answer (right or not) to the question on show and waits for the next one.</summary>
+    private static void Answer(PuzzleGameView round, bool right)
+    {
+        PuzzleQuestion question = Field<PuzzleQuestion>(round, "_model");
+        Tap(ButtonShowing(round, question, right ? question.correctAnswer : (question.correctAnswer + 1) % 4));
+        Assert.True(Engine.RunUntil(() => Field<PuzzleQuestion>(round, "_model") != question, 40));
     }
 
     [Fact]
@@ -225,25 +308,6 @@ public class PuzzlePalaceTests
         Assert.Null(byImage["internal:star"].sprite);
     }
 
-    [Fact]
-    public void ResultsShowTheRoundAndOfferReplayOnlyForAPuzzle()
-    {
-        SceneManager.LoadScene("PuzzlePalace");
-        PuzzleResultsView results = Find<PuzzleResultsView>();
-        int menuTaps = 0;
-
-        results.Show(5, 15, 9, true, false, () => menuTaps++, () => throw new InvalidOperationException("replay"));
-
-        Assert.Equal("15", Field<Text>(results, "_roxLabel").text);
-        Assert.Equal("9", Field<Text>(results, "_highScoreLabel").text);
-        Assert.True(Field<GameObject>(results, "_newHighScoreGroup").activeSelf);
-        Assert.False(Field<Button>(results, "_replayButton").gameObject.activeSelf);
-        Tap(Field<Button>(results, "_menuButton"));
-        results.Hide();
-        Field<Button>(results, "_menuButton").onClick.Invoke();
-        Assert.Equal(1, menuTaps);
-    }
-
     // ---- questions
 
     private static readonly Dictionary<PuzzleRenderType, string> SampleData = new Dictionary<PuzzleRenderType, string>
@@ -299,7 +363,7 @@ public class PuzzlePalaceTests
         return Array.Find(game._answerButtons, b => b.GetComponentInChildren<Text>().text == text);
     }
 
-    // ---- the host's part: the PuzzlePalace scene's views
+    // ---- the host's part: the PuzzlePalace scene, its controller and views
 
     private static void BuildScene()
     {
@@ -390,6 +454,23 @@ public class PuzzlePalaceTests
         Set(results, "_menuButton", NewButton(resultsObject, "Menu"));
         Set(results, "_replayButton", NewButton(resultsObject, "Replay"));
         resultsObject.SetActive(false);
+
+        GameObject moshlingObject = Child(canvas, "Moshling");
+        PuzzleMoshlingView moshling = moshlingObject.AddComponent<PuzzleMoshlingView>();
+        Set(moshling, "_moshlingHolder", Child(moshlingObject, "Holder").transform);
+        PuzzlePalaceController palace = canvas.AddComponent<PuzzlePalaceController>();
+        palace._menuView = menu;
+        palace._gameView = game;
+        palace._resultsView = results;
+        palace._loadingView = loading;
+        palace._moshlingView = moshling;
+        Set(palace, "_iceSlab", Child(canvas, "IceSlab"));
+        Set(palace, "_pauseButton", NewButton(canvas, "Pause"));
+        Set(palace, "_backButton", NewButton(canvas, "Back"));
+        Set(palace, "_menuBGM", new AudioClip { name = "menu" });
+        Set(palace, "_questionVOArray", new[] { new AudioClip { name = "What number comes next" } });
+        foreach (string clip in new[] { "_bgm", "_correct", "_wrong", "_click", "_complete", "_beep" })
+            Set(palace, clip, new AudioClip { name = clip.TrimStart('_') });
 
         Activate(canvas);
     }
