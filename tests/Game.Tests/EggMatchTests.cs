@@ -1,36 +1,45 @@
-// Egg match (job 32): classic and survival rounds played by taps on the game's own eggs and modes, in the egg match
-// view of a scene the test registers. The modes are started as EggMatchMiniGameController.StartClassicMode and
-// StartSurvivalMode start them (the controller itself needs the Game scene's AbstractMinigameInterface).
+// Egg match (job 32): EggMatchMiniGameController loaded in the Game scene as the game loads it, a mode chosen by
+// taps, classic and survival rounds played by taps on the eggs, rewarded through the game's events (rox, happiness)
+// and, once the reward is shown, the way out to the Arcade, which disposes the minigame.
+using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static SceneHost;
+using Object = UnityEngine.Object;
 
 public class EggMatchTests
 {
-    // Flumpy, Mr. Snoodle, Purdy and Cutie Pie, with the bundles the game downloads for them
-    private static readonly int[] MoshlingIds = { 1, 5, 10, 2 };
-    private static readonly string[] MoshlingBundles = { "flumpy", "mrsnoodle", "purdy", "cutiepie" };
-
+    private readonly List<IEvent> _events = new List<IEvent>();
+    private GameController _game;
     private EggMatchMiniGameView _view;
-    private List<MoshlingInfo> _moshlings;
-    private readonly List<int> _completions = new List<int>();
 
     public EggMatchTests()
     {
         GameHost.FreshStart();
     }
 
-    [Fact]
-    public void ClassicRoundCountsEveryGuessUntilAllPairsAreMatched()
+    private class Recorder : IEventListener
     {
-        EggMatchBaseMiniGame game = StartMode<EggMatchClassic>(3);
+        private readonly List<IEvent> _events;
+        public Recorder(List<IEvent> events) { _events = events; }
+        public bool HandleEvent(IEvent evt) { _events.Add(evt); return true; }
+    }
+
+    [Fact]
+    public void ClassicRoundCountsEveryGuessUntilAllPairsAreMatchedThenRewardsAndLeavesForTheArcade()
+    {
+        EggMatchMiniGameController eggMatch = Load();
+        int rox = _game.GameModel.CurrencyModelRox.totalCurrency;
+        Tap("Classic");
+        Assert.True(GameObject.Find("Difficulty").activeSelf);
+        Tap("Easy");
+        Assert.False(GameObject.Find("ModeSelection"));
         List<EggMatchEgg> eggs = Eggs();
         Assert.Equal(6, eggs.Count);
+        Assert.Contains(eggs, e => e.GetComponentInChildren<MoshlingView>(true).name.StartsWith("flumpy"));
         EggMatchEgg first = eggs[0];
         EggMatchEgg other = eggs.First(e => e != first);
 
@@ -43,19 +52,28 @@ public class EggMatchTests
         Guess(other, Partner(eggs, other));
         EggMatchEgg third = eggs.First(e => e != first && e != other);
         Guess(third, Partner(eggs, third));
-        Assert.Empty(_completions);
+        Assert.False(GameObject.Find("Complete"));
         Guess(first, Partner(eggs, first));
 
-        Assert.Equal(new[] { 4 }, _completions);
         Assert.Equal("4", _view.counterText.text);
         Assert.All(eggs, e => Assert.True(Matched(e)));
         Assert.All(eggs, e => Assert.True(e.GetComponentInChildren<MoshlingView>(true).gameObject.activeSelf));
+        Assert.Equal("12", GameObject.Find("RoxWon").GetComponent<Text>().text);
+        Tap("Ok");
+        Assert.Equal(12, _events.OfType<AwardRoxEvent>().Single().amount);
+        Assert.Equal(rox + 12, _game.GameModel.CurrencyModelRox.totalCurrency);
+        Assert.Single(_events.OfType<HappinessIncreasedEvent>());
+
+        Assert.True(Engine.RunUntil(() => _events.OfType<LoadPlayAreaEvent>().Any(e => e.sceneName == "Arcade"), 100));
+        Assert.True(Engine.RunUntil(() => eggMatch == null, 100));
+        Assert.Empty(GameObject.Find("CanvasConstantRatio").GetComponentsInChildren<MinigameSettingsView>(true));
     }
 
     [Fact]
-    public void SurvivalForgivesTheFirstMissOfAGridGrowsTheGridAndEndsWhenTheLivesAreGone()
+    public void SurvivalForgivesTheFirstMissOfAGridGrowsTheGridAndEndsWhenTheLivesAreGoneRewardingThePairs()
     {
-        StartMode<EggMatchSurvival>(4);
+        Load();
+        Tap("Survival");
         Assert.Equal(4, Eggs().Count);
         Image[] lives = _view.livesView.GetComponentsInChildren<Image>().ToArray();
         Assert.Equal(5, lives.Length);
@@ -75,39 +93,35 @@ public class EggMatchTests
         Assert.Equal(6, Eggs().Count);
 
         int misses = 0;
-        while (_completions.Count == 0 && misses < 10)
+        while (!GameObject.Find("Complete") && misses < 10)
         {
             Miss();
             misses++;
         }
         Assert.Equal(5, misses);
-        Assert.Equal(new[] { 2 }, _completions);
         Assert.All(lives, life => Assert.Equal("LifeLost", life.sprite.name));
+        Tap("Ok");
+        Assert.Equal(6, _events.OfType<AwardRoxEvent>().Single().amount);
     }
 
-    private EggMatchBaseMiniGame StartMode<T>(int moshlingCount) where T : EggMatchBaseMiniGame
+    /// <summary>The returning player in the Sanctuary goes to the egg match, which shows its modes.</summary>
+    private EggMatchMiniGameController Load()
     {
-        foreach (string bundle in MoshlingBundles)
-        {
-            Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, bundle));
-            File.WriteAllText(Path.Combine(GameHost.Server.BundleFolder, bundle, "manifest.json"), "{}");
-            Prefab(bundle, bundle + "_baked", prefab => prefab.AddComponent<GAF.Core.GAFBakedMovieClip>());
-        }
-        GameHost.BootstrapBehindTheLicence();
-        GameModel gameModel = new GameModel();
-        _moshlings = MoshlingIds.Take(moshlingCount).Select(id => gameModel.MoshlingLibrary.GetMoshlingInfo(id)).ToList();
-        bool loaded = false;
-        Singleton<AssetBundleManager>.Instance.LoadBundleGroup(AssetBundleType.MOSHLING,
-            _moshlings.Select(m => m.filename).ToList(), () => loaded = true);
-        Assert.True(Engine.RunUntil(() => loaded, 400));
-
         Engine.RegisterScene("EggMatch", BuildEggMatchScene);
-        SceneManager.LoadScene("EggMatch");
+        _game = GameScene.Start(GameScene.ReturningPlayer);
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        foreach (Type award in new[] { typeof(AwardRoxEvent), typeof(HappinessIncreasedEvent), typeof(LoadPlayAreaEvent) })
+            Singleton<EventManager>.Instance.AddListener(new Recorder(_events), award.ToString());
+        EggMatchMiniGameController eggMatch = GameScene.LoadPlayArea<EggMatchMiniGameController>("EggMatch");
         _view = Object.FindObjectOfType<EggMatchMiniGameView>();
-        T game = _view.gameObject.AddComponent<T>();
-        game.Setup(_view, _moshlings, _completions.Add);
+        Assert.True(GameObject.Find("Modes").activeSelf);
+        return eggMatch;
+    }
+
+    private static void Tap(string button)
+    {
+        GameObject.Find(button).GetComponent<Button>().onClick.Invoke();
         Engine.Run(10);
-        return game;
     }
 
     private List<EggMatchEgg> Eggs()
@@ -162,7 +176,7 @@ public class EggMatchTests
 
     private static void BuildEggMatchScene()
     {
-        GameObject canvas = Root("Canvas", true);
+        GameObject canvas = Root("EggMatch", true);
         canvas.AddComponent<Canvas>();
         EggMatchMiniGameView view = Child(canvas, "EggMatchGame").AddComponent<EggMatchMiniGameView>();
         Set(view, "_eggPrefab", EggPrefab());
@@ -175,6 +189,29 @@ public class EggMatchTests
         Set(lives, "_activeLifeSprite", Placeholder("Life"));
         Set(lives, "_inactiveLifeSprite", Placeholder("LifeLost"));
         Set(view, "_livesView", lives);
+
+        GameObject modes = Child(canvas, "ModeSelection");
+        ModeSelectionView modeSelection = modes.AddComponent<ModeSelectionView>();
+        GameObject modePanel = Child(modes, "Modes");
+        GameObject difficultyPanel = Child(modes, "Difficulty");
+        Set(modeSelection, "_modePanel", modePanel);
+        Set(modeSelection, "_difficultyPanel", difficultyPanel);
+        foreach (string mode in new[] { "Classic", "Set", "Time", "Survival" }) Set(modeSelection, "_" + mode.ToLower() + "ModeButton", Add<Button>(modePanel, mode));
+        foreach (string level in new[] { "Easy", "Medium", "Hard" }) Set(modeSelection, "_" + level.ToLower() + "Button", Add<Button>(difficultyPanel, level));
+
+        GameObject complete = Child(canvas, "Complete");
+        EggMatchCompleteView completeView = complete.AddComponent<EggMatchCompleteView>();
+        Set(completeView, "_popUpGroup", Child(complete, "PopUp"));
+        Set(completeView, "_currencyLabel", Add<Text>(complete, "RoxWon"));
+        Set(completeView, "_okButton", Add<Button>(complete, "Ok"));
+        complete.SetActive(false);
+
+        EggMatchMiniGameController controller = canvas.AddComponent<EggMatchMiniGameController>();
+        Set(controller, "_eggMatchMiniGameView", view);
+        Set(controller, "_modeSelectionView", modeSelection);
+        Set(controller, "_completedGameView", completeView);
+        Set(controller, "_pauseButton", Add<Button>(canvas, "Pause"));
+        Set(controller, "_bgmSound", new AudioClip { name = "bgm" });
         Activate(canvas);
     }
 
