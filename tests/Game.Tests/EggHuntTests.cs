@@ -1,13 +1,17 @@
-// Egg hunt and hidden eggs (job 33): the eggs hidden on the map found by taps, and the egg hunt level played and
-// celebrated, in scenes the test registers, the rewards caught as the game's award events. The views are set up as
-// MapPlayAreaController and EggHuntMiniGameController set them up (both need the Game scene's classes).
+// Egg hunt and hidden eggs (job 33): the egg hunt started from the Sanctuary's button in the Game scene, its egg
+// found by a tap once the tutorial is dismissed, celebrated and awarded as the daily egg, and the way back to the
+// Sanctuary, which disposes the hunt; then the eggs hidden on the map found by taps, the views set up as
+// MapPlayAreaController sets them up, the rewards caught as the game's award events.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static SceneHost;
+using Object = UnityEngine.Object;
 
 public class EggHuntTests
 {
@@ -96,40 +100,49 @@ public class EggHuntTests
     }
 
     [Fact]
-    public void EggHuntEggFoundByATapIsCelebratedWithAnEgg()
+    public void EggHuntFromTheSanctuaryFoundByATapIsCelebratedAndAwardedAsTheDailyEgg()
     {
-        StartGame();
+        string files = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(files, "egghunt"));
+        File.WriteAllBytes(Path.Combine(files, "egghunt", "BkgEggHunt11.jpg"), new Texture2D(4, 3).EncodeToPNG());
+        GameHost.Server.MinigameFolder = files;
+        RegisterEggControllerPrefabs();
         Engine.RegisterScene("EggHunt", BuildEggHuntScene);
-        SceneManager.LoadScene("EggHunt");
-        _gameModel.EggInventory.GenerateMoshlingEggs(1, true);
-        EggModel egg = _gameModel.EggInventory.potentialMoshlingEgg;
-        GameObject level = Object.Instantiate(Singleton<AssetBundleLibrary>.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_egghunt", "BkgEggHunt11"));
-        EggHuntMinigame hunt = level.GetComponent<EggHuntMinigame>();
-        int found = 0;
-        hunt.Setup(Application.persistentDataPath + "/MiniGames/EggHunt", "BkgEggHunt11", egg, () => found++);
+        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        Singleton<EventManager>.Instance.AddListener(_awards, typeof(AwardEggEvent).ToString());
 
-        Transform locations = level.transform.Find("EggLocations");
+        GameObject.Find("EggHuntButton").GetComponent<Button>().onClick.Invoke();
+        Assert.True(Engine.RunUntil(() => GameScene.Loading() == "EggHunt", 40));
+        EggHuntMiniGameController hunt = GameScene.WaitForPlayArea<EggHuntMiniGameController>();
+        EggModel egg = game.GameModel.EggInventory.potentialMoshlingEgg;
+        Assert.True(File.Exists(Application.persistentDataPath + "/MiniGames/EggHunt/BkgEggHunt11.jpg"));
+        Transform level = GameObject.Find("Canvas-Camera").transform.GetChild(0);
+        Assert.Equal(4, level.GetComponentInChildren<RawImage>().texture.width);
+        Transform locations = level.Find("EggLocations");
         Assert.Equal(new[] { false, false, false, true, false }, Enumerable.Range(0, 5).Select(i => locations.GetChild(i).gameObject.activeSelf));
-        EggView eggView = Object.FindObjectsOfType<EggView>().Single(v => v.transform.parent == null);
+        EggView eggView = (EggView)typeof(EggHuntMinigame).GetField("_eggView", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .GetValue(level.GetComponent<EggHuntMinigame>());
         Assert.Equal("Egg" + egg.eggColorIndex, eggView.Body.GetComponent<SpriteRenderer>().sprite.name);
         Vector3 eggOnScreen = Camera.main.WorldToScreenPoint(eggView.transform.position);
         Assert.True(((Vector2)eggOnScreen - new Vector2(0.675f * Screen.width, 0.3f * Screen.height)).magnitude < 0.1f);
 
-        hunt.ShowEgg();
-        TapAt(eggOnScreen + new Vector3(80, 0), hunt);
-        Assert.Equal(0, found);
-        TapAt(eggOnScreen, hunt);
-        Assert.Equal(1, found);
+        TapAt(eggOnScreen);
+        Assert.True(eggView.gameObject.activeSelf);
+        GameObject.Find("Go").GetComponent<Button>().onClick.Invoke();
+        TapAt(eggOnScreen + new Vector3(80, 0));
+        Assert.True(eggView.gameObject.activeSelf);
+        TapAt(eggOnScreen);
         Assert.False(eggView.gameObject.activeSelf);
+        Assert.Equal("True", PersistanceSystem.GetValueFor(PersistanceKey.EGG_HUNT_COMPLETED));
 
-        EggHuntCelebration celebration = GameObject.Find("Canvas-Camera").GetComponentInChildren<EggHuntCelebration>(true);
-        GameObject prize = Object.Instantiate(Singleton<AssetBundleLibrary>.Instance.LoadEgg(egg.eggSpritePath));
-        celebration.Setup(prize, egg.eggColorIndex);
-        celebration.gameObject.SetActive(true);
-        celebration.EggFound();
         Engine.Run(15);
         PlayAnimations();
         Assert.True(Assert.Single(_awards.events.OfType<AwardEggEvent>()).isRandom);
+        Assert.Equal(egg.eggColorIndex, game.GameModel.EggInventory.dailyEgg.eggColorIndex);
+        Assert.NotNull(GameScene.WaitForPlayArea<SanctuaryPlayAreaController>());
+        Assert.True(hunt == null);
+        Assert.Empty(GameObject.Find("CanvasConstantRatio").GetComponentsInChildren<MinigameSettingsView>(true));
     }
 
     private void StartGame(System.Action earlierToday = null)
@@ -162,13 +175,12 @@ public class EggHuntTests
         return Object.FindObjectsOfType<HiddenEggView>();
     }
 
-    private static void TapAt(Vector3 screenPosition, EggHuntMinigame hunt = null)
+    private static void TapAt(Vector3 screenPosition)
     {
         Input.mousePosition = screenPosition;
         Input.SetMouseButton(0, true);
         Engine.Step();
         Input.SetMouseButton(0, false);
-        if (hunt != null) hunt.HandleUpdate();
         Engine.Step();
     }
 
@@ -217,9 +229,6 @@ public class EggHuntTests
 
     private static void BuildEggHuntScene()
     {
-        GameObject camera = Root("Main Camera");
-        camera.tag = "MainCamera";
-        camera.AddComponent<Camera>();
         GameObject canvas = Root("Canvas-Camera", true);
         canvas.AddComponent<Canvas>();
         GameObject celebrationObject = Child(canvas, "Celebration");
@@ -228,7 +237,19 @@ public class EggHuntTests
         Set(celebration, "_animator", celebrationObject.AddComponent<Animator>());
         Set(celebration, "_eventReciever", celebrationObject.AddComponent<AnimationEventReciever>());
         celebrationObject.SetActive(false);
-        Activate(camera, canvas);
+        GameObject ui = Root("EggHunt", true);
+        ui.AddComponent<Canvas>();
+        EggHuntMiniGameController hunt = ui.AddComponent<EggHuntMiniGameController>();
+        GameObject tutorial = Child(ui, "Tutorial");
+        Set(hunt, "_tutorialGroup", tutorial);
+        Set(hunt, "_goButton", Add<Button>(tutorial, "Go"));
+        Set(hunt, "_backButton", Add<Button>(ui, "Back"));
+        Image fade = Add<Image>(ui, "Fade");
+        fade.gameObject.SetActive(false);
+        Set(hunt, "_fadeOverlay", fade);
+        Set(hunt, "_celebration", celebration);
+        Set(hunt, "_bgmSound", new AudioClip { name = "bgm" });
+        Activate(canvas, ui);
     }
 
     private static void RegisterEggControllerPrefabs()
