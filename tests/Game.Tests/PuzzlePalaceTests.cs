@@ -51,9 +51,9 @@ public class PuzzlePalaceTests : IDisposable
 
         Tap(Field<Button>(daily, "_playButton"));
         PuzzleGameView round = StartRound();
-        for (int i = 0; i < 5; i++) Answer(round, i != 2);
+        for (int i = 0; i < 12; i++) Answer(round, i % 3 == 0); // four right; eight wrong, each costing five seconds
         PuzzleResultsView results = Find<PuzzleResultsView>();
-        Assert.True(Engine.RunUntil(() => results.gameObject.activeSelf, 1200));
+        Assert.True(Engine.RunUntil(() => results.gameObject.activeSelf, 300));
 
         Assert.Equal(12, _events.OfType<AwardRoxEvent>().Single().amount);
         Assert.Equal(rox + 12, _game.GameModel.CurrencyModelRox.totalCurrency);
