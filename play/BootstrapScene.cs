@@ -21,6 +21,10 @@ public static class BootstrapScene
     {
         { "Sanctuary", new[] { "scene_sanctuary" } },
         { "MinigameTemplate", new[] { "scene_minigametemplate" } },
+        { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
+        { "MoshlingCollection", new[] { "scene_moshlingcollection" } },
+        { "Bumbletron", new[] { "scene_bumbletron" } },
+        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } },
         { "PuzzlePalace", new[] { "scene_puzzlepalace" } },
         { "EggMatch", new[] { "scene_eggmatch" } },
         { "EggHunt", new[] { "scene_egghunt", "shared_egghunt", "shared_eggcontroller" } }

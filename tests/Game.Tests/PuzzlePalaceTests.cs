@@ -87,7 +87,7 @@ public class PuzzlePalaceTests : IDisposable
 
         Tap(Field<Button>(lessons[5], "_playButton"));
         MonstarLockedPopUp locked = GameObject.Find("CanvasConstantRatio").GetComponentInChildren<MonstarLockedPopUp>();
-        Assert.Equal("Reach Monstar level 3 to play this.", Field<Text>(locked, "_bodyLabel").text);
+        Assert.Equal("Reach Monstar level 3 to unlock this.", Field<Text>(locked, "_bodyLabel").text);
         Assert.True(Find<PuzzleMenuView>().gameObject.activeSelf);
 
         Tap(Field<Button>(lessons[2], "_playButton"));
