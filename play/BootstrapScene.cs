@@ -25,7 +25,10 @@ public static class BootstrapScene
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
         { "MoshlingCollection", new[] { "scene_moshlingcollection", "shared_miscellaneous" } },
         { "Bumbletron", new[] { "scene_bumbletron" } },
-        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } }
+        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } },
+        { "PuzzlePalace", new[] { "scene_puzzlepalace" } },
+        { "EggMatch", new[] { "scene_eggmatch" } },
+        { "EggHunt", new[] { "scene_egghunt", "shared_egghunt", "shared_eggcontroller" } }
     };
 
     public static void Register()
