@@ -121,6 +121,7 @@ public static class GameScene
         GameObject camera = Root("Main Camera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0f, 0f, -10f);
         GameObject eventSystem = Root("EventSystem");
         eventSystem.AddComponent<EventSystem>();
         Canvas gameCanvas = NewCanvas("Canvas", 10);

@@ -1,8 +1,6 @@
-using System;
-using System.Collections.Generic;
-using GAF.Core;
+// Ice cream (job 29): the minigame's own controller loaded from the Game scene, a day played by drags (scoops and
+// sauces onto the cone, the cone to a customer), scored, rewarded through the game's events (rox, happiness), ended.
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static SceneHost;
@@ -12,21 +10,6 @@ public class IceCreamTests
     public IceCreamTests()
     {
         GameHost.FreshStart();
-    }
-
-    private class Counter
-    {
-        public Camera camera;
-        public IceCreamAssetManager assets;
-        public IngredientDragHandler dragHandler;
-        public IceCreamConeView cone;
-        public Image scoop, sauce, topping;
-        public IceCreamOrder orderPrefab;
-        public Transform[] customerTargets;
-        public readonly Dictionary<string, IngredientSpawner> spawners = new Dictionary<string, IngredientSpawner>();
-        public DraggableIngredient draggable;
-        public readonly List<IceCreamCustomer> customers = new List<IceCreamCustomer>();
-        public Func<IceCreamConeModel, bool> onConeGiven = cone => false;
     }
 
     private static Sprite[] Sprites(string name, int count)
@@ -40,76 +23,96 @@ public class IceCreamTests
         return sprites;
     }
 
-    private static IceCreamConeView ConeView(GameObject parent, out Image scoop, out Image sauce, out Image topping)
+    private static IceCreamConeView ConeView(GameObject parent)
     {
         GameObject go = Child(parent, "Cone");
         ((RectTransform)go.transform).sizeDelta = new Vector2(100f, 150f);
         go.AddComponent<BoxCollider2D>().size = new Vector2(100f, 150f);
         IceCreamConeView view = go.AddComponent<IceCreamConeView>();
-        Set(view, "_iceCreamImage", scoop = Add<Image>(go, "IceCream"));
-        Set(view, "_sauceImage", sauce = Add<Image>(go, "Sauce"));
-        Set(view, "_toppingImage", topping = Add<Image>(go, "Topping"));
+        Set(view, "_iceCreamImage", Add<Image>(go, "IceCream"));
+        Set(view, "_sauceImage", Add<Image>(go, "Sauce"));
+        Set(view, "_toppingImage", Add<Image>(go, "Topping"));
         return view;
     }
 
-    /// <summary>The ice cream scene's counter: camera, event system, the camera canvas with the cone, the ingredient
-    /// spawners and the dragged ingredient, the asset manager, the order bubble prefab and two customer places.</summary>
-    private static Counter BuildCounter(IceCreamDifficultyConfig level)
+    /// <summary>The IceCream scene: IceCreamGameController with its counter (the asset manager, the cone, the
+    /// ingredient spawners and the dragged ingredient, the order bubble prefab, two customer places with their
+    /// feedback icons), the timer, score, exit and tutorial, the five popups and the levels.</summary>
+    private static void RegisterScene(params IceCreamDifficultyConfig[] levels)
     {
-        Counter c = new Counter();
-        GameObject cameraRoot = Root("Main Camera");
-        cameraRoot.tag = "MainCamera";
-        c.camera = cameraRoot.AddComponent<Camera>();
-        cameraRoot.transform.position = new Vector3(0f, 0f, -10f);
-        GameObject eventSystem = Root("EventSystem");
-        eventSystem.AddComponent<EventSystem>();
-
-        GameObject assetsRoot = Root("AssetManager");
-        c.assets = assetsRoot.AddComponent<IceCreamAssetManager>();
-        Set(c.assets, "_iceCreamDraggedSprites", Sprites("scoop_dragged", 2));
-        Set(c.assets, "_iceCreamPlacedSprites", Sprites("scoop_placed", 2));
-        Set(c.assets, "_sauceDraggedSprites", Sprites("sauce_dragged", 1));
-        Set(c.assets, "_saucePlacedSprites", Sprites("sauce_placed", 1));
-        Set(c.assets, "_toppingSprites", Sprites("topping", 1));
-
-        GameObject canvasRoot = Root("Canvas", true);
-        Canvas canvas = canvasRoot.AddComponent<Canvas>();
-        canvas.renderMode = RenderMode.ScreenSpaceCamera;
-        canvas.worldCamera = c.camera;
-        canvasRoot.AddComponent<GraphicRaycaster>();
-        c.cone = ConeView(canvasRoot, out c.scoop, out c.sauce, out c.topping);
-        c.draggable = Add<DraggableIngredient>(canvasRoot, "DraggableIngredient");
-        Set(c.draggable, "_image", c.draggable.gameObject.AddComponent<Image>());
-        c.draggable.gameObject.SetActive(false);
-        AddSpawner(c, canvasRoot, IngredientType.ICE_CREAM, 0, -300f);
-        AddSpawner(c, canvasRoot, IngredientType.ICE_CREAM, 1, -150f);
-        AddSpawner(c, canvasRoot, IngredientType.SAUCE, 0, 150f);
-        AddSpawner(c, canvasRoot, IngredientType.TOPPING, 0, 300f);
-
-        GameObject order = Engine.CreatePrefab("IceCreamOrder");
-        c.orderPrefab = order.AddComponent<IceCreamOrder>();
-        Set(c.orderPrefab, "_orderView", ConeView(order, out _, out _, out _));
-
-        GameObject customers = Root("Customers");
-        c.customerTargets = new[] { Child(customers, "Target0", false).transform, Child(customers, "Target1", false).transform };
-        c.customerTargets[1].localPosition = new Vector3(2.5f, 0f, 0f);
-        foreach (Transform target in c.customerTargets) target.localScale = Vector3.one * 0.01f;
-        Activate(cameraRoot, eventSystem, assetsRoot, canvasRoot, customers);
-
-        // As the game controller sets up the area and a level.
-        c.dragHandler = new IngredientDragHandler(c.assets, c.cone, cone => c.onConeGiven(cone));
-        foreach (IngredientSpawner spawner in c.spawners.Values)
+        Engine.RegisterScene("IceCream", () =>
         {
-            spawner.Init(c.assets, c.dragHandler);
-            int available = spawner.type == IngredientType.ICE_CREAM ? level.iceCreamsAvailable
-                : spawner.type == IngredientType.SAUCE ? level.saucesAvailable : level.toppingsAvailable;
-            spawner.SetActive(spawner.id < available);
-        }
-        c.cone.Setup(c.dragHandler);
-        return c;
+            GameObject root = Root("IceCream");
+            IceCreamGameController game = root.AddComponent<IceCreamGameController>();
+            IceCreamAssetManager assets = root.AddComponent<IceCreamAssetManager>();
+            Set(assets, "_iceCreamDraggedSprites", Sprites("scoop_dragged", 2));
+            Set(assets, "_iceCreamPlacedSprites", Sprites("scoop_placed", 2));
+            Set(assets, "_sauceDraggedSprites", Sprites("sauce_dragged", 1));
+            Set(assets, "_saucePlacedSprites", Sprites("sauce_placed", 1));
+            Set(assets, "_toppingSprites", Sprites("topping", 1));
+            Set(game, "_assetManager", assets);
+
+            GameObject canvas = InventoryScene.Canvas("IceCreamCanvas");
+            DraggableIngredient draggable = Add<DraggableIngredient>(canvas, "DraggableIngredient");
+            Set(draggable, "_image", draggable.gameObject.AddComponent<Image>());
+            draggable.gameObject.SetActive(false);
+            Set(game, "_iceCreamView", ConeView(canvas));
+            Set(game, "_ingredientSpawners", new[]
+            {
+                Spawner(canvas, draggable, IngredientType.ICE_CREAM, 0, -300f), Spawner(canvas, draggable, IngredientType.ICE_CREAM, 1, -150f),
+                Spawner(canvas, draggable, IngredientType.SAUCE, 0, 150f), Spawner(canvas, draggable, IngredientType.TOPPING, 0, 300f)
+            });
+            GameObject order = Engine.CreatePrefab("IceCreamOrder");
+            Set(order.AddComponent<IceCreamOrder>(), "_orderView", ConeView(order));
+            Set(game, "_orderPrefab", order.GetComponent<IceCreamOrder>());
+            GameObject customers = Child(root, "Customers", false);
+            Transform[] targets = new Transform[2];
+            CustomFeedbackIcon[] feedback = new CustomFeedbackIcon[2];
+            for (int i = 0; i < 2; i++)
+            {
+                targets[i] = Child(customers, "Target" + i, false).transform;
+                targets[i].localPosition = new Vector3(2.5f * i, 0f, 0f);
+                targets[i].localScale = Vector3.one * 0.01f;
+                feedback[i] = Add<CustomFeedbackIcon>(canvas, "Feedback" + i);
+                Set(feedback[i], "_iconImage", feedback[i].gameObject.AddComponent<Image>());
+                Set(feedback[i], "_happySprite", Sprites("happy", 1)[0]);
+                Set(feedback[i], "_angrySprite", Sprites("angry", 1)[0]);
+                feedback[i].gameObject.SetActive(false);
+            }
+            Set(game, "_customerTargets", targets);
+            Set(game, "_customerFeedbackAnimations", feedback);
+
+            IceCreamTimerView timer = Add<IceCreamTimerView>(canvas, "Timer");
+            Set(timer, "_timerFillImage", timer.gameObject.AddComponent<Image>());
+            Set(timer, "_backgroundImage", Add<Image>(timer.gameObject, "Background"));
+            Set(timer, "_animator", timer.gameObject.AddComponent<Animator>());
+            Set(game, "_roundTimerView", timer);
+            Set(game, "_scoreLabel", Add<Text>(canvas, "Score"));
+            Set(game, "_exitButton", Add<Button>(canvas, "Exit"));
+            Set(game, "_tutorialButton", Add<Button>(canvas, "TutorialButton"));
+            Set(game, "_tutorialCollider", Child(canvas, "TutorialBlocker").AddComponent<BoxCollider2D>());
+            IceCreamTutorialView tutorial = Add<IceCreamTutorialView>(canvas, "Tutorial");
+            Set(tutorial, "_headerLabel", Add<Text>(tutorial.gameObject, "Header"));
+            Set(tutorial, "_animator", tutorial.gameObject.AddComponent<Animator>());
+            tutorial.gameObject.SetActive(false);
+            Set(game, "_iceCreamTutorialView", tutorial);
+            foreach (string popUp in new[] { "_gameIntroPopUp", "_levelStartPopUp", "_levelCompletePopUp", "_levelFailedPopUp", "_gameCompletePopUp" })
+            {
+                IceCreamPopUp view = Add<IceCreamPopUp>(canvas, char.ToUpper(popUp[1]) + popUp.Substring(2));
+                Set(view, "_okButton", Add<Button>(view.gameObject, "Ok"));
+                Set(view, "_exitButton", Add<Button>(view.gameObject, "Exit"));
+                Set(view, "_headingText", Add<Text>(view.gameObject, "Heading"));
+                Set(view, "_bodyText", Add<Text>(view.gameObject, "Body"));
+                Set(view, "_playerImage", Add<Image>(view.gameObject, "Player"));
+                view.gameObject.SetActive(false);
+                Set(game, popUp, view);
+            }
+            Set(game, "_levelConfigs", levels);
+            Activate(root, canvas);
+        });
     }
 
-    private static void AddSpawner(Counter c, GameObject canvas, IngredientType type, int id, float x)
+    private static IngredientSpawner Spawner(GameObject canvas, DraggableIngredient draggable, IngredientType type, int id, float x)
     {
         GameObject go = Child(canvas, type + "_" + id);
         RectTransform rect = (RectTransform)go.transform;
@@ -119,130 +122,126 @@ public class IceCreamTests
         go.GetComponent<BoxCollider2D>().size = new Vector2(100f, 100f);
         spawner.type = type;
         spawner.id = id;
-        Set(spawner, "_draggableInstance", c.draggable);
+        Set(spawner, "_draggableInstance", draggable);
         Set(spawner, "_enabledSprite", Sprites(type + "_on", 1)[0]);
         Set(spawner, "_disabledSprite", Sprites(type + "_off", 1)[0]);
-        c.spawners[type + "_" + id] = spawner;
+        return spawner;
     }
 
-    private static IceCreamCustomer AddCustomer(Counter c, string moshling, int place, IceCreamDifficultyConfig level, List<IceCreamCustomer> leftTheShop)
-    {
-        GameObject go = new GameObject(moshling + "_baked");
-        go.AddComponent<GAFBakedMovieClip>();
-        go.AddComponent<MoshlingView>().Initialise(null);
-        go.transform.localScale = Vector3.one * 0.85f;
-        IceCreamCustomer customer = go.AddComponent<IceCreamCustomer>();
-        customer.Setup(c.assets, c.orderPrefab, c.dragHandler.HandleCustomerTapped, leftTheShop.Add);
-        customer.transform.SetParent(c.customerTargets[place], false);
-        c.customers.Add(customer);
-        customer.Activate(level, place);
-        return customer;
-    }
-
-    /// <summary>One frame with the pointer at a point, pressed or not; the game controller's part of the frame
-    /// (the drag, the cone, the customers) runs first.</summary>
-    private static void Frame(Counter c, Vector3 screenPoint, bool? press = null)
-    {
-        Input.mousePosition = screenPoint;
-        if (press.HasValue) Input.SetMouseButton(0, press.Value);
-        if (!c.dragHandler.UpdateDragging())
-        {
-            c.cone.UpdateDragging();
-            foreach (IceCreamCustomer customer in c.customers) customer.HandleInput();
-        }
-        Engine.Step();
-    }
-
-    private static Vector3 ScreenPoint(Counter c, Component target)
-    {
-        return c.camera.WorldToScreenPoint(target is Collider2D col ? col.bounds.center : target.transform.position);
-    }
-
-    private static void Tap(Counter c, string spawner)
-    {
-        Vector3 at = ScreenPoint(c, c.spawners[spawner]);
-        Frame(c, at, true);
-        Frame(c, at, false);
-    }
-
-    private static IceCreamDifficultyConfig Level(int iceCreams, int sauces, int toppings)
+    private static IceCreamDifficultyConfig Level(int iceCreams, int sauces, int toppings, int target = 1)
     {
         IceCreamDifficultyConfig level = ScriptableObject.CreateInstance<IceCreamDifficultyConfig>();
         level.iceCreamsAvailable = iceCreams;
         level.saucesAvailable = sauces;
         level.toppingsAvailable = toppings;
-        level.chanceOfSauce = 1f;
-        level.chanceOfTopping = 1f;
-        level.scorePerIceCream = 2;
+        level.targetScore = target;
+        level.customerSpawnTime = 20;
         return level;
     }
 
-    [Fact]
-    public void ACustomerAtTheCounterShowsTheirOrderAndIsServedTheConeBuiltForIt()
+    /// <summary>A returning player in the Game scene opens the ice cream shop and taps through the intro and the
+    /// day's start.</summary>
+    private static IceCreamGameController Open(params IceCreamDifficultyConfig[] levels)
     {
-        IceCreamDifficultyConfig level = Level(1, 1, 1);
-        Counter c = BuildCounter(level);
-        List<IceCreamCustomer> leftTheShop = new List<IceCreamCustomer>();
-        IceCreamCustomer customer = AddCustomer(c, "katsuma", 0, level, leftTheShop);
-        bool ordered = false;
-        customer.onOrderShown.AddListener(() => ordered = true);
-        Engine.RunUntil(() => ordered, 200);
+        RegisterScene(levels);
+        GameScene.Start(GameScene.ReturningPlayer);
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        IceCreamGameController game = GameScene.LoadPlayArea<IceCreamGameController>("IceCream", null, "Sanctuary");
+        TapButton("GameIntroPopUp/Ok");
+        TapButton("LevelStartPopUp/Ok");
+        return game;
+    }
 
-        IceCreamOrder order = c.customerTargets[0].GetComponentInChildren<IceCreamOrder>();
-        Image[] orderImages = order.GetComponentsInChildren<Image>();
-        Assert.Equal(new[] { "scoop_placed0", "sauce_placed0", "topping0" }, Array.ConvertAll(orderImages, i => i.sprite.name));
-        Assert.Equal(6, customer.GetRoxEarned());
+    private static void TapButton(string path)
+    {
+        GameObject.Find(path.Split('/')[0]).transform.Find(path.Split('/')[1]).GetComponent<Button>().onClick.Invoke();
+        Engine.Run(2);
+    }
 
-        Tap(c, "ICE_CREAM_0");
-        Tap(c, "SAUCE_0");
-        Tap(c, "TOPPING_0");
-        Assert.Equal("topping0", c.topping.sprite.name);
-        List<bool> served = new List<bool>();
-        c.onConeGiven = cone => { served.Add(customer.IsCorrectOrder(cone)); return true; };
-        Vector3 atCustomer = ScreenPoint(c, customer.GetComponent<BoxCollider2D>());
-        Frame(c, atCustomer, true);
-        Frame(c, atCustomer, false);
+    private static Image Cone(string part)
+    {
+        return GameObject.Find("IceCreamCanvas").transform.Find("Cone/" + part).GetComponent<Image>();
+    }
+
+    /// <summary>A finger presses a point of the screen, moves to another over a few frames and lifts.</summary>
+    private static void Drag(Vector3 from, Vector3 to)
+    {
+        Input.mousePosition = from;
+        Input.SetMouseButton(0, true);
+        Engine.Step();
+        for (int i = 1; i <= 3; i++)
+        {
+            Input.mousePosition = Vector3.Lerp(from, to, i / 3f);
+            Engine.Step();
+        }
+        Input.SetMouseButton(0, false);
+        Engine.Step();
         Engine.Run(10);
-        Frame(c, atCustomer, true);
-        Frame(c, atCustomer, false);
-        Engine.Run(10);
-        Assert.Equal(new[] { true }, served);
-        Assert.False(c.scoop.enabled);
-        Assert.True(c.cone.gameObject.activeSelf);
+        Input.mousePosition = InventoryScene.Lifted;
+    }
 
-        customer.ExitShop();
-        Engine.Run(70);
-        Assert.Equal(new[] { customer }, leftTheShop);
-        Assert.Null(c.customerTargets[0].GetComponentInChildren<IceCreamOrder>());
+    private static Vector3 At(string name)
+    {
+        return Camera.main.WorldToScreenPoint(GameObject.Find(name).GetComponent<Collider2D>().bounds.center);
+    }
+
+    [Fact]
+    public void ACustomerServedTheConeTheyOrderedScoresTheDayWhoseRoxReachThePlayer()
+    {
+        IceCreamGameController game = Open(Level(1, 0, 0));
+        GameModel model = Object.FindObjectOfType<GameController>().GameModel;
+        int rox = model.CurrencyModelRox.totalCurrency, happiness = model.HappinessModel.TotalHappiness;
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<IceCreamOrder>() != null, 400));
+        IceCreamCustomer customer = Object.FindObjectOfType<IceCreamCustomer>();
+        Assert.Equal("scoop_placed0", Object.FindObjectOfType<IceCreamOrder>().GetComponentInChildren<Image>().sprite.name);
+
+        Drag(At("ICE_CREAM_0"), At("Cone"));
+        Assert.Equal("scoop_placed0", Cone("IceCream").sprite.name);
+        Drag(At("Cone"), Camera.main.WorldToScreenPoint(customer.GetComponent<Collider2D>().bounds.center));
+        Assert.Equal("1/1", GameObject.Find("Score").GetComponent<Text>().text);
+        Assert.True(GameObject.Find("Feedback" + customer.TargetPosition).activeSelf);
+        Assert.True(Engine.RunUntil(() => GameObject.Find("LevelCompletePopUp") != null, 100));
+
+        Assert.Equal(rox + 15, model.CurrencyModelRox.totalCurrency);
+        Assert.Equal(happiness + 2, model.HappinessModel.TotalHappiness);
+        TapButton("LevelCompletePopUp/Ok");
+        Assert.NotNull(GameObject.Find("GameCompletePopUp"));
+        TapButton("GameCompletePopUp/Exit");
+        Assert.NotNull(GameScene.WaitForPlayArea<SanctuaryPlayAreaController>());
+        Assert.Null(Object.FindObjectOfType<IceCreamGameController>());
     }
 
     [Fact]
     public void TheConeTakesOneScoopFirstThenOneSauceAndOnlyFromSpawnersOpenThisLevel()
     {
-        Counter c = BuildCounter(Level(2, 1, 0));
-        Tap(c, "SAUCE_0");
-        Assert.False(c.sauce.enabled);
+        Open(Level(2, 1, 0));
+        Drag(At("SAUCE_0"), At("Cone"));
+        Assert.False(Cone("Sauce").enabled);
+        Drag(At("ICE_CREAM_1"), At("Cone"));
+        Assert.Equal("scoop_placed1", Cone("IceCream").sprite.name);
 
-        Vector3 from = ScreenPoint(c, c.spawners["ICE_CREAM_1"]), to = ScreenPoint(c, c.cone);
-        Frame(c, from, true);
-        for (int i = 0; i < 3; i++) Frame(c, from);
-        Assert.True(c.draggable.gameObject.activeSelf);
-        Assert.Equal("scoop_dragged1", c.draggable.GetComponent<Image>().sprite.name);
-        Frame(c, to);
-        Assert.Equal(c.camera.ScreenToWorldPoint(to).x, c.draggable.transform.position.x, 3);
-        Frame(c, to, false);
-        Assert.False(c.draggable.gameObject.activeSelf);
-        Assert.Equal("scoop_placed1", c.scoop.sprite.name);
-
-        Tap(c, "ICE_CREAM_0");
-        Tap(c, "SAUCE_0");
-        Tap(c, "SAUCE_0");
-        Tap(c, "TOPPING_0");
-        Assert.Equal("scoop_placed1", c.scoop.sprite.name);
-        Assert.Equal("sauce_placed0", c.sauce.sprite.name);
-        Assert.False(c.topping.enabled);
-        IngredientSpawner closed = c.spawners["TOPPING_0"];
+        Drag(At("ICE_CREAM_0"), At("Cone"));
+        Drag(At("SAUCE_0"), At("Cone"));
+        Drag(At("SAUCE_0"), At("Cone"));
+        Drag(At("TOPPING_0"), At("Cone"));
+        Assert.Equal("scoop_placed1", Cone("IceCream").sprite.name);
+        Assert.Equal("sauce_placed0", Cone("Sauce").sprite.name);
+        Assert.False(Cone("Topping").enabled);
+        IngredientSpawner closed = GameObject.Find("TOPPING_0").GetComponent<IngredientSpawner>();
         Assert.Equal("TOPPING_off0", closed.GetComponent<Image>().sprite.name);
         Assert.Equal(-1f, closed.transform.localScale.x);
+    }
+
+    [Fact]
+    public void ADayEndingShortOfItsTargetFailsWithoutRoxAndIsPlayedAgain()
+    {
+        Open(Level(1, 0, 0, target: 3));
+        GameModel model = Object.FindObjectOfType<GameController>().GameModel;
+        int rox = model.CurrencyModelRox.totalCurrency;
+        Assert.True(Engine.RunUntil(() => GameObject.Find("LevelFailedPopUp") != null, 800));
+        Assert.Equal(rox, model.CurrencyModelRox.totalCurrency);
+        TapButton("LevelFailedPopUp/Ok");
+        Assert.NotNull(GameObject.Find("LevelStartPopUp"));
+        Assert.Equal("0/3", GameObject.Find("Score").GetComponent<Text>().text);
     }
 }
