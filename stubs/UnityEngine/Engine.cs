@@ -380,6 +380,13 @@ namespace UnityEngine
             clone.name = source.name + "(Clone)";
             foreach (KeyValuePair<object, object> pair in map.ToArray())
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
+            if (parent != null && worldPositionStays)
+            {
+                // Placed in world space: where the original is in the world.
+                clone.transform.localScale = source.transform.lossyScale;
+                clone.transform.rotation = source.transform.rotation;
+                clone.transform.position = source.transform.position;
+            }
             if (parent != null) clone.transform.SetParent(parent, worldPositionStays);
             if (clone.activeInHierarchy) PropagateActive(clone, true);
             return (Object)map[original];

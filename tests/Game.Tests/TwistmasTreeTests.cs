@@ -1,4 +1,7 @@
-using System.Collections.Generic;
+// Twistmas tree (job 28): the minigame's own controller loaded from the Game scene, a bauble tapped out of the
+// inventory, pulled back on the spring and shot onto the tree, rewarded through the game's events (rox to the player,
+// the bauble kept on the tree and saved), ended by the back button and disposed.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,176 +14,157 @@ public class TwistmasTreeTests
         GameHost.FreshStart();
     }
 
-    private class EventLog : IEventListener
+    /// <summary>The TwistmasTree scene: TwistmasTreeGameController with its back button and the inventory panel on a
+    /// camera canvas; the tree (TwistmasTreeMiniGame, the BallLauncher with its spring and hidden bauble, three targets
+    /// with their baubles, the ground) scrolled in a ScrollRect of its own canvas; the config.</summary>
+    private static void RegisterScene()
     {
-        public readonly List<IEvent> events = new List<IEvent>();
-        public EventLog(params string[] names)
+        Engine.RegisterScene("TwistmasTree", () =>
         {
-            foreach (string name in names) Singleton<EventManager>.Instance.AddListener(this, name);
-        }
-        public bool HandleEvent(IEvent evt) { events.Add(evt); return false; }
+            GameObject root = Root("TwistmasTree");
+            TwistmasTreeGameController game = root.AddComponent<TwistmasTreeGameController>();
+            GameObject ui = InventoryScene.Canvas("TreeUi");
+            Set(game, "_backButton", Add<Button>(ui, "Back"));
+            GameObject canvas = Root("TreeCanvas", true);
+            canvas.AddComponent<Canvas>();
+            ScrollRect scroll = Child(canvas, "Scroll").AddComponent<ScrollRect>();
+            scroll.content = (RectTransform)Child(scroll.gameObject, "Content").transform;
+            GameObject tree = Child(scroll.content.gameObject, "Tree", false);
+            TwistmasTreeMiniGame minigame = tree.AddComponent<TwistmasTreeMiniGame>();
+            Set(game, "_minigame", minigame);
+            Set(minigame, "_inventoryView", InventoryScene.Inventory(ui));
+            Set(minigame, "_roomItemContainer", Child(tree, "RoomItems"));
+            TwistmasTreeConfig config = ScriptableObject.CreateInstance<TwistmasTreeConfig>();
+            config.roxRewards = new[] { 5, 10, 15 };
+            Set(minigame, "_config", config);
+
+            TwistmasTreeGameSoundController sounds = tree.AddComponent<TwistmasTreeGameSoundController>();
+            Set(sounds, "_hitLightSound", new[] { new AudioClip { name = "HitLight" } });
+            Set(sounds, "_hitBaubleSound", new[] { new AudioClip { name = "HitBauble" } });
+            GameObject targets = Child(tree, "Targets", false);
+            TwistmasTreeTarget[] targetViews = new TwistmasTreeTarget[3];
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject target = Child(targets, "Target" + i, false);
+                target.tag = "target";
+                target.transform.localPosition = new Vector3(i == 2 ? 0f : i == 0 ? -200f : 200f, 100f, 0f);
+                BoxCollider2D box = target.AddComponent<BoxCollider2D>();
+                box.size = new Vector2(40f, 40f);
+                box.isTrigger = true;
+                targetViews[i] = target.AddComponent<TwistmasTreeTarget>();
+                GameObject bauble = Child(target, "Bauble", false);
+                Set(bauble.AddComponent<BaubleOnTree>(), "_spriteRenderer", bauble.AddComponent<SpriteRenderer>());
+                Set(targetViews[i], "_baubleOnTree", bauble.GetComponent<BaubleOnTree>());
+                Set(targetViews[i], "_collider", box);
+                Set(targetViews[i], "_twistmasTreeGameSoundController", sounds);
+            }
+            Set(minigame, "_targets", targetViews);
+            GameObject ground = Child(tree, "Ground", false);
+            ground.tag = "ground";
+            ground.transform.localPosition = new Vector3(0f, -80f, 0f);
+            BoxCollider2D groundBox = ground.AddComponent<BoxCollider2D>();
+            groundBox.size = new Vector2(1000f, 20f);
+            groundBox.isTrigger = true;
+
+            GameObject balls = Child(tree, "TreeBalls", false);
+            GameObject ball = Child(balls, "Ball", false);
+            TwistmasTreeBall ballView = ball.AddComponent<TwistmasTreeBall>();
+            Set(ballView, "_renderer", ball.AddComponent<SpriteRenderer>());
+            Set(ballView, "_rigidbody", ball.AddComponent<Rigidbody2D>());
+            ball.AddComponent<CircleCollider2D>().radius = 10f;
+            ball.SetActive(false);
+            GameObject spring = Child(tree, "Spring", false);
+            spring.transform.localPosition = new Vector3(0f, -40f, 0f);
+            BallLauncher launcher = tree.AddComponent<BallLauncher>();
+            Set(launcher, "_minigameTransform", tree.transform);
+            Set(launcher, "_scrollRect", scroll);
+            Set(launcher, "_spring", spring.AddComponent<SpriteRenderer>());
+            Set(launcher, "_springCollider", spring.AddComponent<BoxCollider2D>());
+            Set(launcher, "_ballPrefab", ballView);
+            Set(launcher, "_treeBallContainer", balls);
+            Set(minigame, "_launcher", launcher);
+            Activate(root, ui, canvas);
+        });
     }
 
-    private class TreeScene
+    /// <summary>A player holding baubles 201 and 205 and an armchair (and what before adds) opens the tree.</summary>
+    private static GameModel Open(System.Action before = null)
     {
-        public BallLauncher launcher;
-        public Transform camera, minigame, ballContainer, spring;
-        public ScrollRect scroll;
-        public Collider2D[] targets;
-        public Collider2D ground;
-    }
-
-    /// <summary>The tree game's launcher as its scene holds it: the tree scrolled in a ScrollRect, the spring, the
-    /// hidden bauble the launcher copies, the targets on the tree and the ground.</summary>
-    private static TreeScene BuildTreeScene()
-    {
-        TreeScene scene = new TreeScene();
-        GameObject cameraRoot = Root("Main Camera");
-        cameraRoot.tag = "MainCamera";
-        cameraRoot.AddComponent<Camera>();
-        cameraRoot.transform.position = new Vector3(0f, 0f, -10f);
-        scene.camera = cameraRoot.transform;
-
-        GameObject canvas = Root("Canvas", true);
-        canvas.AddComponent<Canvas>();
-        scene.scroll = Child(canvas, "Scroll").AddComponent<ScrollRect>();
-        scene.scroll.content = (RectTransform)Child(scene.scroll.gameObject, "Content").transform;
-        GameObject minigame = Child(scene.scroll.content.gameObject, "TwistmasTree", false);
-        scene.minigame = minigame.transform;
-
-        GameObject targets = Child(minigame, "Targets", false);
-        scene.targets = new Collider2D[3];
-        for (int i = 0; i < scene.targets.Length; i++)
+        RegisterScene();
+        GameController game = GameScene.Start(() => TreehouseRoomScene.Regular(model =>
         {
-            GameObject target = Child(targets, "Target" + i, false);
-            target.tag = "target";
-            scene.targets[i] = target.AddComponent<BoxCollider2D>();
-            scene.targets[i].isTrigger = true;
+            foreach (int id in new[] { 0, 201, 205 }) model.InventoryModel.AddItem(ItemType.FURNITURE, id);
+            if (before != null) before();
+        }));
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        GameScene.LoadPlayArea<TwistmasTreeGameController>("TwistmasTree", null, "Treehouse");
+        return game.GameModel;
+    }
+
+    private static int[] Shown()
+    {
+        return InventoryScene.Icons().Select(i => i.itemModel.itemID).ToArray();
+    }
+
+    /// <summary>The bauble on the inventory's page tapped into the launcher, the spring pulled down and let go.</summary>
+    private static Rigidbody2D Shoot(int bauble)
+    {
+        InventoryScene.Tap(InventoryScene.Icons().First(i => i.itemModel.itemID == bauble));
+        Engine.Run(5);
+        Transform balls = GameObject.Find("TreeBalls").transform;
+        Rigidbody2D ball = balls.GetChild(balls.childCount - 1).GetComponent<Rigidbody2D>();
+        foreach ((float y, bool pressed) in new[] { (500f, true), (350f, true), (350f, false) })
+        {
+            Input.mousePosition = new Vector3(300f, y, 0f);
+            Input.SetMouseButton(0, pressed);
+            Engine.Step();
         }
-        GameObject ground = Child(minigame, "Ground", false);
-        ground.tag = "ground";
-        scene.ground = ground.AddComponent<BoxCollider2D>();
-
-        scene.ballContainer = Child(minigame, "TreeBalls", false).transform;
-        GameObject ball = Child(scene.ballContainer.gameObject, "Ball", false);
-        TwistmasTreeBall ballView = ball.AddComponent<TwistmasTreeBall>();
-        Set(ballView, "_renderer", ball.AddComponent<SpriteRenderer>());
-        Set(ballView, "_rigidbody", ball.AddComponent<Rigidbody2D>());
-        ball.SetActive(false);
-
-        GameObject spring = Child(minigame, "Spring", false);
-        scene.spring = spring.transform;
-        scene.launcher = minigame.AddComponent<BallLauncher>();
-        Set(scene.launcher, "_minigameTransform", minigame.transform);
-        Set(scene.launcher, "_scrollRect", scene.scroll);
-        Set(scene.launcher, "_spring", spring.AddComponent<SpriteRenderer>());
-        Set(scene.launcher, "_springCollider", spring.AddComponent<BoxCollider2D>());
-        Set(scene.launcher, "_ballPrefab", ballView);
-        Set(scene.launcher, "_treeBallContainer", scene.ballContainer.gameObject);
-        Activate(cameraRoot, canvas);
-        scene.launcher.Setup(7500f, 9500f);
-        return scene;
-    }
-
-    private static void Press(float y, bool pressed)
-    {
-        Input.mousePosition = new Vector3(300f, y, 0f);
-        Input.SetMouseButton(0, pressed);
-        Engine.Step();
-    }
-
-    // The launch speed, less what gravity took in the frames since the launch.
-    private static void AssertLaunchedAt(float launchSpeed, Rigidbody2D ball)
-    {
-        Assert.InRange(ball.velocity.y, launchSpeed - 4f * -Physics2D.gravity.y * Engine.FrameStep, launchSpeed);
-    }
-
-    private static Rigidbody2D LoadedBall(TreeScene scene)
-    {
-        return scene.ballContainer.GetChild(scene.ballContainer.childCount - 1).GetComponent<Rigidbody2D>();
+        Input.mousePosition = InventoryScene.Lifted;
+        return ball;
     }
 
     [Fact]
-    public void ABaublePulledBackIsShotWithThePullsPowerAndLandsOnTheTargetItHits()
+    public void ABaubleFromTheInventoryShotOntoTheTreeStaysThereSavedAndEarnsItsTargetsRox()
     {
-        TreeScene scene = BuildTreeScene();
-        EventLog log = new EventLog(BallLandedEvent.NAME, TutorialEvent.NAME);
-        Sprite bauble = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
-        bauble.name = "bauble_star";
+        GameModel model = Open();
+        int rox = model.CurrencyModelRox.totalCurrency;
+        Assert.Equal(new[] { 201, 205 }, Shown());
 
-        scene.launcher.LoadBallIntoLauncher(bauble);
-        Rigidbody2D ball = LoadedBall(scene);
-        Assert.True(ball.gameObject.activeSelf);
-        Assert.Equal(bauble, ball.GetComponent<SpriteRenderer>().sprite);
-        Assert.Null(scene.minigame.parent);
-        Assert.False(scene.scroll.enabled);
+        Rigidbody2D ball = Shoot(201);
+        Assert.Null(GameObject.Find("Back"));
+        Assert.True(ball.velocity.y > 0f);
+        Assert.True(Engine.RunUntil(() => ball == null, 200));
+        Assert.Equal(rox + 15, model.CurrencyModelRox.totalCurrency);
+        Assert.Equal("2", TwistmasTreePersistance.DecorationsAsDictionary().Keys.Single());
+        Assert.Equal("201", TwistmasTreePersistance.DecorationsAsDictionary()["2"]);
+        Assert.Equal(0, model.InventoryModel.ItemQuantity(model.InventoryModel.GetItemModel(ItemType.FURNITURE, 201)));
+        Engine.Run(30);
+        Assert.Equal(new[] { 205 }, Shown());
 
-        Press(500f, true);
-        Press(350f, true);
-        Assert.Equal(0.55f, scene.spring.localScale.y, 3);
-        Press(350f, false);
-        AssertLaunchedAt((7500f + 2000f * 150f / 300f) * Time.fixedDeltaTime, ball);
-
-        Assert.True(Engine.RunUntil(() => ball.transform.localPosition.y > 0f, 400));
-        Engine.Step();
-        Assert.Equal(ball.transform.localPosition.y, scene.camera.localPosition.y, 3);
-
-        ball.SendMessage("OnTriggerEnter2D", scene.targets[2]);
-        BallLandedEvent landed = (BallLandedEvent)log.events.Find(e => e is BallLandedEvent);
-        Assert.True(landed.success);
-        Assert.Equal(2, landed.targetIndex);
-        Assert.False(ball.simulated);
-        Assert.Equal(new[] { "tutorial_tree_game_item_placed", "tutorial_tree_game_item_fired" },
-            log.events.FindAll(e => e is TutorialEvent).ConvertAll(e => ((TutorialEvent)e).Request.TutorialID));
-
-        scene.launcher.DestroyBall();
-        scene.launcher.ResetCamera();
-        Engine.Step();
-        Assert.Equal(0f, scene.camera.position.y);
-        Assert.Equal(scene.scroll.content, scene.minigame.parent);
-        Assert.True(scene.scroll.enabled);
-        Assert.Equal(1, scene.ballContainer.childCount);
+        GameObject.Find("Back").GetComponent<Button>().onClick.Invoke();
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<TwistmasTreeGameController>() == null, 100));
+        Assert.Equal("Treehouse", GameScene.Loading());
     }
 
     [Fact]
-    public void ABaubleLandsOnlyOnceShotAndOnTheGroundItMisses()
+    public void ABaubleBouncingOffADecoratedTargetReturnsToTheInventoryAndATappedDecorationFallsBackToIt()
     {
-        TreeScene scene = BuildTreeScene();
-        EventLog log = new EventLog(BallLandedEvent.NAME);
-        scene.launcher.LoadBallIntoLauncher(Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero));
-        Rigidbody2D ball = LoadedBall(scene);
+        GameModel model = Open(() => TwistmasTreePersistance.SaveItemAdded(2, 205));
+        int rox = model.CurrencyModelRox.totalCurrency;
+        SpriteRenderer decoration = GameObject.Find("Target2").GetComponentInChildren<SpriteRenderer>();
+        Assert.NotNull(decoration.sprite);
 
-        ball.SendMessage("OnTriggerEnter2D", scene.targets[0]);
-        Assert.Empty(log.events);
+        Rigidbody2D ball = Shoot(201);
+        Assert.True(Engine.RunUntil(() => ball == null, 400));
+        Assert.Equal(rox, model.CurrencyModelRox.totalCurrency);
+        Engine.Run(30);
+        Assert.Equal(new[] { 201, 205 }, Shown().OrderBy(i => i));
+        Assert.NotNull(GameObject.Find("Back"));
 
-        Press(500f, true);
-        Press(500f, false);
-        AssertLaunchedAt(7500f * Time.fixedDeltaTime, ball);
-        ball.SendMessage("OnTriggerEnter2D", scene.ground);
-        BallLandedEvent landed = Assert.IsType<BallLandedEvent>(Assert.Single(log.events));
-        Assert.False(landed.success);
-        Assert.True(ball.simulated);
-    }
-
-    [Fact]
-    public void DecorationsOnTheTreeAreSavedByTargetAndSurviveARestart()
-    {
-        PersistanceSystem.Init();
-        PersistanceSystem.LoadAllData();
+        decoration.SendMessage("OnMouseUp");
+        Engine.Run(30);
+        Assert.Null(decoration.sprite);
         Assert.Empty(TwistmasTreePersistance.DecorationsAsDictionary());
-
-        TwistmasTreePersistance.SaveItemAdded(3, 204);
-        TwistmasTreePersistance.SaveItemAdded(0, 211);
-        GameHost.Restart();
-        PersistanceSystem.Init();
-        PersistanceSystem.LoadAllData();
-        Dictionary<string, string> decorations = TwistmasTreePersistance.DecorationsAsDictionary();
-        Assert.Equal(new Dictionary<string, string> { { "3", "204" }, { "0", "211" } }, decorations);
-
-        decorations.Remove("3");
-        decorations.Remove("0");
-        TwistmasTreePersistance.Save(decorations);
-        Assert.Equal("", PersistanceSystem.GetValueFor(PersistanceKey.TWISTMAS_TREE));
-        Assert.Empty(TwistmasTreePersistance.DecorationsAsDictionary());
+        Assert.Equal(2, model.InventoryModel.ItemQuantity(model.InventoryModel.GetItemModel(ItemType.FURNITURE, 205)));
     }
 }
