@@ -22,6 +22,7 @@ public static class BootstrapScene
         { "Sanctuary", new[] { "scene_sanctuary" } },
         { "Googenheim", new[] { "scene_googenheim" } },
         { "MinigameTemplate", new[] { "scene_minigametemplate" } },
+        { "DodgyDealz", new[] { "shared_dodgydealz" } },
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
         { "MoshlingCollection", new[] { "scene_moshlingcollection" } },
         { "Bumbletron", new[] { "scene_bumbletron" } },
