@@ -23,6 +23,7 @@ public static class BootstrapScene
         { "Googenheim", new[] { "scene_googenheim" } },
         { "MinigameTemplate", new[] { "scene_minigametemplate" } },
         { "DodgyDealz", new[] { "shared_dodgydealz" } },
+        { "EggGrab", new[] { "shared_eggcontroller" } },
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
         { "MoshlingCollection", new[] { "scene_moshlingcollection" } },
         { "Bumbletron", new[] { "scene_bumbletron" } },

@@ -222,26 +222,13 @@ public class EggHuntTests
         camera.AddComponent<Camera>();
         GameObject canvas = Root("Canvas-Camera", true);
         canvas.AddComponent<Canvas>();
-        GameObject celebrationObject = Child(canvas, "Celebration");
-        EggHuntCelebration celebration = celebrationObject.AddComponent<EggHuntCelebration>();
-        Set(celebration, "_fadeOverlay", Add<Image>(celebrationObject, "Fade"));
-        Set(celebration, "_animator", celebrationObject.AddComponent<Animator>());
-        Set(celebration, "_eventReciever", celebrationObject.AddComponent<AnimationEventReciever>());
-        celebrationObject.SetActive(false);
+        GameScene.Celebration(canvas);
         Activate(camera, canvas);
     }
 
     private static void RegisterEggControllerPrefabs()
     {
-        Prefab("shared_eggcontroller", "MoshlingEgg", prefab =>
-        {
-            EggView egg = prefab.AddComponent<EggView>();
-            GameObject body = Child(prefab, "Body", false);
-            Set(egg, "_body", body);
-            Set(egg, "_bodyRenderer", body.AddComponent<SpriteRenderer>());
-            Set(egg, "_colourSprites", Enumerable.Range(0, EggInventory.EGG_COLOURS).Select(i => Placeholder("Egg" + i)).ToArray());
-            Set(egg, "_outline", Child(prefab, "Outline", false));
-        });
+        GameScene.RegisterEggPrefab();
         Prefab("shared_eggcontroller", "EggsFoundBar", prefab =>
         {
             prefab.AddComponent<RectTransform>();
@@ -268,12 +255,5 @@ public class EggHuntTests
             Set(background, "_rawImage", background.gameObject.AddComponent<RawImage>());
             Set(hunt, "_rawImageFromFile", background);
         });
-    }
-
-    private static Sprite Placeholder(string name)
-    {
-        Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-        sprite.name = name;
-        return sprite;
     }
 }

@@ -256,6 +256,34 @@ public static class GameScene
         Activate(root);
     }
 
+    /// <summary>shared_eggcontroller's MoshlingEgg: the egg view with its body, colour sprites and outline.</summary>
+    public static void RegisterEggPrefab()
+    {
+        Prefab("shared_eggcontroller", "MoshlingEgg", prefab =>
+        {
+            EggView egg = prefab.AddComponent<EggView>();
+            GameObject body = Child(prefab, "Body", false);
+            Set(egg, "_body", body);
+            Set(egg, "_bodyRenderer", body.AddComponent<SpriteRenderer>());
+            Sprite[] colours = new Sprite[EggInventory.EGG_COLOURS];
+            for (int i = 0; i < colours.Length; i++) colours[i] = TreehouseRoomScene.Placeholder("Egg" + i);
+            Set(egg, "_colourSprites", colours);
+            Set(egg, "_outline", Child(prefab, "Outline", false));
+        });
+    }
+
+    /// <summary>An egg game's celebration of the egg found (egg hunt, grabber), inactive under the scene's canvas.</summary>
+    public static EggHuntCelebration Celebration(GameObject canvas)
+    {
+        GameObject celebrationObject = Child(canvas, "Celebration");
+        EggHuntCelebration celebration = celebrationObject.AddComponent<EggHuntCelebration>();
+        Set(celebration, "_fadeOverlay", Add<Image>(celebrationObject, "Fade"));
+        Set(celebration, "_animator", celebrationObject.AddComponent<Animator>());
+        Set(celebration, "_eventReciever", celebrationObject.AddComponent<AnimationEventReciever>());
+        celebrationObject.SetActive(false);
+        return celebration;
+    }
+
     private static void RegisterAppWidePrefabs()
     {
         Prefab("shared_base", "MinigameSettings", prefab =>
