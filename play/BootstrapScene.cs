@@ -22,6 +22,8 @@ public static class BootstrapScene
         { "Sanctuary", new[] { "scene_sanctuary", "shared_eggcontroller" } },
         { "Googenheim", new[] { "scene_googenheim" } },
         { "MinigameTemplate", new[] { "scene_minigametemplate" } },
+        { "DodgyDealz", new[] { "shared_dodgydealz" } },
+        { "EggGrab", new[] { "shared_eggcontroller" } },
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
         { "MoshlingCollection", new[] { "scene_moshlingcollection", "shared_miscellaneous" } },
         { "Bumbletron", new[] { "scene_bumbletron" } },
