@@ -25,7 +25,9 @@ public static class BootstrapScene
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
         { "MoshlingCollection", new[] { "scene_moshlingcollection" } },
         { "Bumbletron", new[] { "scene_bumbletron" } },
-        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } }
+        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } },
+        { "FlickNMix", new[] { "scene_flicknmix" } },
+        { "PotionCommotion", new[] { "scene_potioncommotion" } }
     };
 
     public static void Register()
