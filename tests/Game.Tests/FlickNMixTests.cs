@@ -205,6 +205,18 @@ public class FlickNMixTests
     {
         GameObject book = Child(ui, "RecipeSelect");
         FlickNMixRecipeSelectController select = book.AddComponent<FlickNMixRecipeSelectController>();
+        RecipeSelectPopUps(book, select);
+        GameObject recipes = Child(book, "Recipes");
+        RecipeSelectView view = recipes.AddComponent<RecipeSelectView>();
+        Set(view, "_recipesContainer", recipes);
+        Set(view, "_recipeLineViewPrefab", RecipeLinePrefab());
+        Set(select, "_recipeSelectView", view);
+        return select;
+    }
+
+    /// <summary>A recipe book's pop-ups (missing ingredients, not enough rox) and rox counter (Potion Commotion's too).</summary>
+    internal static void RecipeSelectPopUps(GameObject book, BaseRecipeSelectController select)
+    {
         GameObject more = Child(book, "MoreIngredients");
         MoreIngredientPopUpView moreView = more.AddComponent<MoreIngredientPopUpView>();
         Set(moreView, "_ingredients", new[] { Add<Image>(more, "Ingredient0"), Add<Image>(more, "Ingredient1"), Add<Image>(more, "Ingredient2") });
@@ -219,16 +231,10 @@ public class FlickNMixTests
         Set(counter, "_currencyLabel", Add<Text>(counter.gameObject, "Rox"));
         Set(counter, "_secondaryCurrencyLabel", Add<Text>(counter.gameObject, "Stars"));
         Set(counter, "_roxCounter", counter.gameObject);
-        GameObject recipes = Child(book, "Recipes");
-        RecipeSelectView view = recipes.AddComponent<RecipeSelectView>();
-        Set(view, "_recipesContainer", recipes);
-        Set(view, "_recipeLineViewPrefab", RecipeLinePrefab());
         Set(select, "_buySound", new AudioClip { name = "buy" });
         Set(select, "_moreIngredientPopUpView", moreView);
         Set(select, "_notEnoughtRoxPopUpView", noRoxView);
         Set(select, "_currencyCounter", counter);
-        Set(select, "_recipeSelectView", view);
-        return select;
     }
 
     private static RecipeLineView RecipeLinePrefab()
