@@ -32,7 +32,9 @@ public static class BootstrapScene
         { "EggMatch", new[] { "scene_eggmatch" } },
         { "EggHunt", new[] { "scene_egghunt", "shared_egghunt", "shared_eggcontroller" } },
         { "TwistmasTree", new[] { "shared_twistmas" } },
-        { "IceCream", new[] { "shared_icecream" } }
+        { "IceCream", new[] { "shared_icecream" } },
+        { "FlickNMix", new[] { "scene_flicknmix" } },
+        { "PotionCommotion", new[] { "scene_potioncommotion" } }
     };
 
     public static void Register()
