@@ -85,14 +85,20 @@ public static class GameScene
         foreach (int n in asked) gate.transform.Find("Number" + n).GetComponent<Button>().onClick.Invoke();
     }
 
-    /// <summary>The bundle server holds a bundle for every moshling of the moshlings config, and the returning
-    /// player's adopted moshling (model 1, first colour).</summary>
+    /// <summary>The bundle server holds a bundle for every moshling of the moshlings config, the returning player's
+    /// adopted moshling (model 1, first colour), and the thumbnails bundle (a picture for every moshling and for each
+    /// custom model's first colour).</summary>
     private static void ServeMoshlingBundles()
     {
         SimpleJSON.JSONNode config = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "shared_configs", "moshlings.json")));
+        List<string> moshlings = new List<string>();
         foreach (SimpleJSON.JSONNode set in config["moshlingSets"].AsArray)
-            foreach (SimpleJSON.JSONNode moshling in set["moshlings"].AsArray) ServeMoshlingBundle(MoshlingLoader.FormatFileName(moshling["name"]));
+            foreach (SimpleJSON.JSONNode moshling in set["moshlings"].AsArray) moshlings.Add(MoshlingLoader.FormatFileName(moshling["name"]));
+        foreach (string moshling in moshlings) ServeMoshlingBundle(moshling);
         ServeMoshlingBundle("custom1-1");
+        string thumbnails = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, "thumbnails")).FullName;
+        for (int model = 1; model <= 30; model++) moshlings.Add("custom" + model + "-1");
+        foreach (string moshling in moshlings) File.WriteAllBytes(Path.Combine(thumbnails, moshling + "_thumbnail.png"), new byte[0]);
     }
 
     /// <summary>A moshling's bundle on the bundle server, holding its animation prefab.</summary>
@@ -121,6 +127,7 @@ public static class GameScene
         GameObject camera = Root("Main Camera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0f, 0f, -10f);
         GameObject eventSystem = Root("EventSystem");
         eventSystem.AddComponent<EventSystem>();
         Canvas gameCanvas = NewCanvas("Canvas", 10);
@@ -202,10 +209,12 @@ public static class GameScene
     }
 
     /// <summary>The Sanctuary scene: the world with the pedestal and its egg, the favourite moshling, the UI buttons
-    /// and the hatch animation, all under SanctuaryPlayArea, whose controller is the scene's play area.</summary>
+    /// and the hatch animation, all under SanctuaryPlayArea (in the scene's canvas), whose controller is the scene's
+    /// play area.</summary>
     private static void BuildSanctuary()
     {
-        GameObject root = Root("SanctuaryPlayArea");
+        GameObject scene = Root("Sanctuary");
+        GameObject root = Child(Child(scene, "Canvas", false), "SanctuaryPlayArea", false);
         SanctuaryPlayArea area = root.AddComponent<SanctuaryPlayArea>();
         SanctuaryPlayAreaController controller = root.AddComponent<SanctuaryPlayAreaController>();
         Set(controller, "_playArea", area);
@@ -236,6 +245,11 @@ public static class GameScene
         egg.AddComponent<PolygonCollider2D>();
         EggHatchController hatch = egg.AddComponent<EggHatchController>();
         Set(hatch, "_midSectionCollider", Child(egg, "MidSection", false).AddComponent<PolygonCollider2D>());
+        GameObject crack = Engine.CreatePrefab("Crack");
+        crack.AddComponent<SpriteRenderer>();
+        Set(hatch, "_centralCrackPrefabs", new[] { crack });
+        Set(hatch, "_edgeCrackPrefabs", new[] { crack });
+        Set(hatch, "_crackSounds", new[] { new AudioClip { name = "crack" } });
         Set(area, "_hatchController", hatch);
         EggHatchTimer timer = Add<EggHatchTimer>(ui, "EggTimer");
         Set(timer, "_timerGroup", Child(timer.gameObject, "Group"));
@@ -254,9 +268,39 @@ public static class GameScene
         Set(animation, "_whiteBackground", Add<Image>(reveal, "WhiteBackground"));
         Set(animation, "_moshlingParticles", Child(reveal, "Particles").AddComponent<ParticleSystem>());
         Set(animation, "_playArea", area);
+        Set(animation, "_zooAnimationEndTarget", area.GetZooTargetTransform());
+        Set(animation, "_moshlingFlyToZooSfx", new AudioClip { name = "fly_to_zoo" });
         reveal.SetActive(false);
         Set(controller, "_moshlingHatchAnimation", animation);
-        Activate(root);
+        Activate(scene);
+    }
+
+    /// <summary>shared_eggcontroller's MoshlingEgg: the egg view with its body, colour sprites and outline.</summary>
+    public static void RegisterEggPrefab()
+    {
+        Prefab("shared_eggcontroller", "MoshlingEgg", prefab =>
+        {
+            EggView egg = prefab.AddComponent<EggView>();
+            GameObject body = Child(prefab, "Body", false);
+            Set(egg, "_body", body);
+            Set(egg, "_bodyRenderer", body.AddComponent<SpriteRenderer>());
+            Sprite[] colours = new Sprite[EggInventory.EGG_COLOURS];
+            for (int i = 0; i < colours.Length; i++) colours[i] = TreehouseRoomScene.Placeholder("Egg" + i);
+            Set(egg, "_colourSprites", colours);
+            Set(egg, "_outline", Child(prefab, "Outline", false));
+        });
+    }
+
+    /// <summary>An egg game's celebration of the egg found (egg hunt, grabber), inactive under the scene's canvas.</summary>
+    public static EggHuntCelebration Celebration(GameObject canvas)
+    {
+        GameObject celebrationObject = Child(canvas, "Celebration");
+        EggHuntCelebration celebration = celebrationObject.AddComponent<EggHuntCelebration>();
+        Set(celebration, "_fadeOverlay", Add<Image>(celebrationObject, "Fade"));
+        Set(celebration, "_animator", celebrationObject.AddComponent<Animator>());
+        Set(celebration, "_eventReciever", celebrationObject.AddComponent<AnimationEventReciever>());
+        celebrationObject.SetActive(false);
+        return celebration;
     }
 
     private static void RegisterAppWidePrefabs()
@@ -330,6 +374,19 @@ public static class GameScene
             Set(view, "_continueButton", Add<Button>(prefab, "Continue"));
             Set(view, "_titleText", Add<Text>(prefab, "Title"));
             Set(view, "_instructionsText", Add<Text>(prefab, "Instructions"));
+        });
+        Prefab("shared_monstarrating", "MonstarLockedPopUp", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            MonstarLockedPopUp view = prefab.AddComponent<MonstarLockedPopUp>();
+            MonstarsSpritesModel sprites = ScriptableObject.CreateInstance<MonstarsSpritesModel>();
+            sprites.monstarsSpritesData = new[] { new MonstarsSpritesData { monstarLevelType = MonstarLevelType.BASIC } };
+            Set(view, "_monstarsSpritesModel", sprites);
+            Set(view, "_closeBtn", Add<Button>(prefab, "Close"));
+            Set(view, "_headerLabel", Add<Text>(prefab, "Header"));
+            Set(view, "_bodyLabel", Add<Text>(prefab, "Body"));
+            Set(view, "_startImage", Add<Image>(prefab, "Star"));
+            Set(view, "_levelLabel", Add<Text>(prefab, "Level"));
         });
         Prefab("shared_map", "Settings", prefab =>
         {

@@ -84,7 +84,6 @@ public class ShopMapTests
     private static ShopPlayAreaController OpenShop()
     {
         Engine.RegisterScene("ShopGrossery", BuildShopScene);
-        Prefab("shared_monstarrating", "MonstarLockedPopUp", BuildMonstarLockedPopUp);
         Prefab("shared_miscellaneous", "emoshiview", BuildEmoshiView);
         return GameScene.LoadPlayArea<ShopPlayAreaController>("ShopGrossery", null, "Map");
     }
@@ -231,19 +230,5 @@ public class ShopMapTests
         Set(view, "_changedToSad", new[] { new AudioClip { name = "sad" } });
         Set(view, "_happinessMarkerSprite", container.AddComponent<SpriteRenderer>());
         Set(view, "_happinessMeterSprite", Child(container, "Meter", false).AddComponent<SpriteRenderer>());
-    }
-
-    private static void BuildMonstarLockedPopUp(GameObject prefab)
-    {
-        prefab.AddComponent<RectTransform>();
-        MonstarLockedPopUp popUp = prefab.AddComponent<MonstarLockedPopUp>();
-        MonstarsSpritesModel sprites = ScriptableObject.CreateInstance<MonstarsSpritesModel>();
-        sprites.monstarsSpritesData = new[] { new MonstarsSpritesData { monstarLevelType = MonstarLevelType.BASIC } };
-        Set(popUp, "_monstarsSpritesModel", sprites);
-        Set(popUp, "_closeBtn", Add<Button>(prefab, "Close"));
-        Set(popUp, "_headerLabel", Add<Text>(prefab, "Header"));
-        Set(popUp, "_bodyLabel", Add<Text>(prefab, "Body"));
-        Set(popUp, "_startImage", Add<Image>(prefab, "Star"));
-        Set(popUp, "_levelLabel", Add<Text>(prefab, "Level"));
     }
 }

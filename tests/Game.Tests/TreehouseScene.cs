@@ -7,10 +7,12 @@
 //   TreehouseScene.Press / Drag   a finger pressed and let go (or dragged) at a world point, a frame each step;
 //                                 Standing(moshling) is where a moshling is once it stops walking.
 //   TreehouseScene.Icon(type, id) the inventory icon of an item on the open tab.
-// Register() provides the scene, its bundles on the bundle server (houses, item art, glumps) and the prefabs of the
+// Register() provides the scene, its bundles on the bundle server (houses, item art, glumps), an empty MoshiMail feed
+// (so that the online services are up) and the prefabs of the
 // shared_treehouse bundles: the room (TreehouseRoom, TreehouseMoshlings with the wandering moshling, Dirt, RoomItem)
-// and the kitchen; the recolourable house (house_colored) is served with it. The scene's canvas is a camera canvas 600 x 450 units (a unit 1/45 of a
-// world unit); moshlings and the cleaning sponge live in world units.
+// and the kitchen; the recolourable house (house_colored) is served with it. The scene's canvas is a camera canvas
+// (InventoryScene.Canvas: 1024 x 768 units, 76.8 to a world unit) holding the inventory panels as InventoryScene
+// builds them; moshlings and the cleaning sponge live in world units.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -22,7 +24,7 @@ using static SceneHost;
 public static class TreehouseScene
 {
     public const string AdoptedCode = "20481632";
-    private const float UnitsPerWorld = 45f;
+    private const float UnitsPerWorld = 76.8f;
 
     // The animation clips whose last frame raises an event the AnimationEventReciever beside the animator gets.
     private static readonly Dictionary<string, string> ClipEvents = new Dictionary<string, string> { { "pop", "Popped" } };
@@ -33,6 +35,9 @@ public static class TreehouseScene
         ServeBundle("house_colored");
         foreach (string items in new[] { "items-floorthumbnails", "items-wallthumbnails", "items-floorplaced", "items-wallplaced" }) ServeBundle(items);
         ServeBundle("glumps");
+        // the MoshiMail feed (empty): with it the online services are up and the treehouse counts itself online
+        GameHost.Server.MailFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"))).FullName;
+        File.WriteAllText(Path.Combine(GameHost.Server.MailFolder, "moshimail.json"), "{\"mails\": []}");
         RegisterHouse("house_colored", "House_Colored");
         RegisterRoomPrefabs();
         RegisterKitchen();
@@ -78,7 +83,8 @@ public static class TreehouseScene
         RoomPreview preview = Object.FindObjectsOfType<RoomPreview>().First(r => (int)Field(r, "_roomNumber") == roomIndex);
         ((Button)Field(preview, "_button")).onClick.Invoke();
         TreehouseRoomController room = Object.FindObjectOfType<TreehouseRoomController>();
-        Engine.RunUntil(() => Object.FindObjectOfType<TreehouseMoshlingsView>() != null && !Object.FindObjectOfType<TreehousePlayAreaController>().transform.Find("Canvas/LoadingSpinner").gameObject.activeSelf, 400);
+        GameObject spinner = (GameObject)Field(Object.FindObjectOfType<TreehousePlayAreaController>(), "_loadingSpinner");
+        Engine.RunUntil(() => Object.FindObjectOfType<TreehouseMoshlingsView>() != null && !spinner.activeSelf, 400);
         Engine.Run(30);
         WaitForTutorials();
         return room;
@@ -169,14 +175,9 @@ public static class TreehouseScene
     {
         GameObject root = Root("TreehousePlayArea");
         TreehousePlayAreaController controller = root.AddComponent<TreehousePlayAreaController>();
-        GameObject canvasObject = Child(root, "Canvas");
-        Canvas canvas = canvasObject.AddComponent<Canvas>();
-        canvas.renderMode = RenderMode.ScreenSpaceCamera;
-        canvas.worldCamera = Camera.main;
-        canvas.scaleFactor = UnityEngine.Screen.height / 450f;
-        canvasObject.AddComponent<GraphicRaycaster>();
+        GameObject canvas = InventoryScene.Canvas("TreehouseCanvas");
 
-        TreehouseUI ui = Add<TreehouseUI>(canvasObject, "TreehouseUI");
+        TreehouseUI ui = Add<TreehouseUI>(canvas, "TreehouseUI");
         GameObject uiGroup = Child(ui.gameObject, "UI");
         Set(ui, "_uiCanvas", uiGroup);
         Set(ui, "_returnToMapButton", Add<AudioButton>(uiGroup, "MapButton"));
@@ -190,42 +191,41 @@ public static class TreehouseScene
         Set(lockedPopUp, "_closeBtn", Add<Button>(lockedPopUp.gameObject, "Close"));
         Set(lockedPopUp, "_bodyLabel", Add<Text>(lockedPopUp.gameObject, "Body"));
 
-        GameObject house = Stretch(Child(canvasObject, "House"));
-        Stretch(Child(house, "Content"));
-        GameObject room = Stretch(Child(canvasObject, "Room"));
-        GameObject groundRooms = Stretch(Child(canvasObject, "GroundRooms"));
+        GameObject house = Child(canvas, "House");
+        Child(house, "Content");
+        GameObject room = Child(canvas, "Room");
 
         Set(controller, "_treehouseUI", ui);
-        Set(controller, "_popUpTarget", Child(canvasObject, "PopUps").transform);
+        Set(controller, "_popUpTarget", Child(canvas, "PopUps").transform);
         Set(controller, "_lockedRoomPopUpViewPrefab", lockedPopUp);
-        Set(controller, "_loadingSpinner", Child(canvasObject, "LoadingSpinner"));
+        Set(controller, "_loadingSpinner", Child(canvas, "LoadingSpinner"));
         Set(controller, "_houseContainer", house);
         Set(controller, "_teehousePooController", root.AddComponent<TreehousePooController>());
         Set(controller, "_roomContainer", room);
         Set(controller, "_treehouseRoomController", RoomController(room, ui));
-        Set(controller, "_groundRoomsContainer", groundRooms);
-        Set(controller, "_mailBoxButtonView", MailBoxButton(canvasObject));
-        InventoryView homes = Inventory(canvasObject, "HomesInventory");
-        Set(controller, "_inventoryView", homes);
-        HomeInventoryButton homeButton = Add<HomeInventoryButton>(canvasObject, "HomeInventoryButton");
-        homeButton.transform.localPosition = new Vector3(255f, -120f, 0f);
+        Set(controller, "_groundRoomsContainer", Child(canvas, "GroundRooms"));
+        Set(controller, "_mailBoxButtonView", MailBoxButton(canvas));
+        Set(controller, "_inventoryView", InventoryScene.Inventory(house));
+        HomeInventoryButton homeButton = Add<HomeInventoryButton>(house, "HomeInventoryButton");
+        homeButton.transform.localPosition = new Vector3(450f, -150f, 0f);
         Set(homeButton, "_button", Add<AudioButton>(homeButton.gameObject, "Button"));
         Set(homeButton, "_buttonImage", Add<Image>(homeButton.gameObject, "Image"));
         Set(controller, "_homeInventoryButton", homeButton);
-        Activate(root);
+        Activate(root, canvas);
     }
 
     private static TreehouseRoomController RoomController(GameObject room, TreehouseUI ui)
     {
-        GameObject roomObject = Stretch(Child(room, "RoomController"));
+        GameObject roomObject = Child(room, "RoomController");
         RectTransform rect = roomObject.GetComponent<RectTransform>();
+        rect.sizeDelta = new Vector2(1024f, 450f);
         TreehouseRoomController controller = roomObject.AddComponent<TreehouseRoomController>();
         Set(controller, "_rectTransform", rect);
         Set(controller, "_friendliesBannerContainer", Child(roomObject, "FriendliesBanner"));
-        Set(controller, "_inventoryView", Inventory(room, "RoomInventory"));
+        Set(controller, "_inventoryView", InventoryScene.Inventory(room));
         Set(controller, "_cleaningView", CleaningView(room));
-        Set(controller, "_treehouseFloor", Wall(roomObject, "Floor", -235f, 200f));
-        Set(controller, "_treehouseCeiling", Wall(roomObject, "Ceiling", 235f, 20f));
+        Set(controller, "_treehouseFloor", Wall(roomObject, "Floor", -330f, 200f));
+        Set(controller, "_treehouseCeiling", Wall(roomObject, "Ceiling", 300f, 20f));
         GameObject limit = Child(room, "FurnitureLimitReached");
         limit.SetActive(false);
         Set(controller, "_furnitureLimitReachedPopup", limit);
@@ -233,17 +233,11 @@ public static class TreehouseScene
         Set(controller, "_pooSprites", new[] { Sprite("poo_0"), Sprite("poo_1") });
         Set(controller, "_treehouseUI", ui);
         ChestInventoryButton chest = Add<ChestInventoryButton>(room, "ChestButton");
-        chest.transform.localPosition = new Vector3(255f, -120f, 0f);
+        chest.transform.localPosition = new Vector3(450f, -150f, 0f);
         Set(chest, "_button", Add<AudioButton>(chest.gameObject, "Button"));
         Set(chest, "_buttonImage", Add<Image>(chest.gameObject, "Image"));
         Set(controller, "_openInventoryButton", chest);
         return controller;
-    }
-
-    private static GameObject Stretch(GameObject ui)
-    {
-        ui.GetComponent<RectTransform>().sizeDelta = new Vector2(600f, 450f);
-        return ui;
     }
 
     private static BoxCollider2D Wall(GameObject parent, string name, float y, float height)
@@ -251,7 +245,7 @@ public static class TreehouseScene
         GameObject wall = Child(parent, name);
         wall.transform.localPosition = new Vector3(0f, y, 0f);
         BoxCollider2D collider = wall.AddComponent<BoxCollider2D>();
-        collider.size = new Vector2(600f, height);
+        collider.size = new Vector2(1024f, height);
         return collider;
     }
 
@@ -285,101 +279,13 @@ public static class TreehouseScene
     private static MailBoxButtonView MailBoxButton(GameObject parent)
     {
         MailBoxButtonView mailBox = Add<MailBoxButtonView>(parent, "MailBox");
-        mailBox.transform.localPosition = new Vector3(255f, 170f, 0f);
+        mailBox.transform.localPosition = new Vector3(450f, 300f, 0f);
         Set(mailBox, "_offLineIcon", Child(mailBox.gameObject, "OffLine"));
         Set(mailBox, "_mainImg", Child(mailBox.gameObject, "Main", false).AddComponent<SpriteRenderer>());
         Set(mailBox, "_buttonAnimator", mailBox.gameObject.AddComponent<Animator>());
         Set(mailBox, "_onOffAnimator", Child(mailBox.gameObject, "Light").AddComponent<Animator>());
         Set(mailBox, "_button", Add<Button>(mailBox.gameObject, "Button"));
         return mailBox;
-    }
-
-    /// <summary>The inventory panel along the bottom of the screen: its tabs, eight slots, page buttons and indicator.</summary>
-    private static InventoryView Inventory(GameObject parent, string name)
-    {
-        GameObject panel = Child(parent, name);
-        RectTransform rect = panel.GetComponent<RectTransform>();
-        rect.pivot = new Vector2(0.5f, 0f);
-        rect.sizeDelta = new Vector2(600f, 90f);
-        rect.localPosition = new Vector3(0f, -225f, 0f);
-        InventoryView view = panel.AddComponent<InventoryView>();
-        BoxCollider2D area = panel.AddComponent<BoxCollider2D>();
-        area.size = new Vector2(600f, 90f);
-        area.offset = new Vector2(0f, 45f);
-        Set(view, "_inventoryContainer", Child(panel, "Container"));
-        Set(view, "_boxCollider2D", area);
-        Set(view, "_inventoryRectTransform", rect);
-        Set(view, "_backgroundView", Add<Image>(panel, "Background"));
-        GameObject tabs = Child(panel, "Tabs");
-        Set(view, "_tabsHolder", tabs);
-        Set(view, "_tabsHorizontalLayoutGroup", tabs.AddComponent<HorizontalLayoutGroup>());
-        Set(view, "_selectedTabHolder", Child(panel, "SelectedTab"));
-        Set(view, "_inventoryTabs", new List<InventoryTab>
-        {
-            Tab<MoshlingTab>(tabs), Tab<FoodTab>(tabs), Tab<FurnitureTab>(tabs), Tab<DoorsTab>(tabs), Tab<WindowsTab>(tabs),
-            Tab<WallpapersTab>(tabs), Tab<FloorsTab>(tabs), Tab<PotionTab>(tabs), Tab<NewTab>(tabs), Tab<HomesTab>(tabs)
-        });
-        GameObject items = Child(panel, "Items");
-        items.GetComponent<RectTransform>().sizeDelta = new Vector2(560f, 60f);
-        items.transform.localPosition = new Vector3(0f, 45f, 0f);
-        HorizontalLayoutGroup itemLayout = items.AddComponent<HorizontalLayoutGroup>();
-        itemLayout.spacing = 10f;
-        Set(view, "_itemLayoutGroup", itemLayout);
-        GameObject slotGroup = Child(panel, "Slots");
-        slotGroup.transform.localPosition = new Vector3(0f, 45f, 0f);
-        RectTransform[] slots = new RectTransform[8];
-        for (int i = 0; i < slots.Length; i++)
-        {
-            slots[i] = Child(slotGroup, "Slot" + i).GetComponent<RectTransform>();
-            slots[i].anchoredPosition = new Vector2(-245f + 70f * i, 0f);
-            slots[i].sizeDelta = new Vector2(60f, 60f);
-        }
-        Set(view, "_inventorySlotTargets", slots);
-        Set(view, "_nextButton", PageButton(panel, "Next"));
-        Set(view, "_previousButton", PageButton(panel, "Previous"));
-        Set(view, "_pageIndicatorHolder", Child(panel, "Pages"));
-        GameObject indicator = Engine.CreatePrefab("PageIndicator");
-        indicator.AddComponent<RectTransform>();
-        Set(view, "_pageIndicatorPrefab", Set(indicator.AddComponent<InventoryPageIndicator>(), "_image", Add<Image>(indicator, "Dot")));
-        Set(view, "_itemPrefab", ItemIcon());
-        NoItemsView noItems = Add<NoItemsView>(panel, "NoItems");
-        Set(noItems, "_noItemsLabel", Add<LocaleText>(noItems.gameObject, "Label"));
-        Set(noItems, "_visitExternalButton", Add<Button>(noItems.gameObject, "Visit"));
-        Set(noItems, "_externalImage", Add<Image>(noItems.gameObject, "VisitImage"));
-        Set(view, "_noItemsView", noItems);
-        return view;
-    }
-
-    private static T Tab<T>(GameObject tabs) where T : InventoryTab
-    {
-        T tab = Add<T>(tabs, typeof(T).Name);
-        Set(tab, "_tabIcon", Add<Image>(tab.gameObject, "Icon"));
-        Set(tab, "_tabBackground", Add<Image>(tab.gameObject, "Background"));
-        Set(tab, "_button", Add<Button>(tab.gameObject, "Button"));
-        return tab;
-    }
-
-    private static Button PageButton(GameObject panel, string name)
-    {
-        Button button = Add<Button>(panel, name);
-        Add<Image>(button.gameObject, "Arrow");
-        return button;
-    }
-
-    private static InventoryItemIconView ItemIcon()
-    {
-        GameObject prefab = Engine.CreatePrefab("InventoryItem");
-        RectTransform rect = prefab.AddComponent<RectTransform>();
-        prefab.AddComponent<Image>();
-        InventoryItemIconView icon = prefab.AddComponent<InventoryItemIconView>();
-        Set(icon, "_rectTransform", rect);
-        Set(icon, "_itemIcon", prefab.GetComponent<Image>());
-        Set(icon, "_shadow", prefab.AddComponent<Shadow>());
-        Set(icon, "_layoutElement", prefab.AddComponent<LayoutElement>());
-        GameObject amount = Child(prefab, "Amount");
-        Set(icon, "_itemAmountHolder", amount);
-        Set(icon, "_itemAmountText", Add<Text>(amount, "Label"));
-        return icon;
     }
 
     // The houses: two floors of three room previews, the ground rooms, the roof and the plaque
@@ -479,7 +385,7 @@ public static class TreehouseScene
     {
         Prefab("shared_treehouse", "TreehouseRoom", prefab =>
         {
-            prefab.AddComponent<RectTransform>().sizeDelta = new Vector2(600f, 450f);
+            prefab.AddComponent<RectTransform>().sizeDelta = new Vector2(1024f, 450f);
             TreehouseRoomView view = prefab.AddComponent<TreehouseRoomView>();
             foreach (string image in new[] { "_background", "_floor", "_window", "_windowFullHeight", "_door" })
                 Set(view, image, Add<Image>(prefab, image.TrimStart('_')));
