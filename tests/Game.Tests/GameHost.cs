@@ -18,6 +18,7 @@ public static class GameHost
     public static void FreshStart()
     {
         Engine.Reset();
+        UnityEngine.Random.InitState(1);
         AssetBundle.UnloadAllAssetBundles(true);
         string dataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dataDir);

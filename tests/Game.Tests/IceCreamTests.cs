@@ -192,7 +192,7 @@ public class IceCreamTests
         GameModel model = Object.FindObjectOfType<GameController>().GameModel;
         int rox = model.CurrencyModelRox.totalCurrency, happiness = model.HappinessModel.TotalHappiness;
         Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<IceCreamOrder>() != null, 400));
-        IceCreamCustomer customer = Object.FindObjectOfType<IceCreamCustomer>();
+        IceCreamCustomer customer = System.Array.Find(Object.FindObjectsOfType<IceCreamCustomer>(), c => c.GetComponent<BoxCollider2D>().enabled);
         Assert.Equal("scoop_placed0", Object.FindObjectOfType<IceCreamOrder>().GetComponentInChildren<Image>().sprite.name);
 
         Drag(At("ICE_CREAM_0"), At("Cone"));
