@@ -42,21 +42,41 @@ public class SeasonalHubTests : IDisposable
         public bool HandleEvent(IEvent evt) { events.Add(evt); return true; }
     }
 
+    /// <summary>The Game scene started on a December server date of this year for a returning player; the season's
+    /// treehouse prefab created as PlayAreaController creates it once the Treehouse loads.</summary>
+    private static SeasonalTreehouse TwistmasTreehouse(int day, Action beforeGame = null)
+    {
+        GameHost.Server.Time = new DateTime(DateTime.Now.Year, 12, day, 12, 0, 0, DateTimeKind.Utc);
+        RegisterTwistmasTreehouse();
+        GameScene.Start(beforeGame ?? GameScene.ReturningPlayer);
+        GameScene.WaitForPlayArea<AbstractPlayAreaInterface>();
+        SeasonalEventManager.Instance.CreateScenePrefab("Treehouse");
+        Engine.Step();
+        return UnityEngine.Object.FindObjectOfType<SeasonalTreehouse>();
+    }
+
+    private static Recorder Record(string eventName)
+    {
+        Recorder recorder = new Recorder();
+        EventManager.Instance.AddListener(recorder, eventName);
+        return recorder;
+    }
+
+    private static List<string> TutorialIds(Recorder recorder)
+    {
+        return recorder.events.ConvertAll(e => ((TutorialEvent)e).Request.TutorialID);
+    }
+
     [Fact]
     public void TwistmasInDecemberBringsItsTreehouseHubWhoseOverlaysFollowTheRoomAndWhoseTreeOpensTheGame()
     {
-        StartOn(12, 10);
-        PersistanceSystem.PersistData(PersistanceKey.TWISTMAS_TREE, "0,2:2,1");
-        RegisterTwistmasTreehouse();
-        LoadSeasonContent();
-
+        SeasonalTreehouse treehouse = TwistmasTreehouse(10, () =>
+        {
+            GameScene.ReturningPlayer();
+            PersistanceSystem.PersistData(PersistanceKey.TWISTMAS_TREE, "0,2:2,1");
+        });
         Assert.True(SeasonalEventManager.Instance.IsSeasonActive);
-        Assert.Equal("twistmas", SeasonalEventManager.Instance.GetEventName());
         Assert.Equal("twistmas", PersistanceSystem.GetValueFor(PersistanceKey.CURRENT_SEASONAL_EVENT));
-
-        SeasonalEventManager.Instance.CreateScenePrefab("Treehouse");
-        Engine.Step();
-        SeasonalTreehouse treehouse = UnityEngine.Object.FindObjectOfType<SeasonalTreehouse>();
         GameObject house = treehouse.transform.Find("HouseOverlay").gameObject;
         GameObject hall = treehouse.transform.Find("HallEntranceOverlay").gameObject;
         Assert.True(house.activeSelf && !hall.activeSelf);
@@ -64,13 +84,11 @@ public class SeasonalHubTests : IDisposable
         EventManager.Instance.TriggerEvent(new TreehouseTapOnRoomEvent(TreehouseRoomType.ENTRANCE_HALL));
         Assert.True(hall.activeSelf && !house.activeSelf);
 
-        // The hall's tree, as TwistmasHallView sets it up: the baubles the player hung, and a tap opens the tree game
+        // The hall's tree, as TwistmasHallView set it up: the baubles the player hung, and a tap opens the tree game
         TwistmasTreeItem tree = hall.GetComponentInChildren<TwistmasTreeItem>(true);
-        tree.Init();
         SpriteRenderer[] baubles = tree.GetComponentsInChildren<SpriteRenderer>(true);
         Assert.Equal(new[] { "bauble_002", null, "bauble_001" }, Array.ConvertAll(baubles, b => b.sprite == null ? null : b.sprite.name));
-        Recorder recorder = new Recorder();
-        EventManager.Instance.AddListener(recorder, typeof(LoadPlayAreaEvent).ToString());
+        Recorder recorder = Record(typeof(LoadPlayAreaEvent).ToString());
         tree.GetComponentInChildren<Button>().onClick.Invoke();
         Assert.Equal("TwistmasTree", ((LoadPlayAreaEvent)Assert.Single(recorder.events)).sceneName);
 
@@ -78,6 +96,35 @@ public class SeasonalHubTests : IDisposable
         Assert.False(hall.activeSelf || house.activeSelf);
         EventManager.Instance.TriggerEvent(new ExitRoomEvent());
         Assert.True(house.activeSelf && !hall.activeSelf);
+    }
+
+    [Fact]
+    public void TwistmasGiftsOpenedInTheHallGiveAllPotionsAndTheSparkleMoshlingAndStayOpenedAfterARestart()
+    {
+        TwistmasTreehouse(26);
+        GameModel model = UnityEngine.Object.FindObjectOfType<GameController>().GameModel;
+        Recorder tutorials = Record(TutorialEvent.NAME);
+        EventManager.Instance.TriggerEvent(new TreehouseTapOnRoomEvent(TreehouseRoomType.ENTRANCE_HALL));
+        TwistmasGiftsView gifts = UnityEngine.Object.FindObjectOfType<TwistmasGiftsView>();
+        Button potionsGift = gifts.transform.Find("NonMemberGift").GetComponent<Button>();
+        Button memberGift = gifts.transform.Find("MemberGift").GetComponent<Button>();
+        Assert.Equal(new[] { "tutorial_tree_home_enter_member" }, TutorialIds(tutorials));
+
+        potionsGift.onClick.Invoke();
+        List<ItemModel> potions = model.ItemLibrary.items[ItemType.POTION];
+        Assert.All(potions, potion => Assert.True(model.InventoryModel.HasItem(potion)));
+        Assert.True(Engine.RunUntil(() => TutorialIds(tutorials).Contains("tutorial_tree_home_potion_present"), 400));
+        memberGift.onClick.Invoke();
+        Assert.True(Engine.RunUntil(() => TutorialIds(tutorials).Contains("tutorial_tree_home_sparkle_present"), 400));
+        Assert.True(model.MoshlingLibrary.HasUnlockedMoshling(270));
+        Assert.True(Engine.RunUntil(() => TutorialIds(tutorials).TrueForAll(Tutorials.TutorialController.HasCompletedTutorial), 800));
+
+        GameHost.Restart();
+        PersistanceSystem.LoadAllData();
+        Assert.Equal("True,True", PersistanceSystem.GetValueFor(PersistanceKey.TWISTMAS_GIFTS));
+        EventManager.Instance.TriggerEvent(new ExitRoomEvent());
+        EventManager.Instance.TriggerEvent(new TreehouseTapOnRoomEvent(TreehouseRoomType.ENTRANCE_HALL));
+        Assert.False(potionsGift.gameObject.activeSelf || memberGift.gameObject.activeSelf);
     }
 
     [Fact]
@@ -146,14 +193,55 @@ public class SeasonalHubTests : IDisposable
             Set(treehouse, "_houseOverlay", Child(prefab, "HouseOverlay", false));
             GameObject hall = Child(prefab, "HallEntranceOverlay", false);
             Set(treehouse, "_hallEntranceOverlay", hall);
-            GameObject treeObject = Child(hall, "TwistmasTree");
+            GameObject canvas = Child(hall, "Twistmas_6_Hub_Canvas");
+            TwistmasHallView hallView = canvas.AddComponent<TwistmasHallView>();
+            Set(hallView, "_canvasRenderer", canvas.AddComponent<Canvas>());
+            Set(hallView, "_twistmasGiftsView", TwistmasGifts(canvas));
+            GameObject treeObject = Child(canvas, "TwistmasTree");
             TwistmasTreeItem tree = treeObject.AddComponent<TwistmasTreeItem>();
+            Set(hallView, "_twistmasTreeItem", tree);
             Set(tree, "_button", Add<Button>(treeObject, "TreeButton"));
             SpriteRenderer[] targets = new SpriteRenderer[3];
             for (int i = 0; i < targets.Length; i++) targets[i] = Child(treeObject, "Bauble" + i, false).AddComponent<SpriteRenderer>();
             Set(tree, "_baubleTargets", targets);
             Set(tree, "_baubleSprites", new[] { new Sprite { name = "bauble_001" }, new Sprite { name = "bauble_002" } });
         });
+    }
+
+    // The hall's gifts: the potions gift (its award controller spawning the PotionGift prefab) and the member gift
+    // (its award controller walking the moshling off past the leave point)
+    private static TwistmasGiftsView TwistmasGifts(GameObject canvas)
+    {
+        GameObject giftsObject = Child(canvas, "Gifts");
+        TwistmasGiftsView gifts = giftsObject.AddComponent<TwistmasGiftsView>();
+        Button potionsGift = Add<Button>(giftsObject, "NonMemberGift");
+        Button memberGift = Add<Button>(giftsObject, "MemberGift");
+        Set(gifts, "_nonMemberGift", potionsGift);
+        Set(gifts, "_memberGift", memberGift);
+        Set(gifts, "_memberGiftImg", Child(memberGift.gameObject, "Image").AddComponent<SpriteRenderer>());
+        Set(gifts, "_nonMemberGiftOffLineImg1", Child(potionsGift.gameObject, "Image1").AddComponent<SpriteRenderer>());
+        Set(gifts, "_nonMemberGiftOffLineImg2", Child(potionsGift.gameObject, "Image2").AddComponent<SpriteRenderer>());
+        Set(gifts, "_memberGiftOffLineIcon", Child(memberGift.gameObject, "OffLine", false));
+        Set(gifts, "_nonMemberGiftOffLineIcon", Child(potionsGift.gameObject, "OffLine", false));
+
+        PotionsGiftAwardController potions = potionsGift.gameObject.AddComponent<PotionsGiftAwardController>();
+        Set(potions, "_giftAnimator", potionsGift.gameObject.AddComponent<Animator>());
+        Set(potions, "_potionsSpawnContainer", Child(potionsGift.gameObject, "Potions"));
+        GameObject potionPrefab = Engine.CreatePrefab("PotionGift");
+        PotionGift potionGift = potionPrefab.AddComponent<PotionGift>();
+        Set(potionGift, "_spriteRenderer", potionPrefab.AddComponent<SpriteRenderer>());
+        Set(potionGift, "_animator", potionPrefab.AddComponent<Animator>());
+        Set(potions, "_potionGiftPrefab", potionGift);
+        Set(gifts, "_potionsGiftAwardController", potions);
+
+        GameObject memberAward = Child(giftsObject, "MemberGiftAward");
+        MoshlingGiftAwardController moshling = memberAward.AddComponent<MoshlingGiftAwardController>();
+        Set(moshling, "_moshlingGift", memberGift.gameObject);
+        Set(moshling, "_moshlingSpawnContainer", Child(memberAward, "Moshling"));
+        Set(moshling, "_leaveScreenPosition", Child(memberAward, "LeavePoint").transform);
+        Set(moshling, "_sparkleGiftAnimator", memberGift.gameObject.AddComponent<Animator>());
+        Set(gifts, "_moshlingGiftAwardController", moshling);
+        return gifts;
     }
 
     // The shared_halloween prefabs the Map and Arcade scenes get, with the holders their animations hang from
