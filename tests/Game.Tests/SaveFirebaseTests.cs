@@ -231,8 +231,20 @@ public class SaveFirebaseTests
     [Fact]
     public void AFriendsTreehouseIsReadForAVisitAsTheirGameSavedIt()
     {
-        string code = NewEmail().Substring(6, 8);
-        GameController friend = StartReturningPlayer(PlayerAdopting("Zak", code));
+        string code = string.Concat(Guid.NewGuid().ToString("N").Take(8).Select(c => (char)('0' + c % 10))); // digits, as the server gives
+        GameController friend = StartReturningPlayer(() =>
+        {
+            PlayerAdopting("Zak", code)();
+            GameModel model = new GameModel();
+            foreach (int id in new[] { 2, 3 }) model.MoshlingLibrary.UnlockNewMoshling(id, model, false);
+            PersistanceSystem.PersistData(PersistanceKey.EQUIPPED_HOME_COLOUR, ((int)HouseType.Blue).ToString());
+            PersistanceSystem.PersistData(PersistanceKey.TREEHOUSE_MOSHLINGS, "2,3,-1");
+            string[] rooms = PersistanceSystem.GetValueFor(PersistanceKey.TREEHOUSE_MODEL).Split(',');
+            rooms[0] = "0#1#1#1#1#0#2§3@0@0##False#0";
+            PersistanceSystem.PersistData(PersistanceKey.TREEHOUSE_MODEL, rooms, ",");
+            GameHost.Restart();
+            PersistanceSystem.LoadAllData();
+        });
         FirebaseUtil.SaveController.AutoSaveUserData();
         string savedTreehouse = "moshlingdata/" + code + "/visiting/" + (int)PersistanceKey.TREEHOUSE_MODEL;
         Assert.True(Engine.RunUntil(() => GameHost.Server.ReadDatabase(savedTreehouse) == Json(CloudDataCompression.GetCompressedValue(PersistanceKey.TREEHOUSE_MODEL)), 400));
@@ -240,14 +252,17 @@ public class SaveFirebaseTests
         int floors = friend.GameModel.TreehouseModel.GetTotalFloors();
 
         GameHost.FreshStart();
+        TreehouseScene.Register();
         StartReturningPlayer(PlayerAdopting("Pip", NewEmail()));
+        PersistanceKey[] ownHouse = { PersistanceKey.TREEHOUSE_MODEL, PersistanceKey.TREEHOUSE_MOSHLINGS, PersistanceKey.EQUIPPED_HOME_COLOUR };
+        string[] own = ownHouse.Select(PersistanceSystem.GetValueFor).ToArray();
         string error;
         VisitingPreviewDataCloudResult preview = Visit<VisitingPreviewDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingPreviewDataFromCloud, code, out error);
         VisitingDataCloudResult visit = Visit<VisitingDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingDataFromCloud, code, out error);
         Assert.Null(error);
         visit.SetVisitingPreviewData(preview);
 
-        Assert.Equal(1, visit.TotalMoshlings);
+        Assert.Equal(3, visit.TotalMoshlings);
         Assert.Equal(MonstarLevelType.BASIC, visit.MonstarModel.monstarsLevelType);
         Assert.Equal(treehouse, visit.TreehouseModel);
         Assert.Equal(floors, visit.TotalFloors);
@@ -256,6 +271,17 @@ public class SaveFirebaseTests
         MoshlingModel adopted = VisitingDataCloudResult.GetVisitingAdoptedMoshling(friendsMoshlings, code);
         Assert.Equal("Zak", adopted.moshlingInfo.moshlingName);
         Assert.Same(adopted, VisitingDataCloudResult.GetVisitingHouseFavoriteMoshling(friendsMoshlings, visit.FavoriteMoshling, code));
+
+        // shown as the info popup's "visit home" loads it
+        TreehousePlayAreaController house = null;
+        Assert.DoesNotContain("Exception", GameHost.CaptureLog(() => house = GameScene.LoadPlayArea<TreehousePlayAreaController>("Treehouse", visit)));
+        Assert.True(TreehouseScene.Field(house, "_treehouseModel") is VisitingTreehouseModel);
+        HouseFloor floor = UnityEngine.Object.FindObjectOfType<HouseFloor>();
+        Assert.Equal(Color.blue, ((SpriteRenderer)TreehouseScene.Field(floor, "_wallSprite")).color);
+        Assert.Equal("Zak", TreehouseScene.EnterRoom(0).transform.root.GetComponentInChildren<MoshlingFriendBanner>().transform.Find("Name").GetComponent<Text>().text);
+        Assert.Equal(new[] { "Cutie Pie", "Pookie", "Zak" }, UnityEngine.Object.FindObjectsOfType<WanderingMoshlingController>().Select(m => m.name).OrderBy(n => n));
+        Assert.Equal(3, UnityEngine.Object.FindObjectOfType<TreehouseRoomItem>().itemModel.itemID);
+        Assert.Equal(own, ownHouse.Select(PersistanceSystem.GetValueFor).ToArray());
     }
 
     [Fact]

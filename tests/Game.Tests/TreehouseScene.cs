@@ -9,7 +9,7 @@
 //   TreehouseScene.Icon(type, id) the inventory icon of an item on the open tab.
 // Register() provides the scene, its bundles on the bundle server (houses, item art, glumps), an empty MoshiMail feed
 // (so that the online services are up) and the prefabs of the
-// shared_treehouse bundles: the room (TreehouseRoom, TreehouseMoshlings with the wandering moshling, Dirt, RoomItem)
+// shared_treehouse bundles (and the visited friend's banner): the room (TreehouseRoom, TreehouseMoshlings with the wandering moshling, Dirt, RoomItem)
 // and the kitchen; the recolourable house (house_colored) is served with it. The scene's canvas is a camera canvas
 // (InventoryScene.Canvas: 1024 x 768 units, 76.8 to a world unit) holding the inventory panels as InventoryScene
 // builds them; moshlings and the cleaning sponge live in world units.
@@ -42,6 +42,12 @@ public static class TreehouseScene
         RegisterRoomPrefabs();
         RegisterKitchen();
         Prefab("shared_miscellaneous", "emoshiview", ShopMapTests.BuildEmoshiView);
+        Prefab("shared_miscellaneous", "FriendliesBanner", prefab =>
+        {
+            MoshlingFriendBanner banner = prefab.AddComponent<MoshlingFriendBanner>();
+            Set(banner, "_moshlingThumbnail", Add<Image>(prefab, "Thumbnail"));
+            Set(banner, "_moshlingName", Add<Text>(prefab, "Name"));
+        });
     }
 
     /// <summary>A player past the intro: the adopted moshling (a digit code, as the server gives), Flumpy the
@@ -180,8 +186,12 @@ public static class TreehouseScene
         TreehouseUI ui = Add<TreehouseUI>(canvas, "TreehouseUI");
         GameObject uiGroup = Child(ui.gameObject, "UI");
         Set(ui, "_uiCanvas", uiGroup);
-        Set(ui, "_returnToMapButton", Add<AudioButton>(uiGroup, "MapButton"));
-        Set(ui, "_returnToHouseButton", Add<AudioButton>(uiGroup, "HouseButton"));
+        foreach (string button in new[] { "Map", "House" })
+        {
+            AudioButton returnButton = Add<AudioButton>(uiGroup, button + "Button");
+            returnButton.gameObject.AddComponent<Image>().sprite = Sprite("return_" + button);
+            Set(ui, "_returnTo" + button + "Button", returnButton);
+        }
         GameObject counter = Child(uiGroup, "MoshlingCounter");
         Set(ui, "_moshlingCounter", counter);
         Set(ui, "_moshlingsCountLabel", Add<Text>(counter, "Count"));
