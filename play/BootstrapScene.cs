@@ -30,6 +30,7 @@ public static class BootstrapScene
         { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } },
         { "PuzzlePalace", new[] { "scene_puzzlepalace" } },
         { "EggMatch", new[] { "scene_eggmatch" } },
+        { "MoshiSlide", new[] { "scene_moshislide" } },
         { "EggHunt", new[] { "scene_egghunt", "shared_egghunt", "shared_eggcontroller" } },
         { "TwistmasTree", new[] { "shared_twistmas" } },
         { "IceCream", new[] { "shared_icecream" } },

@@ -1,5 +1,7 @@
-// Sliding and swap puzzles (job 35): the MoshiSlide scene's tile game set up, scrambled and solved by taps and drags,
-// as MoshiSlideMiniGameController drives it (Setup, ScramblePuzzle, EnableClicks on the scramble's end).
+// Sliding and swap puzzles (job 35): MoshiSlideMiniGameController loaded in the Game scene as the game loads it, a slide
+// puzzle chosen, scrambled and solved by taps, scored and rewarded through the game's events, then the way out to the
+// Arcade; and the scene's tile game alone: a slide tile's taps and drags, a swap puzzle scrambled and solved.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -8,34 +10,83 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static SceneHost;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
 
 public class SlideSwapTests
 {
-    private readonly SlidingPuzzleMinigame _slide;
-    private readonly SwapPuzzleMinigame _swap;
+    private SlidingPuzzleMinigame _slide;
+    private SwapPuzzleMinigame _swap;
     private bool _setUp, _solved;
 
     public SlideSwapTests()
     {
         GameHost.FreshStart();
         Random.InitState(35);
-        Engine.RegisterScene("MoshiSlide", BuildTileGame);
+    }
+
+    private class Recorder : IEventListener
+    {
+        public readonly List<IEvent> Events = new List<IEvent>();
+        public bool HandleEvent(IEvent evt) { Events.Add(evt); return true; }
+    }
+
+    [Fact]
+    public void ASlidePuzzleChosenInMoshiSlideAndSolvedByTapsIsScoredRewardedAndLeavesForTheArcade()
+    {
+        Engine.RegisterScene("MoshiSlide", () => BuildScene(false));
+        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        Recorder recorder = new Recorder();
+        foreach (Type award in new[] { typeof(AwardRoxEvent), typeof(HappinessIncreasedEvent), typeof(LoadPlayAreaEvent) })
+            Singleton<EventManager>.Instance.AddListener(recorder, award.ToString());
+        MoshiSlideMiniGameController moshiSlide = GameScene.LoadPlayArea<MoshiSlideMiniGameController>("MoshiSlide");
+        Assert.Equal(2, moshiSlide.GetComponentsInChildren<MoshlingView>(true).Length);
+        int rox = game.GameModel.CurrencyModelRox.totalCurrency;
+
+        GameObject.Find("Slide").GetComponent<Button>().onClick.Invoke();
+        Assert.False(GameObject.Find("BlackOverlay"));
+        _slide = Object.FindObjectOfType<SlidingPuzzleMinigame>();
+        Engine.RunUntil(() => _slide.EmptyTile != null);
+        List<Vector2> emptyPath = Scramble(_slide);
+        int moves = emptyPath.Count - 1;
+        Assert.InRange(moves, 10, 24);
+        SolveByTaps(_slide, emptyPath);
+
+        Assert.All(_slide.GetComponentsInChildren<Tile>(), t => Assert.True(t.IsInCorrectPosition));
+        Assert.Equal(1f, _slide.EmptyTile.GetComponent<RawImage>().color.a);
+        Assert.Equal((moves * 4).ToString(), GameObject.Find("RoxWon").GetComponent<Text>().text);
+        Assert.Single(recorder.Events.OfType<HappinessIncreasedEvent>());
+        GameObject.Find("Ok").GetComponent<Button>().onClick.Invoke();
+        Assert.True(GameObject.Find("BlackOverlay").activeSelf);
+        Assert.Equal(moves * 4, recorder.Events.OfType<AwardRoxEvent>().Single().amount);
+        Assert.Equal(rox + moves * 4, game.GameModel.CurrencyModelRox.totalCurrency);
+        Assert.True(Engine.RunUntil(() => recorder.Events.OfType<LoadPlayAreaEvent>().Any(e => e.sceneName == "Arcade"), 100));
+        Assert.True(Engine.RunUntil(() => moshiSlide == null, 100));
+        Assert.Empty(GameObject.Find("CanvasConstantRatio").GetComponentsInChildren<MinigameSettingsView>(true));
+    }
+
+    /// <summary>The tile game alone in its scene, with its own camera and event system.</summary>
+    private void LoadAlone()
+    {
+        Engine.RegisterScene("MoshiSlide", () => BuildScene(true));
         SceneManager.LoadScene("MoshiSlide");
         Engine.RunUntil(() => Object.FindObjectOfType<SlidingPuzzleMinigame>() != null);
         _slide = Object.FindObjectOfType<SlidingPuzzleMinigame>();
         _swap = Object.FindObjectOfType<SwapPuzzleMinigame>();
     }
 
-    /// <summary>The scene's tile game: one object holding the puzzles, their grid, and the snapshot renderer.</summary>
-    private static void BuildTileGame()
+    /// <summary>The MoshiSlide scene: the tile game (one object holding the puzzles, their grid, and the snapshot
+    /// renderer with the moshlings it pictures), the game choices, the complete and lost views, and the controller.
+    /// Loaded in the Game scene it uses the Game scene's camera and event system.</summary>
+    private static void BuildScene(bool alone)
     {
-        GameObject cameraRoot = Root("Main Camera");
-        cameraRoot.tag = "MainCamera";
-        Camera camera = cameraRoot.AddComponent<Camera>();
+        GameObject cameraRoot = alone ? Root("Main Camera") : null;
+        if (alone) cameraRoot.tag = "MainCamera";
         GameObject canvasRoot = Root("Canvas", true);
         Canvas canvas = canvasRoot.AddComponent<Canvas>();
         canvas.renderMode = RenderMode.ScreenSpaceCamera;
-        canvas.worldCamera = camera;
+        canvas.worldCamera = alone ? cameraRoot.AddComponent<Camera>() : Camera.main;
         canvasRoot.AddComponent<GraphicRaycaster>();
         GameObject tileGame = Child(canvasRoot, "TileGame");
         GridLayoutGroup grid = Add<GridLayoutGroup>(tileGame, "Grid");
@@ -60,6 +111,38 @@ public class SlideSwapTests
         Set(swap, "_tilePrefab", TilePrefab<SwappingTile>());
         Set(swap, "_selectedOutline", outline.rectTransform);
 
+        MoshiSlideMiniGameController controller = canvasRoot.AddComponent<MoshiSlideMiniGameController>();
+        GameObject overlay = Child(canvasRoot, "BlackOverlay");
+        Set(controller, "_blackOverlay", overlay);
+        Add<Button>(overlay, "Slide").onClick.AddListener(() => controller.StartSlideGame(3));
+        Set(controller, "_tileGameObject", tileGame);
+        MoshiesTextureRenderer moshies = Child(snapshot, "Moshies").AddComponent<MoshiesTextureRenderer>();
+        Set(moshies, "_customMoshling", Child(moshies.gameObject, "Custom"));
+        Set(moshies, "_otherMoshling", Child(moshies.gameObject, "Other"));
+        Set(controller, "_moshiesTextureRenderer", moshies);
+        FullImageTextureRenderer fullImage = Child(snapshot, "FullImage").AddComponent<FullImageTextureRenderer>();
+        Set(fullImage, "_rawImage", fullImage.gameObject.AddComponent<RawImage>());
+        Set(controller, "_fullImageTextureRenderer", fullImage);
+        GameObject complete = Child(canvasRoot, "Complete");
+        EggMatchCompleteView completeView = complete.AddComponent<EggMatchCompleteView>();
+        Set(completeView, "_popUpGroup", Child(complete, "PopUp"));
+        Set(completeView, "_currencyLabel", Add<Text>(complete, "RoxWon"));
+        Set(completeView, "_okButton", Add<Button>(complete, "Ok"));
+        complete.SetActive(false);
+        Set(controller, "_completeView", completeView);
+        SlideGameLostView lost = Child(canvasRoot, "Lost", false).AddComponent<SlideGameLostView>();
+        Set(lost, "_okButton", Add<Button>(lost.gameObject, "Retry"));
+        Set(lost, "_cancelButton", Add<Button>(lost.gameObject, "Leave"));
+        Set(controller, "_loseView", lost);
+        Set(controller, "_pauseButton", Add<Button>(canvasRoot, "Pause"));
+        Set(controller, "_bgmSound", new AudioClip { name = "bgm" });
+        Set(controller, "_winSound", new AudioClip { name = "win" });
+
+        if (!alone)
+        {
+            Activate(canvasRoot);
+            return;
+        }
         GameObject events = Root("EventSystem");
         events.AddComponent<EventSystem>();
         Activate(cameraRoot, canvasRoot, events);
@@ -114,40 +197,33 @@ public class SlideSwapTests
         Assert.True(Vector3.Distance(expected, tile.transform.position) < 0.001f, tile.transform.position.ToString());
     }
 
+    /// <summary>The gap's path while the puzzle scrambles, until its clicks are enabled.</summary>
+    private static List<Vector2> Scramble(SlidingPuzzleMinigame game)
+    {
+        List<Vector2> emptyPath = new List<Vector2> { game.EmptyTile.GridPosition };
+        Engine.RunUntil(() =>
+        {
+            if (game.EmptyTile.GridPosition != emptyPath[emptyPath.Count - 1]) emptyPath.Add(game.EmptyTile.GridPosition);
+            return !game.LockPlayerInput;
+        });
+        return emptyPath;
+    }
+
+    /// <summary>Taps back the tiles the gap passed, latest first, until the puzzle is solved and locks.</summary>
+    private static void SolveByTaps(SlidingPuzzleMinigame game, List<Vector2> emptyPath)
+    {
+        for (int i = emptyPath.Count - 2; i >= 0 && !game.LockPlayerInput; i--) Tap(TileAt(game, emptyPath[i]));
+    }
+
     private static Tile TileAt(TilesMinigame game, Vector2 gridPosition)
     {
         return game.GetComponentsInChildren<Tile>().First(t => t.GridPosition == gridPosition);
     }
 
     [Fact]
-    public void ASlidePuzzleScrambledByItsMovesIsSolvedByTappingTheTilesBack()
-    {
-        SetUp(_slide, 12);
-        List<Vector2> emptyPath = new List<Vector2> { _slide.EmptyTile.GridPosition };
-        bool scrambled = false;
-        _slide.ScramblePuzzle(() => { scrambled = true; _slide.EnableClicks(); });
-        Engine.RunUntil(() =>
-        {
-            if (_slide.EmptyTile.GridPosition != emptyPath[emptyPath.Count - 1]) emptyPath.Add(_slide.EmptyTile.GridPosition);
-            return scrambled;
-        });
-        Assert.Equal(13, emptyPath.Count);
-        Assert.Contains(_slide.GetComponentsInChildren<Tile>(), t => !t.IsInCorrectPosition);
-
-        for (int i = emptyPath.Count - 2; i >= 0 && !_solved; i--)
-        {
-            Tap(TileAt(_slide, emptyPath[i]));
-        }
-
-        Assert.True(_solved);
-        Assert.All(_slide.GetComponentsInChildren<Tile>(), t => Assert.True(t.IsInCorrectPosition));
-        Assert.Equal(1f, _slide.EmptyTile.GetComponent<RawImage>().color.a);
-        Assert.True(_slide.LockPlayerInput);
-    }
-
-    [Fact]
     public void ASlideTileMovesOnlyBesideTheGapAndOnlyWhenDraggedFarEnough()
     {
+        LoadAlone();
         SetUp(_slide, 0);
         _slide.EnableClicks();
         Tile gap = _slide.EmptyTile;
@@ -173,6 +249,7 @@ public class SlideSwapTests
     [Fact]
     public void ASwapPuzzleIsSolvedByPickingATileThenTheOneInItsPlace()
     {
+        LoadAlone();
         SetUp(_swap, 6);
         Dictionary<Tile, Vector2> home = _swap.GetComponentsInChildren<Tile>().ToDictionary(t => t, t => t.GridPosition);
         bool scrambled = false;
