@@ -9,18 +9,15 @@ using static SceneHost;
 
 public class DailyWheelTests
 {
-    private readonly List<AwardRoxEvent> _roxAwards = new List<AwardRoxEvent>();
+    private GameController _game;
+
+    // a day outside the seasons, when the wheel reads shared_configs/dailyrewards
+    private static readonly System.DateTime OrdinaryDay = new System.DateTime(2026, 6, 15, 12, 0, 0, System.DateTimeKind.Utc);
 
     public DailyWheelTests()
     {
         GameHost.FreshStart();
-    }
-
-    private class RoxAwards : IEventListener
-    {
-        private readonly List<AwardRoxEvent> _awards;
-        public RoxAwards(List<AwardRoxEvent> awards) { _awards = awards; }
-        public bool HandleEvent(IEvent evt) { _awards.Add((AwardRoxEvent)evt); return true; }
+        GameHost.Server.Time = OrdinaryDay;
     }
 
     [Fact]
@@ -29,15 +26,23 @@ public class DailyWheelTests
         GameModel gameModel = StartGame();
         Assert.True(WheelDateTimeController.IsTimeToShowWheel());
         int items = ItemCount(gameModel);
+        int rox = gameModel.CurrencyModelRox.totalCurrency;
 
         bool closed = false;
-        SpinAndClose(OpenWheel(gameModel, () => closed = true));
+        string roxWon = SpinAndClose(OpenWheel(gameModel, () => closed = true));
 
         Assert.True(closed);
         Assert.Empty(Object.FindObjectsOfType<DailyWheelPlayAreaController>());
-        int roxWon = _roxAwards.Sum(award => award.amount);
-        int itemsWon = ItemCount(gameModel) - items;
-        Assert.True(roxWon > 0 ^ itemsWon == 1, "rox " + roxWon + ", items " + itemsWon);
+        if (roxWon != null)
+        {
+            Assert.Equal(rox + int.Parse(roxWon), gameModel.CurrencyModelRox.totalCurrency);
+            Assert.Equal(items, ItemCount(gameModel));
+        }
+        else
+        {
+            Assert.Equal(rox, gameModel.CurrencyModelRox.totalCurrency);
+            Assert.Equal(items + 1, ItemCount(gameModel));
+        }
         Assert.False(WheelDateTimeController.IsTimeToShowWheel());
         Assert.Equal(0, WheelDateTimeController.GetLastSpinDay());
 
@@ -54,7 +59,6 @@ public class DailyWheelTests
         SpinAndClose(OpenWheel(gameModel));
 
         Assert.Equal(1, gameModel.CurrencyModelSpoons.totalCurrency);
-        Assert.Empty(_roxAwards);
         Assert.Equal(DateTimeController.ServerTime.AddDays(DailyWheelPlayAreaController.DAYS_UNTIL_FREE_SPOONS).ToShortDateString(),
             PersistanceSystem.GetValueFor(PersistanceKey.MEMBER_FREE_SPOON_DATE));
 
@@ -109,17 +113,34 @@ public class DailyWheelTests
         Assert.Equal("true", PersistanceSystem.GetValueFor(PersistanceKey.HAS_SEEN_UNLOCKED_WHEEL));
     }
 
-    private GameModel StartGame(System.Action beforeTheModel = null)
+    [Fact]
+    public void DuringTwistmasTheWheelOffersTheTwistmasPrizes()
     {
-        GameHost.BootstrapBehindTheLicence();
+        GameHost.Server.Time = new System.DateTime(2026, 12, 15, 12, 0, 0, System.DateTimeKind.Utc);
+        GameModel gameModel = StartGame();
+        Assert.Equal("twistmas", SeasonalEventManager.Instance.GetEventName());
+
+        DailyWheelPlayAreaController wheel = OpenWheel(gameModel);
+        List<string> roxPrizes = wheel.GetComponentsInChildren<WheelPanelView>()
+            .Where(panel => panel.name.StartsWith("NormalPanel") && panel.transform.Find("RoxPrize").gameObject.activeSelf)
+            .Select(panel => panel.transform.Find("RoxPrize/Amount").GetComponent<Text>().text).ToList();
+        Assert.NotEmpty(roxPrizes);
+        Assert.All(roxPrizes, amount => Assert.Contains(amount, new[] { "25", "50" }));
+    }
+
+    private GameModel StartGame(System.Action beforeTheGame = null)
+    {
         RegisterWheelPrefab();
-        if (beforeTheModel != null) beforeTheModel();
-        GameModel gameModel = new GameModel();
+        _game = GameScene.Start(() =>
+        {
+            GameScene.ReturningPlayer();
+            if (beforeTheGame != null) beforeTheGame();
+        });
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
         bool loaded = false;
         Singleton<AssetBundleManager>.Instance.LoadBundleGroup(AssetBundleType.SCENES, new List<string> { "shared_dailywheel" }, () => loaded = true);
         Assert.True(Engine.RunUntil(() => loaded, 200));
-        Singleton<EventManager>.Instance.AddListener(new RoxAwards(_roxAwards), typeof(AwardRoxEvent).ToString());
-        return gameModel;
+        return _game.GameModel;
     }
 
     private static void RefreshServerTime()
@@ -136,25 +157,29 @@ public class DailyWheelTests
     }
 
     /// <summary>The wheel popup, loaded from its bundle and set up as the map's wheel button does.</summary>
-    private static DailyWheelPlayAreaController OpenWheel(GameModel gameModel, System.Action onComplete = null)
+    private DailyWheelPlayAreaController OpenWheel(GameModel gameModel, System.Action onComplete = null)
     {
-        GameObject canvas = Root("PopUpCanvas", true);
-        canvas.AddComponent<Canvas>();
-        Activate(canvas);
+        Canvas canvas = _game.GetPopUpConstantRatioCanvas();
         GameObject prefab = Singleton<AssetBundleLibrary>.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_dailywheel", "dailywheelsystem");
         DailyWheelPlayAreaController wheel = Object.Instantiate(prefab.GetComponent<DailyWheelPlayAreaController>(), canvas.transform);
         wheel.Init(gameModel, onComplete);
         return wheel;
     }
 
-    private static void SpinAndClose(DailyWheelPlayAreaController wheel)
+    /// <summary>Spins the wheel and closes it once it stops; returns the rox the player's panel it stopped on (the
+    /// one that blinks) shows, null for an item.</summary>
+    private static string SpinAndClose(DailyWheelPlayAreaController wheel)
     {
         Button close = wheel.transform.Find("CloseButton").GetComponent<Button>();
         Assert.False(close.gameObject.activeSelf);
         wheel.transform.Find("SpinButton").GetComponent<Button>().onClick.Invoke();
         Assert.True(Engine.RunUntil(() => close.gameObject.activeSelf, 400));
+        WheelPanelView won = wheel.GetComponentsInChildren<WheelPanelView>().Single(panel =>
+            panel.name.StartsWith("NormalPanel") && panel.transform.Find("Background").GetComponent<SpriteRenderer>().color == new Color(227f / 255f, 1f, 60f / 255f));
+        string rox = won.transform.Find("RoxPrize").gameObject.activeSelf ? won.transform.Find("RoxPrize/Amount").GetComponent<Text>().text : null;
         close.onClick.Invoke();
         Engine.Run(30);
+        return rox;
     }
 
     /// <summary>The "DailyWheelSystem" prefab of the bundle "shared_dailywheel": two rings of eight panels, three

@@ -13,6 +13,7 @@ public class ShopMapTests
     public ShopMapTests()
     {
         GameHost.FreshStart();
+        GameHost.Server.Time = new System.DateTime(2026, 6, 15, 12, 0, 0, System.DateTimeKind.Utc);
     }
 
     private static GameController ReturningPlayerWithRox(int rox)
