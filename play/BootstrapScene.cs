@@ -24,7 +24,8 @@ public static class BootstrapScene
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
         { "MoshlingCollection", new[] { "scene_moshlingcollection" } },
         { "Bumbletron", new[] { "scene_bumbletron" } },
-        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } }
+        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } },
+        { "Map", new[] { "scene_map", "shared_map", "shared_eggcontroller" } }
     };
 
     public static void Register()

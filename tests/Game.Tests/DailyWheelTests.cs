@@ -21,18 +21,29 @@ public class DailyWheelTests
     }
 
     [Fact]
-    public void ASpinGivesThePrizeTheWheelStopsOnOnceADay()
+    public void TheMapsWheelGivesThePrizeItStopsOnOnceADay()
     {
-        GameModel gameModel = StartGame();
-        Assert.True(WheelDateTimeController.IsTimeToShowWheel());
+        RegisterWheelPrefab();
+        MapScene.Register();
+        _game = GameScene.Start(() =>
+        {
+            GameScene.ReturningPlayer();
+            PersistanceSystem.PersistData(PersistanceKey.UNLOCKED_CONTENT, LockedContentType.Map.ToString());
+        });
+        MapScene.Open();
+        GameModel gameModel = _game.GameModel;
         int items = ItemCount(gameModel);
         int rox = gameModel.CurrencyModelRox.totalCurrency;
 
-        bool closed = false;
-        string roxWon = SpinAndClose(OpenWheel(gameModel, () => closed = true));
+        Button wheelButton = MapScene.Button("Wheel");
+        Assert.True(wheelButton.gameObject.activeSelf);
+        wheelButton.onClick.Invoke();
+        Assert.False(MapScene.Button("Settings").interactable);
+        string roxWon = SpinAndClose(_game.GetPopUpConstantRatioCanvas().GetComponentInChildren<DailyWheelPlayAreaController>());
 
-        Assert.True(closed);
         Assert.Empty(Object.FindObjectsOfType<DailyWheelPlayAreaController>());
+        Assert.False(wheelButton.gameObject.activeSelf);
+        Assert.True(MapScene.Button("Settings").interactable);
         if (roxWon != null)
         {
             Assert.Equal(rox + int.Parse(roxWon), gameModel.CurrencyModelRox.totalCurrency);
@@ -43,12 +54,19 @@ public class DailyWheelTests
             Assert.Equal(rox, gameModel.CurrencyModelRox.totalCurrency);
             Assert.Equal(items + 1, ItemCount(gameModel));
         }
-        Assert.False(WheelDateTimeController.IsTimeToShowWheel());
-        Assert.Equal(0, WheelDateTimeController.GetLastSpinDay());
 
-        GameHost.Server.Time = DateTimeController.ServerTime.AddDays(1);
+        // back on the map the same day, no wheel; the next day, the wheel again
+        Assert.False(ReturnToMap().gameObject.activeSelf);
+        GameHost.Server.Time = OrdinaryDay.AddDays(1);
         RefreshServerTime();
-        Assert.True(WheelDateTimeController.IsTimeToShowWheel());
+        Assert.True(ReturnToMap().gameObject.activeSelf);
+    }
+
+    private static Button ReturnToMap()
+    {
+        Singleton<EventManager>.Instance.TriggerEvent(new LoadPlayAreaEvent("Map", null));
+        MapScene.Open();
+        return MapScene.Button("Wheel");
     }
 
     [Fact]

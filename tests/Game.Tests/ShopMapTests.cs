@@ -80,6 +80,72 @@ public class ShopMapTests
         Assert.Equal("Reach Monstar level 2 to unlock this.", locked.transform.Find("Body").GetComponent<Text>().text);
     }
 
+    // Job 16: monstars and the content they lock
+
+    [Fact]
+    public void TheMonstarLevelIsRaisedByTheMoshlingsOwnedAndOpensTheShopItemsOfThatLevel()
+    {
+        GameController game = GameScene.Start(() =>
+        {
+            GameScene.ReturningPlayer();
+            // a save from before monstars: five moshlings owned, no monstars yet
+            GameModel before = new GameModel();
+            foreach (int moshling in new[] { 2, 3, 4 }) before.MoshlingLibrary.UnlockNewMoshling(moshling, before, false);
+            PersistanceSystem.PersistData(PersistanceKey.MONSTARS, "0");
+        });
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        MonstarModel monstars = game.GameModel.MonstarModel;
+        Assert.Equal(2, monstars.monstarsLevel);
+        Assert.Equal("120", PersistanceSystem.GetValueFor(PersistanceKey.MONSTARS));
+
+        ShopPlayAreaController shop = OpenShop();
+        ShopItemView sugar = ShownItems()[5];
+        Assert.False(sugar.transform.Find("Lock").gameObject.activeSelf);
+        Assert.True(sugar.transform.Find("New").gameObject.activeSelf);
+        Tap(sugar);
+        Assert.True(shop.transform.Find("ConfirmationPopUp").gameObject.activeSelf);
+        Assert.Null(Object.FindObjectOfType<MonstarLockedPopUp>());
+    }
+
+    // Job 15: rox trees and currency
+
+    [Fact]
+    public void RoxArePickedFromARipeTreeWhichThenWaitsForTheNextDay()
+    {
+        GameController game = GameScene.Start(ReturningPlayerWithTheMap);
+        Assert.Equal("Map", GameScene.Loading());
+        MapScene.Open();
+        CurrencyModel rox = game.GameModel.CurrencyModelRox;
+        Animator tree = Object.FindObjectsOfType<RoxTree>().Single(t => t.id == 0).GetComponent<Animator>();
+        Assert.True(tree.GetBool("Rox"));
+
+        MapScene.TapTree(0);
+        Assert.InRange(rox.totalCurrency, 23, 30);
+        Assert.Contains("TreeTapped", tree.SetTriggers);
+        Assert.Equal(rox.totalCurrency.ToString(), game.GetPopUpConstantRatioCanvas().transform.Find("RoxAward/Counter").GetComponent<Text>().text);
+        int picked = rox.totalCurrency;
+        MapScene.TapTree(0);
+        Assert.Equal(picked, rox.totalCurrency);
+
+        // the shop shows the rox held; back from it to the map, the picked tree still waits and the others are ripe
+        ShopPlayAreaController shop = OpenShop();
+        Assert.Equal(picked.ToString(), shop.transform.Find("Counter/Rox").GetComponent<Text>().text);
+        shop.transform.Find("Exit").GetComponent<Button>().onClick.Invoke();
+        MapScene.Open();
+        RoxTree[] trees = Object.FindObjectsOfType<RoxTree>();
+        Assert.False(trees.Single(t => t.id == 0).GetComponent<Animator>().GetBool("Rox"));
+        Assert.True(trees.Single(t => t.id == 1).GetComponent<Animator>().GetBool("Rox"));
+        MapScene.TapTree(1);
+        Assert.True(rox.totalCurrency > picked);
+    }
+
+    private static void ReturningPlayerWithTheMap()
+    {
+        MapScene.Register();
+        GameScene.ReturningPlayer();
+        PersistanceSystem.PersistData(PersistanceKey.UNLOCKED_CONTENT, LockedContentType.Map.ToString());
+    }
+
     // The shop scene, its tabs and item views
 
     private static ShopPlayAreaController OpenShop()
