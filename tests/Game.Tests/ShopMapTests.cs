@@ -80,6 +80,35 @@ public class ShopMapTests
         Assert.Equal("Reach Monstar level 2 to unlock this.", locked.transform.Find("Body").GetComponent<Text>().text);
     }
 
+    [Fact]
+    public void OnceASetIsCompletedWithItsSuperMoshlingTheGoldenSpoonPopUpSendsToTheShopsSpoonsTab()
+    {
+        GameModel model = ReturningPlayerWithRox(150).GameModel;
+        bool loaded = false;
+        Singleton<AssetBundleManager>.Instance.LoadBundleGroup(AssetBundleType.SCENES, new List<string> { "shared_miscellaneous" }, () => loaded = true);
+        Assert.True(Engine.RunUntil(() => loaded, 200));
+        Prefab("shared_miscellaneous", "GoldenSpoonsPopUp", BuildGoldenSpoonPopUp);
+
+        Singleton<EventManager>.Instance.TriggerEvent(new ShowSpoonsPopupEvent(false));
+        Assert.Null(Object.FindObjectOfType<GoldenSpoonPopup>());
+
+        // the Puppies hatched, Super Snoodle with them
+        foreach (int moshling in new[] { 5, 6, 7, 8, 9 }) model.MoshlingLibrary.UnlockNewMoshling(moshling, model, false);
+        Singleton<EventManager>.Instance.TriggerEvent(new ShowSpoonsPopupEvent(false));
+        GoldenSpoonPopup popUp = Object.FindObjectOfType<GoldenSpoonPopup>();
+        Assert.Equal("100", popUp.transform.Find("Get/Cost").GetComponent<Text>().text);
+        Engine.RegisterScene("ShopGrossery", BuildShopScene);
+        Prefab("shared_miscellaneous", "emoshiview", BuildEmoshiView);
+        popUp.transform.Find("Get/Buy").GetComponent<Button>().onClick.Invoke();
+        ShopPlayAreaController shop = GameScene.WaitForPlayArea<ShopPlayAreaController>();
+
+        Buy(Assert.Single(ShownItems()));
+        Assert.Equal(1, model.CurrencyModelSpoons.totalCurrency);
+        Assert.Equal(50, model.CurrencyModelRox.totalCurrency);
+        shop.transform.Find("Exit").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("MoshlingCollection", GameScene.Loading());
+    }
+
     // Job 16: monstars and the content they lock
 
     [Fact]
@@ -276,6 +305,21 @@ public class ShopMapTests
         Set(item, "_monstarsLockIcon", lockIcon);
         Set(item, "_newBadge", Add<Image>(prefab, "New"));
         return item;
+    }
+
+    private static void BuildGoldenSpoonPopUp(GameObject prefab)
+    {
+        prefab.AddComponent<RectTransform>();
+        GoldenSpoonPopup popUp = prefab.AddComponent<GoldenSpoonPopup>();
+        GameObject get = Child(prefab, "Get");
+        Set(popUp, "_getSpoonsPopUp", get);
+        Set(popUp, "_closeButton", Add<Button>(get, "Close"));
+        Set(popUp, "_spoonCost", Add<Text>(get, "Cost"));
+        Set(popUp, "_buySpoonButton", Add<Button>(get, "Buy"));
+        GameObject use = Child(prefab, "Use");
+        Set(popUp, "_useSpoonsPopUp", use);
+        Set(popUp, "_cancelButton", Add<Button>(use, "Cancel"));
+        Set(popUp, "_useButton", Add<Button>(use, "Use"));
     }
 
     /// <summary>The happiness meter shown over a moshling (MoshlingView.AddEmoshiView).</summary>

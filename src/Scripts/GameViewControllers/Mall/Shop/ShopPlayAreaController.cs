@@ -5,8 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The entry point of a shop scene ("ShopGrossery", "ShopDIY"): its tabs are the item lists the shop type config
 /// ("shopTypeItems") names for this shop, each parsed from its own config; an item is bought with rox.
-/// Scene params: the index of the tab to open first (or null), the play area to return to (or null: the shopping
-/// centre).
+/// Scene params: the index in the shop's ordered lists of the tab to open first (or null: the first tab shown), the
+/// play area to return to (or null: the shopping centre).
 /// </summary>
 public class ShopPlayAreaController : AbstractPlayAreaInterface
 {
@@ -101,10 +101,14 @@ public class ShopPlayAreaController : AbstractPlayAreaInterface
     {
         Debug.Log("[ShopPlayAreaController] StartArea");
 
-        List<ShopItemList> shownLists = _shopItemLists.FindAll(itemList => itemList.shouldDisplayTab);
-        if (shownLists.Count > 0)
+        ShopItemList firstTab = _shopItemLists.Find(itemList => itemList.shouldDisplayTab);
+        if (_firstTab < _shopItemLists.Count && _shopItemLists[_firstTab].shouldDisplayTab)
         {
-            _shopView.ShowTab(_firstTab < shownLists.Count ? shownLists[_firstTab] : shownLists[0]);
+            firstTab = _shopItemLists[_firstTab];
+        }
+        if (firstTab != null)
+        {
+            _shopView.ShowTab(firstTab);
         }
         _shopView.HandleStart(_returnLocation);
     }
