@@ -91,7 +91,11 @@ public static class MapScene
         Set(playArea, "_animator", map.AddComponent<Animator>());
         Set(playArea, "_animationEventReciever", map.AddComponent<AnimationEventReciever>());
         Set(playArea, "_whiteoutImage", Child(map, "Whiteout", false).AddComponent<SpriteRenderer>());
-        Set(playArea, "_mapSoundEffects", Child(map, "SoundEffects", false));
+        GameObject soundEffects = Child(map, "SoundEffects", false);
+        AudioSource waterfall = Child(soundEffects, "Waterfall", false).AddComponent<AudioSource>();
+        waterfall.transform.position = new Vector3(4f, 0f, 0f);
+        Set(soundEffects.AddComponent<MapSfxController>(), "_audioSources", new[] { waterfall });
+        Set(playArea, "_mapSoundEffects", soundEffects);
         Set(playArea, "_ambience", new AudioClip { name = "map_ambience" });
         Set(controller, "_playArea", playArea);
         Set(controller, "_mapImageParent", map.transform);

@@ -156,6 +156,14 @@ public class ShopMapTests
         MapScene.TapTree(0);
         Assert.Equal(picked, rox.totalCurrency);
 
+        // the map's sound effects, by the camera's distance, stop while a chest is opened on it
+        AudioSource waterfall = GameObject.Find("Waterfall").GetComponent<AudioSource>();
+        Assert.Equal(0.6f, waterfall.volume, 3);
+        Singleton<EventManager>.Instance.TriggerEvent(new StopMapSfxEvent());
+        Assert.False(waterfall.gameObject.activeInHierarchy);
+        Singleton<EventManager>.Instance.TriggerEvent(new PlayMapSfxEvent());
+        Assert.True(waterfall.gameObject.activeInHierarchy);
+
         // the shop shows the rox held; back from it to the map, the picked tree still waits and the others are ripe
         ShopPlayAreaController shop = OpenShop();
         Assert.Equal(picked.ToString(), shop.transform.Find("Counter/Rox").GetComponent<Text>().text);
