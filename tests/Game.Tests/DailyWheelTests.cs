@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static SceneHost;
 
-public class DailyWheelTests
+public class DailyWheelTests : System.IDisposable
 {
     private GameController _game;
 
@@ -18,6 +18,12 @@ public class DailyWheelTests
     {
         GameHost.FreshStart();
         GameHost.Server.Time = OrdinaryDay;
+    }
+
+    // the server's clock back to the real one for the tests that follow
+    public void Dispose()
+    {
+        GameHost.Server.Time = null;
     }
 
     [Fact]

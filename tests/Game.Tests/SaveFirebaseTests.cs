@@ -13,6 +13,8 @@ public class SaveFirebaseTests
     public SaveFirebaseTests()
     {
         GameHost.FreshStart();
+        // the backups earlier tests' games wrote (the map saves the game when it opens) are not this player's
+        GameHost.Server.WriteDatabase("moshlingdata", "null");
     }
 
     [Theory]

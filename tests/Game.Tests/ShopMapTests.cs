@@ -8,12 +8,18 @@ using UnityEngine.UI;
 using Xunit;
 using static SceneHost;
 
-public class ShopMapTests
+public class ShopMapTests : System.IDisposable
 {
     public ShopMapTests()
     {
         GameHost.FreshStart();
         GameHost.Server.Time = new System.DateTime(2026, 6, 15, 12, 0, 0, System.DateTimeKind.Utc);
+    }
+
+    // the server's clock back to the real one for the tests that follow
+    public void Dispose()
+    {
+        GameHost.Server.Time = null;
     }
 
     private static GameController ReturningPlayerWithRox(int rox)
