@@ -337,7 +337,7 @@ public class ShopMapTests : System.IDisposable
     }
 
     /// <summary>The happiness meter shown over a moshling (MoshlingView.AddEmoshiView).</summary>
-    private static void BuildEmoshiView(GameObject prefab)
+    internal static void BuildEmoshiView(GameObject prefab)
     {
         EmoshiView view = prefab.AddComponent<EmoshiView>();
         GameObject container = Child(prefab, "Container", false);
