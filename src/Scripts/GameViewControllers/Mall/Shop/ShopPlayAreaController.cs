@@ -142,7 +142,10 @@ public class ShopPlayAreaController : AbstractPlayAreaInterface
         _shopView.RefreshTab();
     }
 
+    // the shelves' scroll loop stops however the shop is left (its exit button stops it too)
     public override void DisposeArea()
     {
+        Debug.Log("[ShopPlayAreaController] DisposeArea");
+        Singleton<EventManager>.Instance.TriggerEvent(new StopLoopingSfxEvent());
     }
 }
