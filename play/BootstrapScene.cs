@@ -19,13 +19,23 @@ public static class BootstrapScene
     /// <summary>The scene bundles each play area needs loaded before it opens (the SceneBundlesDependencies asset).</summary>
     public static readonly Dictionary<string, string[]> SceneBundles = new Dictionary<string, string[]>
     {
-        { "Sanctuary", new[] { "scene_sanctuary" } },
+        { "Sanctuary", new[] { "scene_sanctuary", "shared_eggcontroller" } },
         { "Googenheim", new[] { "scene_googenheim" } },
         { "MinigameTemplate", new[] { "scene_minigametemplate" } },
+        { "DodgyDealz", new[] { "shared_dodgydealz" } },
+        { "EggGrab", new[] { "shared_eggcontroller" } },
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
-        { "MoshlingCollection", new[] { "scene_moshlingcollection" } },
+        { "MoshlingCollection", new[] { "scene_moshlingcollection", "shared_miscellaneous" } },
         { "Bumbletron", new[] { "scene_bumbletron" } },
         { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } },
+        { "PuzzlePalace", new[] { "scene_puzzlepalace" } },
+        { "EggMatch", new[] { "scene_eggmatch" } },
+        { "EggHunt", new[] { "scene_egghunt", "shared_egghunt", "shared_eggcontroller" } },
+        { "TwistmasTree", new[] { "shared_twistmas" } },
+        { "IceCream", new[] { "shared_icecream" } },
+        { "FlickNMix", new[] { "scene_flicknmix" } },
+        { "PotionCommotion", new[] { "scene_potioncommotion" } },
+        { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous" } },
         { "Map", new[] { "scene_map", "shared_map", "shared_eggcontroller" } }
     };
 
@@ -83,6 +93,7 @@ public static class BootstrapScene
         Set(controller, "_bootstrapCanvas", canvas);
         controller.streamingAssetsBundleList = BundleList(ShippedBundles());
         controller.permanentAssetsBundleList = BundleList("shared_base", "shared_configs", "shared_audio_moshling", "shared_monstarrating");
+        controller.permanentAssetsBundleList.moshlingBundleNames.Add("thumbnails");
         controller.bundleToCacheList = BundleList();
         SceneBundlesDependencies dependencies = ScriptableObject.CreateInstance<SceneBundlesDependencies>();
         dependencies.scenesList = new List<BundlesDependencies>();

@@ -31,10 +31,10 @@ public class SaveFirebaseTests
         return "player" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
     }
 
-    private static GameController StartReturningPlayer()
+    private static GameController StartReturningPlayer(Action player = null)
     {
         RegisterSaveBackupPrefab();
-        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        GameController game = GameScene.Start(player ?? GameScene.ReturningPlayer);
         GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
         return game;
     }
@@ -101,15 +101,33 @@ public class SaveFirebaseTests
         Tap(login, "Continue");
     }
 
+    private static string Json(string text)
+    {
+        return System.Text.Json.JsonSerializer.Serialize(text);
+    }
+
+    /// <summary>As beforeGame: a player past the intro, whose adopted moshling has a code of its own.</summary>
+    private static Action PlayerAdopting(string name, string code)
+    {
+        return () =>
+        {
+            GameModel model = new GameModel();
+            model.MoshlingLibrary.UnlockNewMoshling(model.MoshlingLibrary.AddCustomMoshling(name, 2, 1, 1, 0, 2, 1, code), model, false);
+            GameHost.Restart();
+            PersistanceSystem.LoadAllData();
+        };
+    }
+
     // Job 19: register, email checked, backup written; logged in on another device, the backup is read back and restored
 
     [Fact]
     public void RegisteringBacksUpTheGameOnceTheEmailIsCheckedAndLoggingInElsewhereRestoresIt()
     {
-        GameController game = StartReturningPlayer();
+        string email = NewEmail();
+        string code = email.Substring(6, 8);
+        GameController game = StartReturningPlayer(PlayerAdopting("Bubbles", code));
         Assert.True(FirebaseUtil.AuthController.credentials.isAnonymous);
         game.GameModel.CurrencyModelRox.AddCurrency(480);
-        string email = NewEmail();
 
         Register(game, email);
         SaveBackupConfirmationScreen registered = WaitFor<SaveBackupConfirmationScreen>();
@@ -124,14 +142,15 @@ public class SaveFirebaseTests
 
         Assert.True(GameHost.Server.ConfirmEmail(verification.OobCode));
         SaveBackupOptInController menu = OpenSaveBackup(game);
-        Engine.RunUntil(() => GameHost.Server.ReadDatabase("moshlingdata/ADOPTED/backup") != "null", 400);
+        string rox = PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY);
+        string backedUpRox = "moshlingdata/" + code + "/backup/" + (int)PersistanceKey.CURRENCY;
+        Assert.True(Engine.RunUntil(() => GameHost.Server.ReadDatabase(backedUpRox) == Json(CloudDataCompression.GetCompressedValue(PersistanceKey.CURRENCY)), 400));
         Assert.Equal(SaveBackupStatus.ENABLED, FirebaseUtil.AuthController.saveBackupStatus);
         Assert.Equal(LocalizationManager.GetText("ui_save_enabled"), menu.transform.Find("Status").GetComponent<Text>().text);
-        Assert.Equal("[\"ADOPTED\"]", GameHost.Server.ReadDatabase("registrations/" + FirebaseUtil.AuthController.credentials.userId));
-        string rox = PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY);
+        Assert.Equal("[\"" + code + "\"]", GameHost.Server.ReadDatabase("registrations/" + FirebaseUtil.AuthController.credentials.userId));
 
         GameHost.FreshStart();
-        game = StartReturningPlayer();
+        game = StartReturningPlayer(PlayerAdopting("Pip", NewEmail()));
         Assert.NotEqual(rox, PersistanceSystem.GetValueFor(PersistanceKey.CURRENCY));
         LogIn(game, email, Password);
         SaveBackupConfirmationScreen restored = WaitFor<SaveBackupConfirmationScreen>();
@@ -197,6 +216,63 @@ public class SaveFirebaseTests
         Register(game, email);
         Assert.Equal(LocalizationManager.GetText("ui_save_error_email_exists"), ErrorShown());
         Assert.Equal(SaveBackupStatus.DISABLED, FirebaseUtil.AuthController.saveBackupStatus);
+    }
+
+    // Job 20: a friend's treehouse, as their game saved it, read for a visit
+
+    private static T Visit<T>(Action<string, Action<T>, Action<string>> load, string friendCode, out string error) where T : class
+    {
+        T result = null;
+        string failure = null;
+        load(friendCode, r => result = r, e => failure = e);
+        Engine.RunUntil(() => result != null || failure != null, 400);
+        error = failure;
+        return result;
+    }
+
+    [Fact]
+    public void AFriendsTreehouseIsReadForAVisitAsTheirGameSavedIt()
+    {
+        string code = NewEmail().Substring(6, 8);
+        GameController friend = StartReturningPlayer(PlayerAdopting("Zak", code));
+        FirebaseUtil.SaveController.AutoSaveUserData();
+        string savedTreehouse = "moshlingdata/" + code + "/visiting/" + (int)PersistanceKey.TREEHOUSE_MODEL;
+        Assert.True(Engine.RunUntil(() => GameHost.Server.ReadDatabase(savedTreehouse) == Json(CloudDataCompression.GetCompressedValue(PersistanceKey.TREEHOUSE_MODEL)), 400));
+        string treehouse = PersistanceSystem.GetValueFor(PersistanceKey.TREEHOUSE_MODEL);
+        int floors = friend.GameModel.TreehouseModel.GetTotalFloors();
+
+        GameHost.FreshStart();
+        StartReturningPlayer(PlayerAdopting("Pip", NewEmail()));
+        string error;
+        VisitingPreviewDataCloudResult preview = Visit<VisitingPreviewDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingPreviewDataFromCloud, code, out error);
+        VisitingDataCloudResult visit = Visit<VisitingDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingDataFromCloud, code, out error);
+        Assert.Null(error);
+        visit.SetVisitingPreviewData(preview);
+
+        Assert.Equal(1, visit.TotalMoshlings);
+        Assert.Equal(MonstarLevelType.BASIC, visit.MonstarModel.monstarsLevelType);
+        Assert.Equal(treehouse, visit.TreehouseModel);
+        Assert.Equal(floors, visit.TotalFloors);
+        VisitingMoshlingLibrary friendsMoshlings = new VisitingMoshlingLibrary(visit.CustomMoshlings, visit.FavoriteMoshling);
+        friendsMoshlings.Init(visit.MoshlingData);
+        MoshlingModel adopted = VisitingDataCloudResult.GetVisitingAdoptedMoshling(friendsMoshlings, code);
+        Assert.Equal("Zak", adopted.moshlingInfo.moshlingName);
+        Assert.Same(adopted, VisitingDataCloudResult.GetVisitingHouseFavoriteMoshling(friendsMoshlings, visit.FavoriteMoshling, code));
+    }
+
+    [Fact]
+    public void AVisitToAPlayerWithoutSavedTreehouseDataIsRefused()
+    {
+        StartReturningPlayer();
+        GameHost.Server.WriteDatabase("moshlingdata/PREVIEWONLY/preview", "{\"" + (int)PersistanceKey.TOTAL_MOSHLINGS + "\":\"3\"}");
+        string error;
+
+        Assert.Null(Visit<VisitingPreviewDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingPreviewDataFromCloud, "NOBODY", out error));
+        Assert.Equal("ui_cloud_collection_data_error_no_collection_data", error);
+        Assert.Null(Visit<VisitingPreviewDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingPreviewDataFromCloud, "PREVIEWONLY", out error));
+        Assert.Equal("ui_cloud_collection_data_error_no_collection_data", error);
+        Assert.Null(Visit<VisitingDataCloudResult>(FirebaseUtil.VisitingController.LoadVisitingDataFromCloud, "PREVIEWONLY", out error));
+        Assert.Equal("ui_cloud_collection_data_error_no_collection_data", error);
     }
 
     // The save backup menu in shared_base, with the prefabs of its views, as the game's prefab holds them
