@@ -115,7 +115,29 @@ public class ShopMapTests : System.IDisposable
         Assert.Equal("MoshlingCollection", GameScene.Loading());
     }
 
-    // Job 16: monstars and the content they lock
+    // Job 16: the map's buttons, the monstars and the content they lock
+
+    [Fact]
+    public void TheMapsTreehouseButtonLoadsTheTreehouse()
+    {
+        TreehouseScene.Register();
+        GameScene.Start(() =>
+        {
+            MapScene.Register();
+            TreehouseScene.ReturningPlayer();
+            PersistanceSystem.PersistData(PersistanceKey.UNLOCKED_CONTENT, LockedContentType.Map.ToString());
+            // asked to back the game up today: the map does not ask again
+            PersistanceSystem.PersistData(PersistanceKey.SAVE_BACKUP_LAST_PROMPTED, System.DateTime.Now.ToShortDateString());
+        });
+        MapScene.Open();
+
+        MapScene.Button("Treehouse").onClick.Invoke();
+        Assert.False(MapScene.Button("Settings").interactable);
+        Assert.Equal("Treehouse", GameScene.Loading());
+        Assert.NotNull(GameScene.WaitForPlayArea<TreehousePlayAreaController>());
+        Assert.Null(Object.FindObjectOfType<MapPlayAreaController>());
+    }
+
 
     [Fact]
     public void TheMonstarLevelIsRaisedByTheMoshlingsOwnedAndOpensTheShopItemsOfThatLevel()
