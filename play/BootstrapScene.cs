@@ -36,7 +36,8 @@ public static class BootstrapScene
         { "IceCream", new[] { "shared_icecream" } },
         { "FlickNMix", new[] { "scene_flicknmix" } },
         { "PotionCommotion", new[] { "scene_potioncommotion" } },
-        { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous" } }
+        { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous" } },
+        { "Map", new[] { "scene_map", "shared_map", "shared_eggcontroller" } }
     };
 
     public static void Register()

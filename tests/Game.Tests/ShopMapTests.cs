@@ -8,11 +8,18 @@ using UnityEngine.UI;
 using Xunit;
 using static SceneHost;
 
-public class ShopMapTests
+public class ShopMapTests : System.IDisposable
 {
     public ShopMapTests()
     {
         GameHost.FreshStart();
+        GameHost.Server.Time = new System.DateTime(2026, 6, 15, 12, 0, 0, System.DateTimeKind.Utc);
+    }
+
+    // the server's clock back to the real one for the tests that follow
+    public void Dispose()
+    {
+        GameHost.Server.Time = null;
     }
 
     private static GameController ReturningPlayerWithRox(int rox)
@@ -77,6 +84,131 @@ public class ShopMapTests
         Assert.False(popUp.gameObject.activeSelf);
         MonstarLockedPopUp locked = Object.FindObjectOfType<MonstarLockedPopUp>();
         Assert.Equal("Reach Monstar level 2 to unlock this.", locked.transform.Find("Body").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void OnceASetIsCompletedWithItsSuperMoshlingTheGoldenSpoonPopUpSendsToTheShopsSpoonsTab()
+    {
+        GameModel model = ReturningPlayerWithRox(150).GameModel;
+        bool loaded = false;
+        Singleton<AssetBundleManager>.Instance.LoadBundleGroup(AssetBundleType.SCENES, new List<string> { "shared_miscellaneous" }, () => loaded = true);
+        Assert.True(Engine.RunUntil(() => loaded, 200));
+        Prefab("shared_miscellaneous", "GoldenSpoonsPopUp", BuildGoldenSpoonPopUp);
+
+        Singleton<EventManager>.Instance.TriggerEvent(new ShowSpoonsPopupEvent(false));
+        Assert.Null(Object.FindObjectOfType<GoldenSpoonPopup>());
+
+        // the Puppies hatched, Super Snoodle with them
+        foreach (int moshling in new[] { 5, 6, 7, 8, 9 }) model.MoshlingLibrary.UnlockNewMoshling(moshling, model, false);
+        Singleton<EventManager>.Instance.TriggerEvent(new ShowSpoonsPopupEvent(false));
+        GoldenSpoonPopup popUp = Object.FindObjectOfType<GoldenSpoonPopup>();
+        Assert.Equal("100", popUp.transform.Find("Get/Cost").GetComponent<Text>().text);
+        Engine.RegisterScene("ShopGrossery", BuildShopScene);
+        Prefab("shared_miscellaneous", "emoshiview", BuildEmoshiView);
+        popUp.transform.Find("Get/Buy").GetComponent<Button>().onClick.Invoke();
+        ShopPlayAreaController shop = GameScene.WaitForPlayArea<ShopPlayAreaController>();
+
+        Buy(Assert.Single(ShownItems()));
+        Assert.Equal(1, model.CurrencyModelSpoons.totalCurrency);
+        Assert.Equal(50, model.CurrencyModelRox.totalCurrency);
+        shop.transform.Find("Exit").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("MoshlingCollection", GameScene.Loading());
+    }
+
+    // Job 16: the map's buttons, the monstars and the content they lock
+
+    [Fact]
+    public void TheMapsTreehouseButtonLoadsTheTreehouse()
+    {
+        TreehouseScene.Register();
+        GameScene.Start(() =>
+        {
+            MapScene.Register();
+            TreehouseScene.ReturningPlayer();
+            PersistanceSystem.PersistData(PersistanceKey.UNLOCKED_CONTENT, LockedContentType.Map.ToString());
+            // asked to back the game up today: the map does not ask again
+            PersistanceSystem.PersistData(PersistanceKey.SAVE_BACKUP_LAST_PROMPTED, System.DateTime.Now.ToShortDateString());
+        });
+        MapScene.Open();
+
+        MapScene.Button("Treehouse").onClick.Invoke();
+        Assert.False(MapScene.Button("Settings").interactable);
+        Assert.Equal("Treehouse", GameScene.Loading());
+        Assert.NotNull(GameScene.WaitForPlayArea<TreehousePlayAreaController>());
+        Assert.Null(Object.FindObjectOfType<MapPlayAreaController>());
+    }
+
+
+    [Fact]
+    public void TheMonstarLevelIsRaisedByTheMoshlingsOwnedAndOpensTheShopItemsOfThatLevel()
+    {
+        GameController game = GameScene.Start(() =>
+        {
+            GameScene.ReturningPlayer();
+            // a save from before monstars: five moshlings owned, no monstars yet
+            GameModel before = new GameModel();
+            foreach (int moshling in new[] { 2, 3, 4 }) before.MoshlingLibrary.UnlockNewMoshling(moshling, before, false);
+            PersistanceSystem.PersistData(PersistanceKey.MONSTARS, "0");
+        });
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        MonstarModel monstars = game.GameModel.MonstarModel;
+        Assert.Equal(2, monstars.monstarsLevel);
+        Assert.Equal("120", PersistanceSystem.GetValueFor(PersistanceKey.MONSTARS));
+
+        ShopPlayAreaController shop = OpenShop();
+        ShopItemView sugar = ShownItems()[5];
+        Assert.False(sugar.transform.Find("Lock").gameObject.activeSelf);
+        Assert.True(sugar.transform.Find("New").gameObject.activeSelf);
+        Tap(sugar);
+        Assert.True(shop.transform.Find("ConfirmationPopUp").gameObject.activeSelf);
+        Assert.Null(Object.FindObjectOfType<MonstarLockedPopUp>());
+    }
+
+    // Job 15: rox trees and currency
+
+    [Fact]
+    public void RoxArePickedFromARipeTreeWhichThenWaitsForTheNextDay()
+    {
+        GameController game = GameScene.Start(ReturningPlayerWithTheMap);
+        Assert.Equal("Map", GameScene.Loading());
+        MapScene.Open();
+        CurrencyModel rox = game.GameModel.CurrencyModelRox;
+        Animator tree = Object.FindObjectsOfType<RoxTree>().Single(t => t.id == 0).GetComponent<Animator>();
+        Assert.True(tree.GetBool("Rox"));
+
+        MapScene.TapTree(0);
+        Assert.InRange(rox.totalCurrency, 23, 30);
+        Assert.Contains("TreeTapped", tree.SetTriggers);
+        Assert.Equal(rox.totalCurrency.ToString(), game.GetPopUpConstantRatioCanvas().transform.Find("RoxAward/Counter").GetComponent<Text>().text);
+        int picked = rox.totalCurrency;
+        MapScene.TapTree(0);
+        Assert.Equal(picked, rox.totalCurrency);
+
+        // the map's sound effects, by the camera's distance, stop while a chest is opened on it
+        AudioSource waterfall = GameObject.Find("Waterfall").GetComponent<AudioSource>();
+        Assert.Equal(0.6f, waterfall.volume, 3);
+        Singleton<EventManager>.Instance.TriggerEvent(new StopMapSfxEvent());
+        Assert.False(waterfall.gameObject.activeInHierarchy);
+        Singleton<EventManager>.Instance.TriggerEvent(new PlayMapSfxEvent());
+        Assert.True(waterfall.gameObject.activeInHierarchy);
+
+        // the shop shows the rox held; back from it to the map, the picked tree still waits and the others are ripe
+        ShopPlayAreaController shop = OpenShop();
+        Assert.Equal(picked.ToString(), shop.transform.Find("Counter/Rox").GetComponent<Text>().text);
+        shop.transform.Find("Exit").GetComponent<Button>().onClick.Invoke();
+        MapScene.Open();
+        RoxTree[] trees = Object.FindObjectsOfType<RoxTree>();
+        Assert.False(trees.Single(t => t.id == 0).GetComponent<Animator>().GetBool("Rox"));
+        Assert.True(trees.Single(t => t.id == 1).GetComponent<Animator>().GetBool("Rox"));
+        MapScene.TapTree(1);
+        Assert.True(rox.totalCurrency > picked);
+    }
+
+    private static void ReturningPlayerWithTheMap()
+    {
+        MapScene.Register();
+        GameScene.ReturningPlayer();
+        PersistanceSystem.PersistData(PersistanceKey.UNLOCKED_CONTENT, LockedContentType.Map.ToString());
     }
 
     // The shop scene, its tabs and item views
@@ -208,6 +340,21 @@ public class ShopMapTests
         Set(item, "_monstarsLockIcon", lockIcon);
         Set(item, "_newBadge", Add<Image>(prefab, "New"));
         return item;
+    }
+
+    private static void BuildGoldenSpoonPopUp(GameObject prefab)
+    {
+        prefab.AddComponent<RectTransform>();
+        GoldenSpoonPopup popUp = prefab.AddComponent<GoldenSpoonPopup>();
+        GameObject get = Child(prefab, "Get");
+        Set(popUp, "_getSpoonsPopUp", get);
+        Set(popUp, "_closeButton", Add<Button>(get, "Close"));
+        Set(popUp, "_spoonCost", Add<Text>(get, "Cost"));
+        Set(popUp, "_buySpoonButton", Add<Button>(get, "Buy"));
+        GameObject use = Child(prefab, "Use");
+        Set(popUp, "_useSpoonsPopUp", use);
+        Set(popUp, "_cancelButton", Add<Button>(use, "Cancel"));
+        Set(popUp, "_useButton", Add<Button>(use, "Use"));
     }
 
     /// <summary>The happiness meter shown over a moshling (MoshlingView.AddEmoshiView).</summary>
