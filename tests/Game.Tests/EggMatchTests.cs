@@ -21,13 +21,6 @@ public class EggMatchTests
         GameHost.FreshStart();
     }
 
-    private class Recorder : IEventListener
-    {
-        private readonly List<IEvent> _events;
-        public Recorder(List<IEvent> events) { _events = events; }
-        public bool HandleEvent(IEvent evt) { _events.Add(evt); return true; }
-    }
-
     [Fact]
     public void ClassicRoundCountsEveryGuessUntilAllPairsAreMatchedThenRewardsAndLeavesForTheArcade()
     {

@@ -23,13 +23,6 @@ public class FenletecTests
         GameHost.FreshStart();
     }
 
-    private class Recorder : IEventListener
-    {
-        private readonly List<IEvent> _events;
-        public Recorder(List<IEvent> events) { _events = events; }
-        public bool HandleEvent(IEvent evt) { _events.Add(evt); return true; }
-    }
-
     [Fact]
     public void ALevelPlayedByTapsIsScoredRewardedAndTheNextLevelStartsWithTheChosenUpgrade()
     {

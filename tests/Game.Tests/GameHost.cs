@@ -111,3 +111,11 @@ public static class GameHost
         return log.ToString();
     }
 }
+
+/// <summary>A listener that keeps the events it is given, in order.</summary>
+public class Recorder : IEventListener
+{
+    private readonly List<IEvent> _events;
+    public Recorder(List<IEvent> events) { _events = events; }
+    public bool HandleEvent(IEvent evt) { _events.Add(evt); return true; }
+}

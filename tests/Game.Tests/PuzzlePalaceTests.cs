@@ -32,13 +32,6 @@ public class PuzzlePalaceTests : IDisposable
         Engine.RegisterAsset("shared_configs", "CountEyes", () => null);
     }
 
-    private class Recorder : IEventListener
-    {
-        private readonly List<IEvent> _events;
-        public Recorder(List<IEvent> events) { _events = events; }
-        public bool HandleEvent(IEvent evt) { _events.Add(evt); return true; }
-    }
-
     [Fact]
     public void ADailyChallengePlayedByTapsUntilTimeRunsOutIsRewardedThreefoldAndDoneForTheDay()
     {

@@ -19,13 +19,6 @@ public class TilesTemplateTests
         GameHost.FreshStart();
     }
 
-    private class Recorder : IEventListener
-    {
-        private readonly List<IEvent> _events;
-        public Recorder(List<IEvent> events) { _events = events; }
-        public bool HandleEvent(IEvent evt) { _events.Add(evt); return true; }
-    }
-
     private static MinigameTemplateGameController Load(params object[] sceneParams)
     {
         GameScene.Start(GameScene.ReturningPlayer);
