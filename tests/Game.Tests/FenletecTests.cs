@@ -110,7 +110,7 @@ public class FenletecTests
         string bundle = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, "flumpy")).FullName;
         File.WriteAllText(Path.Combine(bundle, "manifest.json"), "{}");
         Prefab("flumpy", "flumpy_baked", prefab => prefab.AddComponent<GAFBakedMovieClip>());
-        Prefab("shared_base", "MinigameSettings", BuildSettingsPrefab);
+        Prefab("shared_base", "MinigameSettings", GameScene.BuildSettingsPrefab);
         Engine.RegisterScene("Fenletec", BuildScene);
         SceneManager.LoadScene("Fenletec");
         _game = Object.FindObjectOfType<FenletecGameController>();
@@ -376,17 +376,5 @@ public class FenletecTests
         Button button = image.gameObject.AddComponent<Button>();
         if (onClick != null) button.onClick.AddListener(onClick);
         return button;
-    }
-
-    private static void BuildSettingsPrefab(GameObject prefab)
-    {
-        prefab.AddComponent<RectTransform>();
-        MinigameSettingsView view = prefab.AddComponent<MinigameSettingsView>();
-        GameObject panel = Child(prefab, "Panel");
-        Set(view, "_panelGroup", panel);
-        Set(view, "_inputBlocker", Child(prefab, "InputBlocker"));
-        Set(view, "_continueButton", Add<Button>(panel, "Continue"));
-        Set(view, "_retryButton", Add<Button>(panel, "Retry"));
-        Set(view, "_exitButton", Add<Button>(panel, "Exit"));
     }
 }

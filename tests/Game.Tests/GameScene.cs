@@ -303,19 +303,22 @@ public static class GameScene
         return celebration;
     }
 
+    /// <summary>The shared_base MinigameSettings prefab every minigame opens.</summary>
+    public static void BuildSettingsPrefab(GameObject prefab)
+    {
+        prefab.AddComponent<RectTransform>();
+        MinigameSettingsView view = prefab.AddComponent<MinigameSettingsView>();
+        GameObject panel = Child(prefab, "Panel");
+        Set(view, "_panelGroup", panel);
+        Set(view, "_inputBlocker", Child(prefab, "InputBlocker"));
+        Set(view, "_continueButton", Add<Button>(panel, "Continue"));
+        Set(view, "_retryButton", Add<Button>(panel, "Retry"));
+        Set(view, "_exitButton", Add<Button>(panel, "Exit"));
+    }
+
     private static void RegisterAppWidePrefabs()
     {
-        Prefab("shared_base", "MinigameSettings", prefab =>
-        {
-            prefab.AddComponent<RectTransform>();
-            MinigameSettingsView view = prefab.AddComponent<MinigameSettingsView>();
-            GameObject panel = Child(prefab, "Panel");
-            Set(view, "_panelGroup", panel);
-            Set(view, "_inputBlocker", Child(prefab, "InputBlocker"));
-            Set(view, "_continueButton", Add<Button>(panel, "Continue"));
-            Set(view, "_retryButton", Add<Button>(panel, "Retry"));
-            Set(view, "_exitButton", Add<Button>(panel, "Exit"));
-        });
+        Prefab("shared_base", "MinigameSettings", BuildSettingsPrefab);
         Prefab("shared_base", "ParentalGuidancePopUp", prefab =>
         {
             prefab.AddComponent<RectTransform>();

@@ -23,7 +23,7 @@ public class TutorialsTests
         Canvas tutorialCanvas = canvas.AddComponent<Canvas>();
         GameObject controllerObject = Root("TutorialController");
         TutorialController controller = controllerObject.AddComponent<TutorialController>();
-        Set(controller, "_tutorialViewPrefab", TutorialViewPrefab());
+        Set(controller, "_tutorialViewPrefab", GameScene.TutorialViewPrefab());
         Activate(canvas, controllerObject);
 
         TutorialEventListener listener = new TutorialEventListener(controller, tutorialCanvas);
@@ -32,25 +32,6 @@ public class TutorialsTests
         events.AddListener(listener, ClearTutorialEvent.NAME);
         events.AddListener(listener, EndTutorialEvent.NAME);
         events.AddListener(listener, EndCurrentRepeatingTutorialEvent.NAME);
-    }
-
-    private static TutorialView TutorialViewPrefab()
-    {
-        GameObject prefab = Engine.CreatePrefab("TutorialView");
-        prefab.AddComponent<RectTransform>();
-        TutorialView view = prefab.AddComponent<TutorialView>();
-        GameObject vignette = Child(prefab, "Vignette");
-        TutorialVignetteView vignetteView = vignette.AddComponent<TutorialVignetteView>();
-        foreach (string side in new[] { "_top", "_bottom", "_left", "_right" }) Set(vignetteView, side, Add<RawImage>(vignette, side));
-        Set(vignetteView, "_highlight", Add<Image>(vignette, "Highlight"));
-        Set(view, "_vignetteView", vignetteView);
-        Set(view, "_imageGroup", Child(prefab, "ImageGroup").GetComponent<RectTransform>());
-        Set(view, "_customImageGroup", Child(prefab, "CustomImageGroup").GetComponent<RectTransform>());
-        GameObject messageGroup = Child(prefab, "MessageGroup");
-        Set(view, "_messageGroup", messageGroup.GetComponent<RectTransform>());
-        Set(view, "_messageText", Add<LocaleText>(messageGroup, "MessageText"));
-        Set(view, "_customImage", Add<Image>(prefab, "CustomImage"));
-        return view;
     }
 
     /// <summary>The message a tutorial view shows, or null.</summary>
