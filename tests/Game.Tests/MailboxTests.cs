@@ -222,6 +222,30 @@ public class MailboxTests
     }
 
     [Fact]
+    public void ANewMailFeedKeepsTheReadMailsReadUnlessItClearsTheCache()
+    {
+        const string First = "{\"header-title\": \"First\", \"main-image\": \"a.png\", \"icon-image\": \"a.png\"}";
+        const string Second = "{\"header-title\": \"Second\", \"main-image\": \"b.png\", \"icon-image\": \"b.png\"}";
+        ServeMail("{\"mails\": [" + First + "]}", "a.png");
+        StartGame();
+        OpenMailbox(() => { });
+        Tap(UnityEngine.Object.FindObjectOfType<MailBoxPopUpView>(), "closeButton");
+
+        ServeMail("{\"mails\": [" + Second + "," + First + "]}", "b.png");
+        GameHost.Restart();
+        MoshiMailModel mails = new MoshiMailModel();
+        Engine.RunUntil(() => mails.IsNewConfigFile, 200);
+        Assert.Equal(new[] { "Second", "First" }, mails.MailList.ConvertAll(m => m.headerTitle));
+        Assert.Equal(new[] { false, true }, mails.MailList.ConvertAll(m => m.isRead));
+
+        ServeMail("{\"clear-cache\": true, \"mails\": [" + First + "]}");
+        mails = new MoshiMailModel();
+        Engine.RunUntil(() => mails.IsNewConfigFile, 200);
+        Assert.True(mails.ClearCache);
+        Assert.False(mails.MailList[0].isRead);
+    }
+
+    [Fact]
     public void AGiftOnTheSecondPageIsClaimedAndItsSenderAddedAsAFriendByCode()
     {
         ServeOneMail();
@@ -281,5 +305,56 @@ public class MailboxTests
         Assert.Equal(monstars + 50, game.GameModel.MonstarModel.monstars);
         Assert.Equal("0", Label(popUp, "FriendsTab/counterLabel").text);
         Assert.Equal("Buddy", Label(tile, "AddFriend/friendNameLabel").text);
+    }
+
+    [Fact]
+    public void AGoogenheimGiftNeedsNoLookupAndGivesMonstarsWhileAGiftFromAnUnknownSenderIsLeftOut()
+    {
+        ServeOneMail();
+        GameHost.Server.WriteDatabase("gifts/" + Me, "{\"g\":\"googenheim|" + (int)ItemType.FOOD + "|6\",\"u\":\"STRANGER|" + (int)ItemType.FOOD + "|6\"}");
+        GameController game = StartGame();
+        GiftCollectionController gifting = game.MailBoxController.GiftingController;
+        Assert.Single(game.GameModel.InventoryModel.GiftInbox);
+        Assert.True(gifting.HasGoogenheimGift());
+        int monstars = game.GameModel.MonstarModel.monstars;
+        MailBoxPopUpView popUp = OpenMailbox(() => { });
+
+        Transform tile = popUp.transform.Find("Gifts/Grid/Page").GetChild(0);
+        Assert.Equal("Googenheim", Label(tile, "senderNameLabel").text);
+        Tap(tile, "button");
+        Engine.RunUntil(() => GameHost.Server.ReadDatabase("gifts/" + Me + "/g") == "null", 200);
+        Engine.Run(15);
+        Assert.Equal(monstars + 500, game.GameModel.MonstarModel.monstars);
+        Assert.False(gifting.HasGoogenheimGift());
+        Assert.Equal("Gift claimed!", Label(tile, "Claimed/claimedLabel").text);
+    }
+
+    [Fact]
+    public void OnlyTheFirst24PlayersWhoAddedThePlayerAreLookedUp()
+    {
+        string[] friends = new string[30];
+        for (int i = 0; i < friends.Length; i++)
+        {
+            ServeFriend("F" + i, "Friend " + i);
+            friends[i] = "\"F" + i + "\":\"1\"";
+        }
+        GameHost.Server.WriteDatabase("friends/" + Me, "{" + string.Join(",", friends) + "}");
+        GameController game = StartGame();
+        Assert.Equal(24, game.MailBoxController.FriendedController.usersWhoFriendedYou.Count);
+    }
+
+    [Fact]
+    public void AnAddedFriendIsMarkedOnTheServerOnlyOnceAndATradingCardNever()
+    {
+        GameController game = StartGame();
+        FriendedController friends = game.MailBoxController.FriendedController;
+        friends.SaveFriendCodeAsAddedOnce("CARD-01");
+        friends.SaveFriendCodeAsAddedOnce("PAL");
+        Engine.RunUntil(() => GameHost.Server.ReadDatabase("friends/PAL") == "{\"" + Me + "\":\"1\"}", 200);
+        GameHost.Server.WriteDatabase("friends/PAL", "null");
+        friends.SaveFriendCodeAsAddedOnce("PAL");
+        Engine.Run(20);
+        Assert.Equal("null", GameHost.Server.ReadDatabase("friends"));
+        Assert.Equal("PAL", PersistanceSystem.GetValueFor(PersistanceKey.FRIEND_ADDED_ONCE));
     }
 }
