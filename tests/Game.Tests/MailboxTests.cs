@@ -7,7 +7,7 @@ using UnityEngine.Video;
 using Xunit;
 using static SceneHost;
 
-public class MailboxTests
+public class MailboxTests : IDisposable
 {
     private const string Me = "ADOPTED";
     private readonly string _mailFolder;
@@ -22,6 +22,11 @@ public class MailboxTests
             controller.GetField("_previousCacheStartTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, default(DateTime));
         GameHost.Server.WriteDatabase("gifts", "null");
         GameHost.Server.WriteDatabase("friends", "null");
+    }
+
+    public void Dispose()
+    {
+        GameHost.Server.Time = null;
     }
 
     // ---- The host's part: the server's mails and friends, the shared_mailbox "MailBoxPopUp" prefab ----------------
@@ -356,5 +361,60 @@ public class MailboxTests
         Engine.Run(20);
         Assert.Equal("null", GameHost.Server.ReadDatabase("friends"));
         Assert.Equal("PAL", PersistanceSystem.GetValueFor(PersistanceKey.FRIEND_ADDED_ONCE));
+    }
+
+    // ---- Twistmas gifts: the treehouse's Twistmas hall ------------------------------------------------------------
+
+    /// <summary>The hall of the twistmas-treehouse prefab, shown: its tree, the potions gift and the member gift.</summary>
+    private static TwistmasGiftsView OpenTwistmasHall()
+    {
+        GameObject hall = Root("TwistmasHall", true);
+        TwistmasHallView view = hall.AddComponent<TwistmasHallView>();
+        Set(view, "_canvasRenderer", hall.AddComponent<Canvas>());
+        TwistmasTreeItem tree = Part<TwistmasTreeItem>(hall, "Tree", "_button");
+        Set(tree, "_baubleTargets", new SpriteRenderer[0]);
+        Set(view, "_twistmasTreeItem", tree);
+        TwistmasGiftsView gifts = Part<TwistmasGiftsView>(hall, "Gifts", "_memberGiftImg", "_nonMemberGiftOffLineImg1",
+            "_nonMemberGiftOffLineImg2", "_memberGiftOffLineIcon", "_nonMemberGiftOffLineIcon", "_memberGift", "_nonMemberGift");
+        PotionsGiftAwardController potions = Part<PotionsGiftAwardController>(hall, "Potions", "_giftAnimator", "_potionsSpawnContainer");
+        PotionGift potion = Engine.CreatePrefab("PotionGift").AddComponent<PotionGift>();
+        Set(potion, "_spriteRenderer", potion.gameObject.AddComponent<SpriteRenderer>());
+        Set(potion, "_animator", potion.gameObject.AddComponent<Animator>());
+        Set(potions, "_potionGiftPrefab", potion);
+        Set(gifts, "_potionsGiftAwardController", potions);
+        Set(gifts, "_moshlingGiftAwardController", Part<MoshlingGiftAwardController>(hall, "Moshling",
+            "_moshlingGift", "_moshlingSpawnContainer", "_leaveScreenPosition", "_sparkleGiftAnimator"));
+        Set(view, "_twistmasGiftsView", gifts);
+        Activate(hall);
+        return gifts;
+    }
+
+    [Fact]
+    public void TheTwistmasPotionsGiftOpensFromChristmasDayGivingEveryPotionOnce()
+    {
+        GameHost.Server.Time = new DateTime(2018, 12, 24, 12, 0, 0, DateTimeKind.Utc);
+        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        InventoryModel inventory = game.GameModel.InventoryModel;
+        int potions = inventory.items[ItemType.POTION].Count;
+        TwistmasGiftsView gifts = OpenTwistmasHall();
+        Tap(gifts, "nonMemberGift");
+        Assert.Equal(potions, inventory.items[ItemType.POTION].Count);
+
+        gifts.transform.parent.gameObject.SetActive(false);
+        GameHost.Server.Time = new DateTime(2018, 12, 25, 8, 0, 0, DateTimeKind.Utc);
+        bool refreshed = false;
+        DateTimeController.Refresh(() => refreshed = true);
+        Engine.RunUntil(() => refreshed, 200);
+        gifts.transform.parent.gameObject.SetActive(true);
+        Assert.True(gifts.transform.parent.Find("Potions/giftAnimator").GetComponent<Animator>().GetBool("isReady"));
+        Tap(gifts, "nonMemberGift");
+        Assert.Equal(potions + game.GameModel.ItemLibrary.items[ItemType.POTION].Count, inventory.items[ItemType.POTION].Count);
+        Assert.Equal("True,False", PersistanceSystem.GetValueFor(PersistanceKey.TWISTMAS_GIFTS));
+
+        gifts.transform.parent.gameObject.SetActive(false);
+        gifts.transform.parent.gameObject.SetActive(true);
+        Assert.False(gifts.transform.Find("nonMemberGift").gameObject.activeSelf);
+        Assert.True(gifts.transform.Find("memberGift").gameObject.activeSelf);
     }
 }
