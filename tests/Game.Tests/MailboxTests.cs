@@ -79,7 +79,8 @@ public class MailboxTests : IDisposable
     {
         foreach (string field in fields)
         {
-            FieldInfo f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            FieldInfo f = null;
+            for (Type t = owner.GetType(); f == null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             GameObject child = Child(owner.gameObject, field.TrimStart('_'));
             Set(owner, field, f.FieldType == typeof(GameObject) ? child : (object)(child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType)));
         }
@@ -361,6 +362,154 @@ public class MailboxTests : IDisposable
         Engine.Run(20);
         Assert.Equal("null", GameHost.Server.ReadDatabase("friends"));
         Assert.Equal("PAL", PersistanceSystem.GetValueFor(PersistanceKey.FRIEND_ADDED_ONCE));
+    }
+
+    // ---- The gift room: the shared_treehouse_giftroom "GiftRoomView" prefab -----------------------------------------
+
+    private static GiftRoomFriendView FriendEntry(GiftRoomFriendView entry)
+    {
+        Children(entry, "_nameLabel", "_sendCountLabel", "_thumbnailImage", "_bondProgressBar", "_selectButton");
+        return entry;
+    }
+
+    private static T Hidden<T>(T component) where T : Component
+    {
+        component.gameObject.SetActive(false);
+        return component;
+    }
+
+    private static void RegisterGiftRoom()
+    {
+        Prefab("shared_treehouse_giftroom", "GiftRoomView", prefab =>
+        {
+            ((RectTransform)prefab.AddComponent<RectTransform>()).sizeDelta = new Vector2(1024f, 768f);
+            GiftRoomView room = prefab.AddComponent<GiftRoomView>();
+            Canvas canvas = prefab.AddComponent<Canvas>();
+            canvas.renderMode = RenderMode.ScreenSpaceCamera;
+            prefab.AddComponent<GraphicRaycaster>();
+            Set(room, "_giftRoomCanvas", canvas);
+            Children(room, "_EWTWDDButton", "_giftAnimator", "_roomAnimator", "_giftSucker");
+            foreach (string animator in new[] { "giftAnimator", "roomAnimator", "giftSucker" })
+                prefab.transform.Find(animator).gameObject.AddComponent<AnimationEventReciever>();
+            Set(room, "_inventoryView", InventoryScene.Inventory(prefab));
+
+            GiftRoomFriendPicker picker = Part<GiftRoomFriendPicker>(prefab, "FriendPicker", "_friendGrid");
+            Set(picker, "_friendPrefab", FriendEntry(Engine.CreatePrefab("Friend").AddComponent<GiftRoomFriendView>()));
+            GameObject noFriend = Engine.CreatePrefab("NoFriend");
+            noFriend.AddComponent<Button>();
+            Set(picker, "_noFriendPrefab", noFriend);
+            ConfirmFriendPopUp confirm = Hidden(Part<ConfirmFriendPopUp>(prefab, "ConfirmFriend", "_closeButton"));
+            Set(picker, "_confirmFriendPopUp", FriendEntry(confirm));
+            Set(room, "_friendPickerView", picker);
+
+            Set(room, "_addFriendsPopUp", Hidden(Part<AddFriendsPopUp>(prefab, "AddFriends", "_codeLabel", "_addFriendButton", "_closeButton")));
+            Set(room, "_mailBoxFullPopUp", Hidden(Part<MailboxFullPopUp>(prefab, "MailboxFull", "_messageLabel", "_okButton")));
+            Set(room, "_giftSentPopUp", Hidden(Part<GiftSentPopUp>(prefab, "GiftSent", "_messageLabel", "_okButton")));
+            foreach (string clip in new[] { "_suckerMoveDownAudioClip", "_suckerMoveUpAudioClip", "_suckerSuckAudioClip" })
+                Set(room, clip, new AudioClip { name = clip });
+        });
+    }
+
+    /// <summary>A returning player with a fruit salad and (unless friendless) a friend, Pal, in the gift room the
+    /// treehouse opens.</summary>
+    private static GiftRoomView OpenGiftRoom(out GameController game, bool friendless = false)
+    {
+        game = GameScene.Start(() =>
+        {
+            GameScene.ReturningPlayer();
+            GameModel model = new GameModel();
+            if (!friendless) model.MoshlingLibrary.AddCustomMoshling("Pal", 1, 2, 1, 0, 1, 2, "PAL");
+            model.InventoryModel.AddItem(ItemType.FOOD, 6);
+            model.InventoryModel.SaveInventory();
+            GameHost.Restart();
+            PersistanceSystem.LoadAllData();
+        });
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        RegisterGiftRoom();
+        bool loaded = false;
+        Singleton<AssetBundleManager>.Instance.LoadIndividualBundle(AssetBundleType.SCENES, "shared_treehouse_giftroom", () => loaded = true);
+        Engine.RunUntil(() => loaded, 200);
+        GameObject canvas = InventoryScene.Canvas("TreehouseCanvas");
+        TreehouseUI ui = Part<TreehouseUI>(canvas, "UI", "_uiCanvas", "_returnToMapButton", "_returnToHouseButton", "_moshlingCounter", "_moshlingsCountLabel");
+        Activate(canvas);
+        ui.Setup(game.GameModel.MoshlingLibrary, false, "Map");
+        GiftRoomView prefab = Singleton<AssetBundleLibrary>.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_treehouse_giftroom", "GiftRoomView").GetComponent<GiftRoomView>();
+        GiftRoomView room = UnityEngine.Object.Instantiate(prefab, canvas.transform);
+        room.Setup(game, game.GameModel, FirebaseUtil.GiftController, ui, "");
+        Engine.Run(2);
+        return room;
+    }
+
+    /// <summary>The end of an animation the room waits on: the trigger (or bool) the room set, then its clip's event.</summary>
+    private static void AnimationEnds(GiftRoomView room, string animator, string trigger, string clipEvent)
+    {
+        Animator animation = room.transform.Find(animator).GetComponent<Animator>();
+        Assert.True(animation.GetBool(trigger) || System.Linq.Enumerable.Contains(animation.SetTriggers, trigger), trigger);
+        animation.ResetTrigger(trigger);
+        animation.GetComponent<AnimationEventReciever>().OnAnimationEvent(clipEvent);
+    }
+
+    [Fact]
+    public void AGiftPickedInTheGiftRoomIsSentToTheFriendsMailbox()
+    {
+        GiftRoomView room = OpenGiftRoom(out GameController game);
+        Transform picker = room.transform.Find("FriendPicker/friendGrid");
+        Assert.Equal(8, picker.childCount);
+        Assert.Equal("Pal", Label(picker.GetChild(0), "nameLabel").text);
+        Assert.Equal("0/3", Label(picker.GetChild(0), "sendCountLabel").text);
+
+        Tap(picker.GetChild(0), "selectButton");
+        Assert.True(room.transform.Find("ConfirmFriend").gameObject.activeSelf);
+        Tap(room.transform.Find("ConfirmFriend"), "selectButton");
+        Engine.RunUntil(() => !room.transform.Find("FriendPicker").gameObject.activeSelf, 100);
+
+        UnityEngine.Object.FindObjectOfType<FoodTab>().GetComponent<Button>().onClick.Invoke();
+        Engine.Run(20);
+        InventoryScene.Tap(InventoryScene.Icons().Find(icon => icon.itemModel.itemID == 6));
+        AnimationEnds(room, "giftAnimator", "PackageGift", "complete");
+        AnimationEnds(room, "roomAnimator", "PanDown", "PanDownComplete");
+        AnimationEnds(room, "giftSucker", "SuckerDown", "SuckerLowered");
+        AnimationEnds(room, "giftSucker", "SuckerSuck", "SuckerSucked");
+        AnimationEnds(room, "giftSucker", "SuckerUp", "SuckerUp");
+        Engine.RunUntil(() => room.transform.Find("GiftSent").gameObject.activeSelf, 200);
+
+        Assert.Contains(game.GameModel.MoshlingLibrary.GetAdoptedMoshling().moshlingInfo.code + "|" + (int)ItemType.FOOD + "|6", GameHost.Server.ReadDatabase("gifts/PAL"));
+        Assert.Equal("Your gift is on its way to Pal!", Label(room, "GiftSent/messageLabel").text);
+        Assert.DoesNotContain(game.GameModel.InventoryModel.items[ItemType.FOOD], item => item.itemID == 6);
+        Assert.Equal(1, game.GameModel.MoshlingLibrary.bondModels["PAL"].giftsSentToday);
+        Tap(room, "GiftSent/okButton");
+        Assert.True(room.transform.Find("FriendPicker").gameObject.activeSelf);
+        Assert.Equal("1/3", Label(picker.GetChild(0), "sendCountLabel").text);
+    }
+
+    [Fact]
+    public void AFriendWhoseMailboxIsFullIsNotSentAGift()
+    {
+        string[] gifts = new string[24];
+        for (int i = 0; i < gifts.Length; i++) gifts[i] = "\"t" + i + "\":\"OTHER|" + (int)ItemType.FOOD + "|1\"";
+        GameHost.Server.WriteDatabase("gifts/PAL", "{" + string.Join(",", gifts) + "}");
+        GiftRoomView room = OpenGiftRoom(out GameController game);
+        Tap(room.transform.Find("FriendPicker/friendGrid").GetChild(0), "selectButton");
+        Tap(room.transform.Find("ConfirmFriend"), "selectButton");
+        Engine.RunUntil(() => room.transform.Find("MailboxFull").gameObject.activeSelf, 100);
+
+        Assert.Equal("Pal's mailbox is full! Try again later.", Label(room, "MailboxFull/messageLabel").text);
+        Assert.True(room.transform.Find("FriendPicker").gameObject.activeSelf);
+        Tap(room, "MailboxFull/okButton");
+        Assert.False(room.transform.Find("MailboxFull").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AFriendlessPlayerIsShownTheirCodeToShareInsteadOfTheInventory()
+    {
+        GiftRoomView room = OpenGiftRoom(out GameController game, friendless: true);
+        Assert.True(room.transform.Find("AddFriends").gameObject.activeSelf);
+        Assert.Equal(game.GameModel.MoshlingLibrary.GetAdoptedMoshling().moshlingInfo.code, Label(room, "AddFriends/codeLabel").text);
+        Assert.False(room.GetComponentInChildren<InventoryView>(true).gameObject.activeSelf);
+        Assert.Equal(0, room.transform.Find("FriendPicker/friendGrid").childCount);
+
+        Tap(room, "AddFriends/closeButton");
+        Assert.Equal("Map", GameScene.Loading());
     }
 
     // ---- Twistmas gifts: the treehouse's Twistmas hall ------------------------------------------------------------
