@@ -34,7 +34,8 @@ public static class BootstrapScene
         { "TwistmasTree", new[] { "shared_twistmas" } },
         { "IceCream", new[] { "shared_icecream" } },
         { "FlickNMix", new[] { "scene_flicknmix" } },
-        { "PotionCommotion", new[] { "scene_potioncommotion" } }
+        { "PotionCommotion", new[] { "scene_potioncommotion" } },
+        { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous" } }
     };
 
     public static void Register()
