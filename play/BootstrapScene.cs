@@ -35,7 +35,7 @@ public static class BootstrapScene
         { "IceCream", new[] { "shared_icecream" } },
         { "FlickNMix", new[] { "scene_flicknmix" } },
         { "PotionCommotion", new[] { "scene_potioncommotion" } },
-        { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous" } }
+        { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous", "shared_treehouse_giftroom", "shared_mailbox" } }
     };
 
     public static void Register()

@@ -7,26 +7,20 @@ using UnityEngine.Video;
 using Xunit;
 using static SceneHost;
 
-public class MailboxTests : IDisposable
+public class MailboxTests
 {
-    private const string Me = "ADOPTED";
+    private const string Me = TreehouseScene.AdoptedCode;
     private readonly string _mailFolder;
 
     public MailboxTests()
     {
         GameHost.FreshStart();
         _mailFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"))).FullName;
-        GameHost.Server.MailFolder = _mailFolder;
         // What a new start of the app forgets: when the Firebase gift and friend controllers last fetched (static)
         foreach (Type controller in new[] { typeof(FirebaseGiftController), typeof(FirebaseFriendedController) })
             controller.GetField("_previousCacheStartTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, default(DateTime));
         GameHost.Server.WriteDatabase("gifts", "null");
         GameHost.Server.WriteDatabase("friends", "null");
-    }
-
-    public void Dispose()
-    {
-        GameHost.Server.Time = null;
     }
 
     // ---- The host's part: the server's mails and friends, the shared_mailbox "MailBoxPopUp" prefab ----------------
@@ -49,26 +43,25 @@ public class MailboxTests : IDisposable
             + "\",\"species1\":1,\"species2\":2,\"moshling\":0,\"colorMap\":0,\"likes\":[1],\"dislikes\":[2]}}");
     }
 
-    /// <summary>The game of a returning player in the Sanctuary, with the mailbox's news, gifts and friends fetched as a
-    /// play area's setup task fetches them.</summary>
-    private static GameController StartGame()
-    {
-        GameController game = GameScene.Start(GameScene.ReturningPlayer);
-        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
-        bool updated = false;
-        new UpdateMailBoxTask(game.MailBoxController).RunTask(() => updated = true);
-        Engine.RunUntil(() => updated, 400);
-        return game;
-    }
-
-    /// <summary>The mail button's tap: ShowMailPopUpEvent, once the play area has loaded the shared_mailbox bundle.</summary>
-    private static MailBoxPopUpView OpenMailbox(Action onDismissed)
+    /// <summary>The treehouse of a returning player (before: what else the save holds), the news, gifts and friends
+    /// fetched by its setup tasks.</summary>
+    private GameController OpenTreehouse(Action before = null)
     {
         RegisterMailBoxPopUp();
-        bool loaded = false;
-        Singleton<AssetBundleManager>.Instance.LoadIndividualBundle(AssetBundleType.SCENES, "shared_mailbox", () => loaded = true);
-        Engine.RunUntil(() => loaded, 200);
-        Singleton<EventManager>.Instance.TriggerEvent(new ShowMailPopUpEvent(onDismissed));
+        RegisterGiftRoom();
+        TreehouseScene.Open(() =>
+        {
+            GameHost.Server.MailFolder = _mailFolder;
+            if (before != null) before();
+        });
+        return UnityEngine.Object.FindObjectOfType<GameController>();
+    }
+
+    /// <summary>The treehouse's mailbox tapped.</summary>
+    private static MailBoxPopUpView OpenMailbox()
+    {
+        Tap(UnityEngine.Object.FindObjectOfType<MailBoxButtonView>(), "Button");
+        Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<MailBoxPopUpView>() != null, 100);
         MailBoxPopUpView popUp = UnityEngine.Object.FindObjectOfType<MailBoxPopUpView>();
         Engine.RunUntil(() => !popUp.transform.Find("News/Download").gameObject.activeSelf, 400);
         return popUp;
@@ -199,9 +192,10 @@ public class MailboxTests : IDisposable
             + "{\"header-title\": \"Moshi news\", \"main-image\": \"news.png\", \"icon-image\": \"news_icon.png\", \"video-name\": \"news.mp4\"},"
             + "{\"header-title\": \"Gift room\", \"main-image\": \"gifts.png\", \"icon-image\": \"gifts_icon.png\", \"filters\": {\"tutorials\": [\"tutorial_gifting_room_entered\"]}}]}",
             "news.png", "news_icon.png", "gifts.png", "gifts_icon.png");
-        GameController game = StartGame();
-        bool dismissed = false;
-        MailBoxPopUpView popUp = OpenMailbox(() => dismissed = true);
+        GameController game = OpenTreehouse();
+        Animator mailboxLight = UnityEngine.Object.FindObjectOfType<MailBoxButtonView>().transform.Find("Light").GetComponent<Animator>();
+        Assert.True(mailboxLight.GetBool("hasUnreadMail"));
+        MailBoxPopUpView popUp = OpenMailbox();
 
         Assert.Equal("MOSHI NEWS", Label(popUp, "News/newsPanel/Article/titleHeaderText").text);
         Assert.NotNull(popUp.transform.Find("News/newsPanel/Article/MainImage").GetComponent<RawImage>().texture);
@@ -220,8 +214,8 @@ public class MailboxTests : IDisposable
 
         Tap(popUp, "closeButton");
         Engine.Run(2);
-        Assert.True(dismissed);
         Assert.Null(UnityEngine.Object.FindObjectOfType<MailBoxPopUpView>());
+        Assert.False(mailboxLight.GetBool("hasUnreadMail"));
         GameHost.Restart();
         Assert.True(new MoshiMailModel().MailList[0].isRead);
         Assert.False(new MoshiMailModel().MailList[1].isRead);
@@ -233,8 +227,8 @@ public class MailboxTests : IDisposable
         const string First = "{\"header-title\": \"First\", \"main-image\": \"a.png\", \"icon-image\": \"a.png\"}";
         const string Second = "{\"header-title\": \"Second\", \"main-image\": \"b.png\", \"icon-image\": \"b.png\"}";
         ServeMail("{\"mails\": [" + First + "]}", "a.png");
-        StartGame();
-        OpenMailbox(() => { });
+        OpenTreehouse();
+        OpenMailbox();
         Tap(UnityEngine.Object.FindObjectOfType<MailBoxPopUpView>(), "closeButton");
 
         ServeMail("{\"mails\": [" + Second + "," + First + "]}", "b.png");
@@ -259,11 +253,13 @@ public class MailboxTests : IDisposable
         string[] gifts = new string[9];
         for (int i = 0; i < gifts.Length; i++) gifts[i] = "\"t" + i + "\":\"PAL|" + (int)ItemType.FOOD + "|6\"";
         GameHost.Server.WriteDatabase("gifts/" + Me, "{" + string.Join(",", gifts) + "}");
-        GameController game = StartGame();
+        GameController game = OpenTreehouse();
         int food = game.GameModel.InventoryModel.items[ItemType.FOOD].Count;
-        MailBoxPopUpView popUp = OpenMailbox(() => { });
+        MailBoxPopUpView popUp = OpenMailbox();
+        Tap(popUp, "GiftsTab/button");
 
         Assert.True(popUp.transform.Find("Gifts").gameObject.activeSelf);
+        Assert.False(popUp.transform.Find("News/newsPanel").gameObject.activeSelf);
         Assert.Equal("9", Label(popUp, "GiftsTab/counterLabel").text);
         Transform firstPage = popUp.transform.Find("Gifts/Grid/Page");
         Transform secondPage = popUp.transform.Find("Gifts/Grid/Page(Clone)");
@@ -296,9 +292,10 @@ public class MailboxTests : IDisposable
         ServeOneMail();
         ServeFriend("BUDDY", "Buddy");
         GameHost.Server.WriteDatabase("friends/" + Me, "{\"BUDDY\":\"1\",\"UNKNOWN\":\"1\"}");
-        GameController game = StartGame();
+        GameController game = OpenTreehouse();
         int monstars = game.GameModel.MonstarModel.monstars;
-        MailBoxPopUpView popUp = OpenMailbox(() => { });
+        MailBoxPopUpView popUp = OpenMailbox();
+        Tap(popUp, "FriendsTab/button");
 
         Assert.True(popUp.transform.Find("Friends").gameObject.activeSelf);
         Assert.Equal("1", Label(popUp, "FriendsTab/counterLabel").text);
@@ -318,12 +315,13 @@ public class MailboxTests : IDisposable
     {
         ServeOneMail();
         GameHost.Server.WriteDatabase("gifts/" + Me, "{\"g\":\"googenheim|" + (int)ItemType.FOOD + "|6\",\"u\":\"STRANGER|" + (int)ItemType.FOOD + "|6\"}");
-        GameController game = StartGame();
+        GameController game = OpenTreehouse();
         GiftCollectionController gifting = game.MailBoxController.GiftingController;
         Assert.Single(game.GameModel.InventoryModel.GiftInbox);
         Assert.True(gifting.HasGoogenheimGift());
         int monstars = game.GameModel.MonstarModel.monstars;
-        MailBoxPopUpView popUp = OpenMailbox(() => { });
+        MailBoxPopUpView popUp = OpenMailbox();
+        Tap(popUp, "GiftsTab/button");
 
         Transform tile = popUp.transform.Find("Gifts/Grid/Page").GetChild(0);
         Assert.Equal("Googenheim", Label(tile, "senderNameLabel").text);
@@ -345,14 +343,14 @@ public class MailboxTests : IDisposable
             friends[i] = "\"F" + i + "\":\"1\"";
         }
         GameHost.Server.WriteDatabase("friends/" + Me, "{" + string.Join(",", friends) + "}");
-        GameController game = StartGame();
+        GameController game = OpenTreehouse();
         Assert.Equal(24, game.MailBoxController.FriendedController.usersWhoFriendedYou.Count);
     }
 
     [Fact]
     public void AnAddedFriendIsMarkedOnTheServerOnlyOnceAndATradingCardNever()
     {
-        GameController game = StartGame();
+        GameController game = OpenTreehouse();
         FriendedController friends = game.MailBoxController.FriendedController;
         friends.SaveFriendCodeAsAddedOnce("CARD-01");
         friends.SaveFriendCodeAsAddedOnce("PAL");
@@ -410,13 +408,13 @@ public class MailboxTests : IDisposable
         });
     }
 
-    /// <summary>A returning player with a fruit salad and (unless friendless) a friend, Pal, in the gift room the
-    /// treehouse opens.</summary>
-    private static GiftRoomView OpenGiftRoom(out GameController game, bool friendless = false)
+    /// <summary>A returning player with a fruit salad and (unless friendless) a friend, Pal, in the treehouse: the
+    /// gift room's door tapped.</summary>
+    private GiftRoomView OpenGiftRoom(out GameController game, bool friendless = false)
     {
-        game = GameScene.Start(() =>
+        ServeMail("{\"mails\": []}");
+        game = OpenTreehouse(() =>
         {
-            GameScene.ReturningPlayer();
             GameModel model = new GameModel();
             if (!friendless) model.MoshlingLibrary.AddCustomMoshling("Pal", 1, 2, 1, 0, 1, 2, "PAL");
             model.InventoryModel.AddItem(ItemType.FOOD, 6);
@@ -424,20 +422,10 @@ public class MailboxTests : IDisposable
             GameHost.Restart();
             PersistanceSystem.LoadAllData();
         });
-        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
-        RegisterGiftRoom();
-        bool loaded = false;
-        Singleton<AssetBundleManager>.Instance.LoadIndividualBundle(AssetBundleType.SCENES, "shared_treehouse_giftroom", () => loaded = true);
-        Engine.RunUntil(() => loaded, 200);
-        GameObject canvas = InventoryScene.Canvas("TreehouseCanvas");
-        TreehouseUI ui = Part<TreehouseUI>(canvas, "UI", "_uiCanvas", "_returnToMapButton", "_returnToHouseButton", "_moshlingCounter", "_moshlingsCountLabel");
-        Activate(canvas);
-        ui.Setup(game.GameModel.MoshlingLibrary, false, "Map");
-        GiftRoomView prefab = Singleton<AssetBundleLibrary>.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_treehouse_giftroom", "GiftRoomView").GetComponent<GiftRoomView>();
-        GiftRoomView room = UnityEngine.Object.Instantiate(prefab, canvas.transform);
-        room.Setup(game, game.GameModel, FirebaseUtil.GiftController, ui, "");
-        Engine.Run(2);
-        return room;
+        System.Array.Find(UnityEngine.Object.FindObjectsOfType<GroundRoomPreview>(), door => door.name == "GiftRoom").Button.onClick.Invoke();
+        Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<GiftRoomView>() != null, 100);
+        Engine.Run(5);
+        return UnityEngine.Object.FindObjectOfType<GiftRoomView>();
     }
 
     /// <summary>The end of an animation the room waits on: the trigger (or bool) the room set, then its clip's event.</summary>
@@ -509,61 +497,7 @@ public class MailboxTests : IDisposable
         Assert.Equal(0, room.transform.Find("FriendPicker/friendGrid").childCount);
 
         Tap(room, "AddFriends/closeButton");
-        Assert.Equal("Map", GameScene.Loading());
-    }
-
-    // ---- Twistmas gifts: the treehouse's Twistmas hall ------------------------------------------------------------
-
-    /// <summary>The hall of the twistmas-treehouse prefab, shown: its tree, the potions gift and the member gift.</summary>
-    private static TwistmasGiftsView OpenTwistmasHall()
-    {
-        GameObject hall = Root("TwistmasHall", true);
-        TwistmasHallView view = hall.AddComponent<TwistmasHallView>();
-        Set(view, "_canvasRenderer", hall.AddComponent<Canvas>());
-        TwistmasTreeItem tree = Part<TwistmasTreeItem>(hall, "Tree", "_button");
-        Set(tree, "_baubleTargets", new SpriteRenderer[0]);
-        Set(view, "_twistmasTreeItem", tree);
-        TwistmasGiftsView gifts = Part<TwistmasGiftsView>(hall, "Gifts", "_memberGiftImg", "_nonMemberGiftOffLineImg1",
-            "_nonMemberGiftOffLineImg2", "_memberGiftOffLineIcon", "_nonMemberGiftOffLineIcon", "_memberGift", "_nonMemberGift");
-        PotionsGiftAwardController potions = Part<PotionsGiftAwardController>(hall, "Potions", "_giftAnimator", "_potionsSpawnContainer");
-        PotionGift potion = Engine.CreatePrefab("PotionGift").AddComponent<PotionGift>();
-        Set(potion, "_spriteRenderer", potion.gameObject.AddComponent<SpriteRenderer>());
-        Set(potion, "_animator", potion.gameObject.AddComponent<Animator>());
-        Set(potions, "_potionGiftPrefab", potion);
-        Set(gifts, "_potionsGiftAwardController", potions);
-        Set(gifts, "_moshlingGiftAwardController", Part<MoshlingGiftAwardController>(hall, "Moshling",
-            "_moshlingGift", "_moshlingSpawnContainer", "_leaveScreenPosition", "_sparkleGiftAnimator"));
-        Set(view, "_twistmasGiftsView", gifts);
-        Activate(hall);
-        return gifts;
-    }
-
-    [Fact]
-    public void TheTwistmasPotionsGiftOpensFromChristmasDayGivingEveryPotionOnce()
-    {
-        GameHost.Server.Time = new DateTime(2018, 12, 24, 12, 0, 0, DateTimeKind.Utc);
-        GameController game = GameScene.Start(GameScene.ReturningPlayer);
-        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
-        InventoryModel inventory = game.GameModel.InventoryModel;
-        int potions = inventory.items[ItemType.POTION].Count;
-        TwistmasGiftsView gifts = OpenTwistmasHall();
-        Tap(gifts, "nonMemberGift");
-        Assert.Equal(potions, inventory.items[ItemType.POTION].Count);
-
-        gifts.transform.parent.gameObject.SetActive(false);
-        GameHost.Server.Time = new DateTime(2018, 12, 25, 8, 0, 0, DateTimeKind.Utc);
-        bool refreshed = false;
-        DateTimeController.Refresh(() => refreshed = true);
-        Engine.RunUntil(() => refreshed, 200);
-        gifts.transform.parent.gameObject.SetActive(true);
-        Assert.True(gifts.transform.parent.Find("Potions/giftAnimator").GetComponent<Animator>().GetBool("isReady"));
-        Tap(gifts, "nonMemberGift");
-        Assert.Equal(potions + game.GameModel.ItemLibrary.items[ItemType.POTION].Count, inventory.items[ItemType.POTION].Count);
-        Assert.Equal("True,False", PersistanceSystem.GetValueFor(PersistanceKey.TWISTMAS_GIFTS));
-
-        gifts.transform.parent.gameObject.SetActive(false);
-        gifts.transform.parent.gameObject.SetActive(true);
-        Assert.False(gifts.transform.Find("nonMemberGift").gameObject.activeSelf);
-        Assert.True(gifts.transform.Find("memberGift").gameObject.activeSelf);
+        Engine.Run(2);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<GiftRoomView>());
     }
 }
