@@ -30,12 +30,14 @@ public static class BootstrapScene
         { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } },
         { "PuzzlePalace", new[] { "scene_puzzlepalace" } },
         { "EggMatch", new[] { "scene_eggmatch" } },
+        { "MoshiSlide", new[] { "scene_moshislide" } },
         { "EggHunt", new[] { "scene_egghunt", "shared_egghunt", "shared_eggcontroller" } },
         { "TwistmasTree", new[] { "shared_twistmas" } },
         { "IceCream", new[] { "shared_icecream" } },
         { "FlickNMix", new[] { "scene_flicknmix" } },
         { "PotionCommotion", new[] { "scene_potioncommotion" } },
-        { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous", "shared_treehouse_giftroom", "shared_mailbox" } }
+        { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous", "shared_treehouse_giftroom", "shared_mailbox" } },
+        { "Map", new[] { "scene_map", "shared_map", "shared_eggcontroller", "shared_mailbox" } }
     };
 
     public static void Register()
