@@ -9,14 +9,13 @@ using static SceneHost;
 
 public class MailboxTests
 {
-    private const string Me = "ADOPTED";
+    private const string Me = TreehouseScene.AdoptedCode;
     private readonly string _mailFolder;
 
     public MailboxTests()
     {
         GameHost.FreshStart();
         _mailFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"))).FullName;
-        GameHost.Server.MailFolder = _mailFolder;
         // What a new start of the app forgets: when the Firebase gift and friend controllers last fetched (static)
         foreach (Type controller in new[] { typeof(FirebaseGiftController), typeof(FirebaseFriendedController) })
             controller.GetField("_previousCacheStartTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, default(DateTime));
@@ -44,26 +43,25 @@ public class MailboxTests
             + "\",\"species1\":1,\"species2\":2,\"moshling\":0,\"colorMap\":0,\"likes\":[1],\"dislikes\":[2]}}");
     }
 
-    /// <summary>The game of a returning player in the Sanctuary, with the mailbox's news, gifts and friends fetched as a
-    /// play area's setup task fetches them.</summary>
-    private static GameController StartGame()
-    {
-        GameController game = GameScene.Start(GameScene.ReturningPlayer);
-        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
-        bool updated = false;
-        new UpdateMailBoxTask(game.MailBoxController).RunTask(() => updated = true);
-        Engine.RunUntil(() => updated, 400);
-        return game;
-    }
-
-    /// <summary>The mail button's tap: ShowMailPopUpEvent, once the play area has loaded the shared_mailbox bundle.</summary>
-    private static MailBoxPopUpView OpenMailbox(Action onDismissed)
+    /// <summary>The treehouse of a returning player (before: what else the save holds), the news, gifts and friends
+    /// fetched by its setup tasks.</summary>
+    private GameController OpenTreehouse(Action before = null)
     {
         RegisterMailBoxPopUp();
-        bool loaded = false;
-        Singleton<AssetBundleManager>.Instance.LoadIndividualBundle(AssetBundleType.SCENES, "shared_mailbox", () => loaded = true);
-        Engine.RunUntil(() => loaded, 200);
-        Singleton<EventManager>.Instance.TriggerEvent(new ShowMailPopUpEvent(onDismissed));
+        RegisterGiftRoom();
+        TreehouseScene.Open(() =>
+        {
+            GameHost.Server.MailFolder = _mailFolder;
+            if (before != null) before();
+        });
+        return UnityEngine.Object.FindObjectOfType<GameController>();
+    }
+
+    /// <summary>The treehouse's mailbox tapped.</summary>
+    private static MailBoxPopUpView OpenMailbox()
+    {
+        Tap(UnityEngine.Object.FindObjectOfType<MailBoxButtonView>(), "Button");
+        Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<MailBoxPopUpView>() != null, 100);
         MailBoxPopUpView popUp = UnityEngine.Object.FindObjectOfType<MailBoxPopUpView>();
         Engine.RunUntil(() => !popUp.transform.Find("News/Download").gameObject.activeSelf, 400);
         return popUp;
@@ -74,7 +72,8 @@ public class MailboxTests
     {
         foreach (string field in fields)
         {
-            FieldInfo f = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            FieldInfo f = null;
+            for (Type t = owner.GetType(); f == null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             GameObject child = Child(owner.gameObject, field.TrimStart('_'));
             Set(owner, field, f.FieldType == typeof(GameObject) ? child : (object)(child.GetComponent(f.FieldType) ?? child.AddComponent(f.FieldType)));
         }
@@ -193,9 +192,10 @@ public class MailboxTests
             + "{\"header-title\": \"Moshi news\", \"main-image\": \"news.png\", \"icon-image\": \"news_icon.png\", \"video-name\": \"news.mp4\"},"
             + "{\"header-title\": \"Gift room\", \"main-image\": \"gifts.png\", \"icon-image\": \"gifts_icon.png\", \"filters\": {\"tutorials\": [\"tutorial_gifting_room_entered\"]}}]}",
             "news.png", "news_icon.png", "gifts.png", "gifts_icon.png");
-        GameController game = StartGame();
-        bool dismissed = false;
-        MailBoxPopUpView popUp = OpenMailbox(() => dismissed = true);
+        GameController game = OpenTreehouse();
+        Animator mailboxLight = UnityEngine.Object.FindObjectOfType<MailBoxButtonView>().transform.Find("Light").GetComponent<Animator>();
+        Assert.True(mailboxLight.GetBool("hasUnreadMail"));
+        MailBoxPopUpView popUp = OpenMailbox();
 
         Assert.Equal("MOSHI NEWS", Label(popUp, "News/newsPanel/Article/titleHeaderText").text);
         Assert.NotNull(popUp.transform.Find("News/newsPanel/Article/MainImage").GetComponent<RawImage>().texture);
@@ -214,11 +214,35 @@ public class MailboxTests
 
         Tap(popUp, "closeButton");
         Engine.Run(2);
-        Assert.True(dismissed);
         Assert.Null(UnityEngine.Object.FindObjectOfType<MailBoxPopUpView>());
+        Assert.False(mailboxLight.GetBool("hasUnreadMail"));
         GameHost.Restart();
         Assert.True(new MoshiMailModel().MailList[0].isRead);
         Assert.False(new MoshiMailModel().MailList[1].isRead);
+    }
+
+    [Fact]
+    public void ANewMailFeedKeepsTheReadMailsReadUnlessItClearsTheCache()
+    {
+        const string First = "{\"header-title\": \"First\", \"main-image\": \"a.png\", \"icon-image\": \"a.png\"}";
+        const string Second = "{\"header-title\": \"Second\", \"main-image\": \"b.png\", \"icon-image\": \"b.png\"}";
+        ServeMail("{\"mails\": [" + First + "]}", "a.png");
+        OpenTreehouse();
+        OpenMailbox();
+        Tap(UnityEngine.Object.FindObjectOfType<MailBoxPopUpView>(), "closeButton");
+
+        ServeMail("{\"mails\": [" + Second + "," + First + "]}", "b.png");
+        GameHost.Restart();
+        MoshiMailModel mails = new MoshiMailModel();
+        Engine.RunUntil(() => mails.IsNewConfigFile, 200);
+        Assert.Equal(new[] { "Second", "First" }, mails.MailList.ConvertAll(m => m.headerTitle));
+        Assert.Equal(new[] { false, true }, mails.MailList.ConvertAll(m => m.isRead));
+
+        ServeMail("{\"clear-cache\": true, \"mails\": [" + First + "]}");
+        mails = new MoshiMailModel();
+        Engine.RunUntil(() => mails.IsNewConfigFile, 200);
+        Assert.True(mails.ClearCache);
+        Assert.False(mails.MailList[0].isRead);
     }
 
     [Fact]
@@ -229,11 +253,13 @@ public class MailboxTests
         string[] gifts = new string[9];
         for (int i = 0; i < gifts.Length; i++) gifts[i] = "\"t" + i + "\":\"PAL|" + (int)ItemType.FOOD + "|6\"";
         GameHost.Server.WriteDatabase("gifts/" + Me, "{" + string.Join(",", gifts) + "}");
-        GameController game = StartGame();
+        GameController game = OpenTreehouse();
         int food = game.GameModel.InventoryModel.items[ItemType.FOOD].Count;
-        MailBoxPopUpView popUp = OpenMailbox(() => { });
+        MailBoxPopUpView popUp = OpenMailbox();
+        Tap(popUp, "GiftsTab/button");
 
         Assert.True(popUp.transform.Find("Gifts").gameObject.activeSelf);
+        Assert.False(popUp.transform.Find("News/newsPanel").gameObject.activeSelf);
         Assert.Equal("9", Label(popUp, "GiftsTab/counterLabel").text);
         Transform firstPage = popUp.transform.Find("Gifts/Grid/Page");
         Transform secondPage = popUp.transform.Find("Gifts/Grid/Page(Clone)");
@@ -266,9 +292,10 @@ public class MailboxTests
         ServeOneMail();
         ServeFriend("BUDDY", "Buddy");
         GameHost.Server.WriteDatabase("friends/" + Me, "{\"BUDDY\":\"1\",\"UNKNOWN\":\"1\"}");
-        GameController game = StartGame();
+        GameController game = OpenTreehouse();
         int monstars = game.GameModel.MonstarModel.monstars;
-        MailBoxPopUpView popUp = OpenMailbox(() => { });
+        MailBoxPopUpView popUp = OpenMailbox();
+        Tap(popUp, "FriendsTab/button");
 
         Assert.True(popUp.transform.Find("Friends").gameObject.activeSelf);
         Assert.Equal("1", Label(popUp, "FriendsTab/counterLabel").text);
@@ -281,5 +308,196 @@ public class MailboxTests
         Assert.Equal(monstars + 50, game.GameModel.MonstarModel.monstars);
         Assert.Equal("0", Label(popUp, "FriendsTab/counterLabel").text);
         Assert.Equal("Buddy", Label(tile, "AddFriend/friendNameLabel").text);
+    }
+
+    [Fact]
+    public void AGoogenheimGiftNeedsNoLookupAndGivesMonstarsWhileAGiftFromAnUnknownSenderIsLeftOut()
+    {
+        ServeOneMail();
+        GameHost.Server.WriteDatabase("gifts/" + Me, "{\"g\":\"googenheim|" + (int)ItemType.FOOD + "|6\",\"u\":\"STRANGER|" + (int)ItemType.FOOD + "|6\"}");
+        GameController game = OpenTreehouse();
+        GiftCollectionController gifting = game.MailBoxController.GiftingController;
+        Assert.Single(game.GameModel.InventoryModel.GiftInbox);
+        Assert.True(gifting.HasGoogenheimGift());
+        int monstars = game.GameModel.MonstarModel.monstars;
+        MailBoxPopUpView popUp = OpenMailbox();
+        Tap(popUp, "GiftsTab/button");
+
+        Transform tile = popUp.transform.Find("Gifts/Grid/Page").GetChild(0);
+        Assert.Equal("Googenheim", Label(tile, "senderNameLabel").text);
+        Tap(tile, "button");
+        Engine.RunUntil(() => GameHost.Server.ReadDatabase("gifts/" + Me + "/g") == "null", 200);
+        Engine.Run(15);
+        Assert.Equal(monstars + 500, game.GameModel.MonstarModel.monstars);
+        Assert.False(gifting.HasGoogenheimGift());
+        Assert.Equal("Gift claimed!", Label(tile, "Claimed/claimedLabel").text);
+    }
+
+    [Fact]
+    public void OnlyTheFirst24PlayersWhoAddedThePlayerAreLookedUp()
+    {
+        string[] friends = new string[30];
+        for (int i = 0; i < friends.Length; i++)
+        {
+            ServeFriend("F" + i, "Friend " + i);
+            friends[i] = "\"F" + i + "\":\"1\"";
+        }
+        GameHost.Server.WriteDatabase("friends/" + Me, "{" + string.Join(",", friends) + "}");
+        GameController game = OpenTreehouse();
+        Assert.Equal(24, game.MailBoxController.FriendedController.usersWhoFriendedYou.Count);
+    }
+
+    [Fact]
+    public void AnAddedFriendIsMarkedOnTheServerOnlyOnceAndATradingCardNever()
+    {
+        GameController game = OpenTreehouse();
+        FriendedController friends = game.MailBoxController.FriendedController;
+        friends.SaveFriendCodeAsAddedOnce("CARD-01");
+        friends.SaveFriendCodeAsAddedOnce("PAL");
+        Engine.RunUntil(() => GameHost.Server.ReadDatabase("friends/PAL") == "{\"" + Me + "\":\"1\"}", 200);
+        GameHost.Server.WriteDatabase("friends/PAL", "null");
+        friends.SaveFriendCodeAsAddedOnce("PAL");
+        Engine.Run(20);
+        Assert.Equal("null", GameHost.Server.ReadDatabase("friends"));
+        Assert.Equal("PAL", PersistanceSystem.GetValueFor(PersistanceKey.FRIEND_ADDED_ONCE));
+    }
+
+    // ---- The gift room: the shared_treehouse_giftroom "GiftRoomView" prefab -----------------------------------------
+
+    private static GiftRoomFriendView FriendEntry(GiftRoomFriendView entry)
+    {
+        Children(entry, "_nameLabel", "_sendCountLabel", "_thumbnailImage", "_bondProgressBar", "_selectButton");
+        return entry;
+    }
+
+    private static T Hidden<T>(T component) where T : Component
+    {
+        component.gameObject.SetActive(false);
+        return component;
+    }
+
+    private static void RegisterGiftRoom()
+    {
+        Prefab("shared_treehouse_giftroom", "GiftRoomView", prefab =>
+        {
+            ((RectTransform)prefab.AddComponent<RectTransform>()).sizeDelta = new Vector2(1024f, 768f);
+            GiftRoomView room = prefab.AddComponent<GiftRoomView>();
+            Canvas canvas = prefab.AddComponent<Canvas>();
+            canvas.renderMode = RenderMode.ScreenSpaceCamera;
+            prefab.AddComponent<GraphicRaycaster>();
+            Set(room, "_giftRoomCanvas", canvas);
+            Children(room, "_EWTWDDButton", "_giftAnimator", "_roomAnimator", "_giftSucker");
+            foreach (string animator in new[] { "giftAnimator", "roomAnimator", "giftSucker" })
+                prefab.transform.Find(animator).gameObject.AddComponent<AnimationEventReciever>();
+            Set(room, "_inventoryView", InventoryScene.Inventory(prefab));
+
+            GiftRoomFriendPicker picker = Part<GiftRoomFriendPicker>(prefab, "FriendPicker", "_friendGrid");
+            Set(picker, "_friendPrefab", FriendEntry(Engine.CreatePrefab("Friend").AddComponent<GiftRoomFriendView>()));
+            GameObject noFriend = Engine.CreatePrefab("NoFriend");
+            noFriend.AddComponent<Button>();
+            Set(picker, "_noFriendPrefab", noFriend);
+            ConfirmFriendPopUp confirm = Hidden(Part<ConfirmFriendPopUp>(prefab, "ConfirmFriend", "_closeButton"));
+            Set(picker, "_confirmFriendPopUp", FriendEntry(confirm));
+            Set(room, "_friendPickerView", picker);
+
+            Set(room, "_addFriendsPopUp", Hidden(Part<AddFriendsPopUp>(prefab, "AddFriends", "_codeLabel", "_addFriendButton", "_closeButton")));
+            Set(room, "_mailBoxFullPopUp", Hidden(Part<MailboxFullPopUp>(prefab, "MailboxFull", "_messageLabel", "_okButton")));
+            Set(room, "_giftSentPopUp", Hidden(Part<GiftSentPopUp>(prefab, "GiftSent", "_messageLabel", "_okButton")));
+            foreach (string clip in new[] { "_suckerMoveDownAudioClip", "_suckerMoveUpAudioClip", "_suckerSuckAudioClip" })
+                Set(room, clip, new AudioClip { name = clip });
+        });
+    }
+
+    /// <summary>A returning player with a fruit salad and (unless friendless) a friend, Pal, in the treehouse: the
+    /// gift room's door tapped.</summary>
+    private GiftRoomView OpenGiftRoom(out GameController game, bool friendless = false)
+    {
+        ServeMail("{\"mails\": []}");
+        game = OpenTreehouse(() =>
+        {
+            GameModel model = new GameModel();
+            if (!friendless) model.MoshlingLibrary.AddCustomMoshling("Pal", 1, 2, 1, 0, 1, 2, "PAL");
+            model.InventoryModel.AddItem(ItemType.FOOD, 6);
+            model.InventoryModel.SaveInventory();
+            GameHost.Restart();
+            PersistanceSystem.LoadAllData();
+        });
+        System.Array.Find(UnityEngine.Object.FindObjectsOfType<GroundRoomPreview>(), door => door.name == "GiftRoom").Button.onClick.Invoke();
+        Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<GiftRoomView>() != null, 100);
+        Engine.Run(5);
+        return UnityEngine.Object.FindObjectOfType<GiftRoomView>();
+    }
+
+    /// <summary>The end of an animation the room waits on: the trigger (or bool) the room set, then its clip's event.</summary>
+    private static void AnimationEnds(GiftRoomView room, string animator, string trigger, string clipEvent)
+    {
+        Animator animation = room.transform.Find(animator).GetComponent<Animator>();
+        Assert.True(animation.GetBool(trigger) || System.Linq.Enumerable.Contains(animation.SetTriggers, trigger), trigger);
+        animation.ResetTrigger(trigger);
+        animation.GetComponent<AnimationEventReciever>().OnAnimationEvent(clipEvent);
+    }
+
+    [Fact]
+    public void AGiftPickedInTheGiftRoomIsSentToTheFriendsMailbox()
+    {
+        GiftRoomView room = OpenGiftRoom(out GameController game);
+        Transform picker = room.transform.Find("FriendPicker/friendGrid");
+        Assert.Equal(8, picker.childCount);
+        Assert.Equal("Pal", Label(picker.GetChild(0), "nameLabel").text);
+        Assert.Equal("0/3", Label(picker.GetChild(0), "sendCountLabel").text);
+
+        Tap(picker.GetChild(0), "selectButton");
+        Assert.True(room.transform.Find("ConfirmFriend").gameObject.activeSelf);
+        Tap(room.transform.Find("ConfirmFriend"), "selectButton");
+        Engine.RunUntil(() => !room.transform.Find("FriendPicker").gameObject.activeSelf, 100);
+
+        UnityEngine.Object.FindObjectOfType<FoodTab>().GetComponent<Button>().onClick.Invoke();
+        Engine.Run(20);
+        InventoryScene.Tap(InventoryScene.Icons().Find(icon => icon.itemModel.itemID == 6));
+        AnimationEnds(room, "giftAnimator", "PackageGift", "complete");
+        AnimationEnds(room, "roomAnimator", "PanDown", "PanDownComplete");
+        AnimationEnds(room, "giftSucker", "SuckerDown", "SuckerLowered");
+        AnimationEnds(room, "giftSucker", "SuckerSuck", "SuckerSucked");
+        AnimationEnds(room, "giftSucker", "SuckerUp", "SuckerUp");
+        Engine.RunUntil(() => room.transform.Find("GiftSent").gameObject.activeSelf, 200);
+
+        Assert.Contains(game.GameModel.MoshlingLibrary.GetAdoptedMoshling().moshlingInfo.code + "|" + (int)ItemType.FOOD + "|6", GameHost.Server.ReadDatabase("gifts/PAL"));
+        Assert.Equal("Your gift is on its way to Pal!", Label(room, "GiftSent/messageLabel").text);
+        Assert.DoesNotContain(game.GameModel.InventoryModel.items[ItemType.FOOD], item => item.itemID == 6);
+        Assert.Equal(1, game.GameModel.MoshlingLibrary.bondModels["PAL"].giftsSentToday);
+        Tap(room, "GiftSent/okButton");
+        Assert.True(room.transform.Find("FriendPicker").gameObject.activeSelf);
+        Assert.Equal("1/3", Label(picker.GetChild(0), "sendCountLabel").text);
+    }
+
+    [Fact]
+    public void AFriendWhoseMailboxIsFullIsNotSentAGift()
+    {
+        string[] gifts = new string[24];
+        for (int i = 0; i < gifts.Length; i++) gifts[i] = "\"t" + i + "\":\"OTHER|" + (int)ItemType.FOOD + "|1\"";
+        GameHost.Server.WriteDatabase("gifts/PAL", "{" + string.Join(",", gifts) + "}");
+        GiftRoomView room = OpenGiftRoom(out GameController game);
+        Tap(room.transform.Find("FriendPicker/friendGrid").GetChild(0), "selectButton");
+        Tap(room.transform.Find("ConfirmFriend"), "selectButton");
+        Engine.RunUntil(() => room.transform.Find("MailboxFull").gameObject.activeSelf, 100);
+
+        Assert.Equal("Pal's mailbox is full! Try again later.", Label(room, "MailboxFull/messageLabel").text);
+        Assert.True(room.transform.Find("FriendPicker").gameObject.activeSelf);
+        Tap(room, "MailboxFull/okButton");
+        Assert.False(room.transform.Find("MailboxFull").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AFriendlessPlayerIsShownTheirCodeToShareInsteadOfTheInventory()
+    {
+        GiftRoomView room = OpenGiftRoom(out GameController game, friendless: true);
+        Assert.True(room.transform.Find("AddFriends").gameObject.activeSelf);
+        Assert.Equal(game.GameModel.MoshlingLibrary.GetAdoptedMoshling().moshlingInfo.code, Label(room, "AddFriends/codeLabel").text);
+        Assert.False(room.GetComponentInChildren<InventoryView>(true).gameObject.activeSelf);
+        Assert.Equal(0, room.transform.Find("FriendPicker/friendGrid").childCount);
+
+        Tap(room, "AddFriends/closeButton");
+        Engine.Run(2);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<GiftRoomView>());
     }
 }
