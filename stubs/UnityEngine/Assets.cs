@@ -66,7 +66,6 @@ namespace UnityEngine
             if (width == 0 || height == 0) return Color.clear;
             return _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
         }
-        public Color GetPixelBilinear(float u, float v) { return GetPixel((int)(u * width), (int)(v * height)); }
         public void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = color;
@@ -92,7 +91,6 @@ namespace UnityEngine
             for (int j = 0; j < blockHeight; j++)
                 for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
         }
-        public void SetPixels32(Color32[] colors) { SetPixels(colors.Select(c => (Color)c).ToArray()); }
         public bool Resize(int newWidth, int newHeight)
         {
             width = newWidth;
@@ -339,19 +337,12 @@ namespace UnityEngine
             string folder = Path.Combine(Folder, Path.GetDirectoryName(path) ?? "");
             return AssetFiles.Load("resources", folder, path, type);
         }
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            string folder = Path.Combine(Folder, path);
-            if (!Directory.Exists(folder)) return new T[0];
-            return Directory.GetFiles(folder).Select(f => AssetFiles.Load("resources", folder, Path.GetFileName(f), typeof(T)) as T).Where(a => a != null).ToArray();
-        }
         public static AsyncOperation UnloadUnusedAssets()
         {
             AsyncOperation op = new AsyncOperation();
             op.Complete();
             return op;
         }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     public class AssetBundleCreateRequest : AsyncOperation

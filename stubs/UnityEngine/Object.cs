@@ -202,12 +202,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> found = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent) found.AddRange(t.gameObject.GetComponents<T>());
-            return found.ToArray();
-        }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -216,23 +210,10 @@ namespace UnityEngine
             foreach (Component c in Components.ToArray())
                 Engine.CallMessage(c, methodName, value);
         }
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Component c in GetComponentsInChildren<Component>(false)) Engine.CallMessage(c, methodName, value);
-        }
 
         public static GameObject Find(string name)
         {
             return Engine.AllObjects().FirstOrDefault(go => go.activeInHierarchy && go.name == name);
-        }
-        public static GameObject FindWithTag(string tag)
-        {
-            return Engine.AllObjects().FirstOrDefault(go => go.activeInHierarchy && go.tag == tag);
-        }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.AllObjects().Where(go => go.activeInHierarchy && go.tag == tag).ToArray();
         }
     }
 
@@ -258,10 +239,8 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>() { return _gameObject.GetComponentsInParent<T>(); }
         public void SendMessage(string methodName, object value = null) { _gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value = null) { _gameObject.BroadcastMessage(methodName, value); }
     }
 
     public class Behaviour : Component

@@ -49,15 +49,8 @@ namespace UnityEngine
             return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
         }
         public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z); }
-        public Ray ScreenPointToRay(Vector3 position) { return new Ray(ScreenToWorldPoint(position), Vector3.forward); }
         /// <summary>Nothing is drawn: the target keeps what it holds.</summary>
         public void Render() { }
-    }
-
-    public struct Ray
-    {
-        public Vector3 origin, direction;
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
     }
 
     public class Renderer : Component
@@ -102,7 +95,6 @@ namespace UnityEngine
         public void Stop(bool withChildren) { isPlaying = false; }
         public void Pause() { isPlaying = false; }
         public void Clear() { }
-        public void Emit(int count) { }
     }
 
     public class RuntimeAnimatorController : Object { }
@@ -123,11 +115,8 @@ namespace UnityEngine
         public bool GetBool(string name) { object v; return _parameters.TryGetValue(name, out v) && (bool)v; }
         public void SetFloat(string name, float value) { _parameters[name] = value; }
         public float GetFloat(string name) { object v; return _parameters.TryGetValue(name, out v) ? (float)v : 0f; }
-        public void SetInteger(string name, int value) { _parameters[name] = value; }
-        public int GetInteger(string name) { object v; return _parameters.TryGetValue(name, out v) ? (int)v : 0; }
         public void Play(string stateName) { CurrentState = stateName; }
         public void Play(string stateName, int layer) { CurrentState = stateName; }
         public void Play(string stateName, int layer, float normalizedTime) { CurrentState = stateName; }
-        public void Rebind() { _parameters.Clear(); _triggers.Clear(); CurrentState = null; }
     }
 }

@@ -80,7 +80,6 @@ namespace UnityEngine
         }
         private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -120,12 +119,6 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void DetachChildren() { foreach (Transform child in Children.ToArray()) child.SetParent(null); }
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t._parent) if (t == other) return true;
-            return false;
-        }
 
         public Transform Find(string path)
         {
@@ -139,7 +132,6 @@ namespace UnityEngine
             }
             return current;
         }
-        public Transform FindChild(string path) { return Find(path); }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
@@ -156,8 +148,6 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
         public void Rotate(Vector3 axis, float angle) { localRotation = _localRotation * Quaternion.AngleAxis(angle, axis); }
-        public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
-        public void LookAt(Transform target) { LookAt(target.position); }
 
         public IEnumerator GetEnumerator() { return Children.ToArray().GetEnumerator(); }
     }
@@ -202,14 +192,5 @@ namespace UnityEngine
             fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
             fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
         }
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            Rect r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin);
-        }
-        public void ForceUpdateRectTransforms() { }
     }
 }
