@@ -420,13 +420,13 @@ public class MoshlingsTests : System.IDisposable
         Activate(root);
     }
 
-    private static void ServeCollectionBundles()
+    internal static void ServeCollectionBundles()
     {
         string sets = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(GameHost.Server.BundleFolder, "sets")).FullName;
         System.IO.File.WriteAllText(System.IO.Path.Combine(sets, "manifest.json"), "{}");
     }
 
-    private static void BuildMoshlingCollectionScene()
+    internal static void BuildMoshlingCollectionScene()
     {
         GameObject canvas = Root("GameCanvas", true);
         canvas.AddComponent<Canvas>();

@@ -115,6 +115,25 @@ public class ShopMapTests : System.IDisposable
         Assert.Equal("MoshlingCollection", GameScene.Loading());
     }
 
+    [Fact]
+    public void HatchingTheMoshlingThatCompletesASetUnlocksItsWallpaperInTheShop()
+    {
+        MoshlingsTests.ServeCollectionBundles();
+        Engine.RegisterScene("MoshlingCollection", MoshlingsTests.BuildMoshlingCollectionScene);
+        GameModel model = ReturningPlayerWithRox(0).GameModel;
+        foreach (int moshling in new[] { 5, 6, 7 }) model.MoshlingLibrary.UnlockNewMoshling(moshling, model, false);
+        Assert.DoesNotContain(ShopItemParser.Parse(VersionID.decorations, model).shopItems, item => item.id == 36);
+        model.MoshlingLibrary.UnlockNewMoshling(8, model);
+
+        Transform collection = GameScene.LoadPlayArea<MoshlingCollectionPlayAreaController>("MoshlingCollection", null, "Sanctuary").transform;
+        Engine.Run(20);
+        collection.Find("ScrollGroup/Sets/Puppies/bruiser").GetComponent<AnimationEventReciever>().OnAnimationEvent("complete");
+        GameObject popUp = collection.Find("NewWallpaper").gameObject;
+        Assert.True(Engine.RunUntil(() => popUp.activeSelf, 100));
+        Assert.Equal("Puppies Wallpaper", popUp.transform.Find("Name").GetComponent<Text>().text);
+        Assert.Contains(ShopItemParser.Parse(VersionID.decorations, model).shopItems, item => item.id == 36 && item.itemType == ItemType.DECORATION_WALL);
+    }
+
     // Job 16: the map's buttons, the monstars and the content they lock
 
     [Fact]
