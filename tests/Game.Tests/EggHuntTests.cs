@@ -250,17 +250,7 @@ public class EggHuntTests
     private static void RegisterEggControllerPrefabs()
     {
         GameScene.RegisterEggPrefab();
-        Prefab("shared_eggcontroller", "EggsFoundBar", prefab =>
-        {
-            prefab.AddComponent<RectTransform>();
-            EggsFoundBar bar = prefab.AddComponent<EggsFoundBar>();
-            Set(bar, "_barAnimator", prefab.AddComponent<Animator>());
-            Set(bar, "_barEventReciever", prefab.AddComponent<AnimationEventReciever>());
-            Image[] eggs = Enumerable.Range(0, 4).Select(i => Add<Image>(prefab, "Egg" + i)).ToArray();
-            Set(bar, "_eggImages", eggs);
-            Set(bar, "_eggAnimator", eggs.Select(e => { e.gameObject.AddComponent<AnimationEventReciever>(); return e.gameObject.AddComponent<Animator>(); }).ToArray());
-            Set(bar, "_darkClickBlocker", Add<Image>(prefab, "ClickBlocker"));
-        });
+        MapScene.RegisterEggsFoundBar();
         Prefab("shared_egghunt", "BkgEggHunt11", prefab =>
         {
             EggHuntMinigame hunt = prefab.AddComponent<EggHuntMinigame>();

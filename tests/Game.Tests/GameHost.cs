@@ -53,6 +53,9 @@ public static class GameHost
     {
         typeof(PersistanceSystem).GetField("_loadedKeyValues", BindingFlags.Static | BindingFlags.NonPublic)
             .SetValue(null, new Dictionary<PersistanceKey, string>());
+        // when the Firebase gift and friend controllers last fetched (static)
+        foreach (Type controller in new[] { typeof(FirebaseGiftController), typeof(FirebaseFriendedController) })
+            controller.GetField("_previousCacheStartTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, default(DateTime));
     }
 
     private static void NewSingleton<T>() where T : new()

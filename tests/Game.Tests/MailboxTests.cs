@@ -16,9 +16,6 @@ public class MailboxTests
     {
         GameHost.FreshStart();
         _mailFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"))).FullName;
-        // What a new start of the app forgets: when the Firebase gift and friend controllers last fetched (static)
-        foreach (Type controller in new[] { typeof(FirebaseGiftController), typeof(FirebaseFriendedController) })
-            controller.GetField("_previousCacheStartTime", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, default(DateTime));
         GameHost.Server.WriteDatabase("gifts", "null");
         GameHost.Server.WriteDatabase("friends", "null");
     }

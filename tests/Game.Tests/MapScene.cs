@@ -29,17 +29,7 @@ public static class MapScene
             GameHost.Server.MailFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", "map-mail")).FullName;
             File.WriteAllText(Path.Combine(GameHost.Server.MailFolder, "moshimail.json"), "{\"mails\": []}");
         }
-        Prefab("shared_eggcontroller", "EggsFoundBar", prefab =>
-        {
-            prefab.AddComponent<RectTransform>();
-            EggsFoundBar bar = prefab.AddComponent<EggsFoundBar>();
-            Set(bar, "_barAnimator", prefab.AddComponent<Animator>());
-            Set(bar, "_barEventReciever", prefab.AddComponent<AnimationEventReciever>());
-            Image[] eggs = Enumerable.Range(0, 4).Select(i => Add<Image>(prefab, "Egg" + i)).ToArray();
-            Set(bar, "_eggImages", eggs);
-            Set(bar, "_eggAnimator", eggs.Select(egg => egg.gameObject.AddComponent<Animator>()).ToArray());
-            Set(bar, "_darkClickBlocker", Add<Image>(prefab, "ClickBlocker"));
-        });
+        RegisterEggsFoundBar();
     }
 
     /// <summary>Waits for the map being loaded (or loads it), then plays what its animator clips would: the zoom in
@@ -171,5 +161,21 @@ public static class MapScene
         Set(button, "_offLineIcon", Child(go, "OffLine"));
         Set(button, "_offLineColor", Color.grey);
         return button;
+    }
+
+    /// <summary>The shared_eggcontroller EggsFoundBar prefab: the day's four hidden eggs, each with its animator.</summary>
+    public static void RegisterEggsFoundBar()
+    {
+        Prefab("shared_eggcontroller", "EggsFoundBar", prefab =>
+        {
+            prefab.AddComponent<RectTransform>();
+            EggsFoundBar bar = prefab.AddComponent<EggsFoundBar>();
+            Set(bar, "_barAnimator", prefab.AddComponent<Animator>());
+            Set(bar, "_barEventReciever", prefab.AddComponent<AnimationEventReciever>());
+            Image[] eggs = Enumerable.Range(0, 4).Select(i => Add<Image>(prefab, "Egg" + i)).ToArray();
+            Set(bar, "_eggImages", eggs);
+            Set(bar, "_eggAnimator", eggs.Select(e => { e.gameObject.AddComponent<AnimationEventReciever>(); return e.gameObject.AddComponent<Animator>(); }).ToArray());
+            Set(bar, "_darkClickBlocker", Add<Image>(prefab, "ClickBlocker"));
+        });
     }
 }
