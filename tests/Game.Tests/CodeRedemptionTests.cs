@@ -284,15 +284,7 @@ public class CodeRedemptionTests
             SpecialMoshlingEggController controller = prefab.AddComponent<SpecialMoshlingEggController>();
             GameObject hatch = Child(prefab, "Hatch");
             SpecialHatchAnimation animation = hatch.AddComponent<SpecialHatchAnimation>();
-            GameObject reward = Child(hatch, "Reward");
-            reward.AddComponent<Animator>();
-            reward.AddComponent<AnimationEventReciever>();
-            Set(animation, "_rewardTarget", reward);
-            Set(animation, "_rewardName", Add<Text>(hatch, "Name"));
-            Set(animation, "_rewardDescription", Add<Text>(hatch, "Description"));
-            Set(animation, "_colouredBackground", Child(hatch, "ColouredBackground"));
-            Set(animation, "_whiteBackground", Add<Image>(hatch, "WhiteBackground"));
-            Set(animation, "_moshlingParticles", Child(hatch, "Particles").AddComponent<ParticleSystem>());
+            GameScene.HatchAnimationParts(animation, hatch);
             GameObject zoo = Child(hatch, "ZooIcon");
             Set(animation, "_zooIcon", zoo);
             Set(animation, "_zooIconAnimator", zoo.AddComponent<Animator>());

@@ -258,21 +258,28 @@ public static class GameScene
 
         GameObject reveal = Child(ui, "HatchAnimation");
         MoshlingHatchAnimation animation = reveal.AddComponent<MoshlingHatchAnimation>();
-        GameObject reward = Child(reveal, "Reward");
-        reward.AddComponent<Animator>();
-        reward.AddComponent<AnimationEventReciever>();
-        Set(animation, "_rewardTarget", reward);
-        Set(animation, "_rewardName", Add<Text>(reveal, "Name"));
-        Set(animation, "_rewardDescription", Add<Text>(reveal, "Description"));
-        Set(animation, "_colouredBackground", Child(reveal, "ColouredBackground"));
-        Set(animation, "_whiteBackground", Add<Image>(reveal, "WhiteBackground"));
-        Set(animation, "_moshlingParticles", Child(reveal, "Particles").AddComponent<ParticleSystem>());
+        HatchAnimationParts(animation, reveal);
         Set(animation, "_playArea", area);
         Set(animation, "_zooAnimationEndTarget", area.GetZooTargetTransform());
         Set(animation, "_moshlingFlyToZooSfx", new AudioClip { name = "fly_to_zoo" });
         reveal.SetActive(false);
         Set(controller, "_moshlingHatchAnimation", animation);
         Activate(scene);
+    }
+
+    /// <summary>What every hatch animation shows: the reward (animated) with its name and description, the backgrounds
+    /// and the particles.</summary>
+    public static void HatchAnimationParts(HatchAnimation animation, GameObject root)
+    {
+        GameObject reward = Child(root, "Reward");
+        reward.AddComponent<Animator>();
+        reward.AddComponent<AnimationEventReciever>();
+        Set(animation, "_rewardTarget", reward);
+        Set(animation, "_rewardName", Add<Text>(root, "Name"));
+        Set(animation, "_rewardDescription", Add<Text>(root, "Description"));
+        Set(animation, "_colouredBackground", Child(root, "ColouredBackground"));
+        Set(animation, "_whiteBackground", Add<Image>(root, "WhiteBackground"));
+        Set(animation, "_moshlingParticles", Child(root, "Particles").AddComponent<ParticleSystem>());
     }
 
     /// <summary>shared_eggcontroller's MoshlingEgg: the egg view with its body, colour sprites and outline.</summary>

@@ -408,13 +408,7 @@ public class MoshlingsTests : System.IDisposable
 
         GameObject reveal = Child(ui, "HatchAnimation");
         SuperMoshlingHatchAnimation animation = reveal.AddComponent<SuperMoshlingHatchAnimation>();
-        var reward = Animated(reveal, "Reward");
-        Set(animation, "_rewardTarget", reward.Item1);
-        Set(animation, "_rewardName", Add<Text>(reveal, "Name"));
-        Set(animation, "_rewardDescription", Add<Text>(reveal, "Description"));
-        Set(animation, "_colouredBackground", Child(reveal, "ColouredBackground"));
-        Set(animation, "_whiteBackground", Add<Image>(reveal, "WhiteBackground"));
-        Set(animation, "_moshlingParticles", Child(reveal, "Particles").AddComponent<ParticleSystem>());
+        GameScene.HatchAnimationParts(animation, reveal);
         Set(animation, "_bumbletronAnimator", machine.Item2);
         Set(controller, "_moshlingHatchAnimation", animation);
         Activate(root);
