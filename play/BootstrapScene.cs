@@ -27,7 +27,8 @@ public static class BootstrapScene
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
         { "MoshlingCollection", new[] { "scene_moshlingcollection", "shared_miscellaneous" } },
         { "Bumbletron", new[] { "scene_bumbletron" } },
-        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } },
+        { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous", "shared_eggcontroller" } },
+        { "ShopDIY", new[] { "scene_shopdiy", "shared_miscellaneous", "shared_eggcontroller" } },
         { "PuzzlePalace", new[] { "scene_puzzlepalace" } },
         { "EggMatch", new[] { "scene_eggmatch" } },
         { "MoshiSlide", new[] { "scene_moshislide" } },
@@ -37,7 +38,9 @@ public static class BootstrapScene
         { "FlickNMix", new[] { "scene_flicknmix" } },
         { "PotionCommotion", new[] { "scene_potioncommotion" } },
         { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous", "shared_treehouse_giftroom", "shared_mailbox" } },
-        { "Map", new[] { "scene_map", "shared_map", "shared_eggcontroller", "shared_mailbox" } }
+        { "Map", new[] { "scene_map", "shared_map", "shared_eggcontroller", "shared_mailbox" } },
+        { "Arcade", new[] { "scene_arcade", "shared_arcade_icons", "shared_eggcontroller", "shared_miscellaneous" } },
+        { "ShoppingCentre", new[] { "scene_shoppingcentre", "shared_eggcontroller", "shared_miscellaneous" } }
     };
 
     public static void Register()

@@ -9,6 +9,7 @@
 //   MapScene.Button(name)    a button of the map by its object's name: "Wheel", "Settings", "Mail", "CodeCracker",
 //                            "TreasureScanner", and one per MapScenesEnum ("Arcade", "ShoppingCentre", "Treehouse").
 //   MapScene.TapTree(id)     a tap on a rox tree, through the event system.
+//   MapScene.HiddenEgg(parent, spot)  the view of an egg hidden at a spot of the map or of an area it leads to.
 // The map's scene bundles are listed in BootstrapScene.SceneBundles ("Map").
 using System.IO;
 using System.Linq;
@@ -161,6 +162,21 @@ public static class MapScene
         Set(button, "_offLineIcon", Child(go, "OffLine"));
         Set(button, "_offLineColor", Color.grey);
         return button;
+    }
+
+    public static HiddenEggView HiddenEgg(GameObject parent, HiddenEggSpot spot)
+    {
+        GameObject go = Child(parent, spot.ToString(), false);
+        HiddenEggView view = go.AddComponent<HiddenEggView>();
+        Set(view, "_eggSpot", spot);
+        Set(view, "_animator", go.AddComponent<Animator>());
+        GameObject container = Child(go, "EggContainer", false);
+        container.AddComponent<BoxCollider2D>();
+        Set(view, "_eggContainer", container);
+        GameObject shadow = Child(go, "Shadow", false);
+        shadow.SetActive(false);
+        Set(view, "_shadow", shadow);
+        return view;
     }
 
     /// <summary>The shared_eggcontroller EggsFoundBar prefab: the day's four hidden eggs, each with its animator.</summary>

@@ -103,8 +103,7 @@ public class ShopMapTests : System.IDisposable
         Singleton<EventManager>.Instance.TriggerEvent(new ShowSpoonsPopupEvent(false));
         GoldenSpoonPopup popUp = Object.FindObjectOfType<GoldenSpoonPopup>();
         Assert.Equal("100", popUp.transform.Find("Get/Cost").GetComponent<Text>().text);
-        Engine.RegisterScene("ShopGrossery", BuildShopScene);
-        Prefab("shared_miscellaneous", "emoshiview", BuildEmoshiView);
+        RegisterShops();
         popUp.transform.Find("Get/Buy").GetComponent<Button>().onClick.Invoke();
         ShopPlayAreaController shop = GameScene.WaitForPlayArea<ShopPlayAreaController>();
 
@@ -157,6 +156,63 @@ public class ShopMapTests : System.IDisposable
         Assert.Null(Object.FindObjectOfType<MapPlayAreaController>());
     }
 
+
+    [Fact]
+    public void TheMapsArcadeButtonOpensTheArcadeWhoseGamesComeBackToItAndWhoseExitLeadsToTheMap()
+    {
+        GameScene.Start(() =>
+        {
+            MapPlayerWithTheHubs();
+            PersistanceSystem.PersistData(PersistanceKey.HIDDEN_EGGS, ((int)HiddenEggSpot.ARCADE_SPOT_1).ToString());
+            PersistanceSystem.PersistData(PersistanceKey.HIDDEN_EGGS_DATE, DateTimeController.ServerTime.AddDays(1).ToString());
+        });
+        Engine.RegisterScene("MinigameTemplate", () => Activate(TilesTemplateTests.BuildScene()));
+        MapScene.Open();
+
+        MapScene.Button("Arcade").onClick.Invoke();
+        Transform arcade = GameScene.WaitForPlayArea<ArcadePlayAreaController>().transform;
+        Assert.Equal(ArcadeGames.Select(g => g[0]), arcade.Find("Games").Cast<Transform>().Select(b => b.name));
+        Assert.Equal("Ice Cream Parlour", arcade.Find("Games/IceCream").GetComponentInChildren<Text>().text);
+        Assert.All(new[] { "Moshling0", "Moshling1" }, m => Assert.NotNull(arcade.Find(m).GetComponentInChildren<MoshlingView>()));
+        Assert.NotNull(arcade.Find("ARCADE_SPOT_1").GetComponentInChildren<EggView>());
+        Assert.Null(arcade.Find("ARCADE_SPOT_2"));
+
+        arcade.Find("Games/MinigameTemplate").GetComponent<Button>().onClick.Invoke();
+        Assert.NotNull(GameScene.WaitForPlayArea<MinigameTemplateGameController>());
+        Object.FindObjectsOfType<Button>().Single(b => b.name == "ExitButton").onClick.Invoke();
+        Engine.Run(10);
+        Object.FindObjectsOfType<Button>().Single(b => b.name == "Exit").onClick.Invoke();
+        arcade = GameScene.WaitForPlayArea<ArcadePlayAreaController>().transform;
+
+        arcade.Find("ReturnToMap").GetComponent<Button>().onClick.Invoke();
+        Assert.NotNull(MapScene.Open());
+    }
+
+    [Fact]
+    public void TheMapsShoppingCentreButtonOpensTheCentreWhoseDIYShopSellsFurnitureAndLeadsBack()
+    {
+        GameModel model = GameScene.Start(() =>
+        {
+            MapPlayerWithTheHubs();
+            PersistanceSystem.PersistData(PersistanceKey.CURRENCY, "300");
+        }).GameModel;
+        MapScene.Open();
+
+        MapScene.Button("ShoppingCentre").onClick.Invoke();
+        Transform centre = GameScene.WaitForPlayArea<ShoppingCentrePlayAreaController>().transform;
+        Assert.All(centre.Find("Moshlings").GetComponentsInChildren<MallWanderingMoshlingContainer>(), c => Assert.NotNull(c.GetComponentInChildren<MoshlingView>()));
+        centre.Find("ShopDIY").GetComponent<Button>().onClick.Invoke();
+        GameScene.WaitForPlayArea<ShopPlayAreaController>();
+        Assert.Equal(new[] { "250", "300" }, ShownItems().Select(Price));
+
+        Buy(ShownItems()[0]);
+        Assert.Equal(50, model.CurrencyModelRox.totalCurrency);
+        Assert.True(model.InventoryModel.HasItem(model.InventoryModel.GetItemModel(ItemType.FURNITURE, 0)));
+        Shop().Find("Exit").GetComponent<Button>().onClick.Invoke();
+        centre = GameScene.WaitForPlayArea<ShoppingCentrePlayAreaController>().transform;
+        centre.Find("ReturnToMap").GetComponent<Button>().onClick.Invoke();
+        Assert.NotNull(MapScene.Open());
+    }
 
     [Fact]
     public void TheMonstarLevelIsRaisedByTheMoshlingsOwnedAndOpensTheShopItemsOfThatLevel()
@@ -230,23 +286,101 @@ public class ShopMapTests : System.IDisposable
         PersistanceSystem.PersistData(PersistanceKey.UNLOCKED_CONTENT, LockedContentType.Map.ToString());
     }
 
+    // The map's hubs: the Arcade (its games: scene and name key, the ArcadeGamesModel asset of shared_arcade_icons) and
+    // the ShoppingCentre, each with its moshlings, its hidden eggs and its way back to the map
+
+    private static readonly string[][] ArcadeGames =
+    {
+        new[] { "FlickNMix", "ui_flicknmix_name" }, new[] { "PuzzlePalace", "ui_puzzlepalace_name" },
+        new[] { "PotionCommotion", "ui_potioncommotion_name" }, new[] { "Fenletec", "ui_fenletec_name" },
+        new[] { "EggMatch", "ui_eggmatch_name" }, new[] { "MoshiSlide", "ui_moshislide_name" },
+        new[] { "IceCream", "ui_icecream_name" }, new[] { "MinigameTemplate", "ui_minigametemplate_name" }
+    };
+
+    private static void MapPlayerWithTheHubs()
+    {
+        ReturningPlayerWithTheMap();
+        PersistanceSystem.PersistData(PersistanceKey.SAVE_BACKUP_LAST_PROMPTED, System.DateTime.Now.ToShortDateString());
+        Engine.RegisterScene("Arcade", BuildArcadeScene);
+        Engine.RegisterScene("ShoppingCentre", BuildShoppingCentreScene);
+        Engine.RegisterAsset("shared_arcade_icons", "ArcadeGamesModel", () =>
+        {
+            ArcadeGamesModel games = ScriptableObject.CreateInstance<ArcadeGamesModel>();
+            games.arcadeGames = ArcadeGames.Select(g => new ArcadeGameInfo { sceneToLoad = g[0], nameLocaleKey = g[1], iconSprite = TreehouseRoomScene.Placeholder(g[0]) }).ToArray();
+            return games;
+        });
+        RegisterShops();
+    }
+
+    private static void BuildArcadeScene()
+    {
+        GameObject root = Root("Arcade", true);
+        root.AddComponent<Canvas>();
+        ArcadePlayAreaController arcade = root.AddComponent<ArcadePlayAreaController>();
+        GameObject game = Engine.CreatePrefab("ArcadeGame");
+        game.AddComponent<RectTransform>();
+        game.AddComponent<Image>();
+        Add<LocaleText>(game, "Name");
+        Set(arcade, "_gameButtonPrefab", game.AddComponent<Button>());
+        Set(arcade, "_gameButtonsGroup", Child(root, "Games").transform);
+        Set(arcade, "_arcadeMoshlings", Enumerable.Range(0, 2).Select(i =>
+        {
+            ArcadeMoshlingView moshling = Child(root, "Moshling" + i, false).AddComponent<ArcadeMoshlingView>();
+            return Set(moshling, "_moshlingTarget", moshling.transform);
+        }).ToArray());
+        Set(arcade, "_hiddenEggViews", new[] { MapScene.HiddenEgg(root, HiddenEggSpot.ARCADE_SPOT_1), MapScene.HiddenEgg(root, HiddenEggSpot.ARCADE_SPOT_2) });
+        Set(Add<ReturnToMapView>(root, "ReturnToMapView"), "_mapButton", Add<Button>(root, "ReturnToMap"));
+        Activate(root);
+    }
+
+    private static void BuildShoppingCentreScene()
+    {
+        GameObject root = Root("ShoppingCentre", true);
+        root.AddComponent<Canvas>();
+        ShoppingCentrePlayAreaController centre = root.AddComponent<ShoppingCentrePlayAreaController>();
+        MallWanderingMoshlingsView moshlings = Child(root, "Moshlings", false).AddComponent<MallWanderingMoshlingsView>();
+        Set(moshlings, "_moshlingsContainer", Enumerable.Range(0, 3).Select(i =>
+        {
+            GameObject container = Child(moshlings.gameObject, "Container" + i, false);
+            return Set(container.AddComponent<MallWanderingMoshlingContainer>(), "_animator", container.AddComponent<Animator>());
+        }).ToArray());
+        Set(centre, "_wanderingMoshlingsView", moshlings);
+        Set(centre, "_grosseryButton", Add<Button>(root, "ShopGrossery"));
+        Set(centre, "_diyButton", Add<Button>(root, "ShopDIY"));
+        Set(centre, "_hiddenEggViews", new[] { MapScene.HiddenEgg(root, HiddenEggSpot.SHOPPING_CENTRE_SPOT_1), MapScene.HiddenEgg(root, HiddenEggSpot.SHOPPING_CENTRE_SPOT_2) });
+        Set(Add<ReturnToMapView>(root, "ReturnToMapView"), "_mapButton", Add<Button>(root, "ReturnToMap"));
+        Activate(root);
+    }
+
     // The shop scene, its tabs and item views
 
     private static ShopPlayAreaController OpenShop()
     {
-        Engine.RegisterScene("ShopGrossery", BuildShopScene);
-        Prefab("shared_miscellaneous", "emoshiview", BuildEmoshiView);
+        RegisterShops();
         return GameScene.LoadPlayArea<ShopPlayAreaController>("ShopGrossery", null, "Map");
+    }
+
+    private static void RegisterShops()
+    {
+        Engine.RegisterScene("ShopGrossery", () => BuildShopScene("ShopGrossery", HiddenEggSpot.SHOP_GROSSERY_SPOT_1));
+        Engine.RegisterScene("ShopDIY", () => BuildShopScene("ShopDIY", HiddenEggSpot.SHOP_DYI_SPOT_1));
+        Prefab("shared_miscellaneous", "emoshiview", BuildEmoshiView);
+        GameScene.RegisterEggPrefab();
+    }
+
+    private static Transform Shop()
+    {
+        return Object.FindObjectOfType<ShopPlayAreaController>().transform;
     }
 
     private static ShopItemView[] ShownItems()
     {
-        return GameObject.Find("ShopGrossery").transform.Find("Shelves").GetComponentsInChildren<ShopItemView>().ToArray();
+        return Shop().Find("Shelves").GetComponentsInChildren<ShopItemView>().ToArray();
     }
 
     private static Button Tab(int index)
     {
-        return GameObject.Find("ShopGrossery").transform.Find("Tabs/Tab" + index).GetComponent<Button>();
+        return Shop().Find("Tabs/Tab" + index).GetComponent<Button>();
     }
 
     private static string Price(ShopItemView item)
@@ -263,20 +397,22 @@ public class ShopMapTests : System.IDisposable
     private static void Buy(ShopItemView item)
     {
         Tap(item);
-        Button confirm = GameObject.Find("ShopGrossery").transform.Find("ConfirmationPopUp/Group/Confirm").GetComponent<Button>();
+        Button confirm = Shop().Find("ConfirmationPopUp/Group/Confirm").GetComponent<Button>();
         Assert.True(confirm.interactable);
         confirm.onClick.Invoke();
         Engine.Run(10);
     }
 
-    private static void BuildShopScene()
+    /// <summary>A shop scene: the grossery's view has its toys upsell; the egg hidden at the shop's spot.</summary>
+    private static void BuildShopScene(string shopType, HiddenEggSpot eggSpot)
     {
-        GameObject root = Root("ShopGrossery", true);
+        GameObject root = Root(shopType, true);
         root.AddComponent<Canvas>();
         ShopPlayAreaController controller = root.AddComponent<ShopPlayAreaController>();
-        GrosseryShopView view = root.AddComponent<GrosseryShopView>();
-        Set(controller, "_shopType", "ShopGrossery");
+        ShopView view = shopType == "ShopGrossery" ? root.AddComponent<GrosseryShopView>() : root.AddComponent<ShopView>();
+        Set(controller, "_shopType", shopType);
         Set(controller, "_shopView", view);
+        Set(controller, "_hiddenEggView", MapScene.HiddenEgg(root, eggSpot));
 
         GameObject keeper = Child(root, "ShopKeeper", false);
         GAFBakedMovieClip clip = keeper.AddComponent<GAFBakedMovieClip>();
@@ -318,13 +454,16 @@ public class ShopMapTests : System.IDisposable
         Set(view, "_shelfPrefab", shelf.AddComponent<GridLayoutGroup>());
         Set(view, "_scrollRect", Add<ScrollRect>(root, "Scroll"));
 
-        ExternalShopUpsellView upsell = Add<ExternalShopUpsellView>(root, "ToysUpsell");
-        Set(upsell, "_visitShopButton", Add<Button>(upsell.gameObject, "Visit"));
-        ExternalImageLoader loader = Add<ExternalImageLoader>(upsell.gameObject, "Image");
-        Set(loader, "_image", loader.gameObject.AddComponent<RawImage>());
-        Set(loader, "_spinner", Child(upsell.gameObject, "Spinner"));
-        Set(upsell, "_externalImageLoader", loader);
-        Set(view, "_externalShopUpsellView", upsell);
+        if (view is GrosseryShopView)
+        {
+            ExternalShopUpsellView upsell = Add<ExternalShopUpsellView>(root, "ToysUpsell");
+            Set(upsell, "_visitShopButton", Add<Button>(upsell.gameObject, "Visit"));
+            ExternalImageLoader loader = Add<ExternalImageLoader>(upsell.gameObject, "Image");
+            Set(loader, "_image", loader.gameObject.AddComponent<RawImage>());
+            Set(loader, "_spinner", Child(upsell.gameObject, "Spinner"));
+            Set(upsell, "_externalImageLoader", loader);
+            Set(view, "_externalShopUpsellView", upsell);
+        }
         Activate(root);
     }
 

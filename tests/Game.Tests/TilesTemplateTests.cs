@@ -83,7 +83,7 @@ public class TilesTemplateTests
         Assert.Equal("Arcade", ((LoadPlayAreaEvent)_loads.Last()).sceneName);
     }
 
-    private static GameObject BuildScene()
+    internal static GameObject BuildScene()
     {
         GameObject root = Root("MinigameTemplate");
         MinigameTemplateGameController game = root.AddComponent<MinigameTemplateGameController>();

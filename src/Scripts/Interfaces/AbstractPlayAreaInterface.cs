@@ -77,6 +77,19 @@ public abstract class AbstractPlayAreaInterface : AbstractEnvironmentInterface {
         _setupTasks.Add(task);
     }
 
+    // the areas the map leads to: the bundles of the moshlings they show, the eggs hidden at their spots
+    protected void AddMoshlingBundleTasks(List<int> moshlingIDs) {
+        for (int i = 0; i < moshlingIDs.Count; i++) {
+            AddSetupTask(new BundleDownloadTask(_gameModel, new AssetBundleRequester(AssetBundleType.MOSHLING, _gameModel.MoshlingLibrary.GetMoshlingInfo(moshlingIDs[i]).filename)));
+        }
+    }
+
+    protected void SetupHiddenEggs(HiddenEggView[] hiddenEggViews) {
+        for (int i = 0; i < hiddenEggViews.Length; i++) {
+            hiddenEggViews[i].Setup(_gameModel.HiddenEggsModel, _gameController.GetPopUpConstantRatioCanvas());
+        }
+    }
+
     public virtual void SetupArea() {
         Debug.LogWarning("[AbstractPlayAreaInterface] SetupArea");
         AddSetupTask(new OffLineTask ());

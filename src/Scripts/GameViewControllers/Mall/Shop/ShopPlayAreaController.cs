@@ -6,7 +6,7 @@ using UnityEngine;
 /// The entry point of a shop scene ("ShopGrossery", "ShopDIY"): its tabs are the item lists the shop type config
 /// ("shopTypeItems") names for this shop, each parsed from its own config; an item is bought with rox.
 /// Scene params: the index in the shop's ordered lists of the tab to open first (or null: the first tab shown), the
-/// play area to return to (or null: the shopping centre).
+/// play area to return to (or null: the shopping centre). The egg hidden at the shop's spot is set up with it.
 /// </summary>
 public class ShopPlayAreaController : AbstractPlayAreaInterface
 {
@@ -14,6 +14,7 @@ public class ShopPlayAreaController : AbstractPlayAreaInterface
     [SerializeField] private ShopView _shopView;
     [SerializeField] private ShopKeeperView _shopKeeperView;
     [SerializeField] private AudioClip _music;
+    [SerializeField] private HiddenEggView _hiddenEggView;
 
     private List<ShopItemList> _shopItemLists;
     private int _firstTab;
@@ -40,6 +41,7 @@ public class ShopPlayAreaController : AbstractPlayAreaInterface
         _shopItemLists = ParseShopItemLists();
         CreateShelvesAndItemViews();
         _shopView.Setup(_gameModel, OnBuyPressed, _shopItemLists, _shopKeeperView);
+        _hiddenEggView.Setup(_gameModel.HiddenEggsModel, _gameController.GetPopUpConstantRatioCanvas());
 
         base.SetupArea();
     }
