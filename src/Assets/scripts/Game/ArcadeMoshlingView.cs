@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The favourite moshling standing in a ground room (kitchen, entrance hall).
+// A moshling standing in the arcade, or the favourite in a ground room (kitchen, entrance hall).
 public class ArcadeMoshlingView : MonoBehaviour {
   [SerializeField] private Transform _moshlingTarget;
   [SerializeField] private float _moshlingScale = 0.0125f;
