@@ -361,6 +361,7 @@ public class MoshlingsTests : System.IDisposable
         EventLog spoons = new EventLog(typeof(ShowSpoonsPopupEvent).ToString());
         superSnoodle.Find("EggButton").GetComponent<Button>().onClick.Invoke();
         PlayAnimations(40);
+        Assert.True(Engine.RunUntil(() => spoons.events.Count > 0, 200));
         Assert.False(((ShowSpoonsPopupEvent)Assert.Single(spoons.events)).useSpoon);
         Assert.Null(GameScene.Loading());
         Assert.False(model.MoshlingLibrary.HasUnlockedMoshling(9));

@@ -51,6 +51,7 @@ public class SlideSwapTests
         List<Vector2> emptyPath = Scramble(_slide);
         int moves = emptyPath.Count - 1;
         Assert.InRange(moves, 10, 24);
+        TreehouseScene.WaitForTutorials();
         SolveByTaps(_slide, emptyPath);
 
         Assert.All(_slide.GetComponentsInChildren<Tile>(), t => Assert.True(t.IsInCorrectPosition));
