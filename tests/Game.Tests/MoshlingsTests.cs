@@ -182,8 +182,7 @@ public class MoshlingsTests : System.IDisposable
             List<int> hatchable = new List<int>();
             foreach (string source in new[] { "eggs", "tv-codes", "book-codes" })
                 foreach (SimpleJSON.JSONNode id in config[source].AsArray) hatchable.Add(id.AsInt);
-            PersistanceSystem.PersistData(PersistanceKey.EGG_INVENTORY,
-                new EggModel(System.DateTime.UtcNow.AddDays(-1), EggInventory.MOSHLING_EGG_SPRITE_PATH, 0, ItemType.MOSHLING).SerializeSaveData());
+            ReadyDailyEgg();
             ReturningPlayerWith(hatchable.ToArray());
         }).GameModel;
         SanctuaryPlayAreaController sanctuary = GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
@@ -206,6 +205,21 @@ public class MoshlingsTests : System.IDisposable
         Assert.False(model.EggInventory.HasDailyEgg);
         Assert.Equal(swap ? obtained : obtained + 1, model.MoshlingLibrary.GetMoshlingsObtainedAmount());
         Assert.Equal(swap ? items + 1 : items, Items(model));
+    }
+
+    [Fact]
+    public void TappingTheReadyDailyEggShowsTheSanctuarysKeepTappingTutorial()
+    {
+        RegisterEggPrefabs();
+        GameScene.Start(() => { ReadyDailyEgg(); GameScene.ReturningPlayer(); });
+        TapAt(GameScene.WaitForPlayArea<SanctuaryPlayAreaController>().GetComponentInChildren<EggHatchController>().transform.position);
+        Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Text>().Any(t => t.name == "MessageText" && t.text == "Keep tapping to crack the egg open!"), 200));
+    }
+
+    private static void ReadyDailyEgg()
+    {
+        PersistanceSystem.PersistData(PersistanceKey.EGG_INVENTORY,
+            new EggModel(System.DateTime.UtcNow.AddDays(-1), EggInventory.MOSHLING_EGG_SPRITE_PATH, 0, ItemType.MOSHLING).SerializeSaveData());
     }
 
     private static int Items(GameModel model)
