@@ -23,6 +23,7 @@ namespace UnityEngine
         private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
         private static bool _inEndOfFrame;
         private static readonly List<Action> _endOfFrame = new List<Action>();
+        private static System.Runtime.ExceptionServices.ExceptionDispatchInfo _callbackException;
 
         /// <summary>Seconds of game time that one frame advances.</summary>
         public const float FrameStep = 0.05f;
@@ -59,7 +60,8 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Runs one frame: Start, Update, coroutines, Invoke, LateUpdate, end of frame and Destroy.</summary>
+        /// <summary>Runs one frame: Start, Update, coroutines, Invoke, LateUpdate, end of frame and Destroy. An exception
+        /// thrown in an event system handler is logged and the frame goes on, as in Unity; then Step throws it to the host.</summary>
         public static void Step()
         {
             Time.Advance(FrameStep);
@@ -75,6 +77,9 @@ namespace UnityEngine
             RunDestroys();
             foreach (Action action in _endOfFrame.ToArray()) { _endOfFrame.Remove(action); action(); }
             Input.EndFrame();
+            var failed = _callbackException;
+            _callbackException = null;
+            if (failed != null) failed.Throw();
         }
 
         /// <summary>Game time the fixed updates have reached; they catch up with the frame's time, as many steps as fit.</summary>
@@ -118,6 +123,7 @@ namespace UnityEngine
             _invokes.Clear();
             _pendingDestroys.Clear();
             _endOfFrame.Clear();
+            _callbackException = null;
             _awoken.Clear();
             _started.Clear();
             SceneManagement.SceneManager.ForgetListeners();
@@ -125,6 +131,13 @@ namespace UnityEngine
             _fixedTime = Time.time;
         }
         #endregion
+
+        /// <summary>An exception thrown in a callback (an event system handler): logged as Unity logs it, kept for the host.</summary>
+        internal static void LogCallbackException(Exception e)
+        {
+            Debug.LogException(e);
+            if (_callbackException == null) _callbackException = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e);
+        }
 
         /// <summary>Work the engine does after this frame's scripts (a scene that loads asynchronously).</summary>
         internal static void AtEndOfFrame(Action action) { _endOfFrame.Add(action); }

@@ -139,7 +139,8 @@ namespace UnityEngine.EventSystems
         }
         private static void ExecuteOn<T>(GameObject target, Action<T> call) where T : class
         {
-            if (target != null) foreach (T h in target.GetComponents<T>()) if (IsLive(h)) call(h);
+            if (target != null) foreach (T h in target.GetComponents<T>()) if (IsLive(h))
+                try { call(h); } catch (Exception e) { Engine.LogCallbackException(e); }
         }
 
         /// <summary>
