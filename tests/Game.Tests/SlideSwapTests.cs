@@ -247,11 +247,13 @@ public class SlideSwapTests
     }
 
     [Fact]
-    public void ASwapPuzzleIsSolvedByPickingATileThenTheOneInItsPlace()
+    public void ASwapPuzzleTappedWhileLockedIsThenSolvedByPickingATileThenTheOneInItsPlace()
     {
         LoadAlone();
         SetUp(_swap, 6);
         Dictionary<Tile, Vector2> home = _swap.GetComponentsInChildren<Tile>().ToDictionary(t => t, t => t.GridPosition);
+        Tap(home.Keys.First());
+        Assert.Null(_swap.TargetTile);
         bool scrambled = false;
         _swap.ScramblePuzzle(() => { scrambled = true; _swap.EnableClicks(); });
         Engine.RunUntil(() => scrambled);

@@ -28,7 +28,7 @@ public class SwappingTile : Tile, IPointerDownHandler, IPointerUpHandler
         {
             _tileSwapGame.SetTargetTile(this);
         }
-        else if (_tileSwapGame.LockPlayerInput)
+        else if (_tileSwapGame.LockPlayerInput && _tileSwapGame.TargetTile != null)
         {
             transform.position = _tileSwapGame.TargetTile.transform.position;
             _tileSwapGame.TargetTile.transform.position = _positionBeforeMove;
