@@ -76,7 +76,7 @@ public class InventoryTests
     }
 
     [Fact]
-    public void FurniturePutInTheRoomAndDraggedBackOverTheInventoryReturnsToIt()
+    public void FurniturePutInTheRoomAndDraggedBackOverTheInventoryReturnsToItAfterItsOpenTabIsTapped()
     {
         OpenRoom();
         OpenTab<FurnitureTab>();
@@ -89,6 +89,7 @@ public class InventoryTests
         Assert.Equal(furniture.Skip(1), Shown());
         Assert.Contains(chair.Serialize(), _model.TreehouseModel.GetTreehouseRoomModel(0).GetRoomFurniture());
 
+        OpenTab<FurnitureTab>();
         InventoryScene.Drag(placed, Object.FindObjectOfType<InventoryView>().transform.position);
         Engine.Run(25);
         Assert.Empty(Object.FindObjectsOfType<TreehouseRoomItem>());

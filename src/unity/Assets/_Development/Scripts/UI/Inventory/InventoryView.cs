@@ -351,11 +351,10 @@ public class InventoryView : MonoBehaviour, IEventListener
 
 	private void OnInventoryButtonClicked(InventoryTab inventoryTab, bool forceTabReload = false)
 	{
-		_isCurrentlyChangingTabs = true;
-
 		// if currently not showing...show new tab
 		if (!_showingInventory)
 		{
+			_isCurrentlyChangingTabs = true;
 			_showingInventory = true;
 			AnimateInventoryButtonChange(_currentTab, inventoryTab);
 			ShowTabContent(inventoryTab);
