@@ -627,6 +627,7 @@ public class TreehousePlayAreaController : AbstractPlayAreaInterface, IEventList
     {
         _inventoryView.onSetupComplete.RemoveListener(HandleInventorySetupComplete);
         EventManager.Instance.DetachListener(_inventoryView, "ChangeMinimizeEvent");
+        EventManager.Instance.DetachListener(_inventoryView, "ChangeInventoryEvent");
         _homeInventoryButton.Init(_inventoryView);
         _homeInventoryButton.Button.onClick.AddListener(OnInventoryButtonPressed);
     }

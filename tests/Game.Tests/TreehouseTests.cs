@@ -274,19 +274,24 @@ public class TreehouseTests
     }
 
     [Fact]
-    public void AHungryMoshlingEatsOnlyTheFoodItAskedForAndGivesRox()
+    public void AHungryMoshlingTappedWithTwoHomesOwnedEatsOnlyTheFoodItAskedForAndGivesRox()
     {
         Open(() =>
         {
             PastTheRoomIntro();
             PersistanceSystem.PersistData(PersistanceKey.TREEHOUSE_MOSHLINGS, "2,-1,-1");
             PersistanceSystem.PersistData(PersistanceKey.TREEHOUSE_MOSHLING_FOOD, "2|1");
+            PersistanceSystem.PersistData(PersistanceKey.ITEM_INVENTORY, PersistanceSystem.GetValueFor(PersistanceKey.ITEM_INVENTORY).Replace("#12-2#", "#12-2,1#"));
         });
         TreehouseRoomController room = EnterRoom(0);
         WanderingMoshlingController cutiePie = Moshling("Cutie Pie");
         Assert.Equal(1, cutiePie.foodRequested.itemID);
         Vector3 bubble = cutiePie.GetComponentInChildren<FeedBubbleView>().transform.position;
-        InventoryView inventory = OpenInventory(room, InventoryType.FOOD);
+        ((ChestInventoryButton)Field(room, "_openInventoryButton")).Button.onClick.Invoke();
+        InventoryView inventory = (InventoryView)Field(room, "_inventoryView");
+        Engine.Run(12);
+        Press(Standing(cutiePie));
+        Assert.Equal(InventoryType.FOOD, ((InventoryTab)Field(inventory, "_currentTab")).InventoryType);
         int rox = Model.CurrencyModelRox.totalCurrency;
 
         Drag(Icon(inventory, 0).transform.position, bubble);
