@@ -60,16 +60,6 @@ public class CodeRedemptionTests
         return cracker == null ? null : message.text;
     }
 
-    /// <summary>The redeemed moshling's hatch played out: its reward's fly-to-zoo clip reaches the door.</summary>
-    private static void WatchHatch()
-    {
-        SpecialMoshlingEggController egg = WaitFor<SpecialMoshlingEggController>();
-        Animator reward = egg.transform.Find("Hatch/Reward").GetComponent<Animator>();
-        Engine.RunUntil(() => reward.SetTriggers.Contains("FlyToZoo"), 1200);
-        reward.GetComponent<AnimationEventReciever>().OnAnimationEvent("GoToDoor");
-        Engine.RunUntil(() => egg == null, 200);
-    }
-
     // Job 21: a star-pro-shape code cracked gives its moshling; cracked again, it is refused
 
     [Fact]
@@ -80,7 +70,7 @@ public class CodeRedemptionTests
         GameHost.Server.AddRedemptionCode(code, "{\"customMoshling\":{\"name\":\"Zigzag\",\"species1\":1,\"species2\":2,\"moshling\":0,\"colorMap\":0,\"likes\":[3],\"dislikes\":[4]}}");
 
         Assert.Null(Crack(code));
-        WatchHatch();
+        GameScene.WatchSpecialHatch();
         MoshlingLibrary moshlings = game.GameModel.MoshlingLibrary;
         MoshlingInfo zigzag = moshlings.MoshlingObtained.Select(moshlings.GetMoshlingInfo).Single(m => m.code == code);
         Assert.Equal("Zigzag", zigzag.moshlingName);
@@ -175,7 +165,7 @@ public class CodeRedemptionTests
 
         ScanWindowView scanner = OpenScanner(game);
         HoldUpQrCode("[QR]:" + card);
-        WatchHatch();
+        GameScene.WatchSpecialHatch();
         Assert.True(scanner == null);
         Assert.True(game.GameModel.MoshlingLibrary.HasUnlockedMoshling(SnoodleID));
         Assert.Equal(new[] { card }, game.GameModel.RedeemedCardCodes);
@@ -230,7 +220,7 @@ public class CodeRedemptionTests
         Assert.True(scanner == null);
     }
 
-    // The prefabs of the code cracker, the scanner, the treasure chest and the redeemed moshling's hatch
+    // The prefabs of the code cracker, the scanner, the treasure chest (the redeemed moshling's hatch: GameScene)
 
     private static void RegisterPrefabs()
     {
@@ -279,25 +269,7 @@ public class CodeRedemptionTests
             Set(view, "_closeChestSound", new AudioClip { name = "chest_close" });
             Set(view, "_awardSounds", new[] { new AudioClip { name = "award_1" }, new AudioClip { name = "award_2" } });
         });
-        Prefab("shared_eggcontroller", "SpecialEggController", prefab =>
-        {
-            SpecialMoshlingEggController controller = prefab.AddComponent<SpecialMoshlingEggController>();
-            GameObject hatch = Child(prefab, "Hatch");
-            SpecialHatchAnimation animation = hatch.AddComponent<SpecialHatchAnimation>();
-            GameScene.HatchAnimationParts(animation, hatch);
-            GameObject zoo = Child(hatch, "ZooIcon");
-            Set(animation, "_zooIcon", zoo);
-            Set(animation, "_zooIconAnimator", zoo.AddComponent<Animator>());
-            Set(animation, "_swirl", Child(hatch, "Swirl"));
-            Set(animation, "_blimp", Child(hatch, "Blimp"));
-            Set(animation, "_blimpNameLabel", Add<Text>(hatch, "BlimpName"));
-            Set(animation, "_EWTWDD", Child(hatch, "EWTWDD"));
-            Set(animation, "_greenBackground", Add<Image>(hatch, "GreenBackground"));
-            Set(animation, "_fireworks", Enumerable.Range(1, 5).Select(i => Child(hatch, "Fireworks" + i)).ToList());
-            Set(animation, "_fireworksClip", new AudioClip { name = "fireworks" });
-            hatch.SetActive(false);
-            Set(controller, "_hatchAnimation", animation);
-        });
+        GameScene.RegisterSpecialEggController();
     }
 
     private static ChestColorizeView ChestColorizeView(GameObject chest)

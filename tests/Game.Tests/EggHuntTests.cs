@@ -46,7 +46,7 @@ public class EggHuntTests
     }
 
     [Fact]
-    public void AHiddenEggTappedOnTheMapIsCollectedAsAMoshlingToHatch()
+    public void TwoHiddenEggsTappedOnTheMapAreCollectedOneAfterTheOtherAsMoshlingsHatched()
     {
         StartGame();
         HiddenEggsModel hiddenEggs = _gameModel.HiddenEggsModel;
@@ -63,16 +63,21 @@ public class EggHuntTests
 
         MoshlingRedeemedEvent redeemed = Assert.Single(_awards.events.OfType<MoshlingRedeemedEvent>());
         Assert.NotNull(_gameModel.MoshlingLibrary.GetMoshlingModel(redeemed.moshlingID));
-        Assert.NotNull(redeemed.eggInstance.GetComponent<EggView>());
+        Assert.Equal("MoshlingEgg(Clone)", redeemed.eggInstance.name);
+        Assert.True(redeemed.eggInstance == null);
         Assert.Equal(1, hiddenEggs.HiddenEggsFoundAmount);
         Assert.False(hiddenEggs.DoEggSpotHaveHiddenEgg(Spot(views[0])));
         Assert.DoesNotContain(((int)Spot(views[0])).ToString(), PersistanceSystem.GetValueFor(PersistanceKey.HIDDEN_EGGS).Split(','));
         Assert.Empty(_awards.events.OfType<AwardMonstarEvent>());
         Assert.Null(Object.FindObjectOfType<EggsFoundBar>());
+        GameScene.WatchSpecialHatch();
+        Assert.True(_gameModel.MoshlingLibrary.HasUnlockedMoshling(redeemed.moshlingID));
 
         TapAt(Camera.main.WorldToScreenPoint(views[1].transform.position));
         Engine.Run(10);
-        Assert.Single(_awards.events.OfType<MoshlingRedeemedEvent>());
+        PlayAnimations();
+        Assert.Equal(2, _awards.events.OfType<MoshlingRedeemedEvent>().Count());
+        Assert.Equal(2, hiddenEggs.HiddenEggsFoundAmount);
     }
 
     [Fact]
@@ -151,6 +156,7 @@ public class EggHuntTests
         RegisterEggControllerPrefabs();
         if (earlierToday != null) earlierToday();
         _gameModel = new GameModel();
+        Singleton<EventManager>.Instance.AddListener(new MoshlingRedeemedEventListener(_gameModel), typeof(MoshlingRedeemedEvent).ToString());
         bool loaded = false;
         Singleton<AssetBundleManager>.Instance.LoadBundleGroup(AssetBundleType.SCENES,
             new List<string> { "shared_eggcontroller", "shared_egghunt" }, () => loaded = true);
@@ -249,7 +255,9 @@ public class EggHuntTests
 
     private static void RegisterEggControllerPrefabs()
     {
+        GameScene.Register();
         GameScene.RegisterEggPrefab();
+        GameScene.RegisterSpecialEggController();
         MapScene.RegisterEggsFoundBar();
         Prefab("shared_egghunt", "BkgEggHunt11", prefab =>
         {

@@ -16,6 +16,7 @@
 // BootstrapScene.SceneBundles. Game scene roots are DontDestroyOnLoad, as the scene keeps them while areas load.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Tutorials;
 using UnityEngine;
@@ -296,6 +297,41 @@ public static class GameScene
             Set(egg, "_colourSprites", colours);
             Set(egg, "_outline", Child(prefab, "Outline", false));
         });
+    }
+
+    /// <summary>shared_eggcontroller's SpecialEggController: the hatch of a moshling redeemed or found in a hidden egg.</summary>
+    public static void RegisterSpecialEggController()
+    {
+        Prefab("shared_eggcontroller", "SpecialEggController", prefab =>
+        {
+            SpecialMoshlingEggController controller = prefab.AddComponent<SpecialMoshlingEggController>();
+            GameObject hatch = Child(prefab, "Hatch");
+            SpecialHatchAnimation animation = hatch.AddComponent<SpecialHatchAnimation>();
+            HatchAnimationParts(animation, hatch);
+            GameObject zoo = Child(hatch, "ZooIcon");
+            Set(animation, "_zooIcon", zoo);
+            Set(animation, "_zooIconAnimator", zoo.AddComponent<Animator>());
+            Set(animation, "_swirl", Child(hatch, "Swirl"));
+            Set(animation, "_blimp", Child(hatch, "Blimp"));
+            Set(animation, "_blimpNameLabel", Add<Text>(hatch, "BlimpName"));
+            Set(animation, "_EWTWDD", Child(hatch, "EWTWDD"));
+            Set(animation, "_greenBackground", Add<Image>(hatch, "GreenBackground"));
+            Set(animation, "_fireworks", Enumerable.Range(1, 5).Select(i => Child(hatch, "Fireworks" + i)).ToList());
+            Set(animation, "_fireworksClip", new AudioClip { name = "fireworks" });
+            hatch.SetActive(false);
+            Set(controller, "_hatchAnimation", animation);
+        });
+    }
+
+    /// <summary>That hatch played out: its reward's fly-to-zoo clip reaches the door (the moshling kept).</summary>
+    public static void WatchSpecialHatch()
+    {
+        Engine.RunUntil(() => Object.FindObjectOfType<SpecialMoshlingEggController>() != null, 600);
+        SpecialMoshlingEggController egg = Object.FindObjectOfType<SpecialMoshlingEggController>();
+        Animator reward = egg.transform.Find("Hatch/Reward").GetComponent<Animator>();
+        Engine.RunUntil(() => reward.SetTriggers.Contains("FlyToZoo"), 1200);
+        reward.GetComponent<AnimationEventReciever>().OnAnimationEvent("GoToDoor");
+        Engine.RunUntil(() => egg == null, 200);
     }
 
     /// <summary>An egg game's celebration of the egg found (egg hunt, grabber), inactive under the scene's canvas.</summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 /// The hatch of a moshling redeemed with a code or found in a hidden egg (MoshlingRedeemedEvent): once the moshling's
 /// bundle is loaded, the egg it was found in (if any) goes and the special hatch animation reveals it. Kept in the zoo
 /// (or kept to be given to a friend) it joins the collection; swapped, the prize item goes into the inventory. Then
-/// the controller removes itself.
+/// the controller removes itself, and another hidden egg can be tapped.
 /// </summary>
 public class SpecialMoshlingEggController : MonoBehaviour
 {
@@ -39,12 +39,14 @@ public class SpecialMoshlingEggController : MonoBehaviour
     private void OnMoshlingKept()
     {
         _gameModel.MoshlingLibrary.UnlockNewMoshling(_moshlingModel.moshlingInfo.moshlingID, _gameModel, true);
+        _gameModel.HiddenEggsModel.UnLockEggCollection();
         Destroy(gameObject);
     }
 
     private void OnMoshlingSwappedForItem(ItemModel item)
     {
         _gameModel.InventoryModel.AddItem(item);
+        _gameModel.HiddenEggsModel.UnLockEggCollection();
         Destroy(gameObject);
     }
 }
