@@ -218,17 +218,7 @@ public class EggHuntTests
         GameObject map = Root("Map");
         for (int i = 0; i < MapSpots.Length; i++)
         {
-            GameObject spot = Child(map, MapSpots[i].ToString(), false);
-            spot.transform.position = new Vector3(i * 2f - 3f, -2f, 0f);
-            HiddenEggView view = spot.AddComponent<HiddenEggView>();
-            Set(view, "_eggSpot", MapSpots[i]);
-            Set(view, "_animator", spot.AddComponent<Animator>());
-            GameObject container = Child(spot, "EggContainer", false);
-            container.AddComponent<BoxCollider2D>();
-            Set(view, "_eggContainer", container);
-            GameObject shadow = Child(spot, "Shadow", false);
-            shadow.SetActive(false);
-            Set(view, "_shadow", shadow);
+            MapScene.HiddenEgg(map, MapSpots[i]).transform.position = new Vector3(i * 2f - 3f, -2f, 0f);
         }
         Activate(camera, canvas, map);
     }
