@@ -24,8 +24,10 @@ public static class BootstrapScene
         { "MinigameTemplate", new[] { "scene_minigametemplate" } },
         { "DodgyDealz", new[] { "shared_dodgydealz" } },
         { "EggGrab", new[] { "shared_eggcontroller" } },
+        { "EggSlide", new[] { "scene_eggslide", "shared_eggcontroller" } },
+        { "Fenletec", new[] { "scene_fenletec" } },
         { "Introduction", new[] { "scene_introduction", "shared_audio_moshlingnames" } },
-        { "MoshlingCollection", new[] { "scene_moshlingcollection", "shared_miscellaneous" } },
+        { "MoshlingCollection", new[] { "scene_moshlingcollection", "shared_miscellaneous", "shared_codecracker", "shared_treasurechests", "shared_eggcontroller" } },
         { "Bumbletron", new[] { "scene_bumbletron" } },
         { "ShopGrossery", new[] { "scene_shopgrossery", "shared_miscellaneous" } },
         { "PuzzlePalace", new[] { "scene_puzzlepalace" } },
@@ -36,8 +38,8 @@ public static class BootstrapScene
         { "IceCream", new[] { "shared_icecream" } },
         { "FlickNMix", new[] { "scene_flicknmix" } },
         { "PotionCommotion", new[] { "scene_potioncommotion" } },
-        { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous", "shared_treehouse_giftroom", "shared_mailbox" } },
-        { "Map", new[] { "scene_map", "shared_map", "shared_eggcontroller", "shared_mailbox" } }
+        { "Treehouse", new[] { "scene_treehouse", "shared_treehouse", "shared_treehouse_kitchen", "shared_miscellaneous", "shared_treehouse_giftroom", "shared_mailbox", "shared_treehouse_hall", "shared_codecracker", "shared_treasurechests", "shared_eggcontroller", "shared_dailywheel" } },
+        { "Map", new[] { "scene_map", "shared_map", "shared_eggcontroller", "shared_mailbox", "shared_codecracker", "shared_treasurescanner", "shared_treasurechests", "shared_miscellaneous" } }
     };
 
     public static void Register()

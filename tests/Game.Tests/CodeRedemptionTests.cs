@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -20,15 +19,12 @@ public class CodeRedemptionTests
         GameHost.FreshStart();
     }
 
+    /// <summary>A returning player on the map, where the code cracker's and the scanner's buttons are.</summary>
     private static GameController StartReturningPlayer()
     {
         RegisterPrefabs();
-        GameController game = GameScene.Start(GameScene.ReturningPlayer);
-        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
-        bool loaded = false;
-        Singleton<AssetBundleManager>.Instance.LoadBundleGroup(AssetBundleType.SCENES, new List<string>
-            { "shared_codecracker", "shared_treasurescanner", "shared_treasurechests", "shared_miscellaneous", "shared_eggcontroller" }, () => loaded = true);
-        Engine.RunUntil(() => loaded);
+        GameController game = GameScene.Start(ShopMapTests.ReturningPlayerWithTheMap);
+        MapScene.Open();
         return game;
     }
 
@@ -49,15 +45,21 @@ public class CodeRedemptionTests
         Engine.Run(2);
     }
 
-    private static string Crack(string code)
+    /// <summary>The code window opened by its button (the map's, the gift room's), the code typed and cracked: the
+    /// message it shows before the player closes it, or null once the code's reward closed it.</summary>
+    internal static string Crack(string code, Button opener = null)
     {
-        Singleton<EventManager>.Instance.TriggerEvent(new ShowCodeEntryEvent());
+        opener = opener ?? MapScene.Button("CodeCracker");
+        Assert.True(opener.interactable);
+        opener.onClick.Invoke();
         CodeCrackerView cracker = WaitFor<CodeCrackerView>();
         cracker.transform.Find("Code").GetComponent<InputField>().text = code;
         Text message = cracker.transform.Find("Message").GetComponent<Text>();
         Tap(cracker, "Crack");
         Engine.RunUntil(() => cracker == null || message.text != "", 400);
-        return cracker == null ? null : message.text;
+        if (cracker == null) return null;
+        Tap(cracker, "Close");
+        return message.text;
     }
 
     /// <summary>The redeemed moshling's hatch played out: its reward's fly-to-zoo clip reaches the door.</summary>
@@ -129,13 +131,12 @@ public class CodeRedemptionTests
     // Job 21: a trading card's QR code read by the scanner's camera with ZXing, redeemed once for anyone
 
     /// <summary>The scanner opened as the map opens it, the camera pointed at a blank wall until the tutorial video ends.</summary>
-    private static ScanWindowView OpenScanner(GameController game)
+    private static ScanWindowView OpenScanner()
     {
         WebCamTexture.PointCameraAt(Enumerable.Repeat(new Color32(255, 255, 255, 255), CameraSize * CameraSize).ToArray(), CameraSize, CameraSize);
         File.WriteAllBytes(Path.Combine(GameHost.Server.VideoFolder, "ScanCodeTutorialV2.mp4"), new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 });
-        ScanWindowView prefab = AssetBundleLibrary.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_treasurescanner", "ScanWindowView").GetComponent<ScanWindowView>();
-        ScanWindowView scanner = UnityEngine.Object.Instantiate(prefab, game.GetPopUpConstantRatioCanvas().transform);
-        scanner.Init(game.GameModel, game.MailBoxController.FriendedController);
+        MapScene.Button("TreasureScanner").onClick.Invoke();
+        ScanWindowView scanner = WaitFor<ScanWindowView>();
         Engine.RunUntil(() => scanner.transform.Find("ScanWindow").gameObject.activeSelf, 600);
         return scanner;
     }
@@ -173,7 +174,7 @@ public class CodeRedemptionTests
         string card = NewCode("{0}-CARD");
         GameHost.Server.AddRedemptionCode(card, "{\"specificMoshling\":{\"id\":" + SnoodleID + "}}");
 
-        ScanWindowView scanner = OpenScanner(game);
+        ScanWindowView scanner = OpenScanner();
         HoldUpQrCode("[QR]:" + card);
         WatchHatch();
         Assert.True(scanner == null);
@@ -182,13 +183,13 @@ public class CodeRedemptionTests
         Assert.Equal(card, PersistanceSystem.GetValueFor(PersistanceKey.REDEEMED_CARD_CODES));
         Assert.Equal(1, GameHost.Server.GetRedemptionCount(card));
 
-        OpenScanner(game);
+        OpenScanner();
         HoldUpQrCode(card);
         Assert.Equal(LocalizationManager.GetText("ui_scan_error_already_used"), ScanError());
 
         GameHost.FreshStart();
         game = StartReturningPlayer();
-        OpenScanner(game);
+        OpenScanner();
         HoldUpQrCode(card);
         Assert.Equal(LocalizationManager.GetText("ui_scan_error_already_used"), ScanError());
         Assert.False(game.GameModel.MoshlingLibrary.HasUnlockedMoshling(SnoodleID));
@@ -200,7 +201,7 @@ public class CodeRedemptionTests
     {
         UniAndroidPermission.PlayerAllows = true;
         GameController game = StartReturningPlayer();
-        ScanWindowView scanner = OpenScanner(game);
+        ScanWindowView scanner = OpenScanner();
 
         foreach (string text in new[] { NewCode("{0}-NONE"), "http://example.com/moshi" })
         {
@@ -218,21 +219,20 @@ public class CodeRedemptionTests
     {
         UniAndroidPermission.Revoke(AndroidPermission.CAMERA);
         UniAndroidPermission.PlayerAllows = false;
-        GameController game = StartReturningPlayer();
-        bool closed = false;
-        ScanWindowView prefab = AssetBundleLibrary.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_treasurescanner", "ScanWindowView").GetComponent<ScanWindowView>();
-        ScanWindowView scanner = UnityEngine.Object.Instantiate(prefab, game.GetPopUpConstantRatioCanvas().transform);
-        scanner.Init(game.GameModel, game.MailBoxController.FriendedController, () => closed = true);
+        StartReturningPlayer();
+        MapScene.Button("TreasureScanner").onClick.Invoke();
+        ScanWindowView scanner = WaitFor<ScanWindowView>();
+        Assert.False(MapScene.Button("CodeCracker").interactable);
 
         Assert.Equal(LocalizationManager.GetText("ui_info_no_camera_desc"), ScanError());
         Tap(UnityEngine.Object.FindObjectOfType<ErrorPopUpView>(), "Ok");
-        Assert.True(closed);
+        Assert.True(MapScene.Button("CodeCracker").interactable);
         Assert.True(scanner == null);
     }
 
     // The prefabs of the code cracker, the scanner, the treasure chest and the redeemed moshling's hatch
 
-    private static void RegisterPrefabs()
+    internal static void RegisterPrefabs()
     {
         Prefab("shared_codecracker", "CodeCracker", prefab =>
         {

@@ -210,21 +210,24 @@ public class EggHuntTests
         GameObject canvas = Root("PopUpCanvas", true);
         canvas.AddComponent<Canvas>();
         GameObject map = Root("Map");
-        for (int i = 0; i < MapSpots.Length; i++)
-        {
-            GameObject spot = Child(map, MapSpots[i].ToString(), false);
-            spot.transform.position = new Vector3(i * 2f - 3f, -2f, 0f);
-            HiddenEggView view = spot.AddComponent<HiddenEggView>();
-            Set(view, "_eggSpot", MapSpots[i]);
-            Set(view, "_animator", spot.AddComponent<Animator>());
-            GameObject container = Child(spot, "EggContainer", false);
-            container.AddComponent<BoxCollider2D>();
-            Set(view, "_eggContainer", container);
-            GameObject shadow = Child(spot, "Shadow", false);
-            shadow.SetActive(false);
-            Set(view, "_shadow", shadow);
-        }
+        for (int i = 0; i < MapSpots.Length; i++) HiddenEgg(map, MapSpots[i]).transform.position = new Vector3(i * 2f - 3f, -2f, 0f);
         Activate(camera, canvas, map);
+    }
+
+    /// <summary>A hidden egg's spot in a scene (the map's, a room's): its view with the egg's container and shadow.</summary>
+    internal static HiddenEggView HiddenEgg(GameObject parent, HiddenEggSpot eggSpot)
+    {
+        GameObject spot = Child(parent, eggSpot.ToString(), false);
+        HiddenEggView view = spot.AddComponent<HiddenEggView>();
+        Set(view, "_eggSpot", eggSpot);
+        Set(view, "_animator", spot.AddComponent<Animator>());
+        GameObject container = Child(spot, "EggContainer", false);
+        container.AddComponent<BoxCollider2D>();
+        Set(view, "_eggContainer", container);
+        GameObject shadow = Child(spot, "Shadow", false);
+        shadow.SetActive(false);
+        Set(view, "_shadow", shadow);
+        return view;
     }
 
     private static void BuildEggHuntScene()

@@ -485,13 +485,19 @@ public class MailboxTests
     }
 
     [Fact]
-    public void AFriendlessPlayerIsShownTheirCodeToShareInsteadOfTheInventory()
+    public void AFriendlessPlayerIsShownTheirCodeToShareInsteadOfTheInventoryAndAddsAFriendByTheirs()
     {
+        ServeFriend("40961024", "Buddy");
+        CodeRedemptionTests.RegisterPrefabs();
         GiftRoomView room = OpenGiftRoom(out GameController game, friendless: true);
         Assert.True(room.transform.Find("AddFriends").gameObject.activeSelf);
         Assert.Equal(game.GameModel.MoshlingLibrary.GetAdoptedMoshling().moshlingInfo.code, Label(room, "AddFriends/codeLabel").text);
         Assert.False(room.GetComponentInChildren<InventoryView>(true).gameObject.activeSelf);
         Assert.Equal(0, room.transform.Find("FriendPicker/friendGrid").childCount);
+
+        Assert.Null(CodeRedemptionTests.Crack("40961024", room.transform.Find("AddFriends/addFriendButton").GetComponent<Button>()));
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<SpecialMoshlingEggController>() != null, 200));
+        Assert.True(game.GameModel.MoshlingLibrary.IsInFriendlies("40961024"));
 
         Tap(room, "AddFriends/closeButton");
         Engine.Run(2);

@@ -223,7 +223,7 @@ public class ShopMapTests : System.IDisposable
         Assert.True(rox.totalCurrency > picked);
     }
 
-    private static void ReturningPlayerWithTheMap()
+    internal static void ReturningPlayerWithTheMap()
     {
         MapScene.Register();
         GameScene.ReturningPlayer();

@@ -9,8 +9,8 @@
 //   TreehouseScene.Icon(type, id) the inventory icon of an item on the open tab.
 // Register() provides the scene, its bundles on the bundle server (houses, item art, glumps), an empty MoshiMail feed
 // (so that the online services are up) and the prefabs of the
-// shared_treehouse bundles (and the visited friend's banner): the room (TreehouseRoom, TreehouseMoshlings with the wandering moshling, Dirt, RoomItem)
-// and the kitchen; the recolourable house (house_colored) is served with it. The scene's canvas is a camera canvas
+// shared_treehouse bundles (and the visited friend's banner): the room (TreehouseRoom, TreehouseMoshlings with the wandering moshling, Dirt, RoomItem),
+// the kitchen and the entrance hall; the recolourable house (house_colored) is served with it. The scene's canvas is a camera canvas
 // (InventoryScene.Canvas: 1024 x 768 units, 76.8 to a world unit) holding the inventory panels as InventoryScene
 // builds them; moshlings and the cleaning sponge live in world units.
 using System.Collections.Generic;
@@ -41,6 +41,7 @@ public static class TreehouseScene
         RegisterHouse("house_colored", "House_Colored");
         RegisterRoomPrefabs();
         RegisterKitchen();
+        RegisterEntranceHall();
         Prefab("shared_miscellaneous", "emoshiview", ShopMapTests.BuildEmoshiView);
         Prefab("shared_miscellaneous", "FriendliesBanner", prefab =>
         {
@@ -474,6 +475,27 @@ public static class TreehouseScene
             ArcadeMoshlingView favourite = Child(prefab, "Favourite", false).AddComponent<ArcadeMoshlingView>();
             Set(favourite, "_moshlingTarget", favourite.transform);
             Set(kitchen, "_favMoshling", favourite);
+        });
+    }
+
+    /// <summary>The entrance hall: the favourite moshling, the monstar level and the hall's first hidden egg spot.</summary>
+    private static void RegisterEntranceHall()
+    {
+        GameScene.RegisterEggPrefab();
+        Prefab("shared_treehouse_hall", "EntranceHallView", prefab =>
+        {
+            EntranceHallView hall = prefab.AddComponent<EntranceHallView>();
+            ArcadeMoshlingView favourite = Child(prefab, "Favourite", false).AddComponent<ArcadeMoshlingView>();
+            Set(favourite, "_moshlingTarget", favourite.transform);
+            Set(hall, "_favMoshling", favourite);
+            MonstarsHallView monstars = Add<MonstarsHallView>(prefab, "Monstars");
+            MonstarsSpritesModel sprites = ScriptableObject.CreateInstance<MonstarsSpritesModel>();
+            sprites.monstarsSpritesData = new[] { new MonstarsSpritesData { monstarLevelType = MonstarLevelType.BASIC, starIcon = Sprite("star_basic") } };
+            Set(monstars, "_monstarsSpritesModel", sprites);
+            Set(monstars, "_startImage", Add<Image>(monstars.gameObject, "Star"));
+            Set(monstars, "_levelLabel", Add<Text>(monstars.gameObject, "Level"));
+            Set(hall, "_monstarsHallView", monstars);
+            Set(hall, "_hiddenEggView", EggHuntTests.HiddenEgg(prefab, HiddenEggSpot.ENTRANCE_HALL_SPOT_1));
         });
     }
 

@@ -143,9 +143,14 @@ public class TreehouseTests
     }
 
     [Fact]
-    public void TheKitchenShowsTheFavouriteAndTheHouseButtonLeadsBack()
+    public void TheKitchenAndTheEntranceHallShowTheFavouriteAndTheHouseButtonLeadsBack()
     {
-        Open();
+        Open(() =>
+        {
+            // today's hidden eggs: one of them in the entrance hall
+            PersistanceSystem.PersistData(PersistanceKey.HIDDEN_EGGS, ((int)HiddenEggSpot.ENTRANCE_HALL_SPOT_1).ToString());
+            PersistanceSystem.PersistData(PersistanceKey.HIDDEN_EGGS_DATE, DateTimeController.ServerTime.AddDays(1).ToString());
+        });
         HouseView house = Object.FindObjectOfType<HouseView>();
         ((GroundRoomPreview)Field(house, "_kitchenPreview")).Button.onClick.Invoke();
         Engine.Run(20);
@@ -158,6 +163,17 @@ public class TreehouseTests
         Engine.Run(2);
         Assert.Null(Object.FindObjectOfType<KitchenView>());
         Assert.True(ui.ReturnToMapButton.gameObject.activeSelf);
+
+        ((GroundRoomPreview)Field(house, "_entrancePreview")).Button.onClick.Invoke();
+        Engine.Run(20);
+        EntranceHallView hall = Object.FindObjectOfType<EntranceHallView>();
+        Assert.NotNull(hall.transform.Find("Favourite").GetComponentInChildren<MoshlingView>());
+        Assert.Equal(Model.MonstarModel.monstarsLevel.ToString(), hall.transform.Find("Monstars/Level").GetComponent<Text>().text);
+        Assert.True(hall.transform.Find("ENTRANCE_HALL_SPOT_1/Shadow").gameObject.activeSelf);
+        Assert.NotNull(hall.GetComponentInChildren<EggView>());
+        ui.ReturnToHouseButton.onClick.Invoke();
+        Engine.Run(2);
+        Assert.Null(Object.FindObjectOfType<EntranceHallView>());
     }
 
     // Job 10: decorating
