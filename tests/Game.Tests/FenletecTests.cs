@@ -1,13 +1,9 @@
-// Fenletec (job 36): the minigame's own controller set up on its scene, levels played by taps (press, drag to aim,
-// release to fire), scored, rewarded through the game's events, ended and disposed.
+// Fenletec (job 36): the minigame loaded in the Game scene by its name, as a mail's link loads it (LoadPlayAreaEvent),
+// levels played by taps (press, drag to aim, release to fire), scored, rewarded into the game's model, ended and disposed.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Fenletec;
-using GAF.Core;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static SceneHost;
@@ -15,7 +11,6 @@ using static SceneHost;
 public class FenletecTests
 {
     private readonly List<IEvent> _events = new List<IEvent>();
-    private GameModel _model;
     private FenletecGameController _game;
 
     public FenletecTests()
@@ -26,7 +21,8 @@ public class FenletecTests
     [Fact]
     public void ALevelPlayedByTapsIsScoredRewardedAndTheNextLevelStartsWithTheChosenUpgrade()
     {
-        Load();
+        GameModel model = Load().GameModel;
+        int rox = model.CurrencyModelRox.totalCurrency;
         Tap("TitlePlay");
         Assert.True(Engine.RunUntil(() => _game.gameState == GameState.WaitingForInput, 100));
         Assert.NotEmpty(Object.FindObjectsOfType<Fenletec.Tile>());
@@ -35,8 +31,9 @@ public class FenletecTests
 
         Assert.True(PlayUntil(() => _game.gameState == GameState.Menu));
 
-        AwardRoxEvent rox = _events.OfType<AwardRoxEvent>().Single();
-        Assert.Equal(10, rox.amount);
+        AwardRoxEvent award = _events.OfType<AwardRoxEvent>().Single();
+        Assert.Equal(10, award.amount);
+        Assert.Equal(rox + 10, model.CurrencyModelRox.totalCurrency);
         Assert.Single(_events.OfType<HappinessIncreasedEvent>());
         Assert.True(GameObject.Find("WellDone").activeSelf);
         Assert.Equal("Level 1 complete!", GameObject.Find("WellDoneLevelText").GetComponent<Text>().text);
@@ -100,28 +97,16 @@ public class FenletecTests
         Assert.Equal(GameState.RunningTurn, _game.gameState);
     }
 
-    private void Load()
+    /// <summary>The game started for a returning player, then Fenletec loaded by its name, as a mail's link loads it.</summary>
+    private GameController Load()
     {
-        GameHost.BootstrapBehindTheLicence();
+        Engine.RegisterScene("Fenletec", BuildScene);
+        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
         Singleton<EventManager>.Instance.AddListener(new Recorder(_events), typeof(AwardRoxEvent).ToString());
         Singleton<EventManager>.Instance.AddListener(new Recorder(_events), typeof(HappinessIncreasedEvent).ToString());
-        _model = new GameModel();
-        _model.MoshlingLibrary.ChangeFavouriteMoshling(_model.MoshlingLibrary.GetMoshlingModel(1).moshlingInfo);
-        string bundle = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, "flumpy")).FullName;
-        File.WriteAllText(Path.Combine(bundle, "manifest.json"), "{}");
-        Prefab("flumpy", "flumpy_baked", prefab => prefab.AddComponent<GAFBakedMovieClip>());
-        Prefab("shared_base", "MinigameSettings", GameScene.BuildSettingsPrefab);
-        Engine.RegisterScene("Fenletec", BuildScene);
-        SceneManager.LoadScene("Fenletec");
-        _game = Object.FindObjectOfType<FenletecGameController>();
-        // PlayAreaController's part: the area loaded behind the loading screen, started once the screen is gone.
-        LoadingScreenView loadingScreen = Object.FindObjectOfType<LoadingScreenView>();
-        loadingScreen.Setup(null, _game.StartArea);
-        bool loaded = false;
-        _game.LoadArea(() => loaded = true, _model, null, new object[0], loadingScreen);
-        Assert.True(Engine.RunUntil(() => loaded, 400));
-        _game.HandleLoadComplete();
-        loadingScreen.HideLoadingScreen();
+        _game = GameScene.LoadPlayArea<FenletecGameController>("Fenletec");
+        return game;
     }
 
     private static void Tap(string buttonName)
@@ -251,14 +236,10 @@ public class FenletecTests
     private static void BuildScene()
     {
         _buttons = 0;
-        GameObject cameraRoot = Thing(null, "Main Camera", new Vector3(4f, 2.5f, -10f));
-        cameraRoot.tag = "MainCamera";
-        Camera camera = cameraRoot.AddComponent<Camera>();
+        // the Game scene's camera, over the playfield
+        Camera camera = Camera.main;
+        camera.transform.position = new Vector3(4f, 2.5f, -10f);
         camera.orthographicSize = 4f;
-        GameObject eventSystem = Root("EventSystem");
-        eventSystem.AddComponent<EventSystem>();
-        GameObject canvasConstantRatio = Root("CanvasConstantRatio", true);
-        canvasConstantRatio.AddComponent<Canvas>();
 
         GameObject root = Thing(null, "Fenletec", Vector3.zero);
         FenletecGameController game = root.AddComponent<FenletecGameController>();
@@ -356,7 +337,7 @@ public class FenletecTests
         Set(ui, "wallUpgradeImages", Enumerable.Range(1, 3).Select(i => Child(upgrade, "Wall" + i)).ToArray());
         foreach (Image image in canvas.GetComponentsInChildren<Image>().Where(i => i.GetComponent<Button>() == null && i != black)) image.raycastTarget = false;
 
-        Activate(cameraRoot, eventSystem, canvasConstantRatio, root, canvas);
+        Activate(root, canvas);
     }
 
     private static int _buttons;
