@@ -237,17 +237,23 @@ public class EggHuntTests
         EggHuntCelebration celebration = GameScene.Celebration(canvas);
         GameObject ui = Root("EggHunt", true);
         ui.AddComponent<Canvas>();
-        EggHuntMiniGameController hunt = ui.AddComponent<EggHuntMiniGameController>();
+        EggGameParts(ui.AddComponent<EggHuntMiniGameController>(), ui, celebration);
+        Activate(canvas, ui);
+    }
+
+    /// <summary>What an egg game's controller shows around its game (egg hunt, egg slide): the tutorial with its Go
+    /// button, the back button, the fade, the celebration of the egg found (made under the ui unless given), the music.</summary>
+    internal static void EggGameParts(AbstractMinigameInterface controller, GameObject ui, EggHuntCelebration celebration = null)
+    {
         GameObject tutorial = Child(ui, "Tutorial");
-        Set(hunt, "_tutorialGroup", tutorial);
-        Set(hunt, "_goButton", Add<Button>(tutorial, "Go"));
-        Set(hunt, "_backButton", Add<Button>(ui, "Back"));
+        Set(controller, "_tutorialGroup", tutorial);
+        Set(controller, "_goButton", Add<Button>(tutorial, "Go"));
+        Set(controller, "_backButton", Add<Button>(ui, "Back"));
         Image fade = Add<Image>(ui, "Fade");
         fade.gameObject.SetActive(false);
-        Set(hunt, "_fadeOverlay", fade);
-        Set(hunt, "_celebration", celebration);
-        Set(hunt, "_bgmSound", new AudioClip { name = "bgm" });
-        Activate(canvas, ui);
+        Set(controller, "_fadeOverlay", fade);
+        Set(controller, "_celebration", celebration ?? GameScene.Celebration(ui));
+        Set(controller, "_bgmSound", new AudioClip { name = "bgm" });
     }
 
     private static void RegisterEggControllerPrefabs()

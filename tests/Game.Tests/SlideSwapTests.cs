@@ -1,6 +1,7 @@
-// Sliding and swap puzzles (job 35): MoshiSlideMiniGameController loaded in the Game scene as the game loads it, a slide
-// puzzle chosen, scrambled and solved by taps, scored and rewarded through the game's events, then the way out to the
-// Arcade; and the scene's tile game alone: a slide tile's taps and drags, a swap puzzle scrambled and solved.
+// Sliding, swap and memory puzzles (job 35): MoshiSlideMiniGameController loaded in the Game scene as the game loads it,
+// a slide puzzle chosen, scrambled and solved by taps, scored and rewarded through the game's events, then the way out to
+// the Arcade; the memory puzzle lost by too many moves, retried and won; the scene's tile game alone: a slide tile's
+// taps and drags, a swap puzzle scrambled and solved. The egg slide (job 41), loaded by its name, solved for its egg.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,6 +67,82 @@ public class SlideSwapTests
         Assert.Empty(GameObject.Find("CanvasConstantRatio").GetComponentsInChildren<MinigameSettingsView>(true));
     }
 
+    /// <summary>MoshiSlide's memory puzzle chosen, its slow scramble watched; the gap's path.</summary>
+    private List<Vector2> ChooseMemory()
+    {
+        GameObject.Find("Memory").GetComponent<Button>().onClick.Invoke();
+        _slide = Object.FindObjectOfType<MemoryPuzzleMinigame>();
+        Engine.RunUntil(() => _slide.EmptyTile != null);
+        return Scramble(_slide);
+    }
+
+    [Fact]
+    public void TheMemoryPuzzleIsLostByTooManyMovesThenRetriedAndWonForHalfTheRox()
+    {
+        Engine.RegisterScene("MoshiSlide", () => BuildScene(false));
+        GameModel model = GameScene.Start(GameScene.ReturningPlayer).GameModel;
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        GameScene.LoadPlayArea<MoshiSlideMiniGameController>("MoshiSlide");
+        int rox = model.CurrencyModelRox.totalCurrency;
+
+        // a tile beside the gap moved there and back: two moves more than the scramble's are allowed
+        List<Vector2> emptyPath = ChooseMemory();
+        Tile beside = TileAt(_slide, emptyPath[emptyPath.Count - 2]);
+        GameObject lost = _slide.transform.parent.Find("Lost").gameObject;
+        for (int move = 0; move < emptyPath.Count + 1; move++) Tap(beside);
+        Assert.False(lost.activeSelf);
+        Tap(beside);
+        Assert.True(lost.activeSelf);
+        lost.transform.Find("Retry").GetComponent<Button>().onClick.Invoke();
+        GameScene.WaitForPlayArea<MoshiSlideMiniGameController>();
+
+        emptyPath = ChooseMemory();
+        SolveByTaps(_slide, emptyPath);
+        int moves = emptyPath.Count - 1;
+        Assert.InRange(moves, 5, 7);
+        Assert.Equal((moves * 2).ToString(), GameObject.Find("RoxWon").GetComponent<Text>().text);
+        GameObject.Find("Ok").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(rox + moves * 2, model.CurrencyModelRox.totalCurrency);
+    }
+
+    // Job 41: the egg slide
+
+    [Fact]
+    public void TheEggSlideLoadedByNameIsSolvedByTapsAndItsEggBecomesTheDailyEgg()
+    {
+        Engine.RegisterScene("EggSlide", BuildEggSlideScene);
+        GameScene.RegisterEggPrefab();
+        GameController game = GameScene.Start(GameScene.ReturningPlayer);
+        GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
+        EggSlideMiniGameController eggSlide = GameScene.LoadPlayArea<EggSlideMiniGameController>("EggSlide");
+        EggModel egg = game.GameModel.EggInventory.potentialMoshlingEgg;
+
+        GameObject.Find("Go").GetComponent<Button>().onClick.Invoke();
+        _slide = Object.FindObjectOfType<SlidingPuzzleMinigame>();
+        SolveByTaps(_slide, Scramble(_slide));
+        Animator celebration = Object.FindObjectOfType<EggHuntCelebration>().GetComponent<Animator>();
+        Assert.True(Engine.RunUntil(() => celebration.SetTriggers.Contains("Play"), 100));
+        celebration.GetComponent<AnimationEventReciever>().OnAnimationEvent("OnAnimEnd");
+
+        Assert.Equal(egg.eggColorIndex, game.GameModel.EggInventory.dailyEgg.eggColorIndex);
+        Assert.NotNull(GameScene.WaitForPlayArea<SanctuaryPlayAreaController>());
+        Assert.True(eggSlide == null);
+    }
+
+    /// <summary>The EggSlide scene: the tile game (the snapshot picturing the egg to find), the tutorial with its Go
+    /// button, the back button, the fade and the celebration of the egg found.</summary>
+    private static void BuildEggSlideScene()
+    {
+        GameObject canvasRoot = TileGameCanvas(Camera.main);
+        EggSlideMiniGameController controller = canvasRoot.AddComponent<EggSlideMiniGameController>();
+        EggHuntTests.EggGameParts(controller, canvasRoot);
+        Set(controller, "_eggSlideMinigame", canvasRoot.transform.Find("TileGame").GetComponent<SlidingPuzzleMinigame>());
+        EggTextureRenderer egg = Child(canvasRoot.transform.Find("Snapshot").gameObject, "Egg").AddComponent<EggTextureRenderer>();
+        Set(egg, "_eggHolder", Child(egg.gameObject, "Holder"));
+        Set(controller, "_eggTextureRenderer", egg);
+        Activate(canvasRoot);
+    }
+
     /// <summary>The tile game alone in its scene, with its own camera and event system.</summary>
     private void LoadAlone()
     {
@@ -76,17 +153,14 @@ public class SlideSwapTests
         _swap = Object.FindObjectOfType<SwapPuzzleMinigame>();
     }
 
-    /// <summary>The MoshiSlide scene: the tile game (one object holding the puzzles, their grid, and the snapshot
-    /// renderer with the moshlings it pictures), the game choices, the complete and lost views, and the controller.
-    /// Loaded in the Game scene it uses the Game scene's camera and event system.</summary>
-    private static void BuildScene(bool alone)
+    /// <summary>A tile game's canvas: the tile game (one object holding the puzzles, slide, memory and swap, and their
+    /// grid) and the snapshot renderer whose camera pictures what is put under "Snapshot".</summary>
+    private static GameObject TileGameCanvas(Camera camera)
     {
-        GameObject cameraRoot = alone ? Root("Main Camera") : null;
-        if (alone) cameraRoot.tag = "MainCamera";
         GameObject canvasRoot = Root("Canvas", true);
         Canvas canvas = canvasRoot.AddComponent<Canvas>();
         canvas.renderMode = RenderMode.ScreenSpaceCamera;
-        canvas.worldCamera = alone ? cameraRoot.AddComponent<Camera>() : Camera.main;
+        canvas.worldCamera = camera;
         canvasRoot.AddComponent<GraphicRaycaster>();
         GameObject tileGame = Child(canvasRoot, "TileGame");
         GridLayoutGroup grid = Add<GridLayoutGroup>(tileGame, "Grid");
@@ -101,20 +175,36 @@ public class SlideSwapTests
         outline.gameObject.SetActive(false);
 
         SlidingPuzzleMinigame slide = tileGame.AddComponent<SlidingPuzzleMinigame>();
+        MemoryPuzzleMinigame memory = tileGame.AddComponent<MemoryPuzzleMinigame>();
         SwapPuzzleMinigame swap = tileGame.AddComponent<SwapPuzzleMinigame>();
-        foreach (TilesMinigame game in new TilesMinigame[] { slide, swap })
+        foreach (TilesMinigame game in new TilesMinigame[] { slide, memory, swap })
         {
             Set(game, "_texturesTilesRenderer", renderer);
             Set(game, "_gridLayoutGroup", grid);
         }
         Set(slide, "_tilePrefab", TilePrefab<SlidingTile>());
+        Set(memory, "_tilePrefab", TilePrefab<SlidingTile>());
         Set(swap, "_tilePrefab", TilePrefab<SwappingTile>());
         Set(swap, "_selectedOutline", outline.rectTransform);
+        return canvasRoot;
+    }
+
+    /// <summary>The MoshiSlide scene: the tile game (the snapshot picturing the moshlings), the game choices, the
+    /// complete and lost views, and the controller. Loaded in the Game scene it uses the Game scene's camera and event
+    /// system.</summary>
+    private static void BuildScene(bool alone)
+    {
+        GameObject cameraRoot = alone ? Root("Main Camera") : null;
+        if (alone) cameraRoot.tag = "MainCamera";
+        GameObject canvasRoot = TileGameCanvas(alone ? cameraRoot.AddComponent<Camera>() : Camera.main);
+        GameObject tileGame = canvasRoot.transform.Find("TileGame").gameObject;
+        GameObject snapshot = canvasRoot.transform.Find("Snapshot").gameObject;
 
         MoshiSlideMiniGameController controller = canvasRoot.AddComponent<MoshiSlideMiniGameController>();
         GameObject overlay = Child(canvasRoot, "BlackOverlay");
         Set(controller, "_blackOverlay", overlay);
         Add<Button>(overlay, "Slide").onClick.AddListener(() => controller.StartSlideGame(3));
+        Add<Button>(overlay, "Memory").onClick.AddListener(() => controller.StartMemoryGame(3));
         Set(controller, "_tileGameObject", tileGame);
         MoshiesTextureRenderer moshies = Child(snapshot, "Moshies").AddComponent<MoshiesTextureRenderer>();
         Set(moshies, "_customMoshling", Child(moshies.gameObject, "Custom"));
@@ -133,6 +223,7 @@ public class SlideSwapTests
         SlideGameLostView lost = Child(canvasRoot, "Lost", false).AddComponent<SlideGameLostView>();
         Set(lost, "_okButton", Add<Button>(lost.gameObject, "Retry"));
         Set(lost, "_cancelButton", Add<Button>(lost.gameObject, "Leave"));
+        lost.gameObject.SetActive(false);
         Set(controller, "_loseView", lost);
         Set(controller, "_pauseButton", Add<Button>(canvasRoot, "Pause"));
         Set(controller, "_bgmSound", new AudioClip { name = "bgm" });
