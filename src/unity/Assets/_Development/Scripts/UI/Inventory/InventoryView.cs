@@ -367,6 +367,7 @@ public class InventoryView : MonoBehaviour, IEventListener
 			if (forceTabReload
             || _currentTab.InventoryType != inventoryTab.InventoryType)
             {
+				_isCurrentlyChangingTabs = true;
 				_showingInventory = false;
 
 				HideTabContent(() => 
