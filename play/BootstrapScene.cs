@@ -45,6 +45,10 @@ public static class BootstrapScene
         { "ShoppingCentre", new[] { "scene_shoppingcentre", "shared_eggcontroller", "shared_miscellaneous" } }
     };
 
+    /// <summary>The items bundles the game loads at its start and keeps (the permanent list's items): the art of the
+    /// items the shops sell, which their views read as they open.</summary>
+    public static readonly string[] ItemsBundles = { "items-food", "items-furniture", "items-decoration_door", "items-decoration_floor", "items-decoration_wall", "items-decoration_window" };
+
     public static void Register()
     {
         Engine.RegisterScene("Bootstrap", Build);
@@ -100,6 +104,7 @@ public static class BootstrapScene
         controller.streamingAssetsBundleList = BundleList(ShippedBundles());
         controller.permanentAssetsBundleList = BundleList("shared_base", "shared_configs", "shared_audio_moshling", "shared_monstarrating");
         controller.permanentAssetsBundleList.moshlingBundleNames.Add("thumbnails");
+        controller.permanentAssetsBundleList.itemsBundleNames.AddRange(ItemsBundles);
         controller.bundleToCacheList = BundleList();
         SceneBundlesDependencies dependencies = ScriptableObject.CreateInstance<SceneBundlesDependencies>();
         dependencies.scenesList = new List<BundlesDependencies>();

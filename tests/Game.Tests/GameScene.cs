@@ -35,6 +35,7 @@ public static class GameScene
         Engine.RegisterScene("Sanctuary", BuildSanctuary);
         RegisterAppWidePrefabs();
         ServeMoshlingBundles();
+        ServeItemBundles();
     }
 
     public static GameController Start(System.Action beforeGame = null)
@@ -100,6 +101,22 @@ public static class GameScene
         string thumbnails = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, "thumbnails")).FullName;
         for (int model = 1; model <= 30; model++) moshlings.Add("custom" + model + "-1");
         foreach (string moshling in moshlings) File.WriteAllBytes(Path.Combine(thumbnails, moshling + "_thumbnail.png"), new byte[0]);
+    }
+
+    /// <summary>The bundle server holds the items bundles the game keeps (BootstrapScene.ItemsBundles), each with a
+    /// picture named after the sprite of every item of its kind in the items config ("items-decoration_door" holds
+    /// the decorations').</summary>
+    private static void ServeItemBundles()
+    {
+        SimpleJSON.JSONNode config = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "shared_configs", "items.json")));
+        foreach (string bundle in BootstrapScene.ItemsBundles)
+        {
+            string kind = bundle.Substring("items-".Length);
+            string folder = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, bundle)).FullName;
+            File.WriteAllText(Path.Combine(folder, "manifest.json"), "{}");
+            foreach (SimpleJSON.JSONNode item in config[kind.StartsWith("decoration_") ? "decorations" : kind].AsArray)
+                if (item["sprite"] != null) File.WriteAllBytes(Path.Combine(folder, item["sprite"] + ".png"), new byte[0]);
+        }
     }
 
     /// <summary>A moshling's bundle on the bundle server, holding its animation prefab.</summary>

@@ -208,6 +208,10 @@ public class ShopMapTests : System.IDisposable
         Buy(ShownItems()[0]);
         Assert.Equal(50, model.CurrencyModelRox.totalCurrency);
         Assert.True(model.InventoryModel.HasItem(model.InventoryModel.GetItemModel(ItemType.FURNITURE, 0)));
+        // the popup names a furniture by its sprite (from the items bundles loaded at the start), a decoration by its kind
+        Assert.Equal("Lamp", ItemNameShown(ShownItems()[1]));
+        Tab(1).onClick.Invoke();
+        Assert.Equal("Decor 04 Door", ItemNameShown(ShownItems()[4]));
         Shop().Find("Exit").GetComponent<Button>().onClick.Invoke();
         centre = GameScene.WaitForPlayArea<ShoppingCentrePlayAreaController>().transform;
         centre.Find("ReturnToMap").GetComponent<Button>().onClick.Invoke();
@@ -392,6 +396,16 @@ public class ShopMapTests : System.IDisposable
     {
         item.GetComponent<Button>().onClick.Invoke();
         Engine.Run(10);
+    }
+
+    private static string ItemNameShown(ShopItemView item)
+    {
+        Tap(item);
+        Transform popUp = Shop().Find("ConfirmationPopUp");
+        string name = popUp.Find("Group/Name").GetComponent<Text>().text;
+        popUp.Find("Group/Cancel").GetComponent<Button>().onClick.Invoke();
+        Engine.Run(10);
+        return name;
     }
 
     private static void Buy(ShopItemView item)
