@@ -81,6 +81,27 @@ public class EggHuntTests
     }
 
     [Fact]
+    public void AHiddenEggsDuplicateSwappedForAnItemIsRecordedAsTheLastMoshlingAwarded()
+    {
+        MoshlingsTests.RegisterKeepDuplicatePopup();
+        StartGame(MoshlingsTests.ReturningPlayerWithEveryHatchableMoshling);
+        int items = MoshlingsTests.Items(_gameModel);
+
+        HiddenEggView view = SetUpMap(_gameModel.HiddenEggsModel)[0];
+        TapAt(Camera.main.WorldToScreenPoint(view.transform.position));
+        Engine.Run(10);
+        PlayAnimations();
+        int moshling = Assert.Single(_awards.events.OfType<MoshlingRedeemedEvent>()).moshlingID;
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<KeepDuplicatePopup>() != null, 1200));
+        MoshlingsTests.AnswerKeepDuplicatePopup(true);
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<SpecialMoshlingEggController>() == null, 200));
+
+        Assert.Equal(items + 1, MoshlingsTests.Items(_gameModel));
+        Assert.Equal(moshling.ToString(), PersistanceSystem.GetValueFor(PersistanceKey.PREVIOUS_MOSHLING_AWARED));
+        Assert.False(_gameModel.HiddenEggsModel.IsEggCollectionLocked());
+    }
+
+    [Fact]
     public void TheLastEggOfTheDayAwardsMonstarsBeforeItIsCollected()
     {
         StartGame(() =>

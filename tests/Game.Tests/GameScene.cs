@@ -103,16 +103,16 @@ public static class GameScene
         foreach (string moshling in moshlings) File.WriteAllBytes(Path.Combine(thumbnails, moshling + "_thumbnail.png"), new byte[0]);
     }
 
-    /// <summary>The bundle server holds the items bundles the game keeps (BootstrapScene.ItemsBundles), each with a
-    /// picture named after the sprite of every item of its kind in the items config ("items-decoration_door" holds
-    /// the decorations').</summary>
-    private static void ServeItemBundles()
+    /// <summary>The bundle server holds a bundle for every kind of item ("items-food"…), among them the ones the game
+    /// keeps (BootstrapScene.ItemsBundles), each with a picture named after the sprite of every item of its kind in the
+    /// items config ("items-decoration_door" holds the decorations').</summary>
+    public static void ServeItemBundles()
     {
         SimpleJSON.JSONNode config = SimpleJSON.JSON.Parse(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "shared_configs", "items.json")));
-        foreach (string bundle in BootstrapScene.ItemsBundles)
+        foreach (string type in System.Enum.GetNames(typeof(ItemType)))
         {
-            string kind = bundle.Substring("items-".Length);
-            string folder = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, bundle)).FullName;
+            string kind = type.ToLower();
+            string folder = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, "items-" + kind)).FullName;
             File.WriteAllText(Path.Combine(folder, "manifest.json"), "{}");
             foreach (SimpleJSON.JSONNode item in config[kind.StartsWith("decoration_") ? "decorations" : kind].AsArray)
                 if (item["sprite"] != null) File.WriteAllBytes(Path.Combine(folder, item["sprite"] + ".png"), new byte[0]);

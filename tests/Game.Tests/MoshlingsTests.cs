@@ -171,19 +171,10 @@ public class MoshlingsTests : System.IDisposable
     public void ADuplicateHatchedIsKeptInTheZooOrSwappedForAnItem(bool swap)
     {
         RegisterEggPrefabs();
-        foreach (string type in System.Enum.GetNames(typeof(ItemType)))
-        {
-            string folder = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(GameHost.Server.BundleFolder, "items-" + type.ToLower())).FullName;
-            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "manifest.json"), "{}");
-        }
         GameModel model = GameScene.Start(() =>
         {
-            SimpleJSON.JSONNode config = SimpleJSON.JSON.Parse(Singleton<AssetBundleLibrary>.Instance.GetConfigText("moshlings"));
-            List<int> hatchable = new List<int>();
-            foreach (string source in new[] { "eggs", "tv-codes", "book-codes" })
-                foreach (SimpleJSON.JSONNode id in config[source].AsArray) hatchable.Add(id.AsInt);
             ReadyDailyEgg();
-            ReturningPlayerWith(hatchable.ToArray());
+            ReturningPlayerWithEveryHatchableMoshling();
         }).GameModel;
         SanctuaryPlayAreaController sanctuary = GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
         int obtained = model.MoshlingLibrary.GetMoshlingsObtainedAmount();
@@ -191,14 +182,7 @@ public class MoshlingsTests : System.IDisposable
         HatchTheDailyEgg(sanctuary);
 
         Assert.True(Engine.RunUntil(() => { PlayAnimations(1); return Object.FindObjectOfType<KeepDuplicatePopup>() != null; }, 1200));
-        KeepDuplicatePopup popup = Object.FindObjectOfType<KeepDuplicatePopup>();
-        popup.transform.Find(swap ? "Choice/swapButton" : "Choice/keepButton").GetComponent<Button>().onClick.Invoke();
-        if (swap)
-        {
-            Engine.RunUntil(() => popup.transform.Find("Swap").gameObject.activeSelf, 200);
-            Engine.Run(20);
-            popup.transform.Find("Swap/okButton").GetComponent<Button>().onClick.Invoke();
-        }
+        AnswerKeepDuplicatePopup(swap);
         GameObject reveal = sanctuary.GetComponentInChildren<MoshlingHatchAnimation>(true).gameObject;
         Assert.True(Engine.RunUntil(() => { PlayAnimations(1); return !reveal.activeSelf; }, 600));
 
@@ -222,7 +206,7 @@ public class MoshlingsTests : System.IDisposable
             new EggModel(System.DateTime.UtcNow.AddDays(-1), EggInventory.MOSHLING_EGG_SPRITE_PATH, 0, ItemType.MOSHLING).SerializeSaveData());
     }
 
-    private static int Items(GameModel model)
+    internal static int Items(GameModel model)
     {
         return model.InventoryModel.items.Where(type => type.Key != ItemType.MOSHLING)
             .Sum(type => type.Value.Sum(item => model.InventoryModel.ItemQuantity(item)));
@@ -232,6 +216,19 @@ public class MoshlingsTests : System.IDisposable
     {
         EggHatchController egg = sanctuary.GetComponentInChildren<EggHatchController>();
         for (int tap = 0; tap < 21; tap++) TapAt(egg.transform.position);
+    }
+
+    /// <summary>The duplicate popup on screen answered: the moshling kept, or swapped for the item it then shows.</summary>
+    internal static void AnswerKeepDuplicatePopup(bool swap)
+    {
+        KeepDuplicatePopup popup = Object.FindObjectOfType<KeepDuplicatePopup>();
+        popup.transform.Find(swap ? "Choice/swapButton" : "Choice/keepButton").GetComponent<Button>().onClick.Invoke();
+        if (swap)
+        {
+            Engine.RunUntil(() => popup.transform.Find("Swap").gameObject.activeSelf, 200);
+            Engine.Run(20);
+            popup.transform.Find("Swap/okButton").GetComponent<Button>().onClick.Invoke();
+        }
     }
 
     private static void RegisterEggPrefabs()
@@ -245,6 +242,12 @@ public class MoshlingsTests : System.IDisposable
             Set(egg, "_colourSprites", new Sprite[EggInventory.EGG_COLOURS]);
             Set(egg, "_outline", Child(prefab, "Outline", false));
         });
+        RegisterKeepDuplicatePopup();
+    }
+
+    /// <summary>shared_eggcontroller's KeepDuplicatePopup: keep, send or swap a moshling already owned.</summary>
+    internal static void RegisterKeepDuplicatePopup()
+    {
         Prefab("shared_eggcontroller", "KeepDuplicatePopup", prefab =>
         {
             prefab.AddComponent<RectTransform>();
@@ -301,6 +304,16 @@ public class MoshlingsTests : System.IDisposable
         Assert.Equal("2", PersistanceSystem.GetValueFor(PersistanceKey.FAVOURITE_MOSHLING));
         Assert.True(cutiePie.transform.Find("Favourite").gameObject.activeSelf);
         Assert.False(sets.Find("Fluffies/flumpy/Favourite").gameObject.activeSelf);
+    }
+
+    /// <summary>A player past the intro who already has every moshling an egg can hatch: an egg hatches a duplicate.</summary>
+    internal static void ReturningPlayerWithEveryHatchableMoshling()
+    {
+        SimpleJSON.JSONNode config = SimpleJSON.JSON.Parse(Singleton<AssetBundleLibrary>.Instance.GetConfigText("moshlings"));
+        List<int> hatchable = new List<int>();
+        foreach (string source in new[] { "eggs", "tv-codes", "book-codes" })
+            foreach (SimpleJSON.JSONNode id in config[source].AsArray) hatchable.Add(id.AsInt);
+        ReturningPlayerWith(hatchable.ToArray());
     }
 
     /// <summary>A player past the intro (GameScene.ReturningPlayer) who also has the given moshlings.</summary>

@@ -46,6 +46,7 @@ public class SpecialMoshlingEggController : MonoBehaviour
     private void OnMoshlingSwappedForItem(ItemModel item)
     {
         _gameModel.InventoryModel.AddItem(item);
+        _gameModel.MoshlingLibrary.MoshlingGenerator.RemoveMoshlingFromHatchBuckets(_moshlingModel.moshlingInfo.moshlingID);
         _gameModel.HiddenEggsModel.UnLockEggCollection();
         Destroy(gameObject);
     }
