@@ -135,8 +135,7 @@ public class FlickNMixTests
     // The "glumps" bundle on the bundle server, which the controller's setup task downloads
     private static void ServeGlumps()
     {
-        string bundle = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, "glumps")).FullName;
-        File.WriteAllText(Path.Combine(bundle, "manifest.json"), "{}");
+        GameScene.ServeBundle("glumps");
         foreach (string glump in new[] { "fishlips", "sweettooth", "bigbadbill" })
             Prefab("glumps", glump + "_baked", prefab => prefab.AddComponent<BoxCollider2D>().size = new Vector2(80f, 80f));
     }

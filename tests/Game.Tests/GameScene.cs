@@ -98,7 +98,7 @@ public static class GameScene
             foreach (SimpleJSON.JSONNode moshling in set["moshlings"].AsArray) moshlings.Add(MoshlingLoader.FormatFileName(moshling["name"]));
         foreach (string moshling in moshlings) ServeMoshlingBundle(moshling);
         ServeMoshlingBundle("custom1-1");
-        string thumbnails = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, "thumbnails")).FullName;
+        string thumbnails = ServeBundle("thumbnails");
         for (int model = 1; model <= 30; model++) moshlings.Add("custom" + model + "-1");
         foreach (string moshling in moshlings) File.WriteAllBytes(Path.Combine(thumbnails, moshling + "_thumbnail.png"), new byte[0]);
     }
@@ -112,19 +112,24 @@ public static class GameScene
         foreach (string type in System.Enum.GetNames(typeof(ItemType)))
         {
             string kind = type.ToLower();
-            string folder = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, "items-" + kind)).FullName;
-            File.WriteAllText(Path.Combine(folder, "manifest.json"), "{}");
+            string folder = ServeBundle("items-" + kind);
             foreach (SimpleJSON.JSONNode item in config[kind.StartsWith("decoration_") ? "decorations" : kind].AsArray)
                 if (item["sprite"] != null) File.WriteAllBytes(Path.Combine(folder, item["sprite"] + ".png"), new byte[0]);
         }
     }
 
+    /// <summary>A bundle on the bundle server: its folder, whose files it holds beside the art the host registers under it.</summary>
+    public static string ServeBundle(string bundle)
+    {
+        string folder = Directory.CreateDirectory(Path.Combine(GameHost.Server.BundleFolder, bundle)).FullName;
+        File.WriteAllText(Path.Combine(folder, "manifest.json"), "{}");
+        return folder;
+    }
+
     /// <summary>A moshling's bundle on the bundle server, holding its animation prefab.</summary>
     public static void ServeMoshlingBundle(string bundle)
     {
-        string folder = Path.Combine(GameHost.Server.BundleFolder, bundle);
-        Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, "manifest.json"), "{}");
+        ServeBundle(bundle);
         Prefab(bundle, bundle + "_baked", prefab => prefab.AddComponent<GAF.Core.GAFBakedMovieClip>());
     }
 

@@ -444,8 +444,7 @@ public class MoshlingsTests : System.IDisposable
 
     internal static void ServeCollectionBundles()
     {
-        string sets = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(GameHost.Server.BundleFolder, "sets")).FullName;
-        System.IO.File.WriteAllText(System.IO.Path.Combine(sets, "manifest.json"), "{}");
+        GameScene.ServeBundle("sets");
     }
 
     internal static void BuildMoshlingCollectionScene()

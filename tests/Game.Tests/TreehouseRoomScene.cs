@@ -98,9 +98,7 @@ public static class TreehouseRoomScene
 
     private static void ServeGlumps()
     {
-        string folder = System.IO.Path.Combine(GameHost.Server.BundleFolder, "glumps");
-        System.IO.Directory.CreateDirectory(folder);
-        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "manifest.json"), "{}");
+        GameScene.ServeBundle("glumps");
         foreach (string glump in Glumps)
             Prefab("glumps", glump + "_baked", prefab =>
             {

@@ -32,9 +32,9 @@ public static class TreehouseScene
     public static void Register()
     {
         Engine.RegisterScene("Treehouse", Build);
-        ServeBundle("house_colored");
-        foreach (string items in new[] { "items-floorthumbnails", "items-wallthumbnails", "items-floorplaced", "items-wallplaced" }) ServeBundle(items);
-        ServeBundle("glumps");
+        GameScene.ServeBundle("house_colored");
+        foreach (string items in new[] { "items-floorthumbnails", "items-wallthumbnails", "items-floorplaced", "items-wallplaced" }) GameScene.ServeBundle(items);
+        GameScene.ServeBundle("glumps");
         // the MoshiMail feed (empty): with it the online services are up and the treehouse counts itself online
         GameHost.Server.MailFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"))).FullName;
         File.WriteAllText(Path.Combine(GameHost.Server.MailFolder, "moshimail.json"), "{\"mails\": []}");
@@ -514,13 +514,5 @@ public static class TreehouseScene
         Sprite sprite = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
         sprite.name = name;
         return sprite;
-    }
-
-    /// <summary>A bundle on the bundle server (its art is what the host registers under it).</summary>
-    public static void ServeBundle(string bundle)
-    {
-        string folder = Path.Combine(GameHost.Server.BundleFolder, bundle);
-        Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, "manifest.json"), "{}");
     }
 }
