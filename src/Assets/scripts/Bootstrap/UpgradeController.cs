@@ -6,9 +6,7 @@ using UnityEngine;
 /// </summary>
 public class UpgradeController
 {
-    private const string NO_VERSION = "0";
-
-    private static string _previousVersion = NO_VERSION;
+    private static string _previousVersion;
     private static bool _isUpgrade;
 
     /// <summary>
@@ -41,15 +39,10 @@ public class UpgradeController
     }
 
     /// <summary>
-    /// Keeps what the save derives from the game model (the moshlings count shown to visiting friends,
-    /// missing from older saves), and records the version the save is now played with.
+    /// Records the version the save is now played with.
     /// </summary>
     public static void HandleUpgradesAfterGameModel(GameModel gameModel)
     {
-        PersistanceSystem.PersistData(PersistanceKey.TOTAL_MOSHLINGS,
-                                      gameModel.MoshlingLibrary.GetMoshlingsObtainedAmount().ToString());
         PersistanceSystem.PersistData(PersistanceKey.APP_VERSION, Application.version);
-        _previousVersion = Application.version;
-        _isUpgrade = false;
     }
 }

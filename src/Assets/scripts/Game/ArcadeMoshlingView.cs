@@ -11,7 +11,7 @@ public class ArcadeMoshlingView : MonoBehaviour {
     if (_moshlingView != null) {
       Destroy(_moshlingView.gameObject);
     }
-    _moshlingView = MoshlingLoader.Load(moshlingInfo, _moshlingTarget, _moshlingScale).GetComponent<MoshlingView>();
+    _moshlingView = MoshlingLoader.Load(moshlingInfo.filename, _moshlingTarget, _moshlingScale);
     _moshlingView.SetLayer(-2, "Foreground");
     _moshlingView.ChangeAnimation(MoshlingAnimation.IDLE);
   }

@@ -41,7 +41,7 @@ public class ShopPlayAreaController : AbstractPlayAreaInterface
         _shopItemLists = ParseShopItemLists();
         CreateShelvesAndItemViews();
         _shopView.Setup(_gameModel, OnBuyPressed, _shopItemLists, _shopKeeperView);
-        _hiddenEggView.Setup(_gameModel.HiddenEggsModel, _gameController.GetPopUpConstantRatioCanvas());
+        SetupHiddenEggs(new[] { _hiddenEggView });
 
         base.SetupArea();
     }

@@ -99,7 +99,7 @@ public class DailyWheelPlayAreaController : MonoBehaviour
         {
             segmentPrizes.Add(dayPrizes[i % dayPrizes.Count]);
         }
-        Shuffle(segmentPrizes);
+        segmentPrizes.Shuffle();
 
         _winningIndex = UnityEngine.Random.Range(0, _wheelData.totalSegments);
         segmentPrizes.Insert(_winningIndex, winningPrize);
@@ -150,17 +150,6 @@ public class DailyWheelPlayAreaController : MonoBehaviour
             }
         }
         return breakdownList[breakdownList.Count - 1];
-    }
-
-    private void Shuffle(List<WheelBreakdownData> list)
-    {
-        for (int i = list.Count - 1; i > 0; i--)
-        {
-            int j = UnityEngine.Random.Range(0, i + 1);
-            WheelBreakdownData swapped = list[i];
-            list[i] = list[j];
-            list[j] = swapped;
-        }
     }
 
     private WheelItemModel CreateSegment(WheelPrizeData prize)
