@@ -138,10 +138,16 @@ namespace DG.Tweening
 
         private bool SafeStartup()
         {
-            if (!DOTween.useSafeMode) return Startup();
+            return Safely(Startup);
+        }
+
+        /// <summary>Runs a step of the tween; in safe mode an exception is reported and the step gives false.</summary>
+        internal static bool Safely(Func<bool> step)
+        {
+            if (!DOTween.useSafeMode) return step();
             try
             {
-                return Startup();
+                return step();
             }
             catch (Exception e)
             {
@@ -168,17 +174,7 @@ namespace DG.Tweening
         {
             if (TargetGone) return false;
             float pos = loopType == LoopType.Yoyo && loop % 2 == 1 ? duration - to : to;
-            if (!DOTween.useSafeMode) { Apply(pos); return true; }
-            try
-            {
-                Apply(pos);
-                return true;
-            }
-            catch (Exception e)
-            {
-                DOTween.SafeModeError("the target or its field is missing (" + e.Message + "); the tween was killed");
-                return false;
-            }
+            return Safely(() => { Apply(pos); return true; });
         }
 
         internal override void Rewind()

@@ -13,7 +13,6 @@ namespace Facebook.Unity
             new List<(string, float?, Dictionary<string, object>)>();
 
         public static bool IsInitialized { get; private set; }
-        public static int ActivateAppCount { get; private set; }
 
         public static void Init(InitDelegate onInitComplete)
         {
@@ -21,7 +20,7 @@ namespace Facebook.Unity
             onInitComplete?.Invoke();
         }
 
-        public static void ActivateApp() { ActivateAppCount++; }
+        public static void ActivateApp() { }
 
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
         {

@@ -5,9 +5,7 @@
 // The server stand-in that receives every request (GAME_SERVER_URL) hands it those whose Host header names it.
 using System;
 using System.Collections.Generic;
-using System.Net;
 using System.Text;
-using System.Threading;
 
 namespace Servers
 {
@@ -15,39 +13,6 @@ namespace Servers
     {
         public const string Host = "licence.example";
         public const string CheckPath = "/v1/licence/check";
-
-        private static int _checksAnswered;
-
-        /// <summary>How many licence checks were answered (every one refused).</summary>
-        public static int ChecksAnswered { get { return _checksAnswered; } }
-
-        /// <summary>Whether a request with this Host header is meant for the licence service.</summary>
-        public static bool Handles(string hostHeader)
-        {
-            string host = hostHeader ?? "";
-            int colon = host.IndexOf(':');
-            if (colon >= 0) host = host.Substring(0, colon);
-            return string.Equals(host, Host, StringComparison.OrdinalIgnoreCase);
-        }
-
-        /// <summary>Whether the request was meant for the licence service (its Host header names it).</summary>
-        public static bool Handles(HttpListenerRequest request)
-        {
-            return Handles(request.Headers["Host"] ?? request.UserHostName);
-        }
-
-        /// <summary>Answers one request to the licence service received by an HttpListener, and closes its response.</summary>
-        public static void Answer(HttpListenerContext context)
-        {
-            int status;
-            string json = Answer(context.Request.HttpMethod, context.Request.Url.PathAndQuery, out status);
-            byte[] body = Encoding.UTF8.GetBytes(json);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = body.Length;
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
-        }
 
         /// <summary>The licence service's answer to a request: its status code, and its JSON body as the result.</summary>
         public static string Answer(string method, string pathAndQuery, out int statusCode)
@@ -80,7 +45,6 @@ namespace Servers
                 statusCode = 400;
                 return "{\"licensed\":false,\"reason\":\"no product named\"}";
             }
-            Interlocked.Increment(ref _checksAnswered);
             statusCode = 403;
             return string.Format(
                 "{{\"licensed\":false,\"product\":\"{0}\",\"version\":\"{1}\",\"reason\":\"no licence is held for {0} {1} on device {2}\"}}",

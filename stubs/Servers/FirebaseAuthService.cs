@@ -247,17 +247,13 @@ namespace Servers
                 error = Error(400, "MISSING_ID_TOKEN");
                 return null;
             }
-            if (!_tokens.TryGetValue(idToken, out var token) || !_accounts.TryGetValue(token.localId, out Account account))
+            string localId = UserOfToken(idToken, out bool expired);
+            if (localId == null)
             {
-                error = Error(400, "INVALID_ID_TOKEN");
+                error = Error(400, expired ? "TOKEN_EXPIRED" : "INVALID_ID_TOKEN");
                 return null;
             }
-            if (DateTime.UtcNow >= token.expires)
-            {
-                error = Error(400, "TOKEN_EXPIRED");
-                return null;
-            }
-            return account;
+            return _accounts[localId];
         }
 
         private void AddTokens(JsonObject answer, Account account, bool returnSecureToken)
@@ -318,9 +314,7 @@ namespace Servers
         private static string RandomText(int length)
         {
             const string alphabet = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
-            char[] text = new char[length];
-            for (int i = 0; i < length; i++) text[i] = alphabet[RandomNumberGenerator.GetInt32(alphabet.Length)];
-            return new string(text);
+            return RandomNumberGenerator.GetString(alphabet, length);
         }
     }
 }

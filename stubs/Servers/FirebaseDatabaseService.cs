@@ -95,7 +95,7 @@ namespace Servers
                         {
                             List<string> childPath = new List<string>(path);
                             childPath.AddRange(Segments(child.Key));
-                            Set(childPath, child.Value?.DeepClone());
+                            Set(childPath, child.Value);
                         }
                         return ServerResponse.Json(200, body.ToJsonString());
 
@@ -117,10 +117,7 @@ namespace Servers
 
         private static List<string> Segments(string path)
         {
-            List<string> segments = new List<string>();
-            foreach (string segment in (path ?? "").Split('/'))
-                if (segment.Length > 0) segments.Add(segment);
-            return segments;
+            return new List<string>((path ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries));
         }
 
         private JsonNode Find(List<string> path)
@@ -179,7 +176,7 @@ namespace Servers
                 JsonObject indexed = new JsonObject();
                 for (int i = 0; i < array.Count; i++)
                 {
-                    JsonNode item = Stored(array[i]?.DeepClone());
+                    JsonNode item = Stored(array[i]);
                     if (item != null) indexed[i.ToString(CultureInfo.InvariantCulture)] = item;
                 }
                 return indexed.Count == 0 ? null : indexed;
@@ -189,7 +186,7 @@ namespace Servers
                 JsonObject kept = new JsonObject();
                 foreach (KeyValuePair<string, JsonNode> child in obj)
                 {
-                    JsonNode item = Stored(child.Value?.DeepClone());
+                    JsonNode item = Stored(child.Value);
                     if (item != null) kept[child.Key] = item;
                 }
                 return kept.Count == 0 ? null : kept;

@@ -1,6 +1,6 @@
 // Stand-in for the servers the game talks to over HTTP, written for this project: the game's own servers named by
 // UrlValues (game-api.example: server date, redemption counts, what a moshling code gives, custom moshlings registered; moshling-bundles.example:
-// downloadable asset bundles; minigame-assets.example, moshimail.example, videos.example, save-files.example: files;
+// downloadable asset bundles; minigame-assets.example, moshimail.example, videos.example: files; save-files.example: not found;
 // gallery-assets.example: the Googenheim gallery store) and Firebase (firebase-auth.example: Auth REST API,
 // save-data.example: Realtime Database REST API, see FirebaseAuthService and FirebaseDatabaseService).
 // The UnityWebRequest stand-in sends every http(s) request here (GAME_SERVER_URL = Url) with its path and query and the
@@ -41,7 +41,6 @@ namespace Servers
         public const int CustomCodeLength = 8;
 
         private readonly Dictionary<string, int> _redemptionCounts = new Dictionary<string, int>(StringComparer.Ordinal);
-        private readonly Dictionary<string, string> _saveFiles = new Dictionary<string, string>(StringComparer.Ordinal);
         private readonly Dictionary<string, byte[]> _galleryFiles = new Dictionary<string, byte[]>(StringComparer.Ordinal);
 
         private HttpListener _listener;
@@ -132,12 +131,6 @@ namespace Servers
         /// <summary>Folder holding the videos.</summary>
         public string VideoFolder { get; set; }
 
-        /// <summary>A save file SaveImporter can fetch by name.</summary>
-        public void AddSaveFile(string name, string json)
-        {
-            lock (_lock) _saveFiles[name] = json;
-        }
-
         /// <summary>A file of the gallery store, by its path ("googenheim2/gallery/img/01.jpg").</summary>
         public void AddGalleryFile(string path, byte[] data)
         {
@@ -148,19 +141,6 @@ namespace Servers
         public byte[] GetGalleryFile(string path)
         {
             lock (_lock) return _galleryFiles.TryGetValue(path.TrimStart('/'), out byte[] data) ? (byte[])data.Clone() : null;
-        }
-
-        /// <summary>Paths of the gallery store's files under a folder ("googenheim2/new/").</summary>
-        public List<string> GetGalleryFilePaths(string folder)
-        {
-            lock (_lock)
-            {
-                List<string> paths = new List<string>();
-                foreach (string path in _galleryFiles.Keys)
-                    if (path.StartsWith(folder.TrimStart('/'), StringComparison.Ordinal)) paths.Add(path);
-                paths.Sort(StringComparer.Ordinal);
-                return paths;
-            }
         }
 
         /// <summary>Creates a Firebase account (such as the shared account the game signs in with when anonymous); returns its id.</summary>
@@ -236,11 +216,6 @@ namespace Servers
                     context.Response.Abort();
                     return;
                 }
-                if (LicenseServer.Handles(context.Request))
-                {
-                    LicenseServer.Answer(context);
-                    return;
-                }
                 ServerRequest request = ServerRequest.From(context.Request);
                 ServerResponse response;
                 try
@@ -250,7 +225,7 @@ namespace Servers
                 catch (Exception e)
                 {
                     Console.Error.WriteLine("[GameServer] " + request.Method + " " + request.Host + request.Path + " : " + e);
-                    response = ServerResponse.Json(500, "{\"error\":" + ServerResponse.Quote(e.Message) + "}");
+                    response = ServerResponse.Error(500, e.Message);
                 }
                 response.WriteTo(context.Response);
             }
@@ -264,6 +239,7 @@ namespace Servers
         {
             switch (request.Host)
             {
+                case LicenseServer.Host: return AnswerLicence(request);
                 case FirebaseAuthHost: return _auth.Answer(request);
                 case FirebaseDatabaseHost: return _database.Answer(request);
                 case GameApiHost: return AnswerGameApi(request);
@@ -271,9 +247,9 @@ namespace Servers
                 case MinigamesHost: return AnswerFile(MinigameFolder, request, 1);
                 case MailsHost: return AnswerFile(MailFolder, request, 0);
                 case VideosHost: return AnswerFile(VideoFolder, request, 0);
-                case SaveFilesHost: return AnswerSaveFile(request);
+                case SaveFilesHost: return ServerResponse.NotFound(request);
                 case GalleryHost: return AnswerGallery(request);
-                default: return ServerResponse.Json(404, "{\"error\":" + ServerResponse.Quote("no such host: " + request.Host) + "}");
+                default: return ServerResponse.Error(404, "no such host: " + request.Host);
             }
         }
 
@@ -312,7 +288,7 @@ namespace Servers
                     return ServerResponse.Json(200, "{\"code\":" + ServerResponse.Quote(segments[2]) + ",\"redemptions\":" + count + "}");
                 }
             }
-            return ServerResponse.Json(404, "{\"error\":" + ServerResponse.Quote("no such endpoint: " + request.Method + " " + request.Path) + "}");
+            return ServerResponse.Error(404, "no such endpoint: " + request.Method + " " + request.Path);
         }
 
         // A player's new custom moshling ({"customMoshling":{..}}) kept under a new code of CustomCodeLength digits, which
@@ -333,12 +309,7 @@ namespace Servers
             lock (_lock)
             {
                 string code;
-                do
-                {
-                    StringBuilder digits = new StringBuilder(CustomCodeLength);
-                    for (int i = 0; i < CustomCodeLength; i++) digits.Append((char)('0' + RandomNumberGenerator.GetInt32(10)));
-                    code = digits.ToString();
-                } while (_moshlingCodes.ContainsKey(code));
+                do code = RandomNumberGenerator.GetString("0123456789", CustomCodeLength); while (_moshlingCodes.ContainsKey(code));
                 _moshlingCodes[code] = body.ToJsonString();
                 return ServerResponse.Json(200, "{\"code\":" + ServerResponse.Quote(code) + "}");
             }
@@ -405,14 +376,11 @@ namespace Servers
             return new ServerResponse(200, ContentType(path), File.ReadAllBytes(path));
         }
 
-        private ServerResponse AnswerSaveFile(ServerRequest request)
+        // licence.example: the licence stand-in's answer (a check is always refused), with its own content type
+        private static ServerResponse AnswerLicence(ServerRequest request)
         {
-            string name = string.Join("/", request.Segments);
-            lock (_lock)
-            {
-                if (request.Method == "GET" && _saveFiles.TryGetValue(name, out string json)) return ServerResponse.Json(200, json);
-            }
-            return ServerResponse.NotFound(request);
+            string json = LicenseServer.Answer(request.Method, request.Url.PathAndQuery, out int status);
+            return new ServerResponse(status, "application/json", Encoding.UTF8.GetBytes(json));
         }
 
         // gallery-assets.example: a store of files by path, read with GET and written with PUT (as the art uploads are)
@@ -480,6 +448,7 @@ namespace Servers
     {
         internal string Method;
         internal string Host;
+        internal Uri Url;
         internal string Path;
         internal string[] Segments;
         internal Dictionary<string, string> Query = new Dictionary<string, string>(StringComparer.Ordinal);
@@ -495,13 +464,11 @@ namespace Servers
             int colon = host.IndexOf(':');
             result.Host = (colon >= 0 ? host.Substring(0, colon) : host).ToLowerInvariant();
 
+            result.Url = request.Url;
             string raw = request.RawUrl ?? "/";
             int query = raw.IndexOf('?');
             result.Path = query >= 0 ? raw.Substring(0, query) : raw;
-            List<string> segments = new List<string>();
-            foreach (string segment in result.Path.Split('/'))
-                if (segment.Length > 0) segments.Add(Uri.UnescapeDataString(segment));
-            result.Segments = segments.ToArray();
+            result.Segments = result.Path.Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToArray();
             if (query >= 0)
             {
                 foreach (string pair in raw.Substring(query + 1).Split('&'))
@@ -548,7 +515,13 @@ namespace Servers
 
         internal static ServerResponse NotFound(ServerRequest request)
         {
-            return Json(404, "{\"error\":" + Quote("not found: " + request.Method + " " + request.Host + request.Path) + "}");
+            return Error(404, "not found: " + request.Method + " " + request.Host + request.Path);
+        }
+
+        /// <summary>An error answered as {"error":"message"}.</summary>
+        internal static ServerResponse Error(int status, string message)
+        {
+            return Json(status, "{\"error\":" + Quote(message) + "}");
         }
 
         internal static string Quote(string text)
