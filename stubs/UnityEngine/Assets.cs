@@ -248,7 +248,7 @@ namespace UnityEngine
     {
         public static void GetCachedVersions(string assetBundleName, List<Hash128> outCachedVersions)
         {
-            string folder = Path.Combine(Application.persistentDataPath, "bundles", assetBundleName);
+            string folder = Path.Combine(Networking.DownloadHandlerAssetBundle.BundlesFolder, assetBundleName);
             if (Directory.Exists(folder) && File.Exists(folder + ".hash"))
                 outCachedVersions.Add(Hash128.Parse(File.ReadAllText(folder + ".hash").Trim()));
         }
@@ -328,7 +328,7 @@ namespace UnityEngine
 
     public static class Resources
     {
-        private static string Folder { get { return Path.Combine(Application.ProjectRoot, "src", "Assets", "Resources"); } }
+        private static string Folder { get { return Path.Combine(Application.dataPath, "Resources"); } }
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path) { return Load(path, null); }
@@ -337,12 +337,7 @@ namespace UnityEngine
             string folder = Path.Combine(Folder, Path.GetDirectoryName(path) ?? "");
             return AssetFiles.Load("resources", folder, path, type);
         }
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            AsyncOperation op = new AsyncOperation();
-            op.Complete();
-            return op;
-        }
+        public static AsyncOperation UnloadUnusedAssets() { return AsyncOperation.Completed(new AsyncOperation()); }
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -378,9 +373,7 @@ namespace UnityEngine
 
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
-            AssetBundleCreateRequest request = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) };
-            request.Complete();
-            return request;
+            return AsyncOperation.Completed(new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) });
         }
 
         public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() { return _loaded.ToArray(); }
@@ -391,9 +384,7 @@ namespace UnityEngine
 
         public AssetBundleRequest LoadAssetAsync<T>(string assetName) where T : Object
         {
-            AssetBundleRequest request = new AssetBundleRequest { asset = LoadAsset<T>(assetName) };
-            request.Complete();
-            return request;
+            return AsyncOperation.Completed(new AssetBundleRequest { asset = LoadAsset<T>(assetName) });
         }
 
         public T[] LoadAllAssets<T>() where T : Object

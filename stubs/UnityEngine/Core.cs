@@ -164,7 +164,7 @@ namespace UnityEngine
             get { return Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.Combine(Path.GetTempPath(), "game-data"); }
         }
         public static string temporaryCachePath { get { return Path.Combine(persistentDataPath, "cache"); } }
-        public static string streamingAssetsPath { get { return Path.Combine(ProjectRoot, "src", "Assets", "StreamingAssets"); } }
+        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
         public static string dataPath { get { return Path.Combine(ProjectRoot, "src", "Assets"); } }
         public static string version { get; set; } = "1.0.0";
         public static string productName { get { return "Moshi Treehouse"; } }
@@ -192,9 +192,7 @@ namespace UnityEngine
         public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)
         {
             _authorized.Add(mode);
-            AsyncOperation op = new AsyncOperation();
-            op.Complete();
-            return op;
+            return AsyncOperation.Completed(new AsyncOperation());
         }
     }
 

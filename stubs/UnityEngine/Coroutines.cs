@@ -107,5 +107,12 @@ namespace UnityEngine
             _isDone = true;
             _completed?.Invoke(this);
         }
+
+        /// <summary>An operation whose work is already over: completed at once and returned.</summary>
+        internal static T Completed<T>(T op) where T : AsyncOperation
+        {
+            op.Complete();
+            return op;
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace UnityEngine
         private static readonly List<(Object obj, float time)> _pendingDestroys = new List<(Object, float)>();
         private static readonly Dictionary<string, Action> _sceneBuilders = new Dictionary<string, Action>();
         private static readonly Dictionary<string, Func<Object>> _assets = new Dictionary<string, Func<Object>>();
-        private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly Dictionary<(Type, string), (MethodInfo method, int parameters)> _methods = new Dictionary<(Type, string), (MethodInfo, int)>();
         private static bool _inEndOfFrame;
         private static readonly List<Action> _endOfFrame = new List<Action>();
         private static System.Runtime.ExceptionServices.ExceptionDispatchInfo _callbackException;
@@ -142,7 +142,7 @@ namespace UnityEngine
         /// <summary>Work the engine does after this frame's scripts (a scene that loads asynchronously).</summary>
         internal static void AtEndOfFrame(Action action) { _endOfFrame.Add(action); }
 
-        internal static IEnumerable<GameObject> AllObjects() { return _objects.Where(go => !go._destroyed).ToArray(); }
+        internal static IEnumerable<GameObject> AllObjects() { return _objects.ToArray(); }
         private static IEnumerable<MonoBehaviour> LiveBehaviours()
         {
             return _objects.ToArray().Where(go => !go._destroyed).SelectMany(go => go.Components.ToArray()).OfType<MonoBehaviour>();
@@ -181,29 +181,37 @@ namespace UnityEngine
         }
 
         #region Messages
-        internal static MethodInfo FindMethod(Type type, string name)
+        /// <summary>The message method (none, or one parameter) and its parameter count, looked up once per type and name.</summary>
+        internal static MethodInfo FindMethod(Type type, string name, out int parameters)
         {
-            MethodInfo m;
-            if (_methods.TryGetValue((type, name), out m)) return m;
-            for (Type t = type; t != null && m == null; t = t.BaseType)
-                m = t.GetMethods(Members | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
-            _methods[(type, name)] = m;
-            return m;
+            (MethodInfo method, int parameters) found;
+            if (!_methods.TryGetValue((type, name), out found))
+            {
+                MethodInfo m = null;
+                for (Type t = type; t != null && m == null; t = t.BaseType)
+                    m = t.GetMethods(Members | BindingFlags.DeclaredOnly).FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
+                found = (m, m == null ? 0 : m.GetParameters().Length);
+                _methods[(type, name)] = found;
+            }
+            parameters = found.parameters;
+            return found.method;
         }
 
         internal static void Call(Object target, string message)
         {
-            MethodInfo m = FindMethod(target.GetType(), message);
-            if (m == null || m.GetParameters().Length != 0) return;
+            int parameters;
+            MethodInfo m = FindMethod(target.GetType(), message, out parameters);
+            if (m == null || parameters != 0) return;
             object result = Invoke(m, target, null);
             if (result is IEnumerator routine && target is MonoBehaviour mb) StartCoroutine(mb, routine);
         }
 
         internal static void CallMessage(Object target, string message, object value)
         {
-            MethodInfo m = FindMethod(target.GetType(), message);
+            int parameters;
+            MethodInfo m = FindMethod(target.GetType(), message, out parameters);
             if (m == null) return;
-            Invoke(m, target, m.GetParameters().Length == 0 ? null : new[] { value });
+            Invoke(m, target, parameters == 0 ? null : new[] { value });
         }
 
         private static object Invoke(MethodInfo m, object target, object[] args)

@@ -58,13 +58,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, false); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, false); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Engine.Clone(original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T copy = (T)Engine.Clone(original, null, false);
-            Transform t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return copy;
-        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Instantiate(original, position, rotation, null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             T copy = (T)Engine.Clone(original, parent, false);
@@ -269,8 +263,9 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
         public Coroutine StartCoroutine(string methodName, object value)
         {
-            MethodInfo m = Engine.FindMethod(GetType(), methodName);
-            object routine = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+            int parameters;
+            MethodInfo m = Engine.FindMethod(GetType(), methodName, out parameters);
+            object routine = m.Invoke(this, parameters == 0 ? null : new[] { value });
             Coroutine c = StartCoroutine((IEnumerator)routine);
             c.MethodName = methodName;
             return c;

@@ -198,7 +198,7 @@ namespace UnityEngine
 
         private static IEnumerable<Collider2D> Colliders()
         {
-            return Object.FindObjectsOfType<Collider2D>().Where(c => c.isActiveAndEnabled);
+            return Object.FindObjectsOfType<Collider2D>();
         }
 
         public static Collider2D OverlapPoint(Vector2 point) { return Colliders().FirstOrDefault(c => c.OverlapPoint(point)); }

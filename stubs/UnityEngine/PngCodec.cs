@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's image codec behind Texture2D.LoadImage and EncodeToPNG: 8-bit, non-interlaced PNG
 // (grey, grey and alpha, RGB, RGBA and palette), written for this project. Rows run bottom-up, as in Unity.
 using System;
+using System.Buffers.Binary;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -121,7 +122,7 @@ namespace UnityEngine
         }
 
         private static int ReadInt(byte[] d, int o) { return (d[o] << 24) | (d[o + 1] << 16) | (d[o + 2] << 8) | d[o + 3]; }
-        private static void WriteInt(byte[] d, int o, int v) { d[o] = (byte)(v >> 24); d[o + 1] = (byte)(v >> 16); d[o + 2] = (byte)(v >> 8); d[o + 3] = (byte)v; }
+        private static void WriteInt(byte[] d, int o, int v) { BinaryPrimitives.WriteInt32BigEndian(d.AsSpan(o), v); }
 
         private static void WriteChunk(Stream s, string type, byte[] body)
         {

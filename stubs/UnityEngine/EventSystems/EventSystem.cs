@@ -151,6 +151,8 @@ namespace UnityEngine.EventSystems
         internal static GameObject RaycastTop(Vector2 screenPoint)
         {
             List<(Graphic graphic, int overlay, int sorting)> hits = new List<(Graphic, int, int)>();
+            // Each root canvas is driven once a pass: nothing in between changes what driving it reads.
+            HashSet<Canvas> driven = new HashSet<Canvas>();
             foreach (Graphic g in Object.FindObjectsOfType<Graphic>())
             {
                 Canvas canvas = g.canvas;
@@ -158,7 +160,7 @@ namespace UnityEngine.EventSystems
                 GraphicRaycaster raycaster = canvas.GetComponent<GraphicRaycaster>();
                 if (raycaster == null || !raycaster.isActiveAndEnabled) continue;
                 Canvas root = canvas.rootCanvas;
-                root.DriveRootTransform();
+                if (driven.Add(root)) root.DriveRootTransform();
                 if (!RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, screenPoint, root.EventCamera)) continue;
                 hits.Add((g, root.renderMode == RenderMode.ScreenSpaceOverlay || root.EventCamera == null ? 1 : 0, root.sortingOrder));
             }

@@ -81,13 +81,11 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
-            int handle = _names.FirstOrDefault(p => p.Value == sceneName).Key;
+            int handle = GetSceneByName(sceneName).handle;
             foreach (GameObject go in new Scene(handle).GetRootGameObjects()) Object.DestroyImmediate(go);
             _names.Remove(handle);
             sceneUnloaded?.Invoke(new Scene(handle));
-            AsyncOperation op = new AsyncOperation();
-            op.Complete();
-            return op;
+            return AsyncOperation.Completed(new AsyncOperation());
         }
 
         public static Scene GetSceneByName(string name) { return new Scene(_names.FirstOrDefault(p => p.Value == name).Key); }
