@@ -129,8 +129,7 @@ public class BootstrapModelTests
     [Fact]
     public void BundlesLoadFromStreamingAssetsAndDownloadFromTheServerByTheirListedHash()
     {
-        string bundle = Path.Combine(GameHost.Server.BundleFolder, "moshling_test");
-        Directory.CreateDirectory(bundle);
+        string bundle = GameScene.ServeBundle("moshling_test");
         File.WriteAllText(Path.Combine(bundle, "info.json"), "{\"name\":\"test\"}");
         GameHost.StartToLicence();
         AssetBundleManager manager = Singleton<AssetBundleManager>.Instance;

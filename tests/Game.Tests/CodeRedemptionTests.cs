@@ -35,14 +35,7 @@ public class CodeRedemptionTests
 
     private static T WaitFor<T>() where T : UnityEngine.Object
     {
-        Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 600);
-        return UnityEngine.Object.FindObjectOfType<T>();
-    }
-
-    private static void Tap(Component root, string path)
-    {
-        root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
-        Engine.Run(2);
+        return SaveFirebaseTests.WaitFor<T>(600);
     }
 
     /// <summary>The code window opened by its button (the map's, the gift room's), the code typed and cracked: the
@@ -55,10 +48,10 @@ public class CodeRedemptionTests
         CodeCrackerView cracker = WaitFor<CodeCrackerView>();
         cracker.transform.Find("Code").GetComponent<InputField>().text = code;
         Text message = cracker.transform.Find("Message").GetComponent<Text>();
-        Tap(cracker, "Crack");
+        SaveFirebaseTests.Tap(cracker, "Crack");
         Engine.RunUntil(() => cracker == null || message.text != "", 400);
         if (cracker == null) return null;
-        Tap(cracker, "Close");
+        SaveFirebaseTests.Tap(cracker, "Close");
         return message.text;
     }
 
@@ -152,8 +145,7 @@ public class CodeRedemptionTests
 
     private static string ScanError()
     {
-        ErrorPopUpView error = WaitFor<ErrorPopUpView>();
-        return error == null ? null : error.transform.Find("Message").GetComponent<Text>().text;
+        return SaveFirebaseTests.ErrorShown(600);
     }
 
     [Fact]
@@ -198,7 +190,7 @@ public class CodeRedemptionTests
             HoldUpQrCode(text);
             Assert.Equal(LocalizationManager.GetText("ui_scan_error_not_recognised"), ScanError());
             Assert.False(scanner.transform.Find("Camera").gameObject.activeSelf);
-            Tap(UnityEngine.Object.FindObjectOfType<ErrorPopUpView>(), "Ok");
+            SaveFirebaseTests.Tap(UnityEngine.Object.FindObjectOfType<ErrorPopUpView>(), "Ok");
             Assert.True(scanner.transform.Find("Camera").gameObject.activeSelf);
         }
         Assert.Empty(game.GameModel.RedeemedCardCodes);
@@ -215,7 +207,7 @@ public class CodeRedemptionTests
         Assert.False(MapScene.Button("CodeCracker").interactable);
 
         Assert.Equal(LocalizationManager.GetText("ui_info_no_camera_desc"), ScanError());
-        Tap(UnityEngine.Object.FindObjectOfType<ErrorPopUpView>(), "Ok");
+        SaveFirebaseTests.Tap(UnityEngine.Object.FindObjectOfType<ErrorPopUpView>(), "Ok");
         Assert.True(MapScene.Button("CodeCracker").interactable);
         Assert.True(scanner == null);
     }

@@ -30,12 +30,7 @@ public class DailyWheelTests : System.IDisposable
     public void TheMapsWheelGivesThePrizeItStopsOnOnceADay()
     {
         RegisterWheelPrefab();
-        MapScene.Register();
-        _game = GameScene.Start(() =>
-        {
-            GameScene.ReturningPlayer();
-            PersistanceSystem.PersistData(PersistanceKey.UNLOCKED_CONTENT, LockedContentType.Map.ToString());
-        });
+        _game = GameScene.Start(ShopMapTests.ReturningPlayerWithTheMap);
         MapScene.Open();
         GameModel gameModel = _game.GameModel;
         int items = ItemCount(gameModel);
@@ -224,9 +219,9 @@ public class DailyWheelTests : System.IDisposable
                 GameObject bulb = Child(wheel, "Bulb" + i, false);
                 WheelLightBulbView bulbView = bulb.AddComponent<WheelLightBulbView>();
                 SpriteRenderer light = bulb.AddComponent<SpriteRenderer>();
-                light.sprite = Bulb("off");
+                light.sprite = TreehouseRoomScene.Placeholder("off");
                 Set(bulbView, "_lightBulb", light);
-                Set(bulbView, "_lightOn", Bulb("on"));
+                Set(bulbView, "_lightOn", TreehouseRoomScene.Placeholder("on"));
                 Set(bulbView, "_lightOff", light.sprite);
                 bulbs.Add(bulbView);
             }
@@ -246,13 +241,6 @@ public class DailyWheelTests : System.IDisposable
             Set(controller, "_spinButton", Add<Button>(root, "SpinButton"));
             Set(controller, "_closeButton", Add<Button>(root, "CloseButton"));
         });
-    }
-
-    private static Sprite Bulb(string name)
-    {
-        Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-        sprite.name = name;
-        return sprite;
     }
 
     private static List<WheelPanelView> Panels(GameObject wheelRoot, string name)

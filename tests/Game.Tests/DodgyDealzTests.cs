@@ -29,8 +29,7 @@ public class DodgyDealzTests
         GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
         Engine.RegisterScene("DodgyDealz", BuildScene);
         DodgyDealzPlayAreaController area = GameScene.LoadPlayArea<DodgyDealzPlayAreaController>("DodgyDealz");
-        Object.FindObjectOfType<WallpapersTab>().GetComponent<Button>().onClick.Invoke();
-        Engine.Run(20);
+        InventoryScene.OpenTab<WallpapersTab>();
         return area;
     }
 

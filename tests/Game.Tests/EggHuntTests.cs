@@ -19,9 +19,10 @@ public class EggHuntTests
         { HiddenEggSpot.MAP_SPOT_1, HiddenEggSpot.MAP_SPOT_2, HiddenEggSpot.MAP_SPOT_3, HiddenEggSpot.MAP_SPOT_4 };
 
     // The animation clips: a trigger plays a clip whose event the AnimationEventReciever beside the animator gets.
-    private static readonly Dictionary<string, string> ClipEvents = new Dictionary<string, string>
+    private static readonly Dictionary<string, string[]> ClipEvents = new Dictionary<string, string[]>
     {
-        { "show", "addEgg" }, { "addEgg", "hide" }, { "hide", "done" }, { "lastEggFound", "lastEggFoundDone" }, { "Play", "OnAnimEnd" }
+        { "show", new[] { "addEgg" } }, { "addEgg", new[] { "hide" } }, { "hide", new[] { "done" } },
+        { "lastEggFound", new[] { "lastEggFoundDone" } }, { "Play", new[] { "OnAnimEnd" } }
     };
 
     private readonly AwardListener _awards = new AwardListener();
@@ -54,9 +55,9 @@ public class EggHuntTests
         Assert.True(views.Length >= 2);
         Assert.All(views, v => Assert.True(hiddenEggs.DoEggSpotHaveHiddenEgg(Spot(v))));
 
-        TapAt(Vector3.one * 20f);
+        InventoryScene.TapAt(Vector3.one * 20f);
         Assert.False(hiddenEggs.IsEggCollectionLocked());
-        TapAt(Camera.main.WorldToScreenPoint(views[0].transform.position));
+        InventoryScene.TapAt(Camera.main.WorldToScreenPoint(views[0].transform.position));
         Engine.Run(10);
         PlayAnimations();
         Engine.Run(2);
@@ -73,7 +74,7 @@ public class EggHuntTests
         GameScene.WatchSpecialHatch();
         Assert.True(_gameModel.MoshlingLibrary.HasUnlockedMoshling(redeemed.moshlingID));
 
-        TapAt(Camera.main.WorldToScreenPoint(views[1].transform.position));
+        InventoryScene.TapAt(Camera.main.WorldToScreenPoint(views[1].transform.position));
         Engine.Run(10);
         PlayAnimations();
         Assert.Equal(2, _awards.events.OfType<MoshlingRedeemedEvent>().Count());
@@ -88,7 +89,7 @@ public class EggHuntTests
         int items = MoshlingsTests.Items(_gameModel);
 
         HiddenEggView view = SetUpMap(_gameModel.HiddenEggsModel)[0];
-        TapAt(Camera.main.WorldToScreenPoint(view.transform.position));
+        InventoryScene.TapAt(Camera.main.WorldToScreenPoint(view.transform.position));
         Engine.Run(10);
         PlayAnimations();
         int moshling = Assert.Single(_awards.events.OfType<MoshlingRedeemedEvent>()).moshlingID;
@@ -113,7 +114,7 @@ public class EggHuntTests
         Assert.Equal(3, hiddenEggs.HiddenEggsFoundAmount);
         HiddenEggView view = Assert.Single(SetUpMap(hiddenEggs));
 
-        TapAt(Camera.main.WorldToScreenPoint(view.transform.position));
+        InventoryScene.TapAt(Camera.main.WorldToScreenPoint(view.transform.position));
         Engine.Run(10);
         PlayAnimations();
 
@@ -147,18 +148,17 @@ public class EggHuntTests
         Assert.Equal(4, level.GetComponentInChildren<RawImage>().texture.width);
         Transform locations = level.Find("EggLocations");
         Assert.Equal(new[] { false, false, false, true, false }, Enumerable.Range(0, 5).Select(i => locations.GetChild(i).gameObject.activeSelf));
-        EggView eggView = (EggView)typeof(EggHuntMinigame).GetField("_eggView", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-            .GetValue(level.GetComponent<EggHuntMinigame>());
+        EggView eggView = (EggView)TreehouseScene.Field(level.GetComponent<EggHuntMinigame>(), "_eggView");
         Assert.Equal("Egg" + egg.eggColorIndex, eggView.Body.GetComponent<SpriteRenderer>().sprite.name);
         Vector3 eggOnScreen = Camera.main.WorldToScreenPoint(eggView.transform.position);
         Assert.True(((Vector2)eggOnScreen - new Vector2(0.675f * Screen.width, 0.3f * Screen.height)).magnitude < 0.1f);
 
-        TapAt(eggOnScreen);
+        InventoryScene.TapAt(eggOnScreen);
         Assert.True(eggView.gameObject.activeSelf);
         GameObject.Find("Go").GetComponent<Button>().onClick.Invoke();
-        TapAt(eggOnScreen + new Vector3(80, 0));
+        InventoryScene.TapAt(eggOnScreen + new Vector3(80, 0));
         Assert.True(eggView.gameObject.activeSelf);
-        TapAt(eggOnScreen);
+        InventoryScene.TapAt(eggOnScreen);
         Assert.False(eggView.gameObject.activeSelf);
         Assert.Equal("True", PersistanceSystem.GetValueFor(PersistanceKey.EGG_HUNT_COMPLETED));
 
@@ -174,6 +174,7 @@ public class EggHuntTests
     private void StartGame(System.Action earlierToday = null)
     {
         GameHost.BootstrapBehindTheLicence();
+        GameScene.Register();
         RegisterEggControllerPrefabs();
         if (earlierToday != null) earlierToday();
         _gameModel = new GameModel();
@@ -202,31 +203,9 @@ public class EggHuntTests
         return Object.FindObjectsOfType<HiddenEggView>();
     }
 
-    private static void TapAt(Vector3 screenPosition)
-    {
-        Input.mousePosition = screenPosition;
-        Input.SetMouseButton(0, true);
-        Engine.Step();
-        Input.SetMouseButton(0, false);
-        Engine.Step();
-    }
-
     private static void PlayAnimations()
     {
-        for (int round = 0; round < 10; round++)
-        {
-            foreach (Animator animator in Object.FindObjectsOfType<Animator>())
-            {
-                foreach (string trigger in animator.SetTriggers.ToList())
-                {
-                    animator.ResetTrigger(trigger);
-                    string clipEvent;
-                    AnimationEventReciever reciever = animator.GetComponent<AnimationEventReciever>();
-                    if (reciever != null && ClipEvents.TryGetValue(trigger, out clipEvent)) reciever.OnAnimationEvent(clipEvent);
-                }
-            }
-            Engine.Step();
-        }
+        GameScene.PlayAnimations(ClipEvents, 10);
     }
 
     private static void BuildMapScene()
@@ -269,7 +248,6 @@ public class EggHuntTests
 
     private static void RegisterEggControllerPrefabs()
     {
-        GameScene.Register();
         GameScene.RegisterEggPrefab();
         GameScene.RegisterSpecialEggController();
         MapScene.RegisterEggsFoundBar();

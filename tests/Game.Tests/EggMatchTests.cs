@@ -179,8 +179,8 @@ public class EggMatchTests
         Set(view, "_eggMatchTimerView", Add<EggMatchTimerView>(view.gameObject, "Timer"));
         EggMatchSurvivalLivesView lives = Add<EggMatchSurvivalLivesView>(view.gameObject, "Lives");
         Set(lives, "_lifePrefab", Add<Image>(lives.gameObject, "LifePrefab"));
-        Set(lives, "_activeLifeSprite", Placeholder("Life"));
-        Set(lives, "_inactiveLifeSprite", Placeholder("LifeLost"));
+        Set(lives, "_activeLifeSprite", TreehouseRoomScene.Placeholder("Life"));
+        Set(lives, "_inactiveLifeSprite", TreehouseRoomScene.Placeholder("LifeLost"));
         Set(view, "_livesView", lives);
 
         GameObject modes = Child(canvas, "ModeSelection");
@@ -217,12 +217,5 @@ public class EggMatchTests
         Set(egg, "_moshlingHolder", Child(prefab, "Moshling").transform);
         Set(prefab.AddComponent<EggMatchAnimEventHandler>(), "_eggMatchEgg", egg);
         return egg;
-    }
-
-    private static Sprite Placeholder(string name)
-    {
-        Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-        sprite.name = name;
-        return sprite;
     }
 }

@@ -5,7 +5,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using PaintCraft.Canvas.Configs;
 using PaintCraft.Controllers;
@@ -340,11 +339,9 @@ public class GalleryTests
     /// counts itself offline, and the competition banners), with the art competition fetched (when there is one).</summary>
     private static GameController StartGame()
     {
-        string mails = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"))).FullName;
-        File.WriteAllText(Path.Combine(mails, "moshimail.json"), "{\"mails\": []}");
+        string mails = GameScene.ServeMail();
         foreach (string banner in new[] { "competition_banner.png", "competition_runner_up.png" })
             File.WriteAllBytes(Path.Combine(mails, banner), new Texture2D(4, 2).EncodeToPNG());
-        GameHost.Server.MailFolder = mails;
         GameController game = GameScene.Start(GameScene.ReturningPlayer);
         GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
         bool fetched = false;
@@ -468,12 +465,7 @@ public class GalleryTests
 
     private static T Field<T>(object target, string name)
     {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null) return (T)field.GetValue(target);
-        }
-        throw new MissingFieldException(target.GetType().Name, name);
+        return (T)TreehouseScene.Field(target, name);
     }
 
     // ---- The host's part: the Googenheim scene -------------------------------------------------------------------
@@ -483,7 +475,7 @@ public class GalleryTests
         GameObject root = Root("GoogenheimPlayArea");
         GoogenheimPlayAreaController area = root.AddComponent<GoogenheimPlayAreaController>();
         SpriteSeedModel seeds = ScriptableObject.CreateInstance<SpriteSeedModel>();
-        seeds.seedSprites = Enumerable.Range(0, 10).Select(i => NewSprite("seed" + i)).ToArray();
+        seeds.seedSprites = Enumerable.Range(0, 10).Select(i => TreehouseRoomScene.Placeholder("seed" + i)).ToArray();
         GalleryFrameDataModel frames = FrameData();
 
         FullScreenArtViewer viewer = Add<FullScreenArtViewer>(root, "FullScreenViewer");
@@ -786,7 +778,7 @@ public class GalleryTests
         BannerEditToolsView tools = Add<BannerEditToolsView>(go, "EditTools");
         foreach (string button in new[] { "Edit", "Delete", "Submit" }) Set(tools, "_" + button.ToLower() + "Button", Add<Button>(tools.gameObject, button));
         Set(tools, "_submitImg", Add<Image>(tools.gameObject, "SubmitImage"));
-        Set(tools, "_offLineSprite", NewSprite("offline"));
+        Set(tools, "_offLineSprite", TreehouseRoomScene.Placeholder("offline"));
         Set(frame, "_bannerEditToolsView", tools);
         Set(frame, "_winnerIcon", Add<Image>(go, "Winner"));
         return frame;
@@ -853,12 +845,5 @@ public class GalleryTests
         brush.Size = size;
         brush.Hardness = hardness;
         return brush;
-    }
-
-    private static Sprite NewSprite(string name)
-    {
-        Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
-        sprite.name = name;
-        return sprite;
     }
 }

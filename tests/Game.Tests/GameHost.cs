@@ -121,4 +121,13 @@ public class Recorder : IEventListener
     private readonly List<IEvent> _events;
     public Recorder(List<IEvent> events) { _events = events; }
     public bool HandleEvent(IEvent evt) { _events.Add(evt); return true; }
+
+    /// <summary>The events of those names from now on, kept by one recorder listening to them all.</summary>
+    public static List<IEvent> Listen(params string[] eventNames)
+    {
+        List<IEvent> events = new List<IEvent>();
+        Recorder recorder = new Recorder(events);
+        foreach (string eventName in eventNames) Singleton<EventManager>.Instance.AddListener(recorder, eventName);
+        return events;
+    }
 }

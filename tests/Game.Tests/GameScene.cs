@@ -135,14 +135,31 @@ public static class GameScene
 
     public static void ReturningPlayer()
     {
+        ReturningPlayer("ADOPTED");
+    }
+
+    /// <summary>As ReturningPlayer, the adopted moshling under that code, the other moshlings in the collection too.</summary>
+    public static void ReturningPlayer(string adoptedCode, params int[] others)
+    {
         GameModel model = new GameModel();
         MoshlingLibrary moshlings = model.MoshlingLibrary;
-        int adopted = moshlings.AddCustomMoshling("Bubbles", 1, 2, 1, 0, 1, 2, "ADOPTED");
+        int adopted = moshlings.AddCustomMoshling("Bubbles", 1, 2, 1, 0, 1, 2, adoptedCode);
         moshlings.UnlockNewMoshling(adopted, model, false);
         moshlings.UnlockNewMoshling(FavouriteMoshling, model, false);
+        foreach (int id in others) moshlings.UnlockNewMoshling(id, model, false);
         moshlings.ChangeFavouriteMoshling(moshlings.GetMoshlingInfo(FavouriteMoshling));
         GameHost.Restart();
         PersistanceSystem.LoadAllData();
+    }
+
+    /// <summary>The MoshiMail feed on the server (no mails unless given), in a new folder the server answers from; with
+    /// it the online services are up and the game counts itself online. Returns the folder.</summary>
+    public static string ServeMail(string feed = "{\"mails\": []}")
+    {
+        string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"))).FullName;
+        File.WriteAllText(Path.Combine(folder, "moshimail.json"), feed);
+        GameHost.Server.MailFolder = folder;
+        return folder;
     }
 
     private static void Build()
@@ -265,19 +282,8 @@ public static class GameScene
         Set(area, "_eggAnimator", egg.AddComponent<Animator>());
         Set(area, "_eggAnimationEventReciever", egg.AddComponent<AnimationEventReciever>());
         Set(area, "_eggTarget", egg.transform);
-        egg.AddComponent<PolygonCollider2D>();
-        EggHatchController hatch = egg.AddComponent<EggHatchController>();
-        Set(hatch, "_midSectionCollider", Child(egg, "MidSection", false).AddComponent<PolygonCollider2D>());
-        GameObject crack = Engine.CreatePrefab("Crack");
-        crack.AddComponent<SpriteRenderer>();
-        Set(hatch, "_centralCrackPrefabs", new[] { crack });
-        Set(hatch, "_edgeCrackPrefabs", new[] { crack });
-        Set(hatch, "_crackSounds", new[] { new AudioClip { name = "crack" } });
-        Set(area, "_hatchController", hatch);
-        EggHatchTimer timer = Add<EggHatchTimer>(ui, "EggTimer");
-        Set(timer, "_timerGroup", Child(timer.gameObject, "Group"));
-        Set(timer, "_timeLabel", Add<Text>(timer.gameObject, "Time"));
-        Set(area, "_eggHatchTimer", timer);
+        Set(area, "_hatchController", HatchController<EggHatchController>(egg));
+        Set(area, "_eggHatchTimer", EggTimer(ui));
 
         GameObject reveal = Child(ui, "HatchAnimation");
         MoshlingHatchAnimation animation = reveal.AddComponent<MoshlingHatchAnimation>();
@@ -288,6 +294,65 @@ public static class GameScene
         reveal.SetActive(false);
         Set(controller, "_moshlingHatchAnimation", animation);
         Activate(scene);
+    }
+
+    /// <summary>An egg's hatch controller: the egg's collider and its mid section's, the cracks (one prefab, new unless
+    /// given, for the centre and the edges) and the crack sound.</summary>
+    public static T HatchController<T>(GameObject egg, GameObject crack = null) where T : EggHatchController
+    {
+        egg.AddComponent<PolygonCollider2D>();
+        T hatch = egg.AddComponent<T>();
+        Set(hatch, "_midSectionCollider", Child(egg, "MidSection", false).AddComponent<PolygonCollider2D>());
+        if (crack == null)
+        {
+            crack = Engine.CreatePrefab("Crack");
+            crack.AddComponent<SpriteRenderer>();
+        }
+        Set(hatch, "_centralCrackPrefabs", new[] { crack });
+        Set(hatch, "_edgeCrackPrefabs", new[] { crack });
+        Set(hatch, "_crackSounds", new[] { new AudioClip { name = "crack" } });
+        return hatch;
+    }
+
+    /// <summary>The egg hatch timer (the Sanctuary's, the map's) under the parent: its group and time label.</summary>
+    public static EggHatchTimer EggTimer(GameObject parent)
+    {
+        EggHatchTimer timer = Add<EggHatchTimer>(parent, "EggTimer");
+        Set(timer, "_timerGroup", Child(timer.gameObject, "Group"));
+        Set(timer, "_timeLabel", Add<Text>(timer.gameObject, "Time"));
+        return timer;
+    }
+
+    /// <summary>Plays what the animators' clips would, frame after frame: each trigger set is reset and its clip's
+    /// events (clipEvents) go to the AnimationEventReciever beside the animator.</summary>
+    public static void PlayAnimations(Dictionary<string, string[]> clipEvents, int frames)
+    {
+        for (int frame = 0; frame < frames; frame++)
+        {
+            foreach (Animator animator in Object.FindObjectsOfType<Animator>())
+            {
+                foreach (string trigger in animator.SetTriggers.ToList())
+                {
+                    animator.ResetTrigger(trigger);
+                    AnimationEventReciever reciever = animator.GetComponent<AnimationEventReciever>();
+                    string[] events;
+                    if (reciever != null && clipEvents.TryGetValue(trigger, out events))
+                        foreach (string clipEvent in events) reciever.OnAnimationEvent(clipEvent);
+                }
+            }
+            Engine.Step();
+        }
+    }
+
+    /// <summary>The shared_map Settings view as the map opens it: its bundle loaded, the prefab put under the canvas
+    /// (not set up).</summary>
+    public static SettingsView Settings(Transform canvas)
+    {
+        bool loaded = false;
+        Singleton<AssetBundleManager>.Instance.LoadIndividualBundle(AssetBundleType.SCENES, "shared_map", () => loaded = true);
+        Engine.RunUntil(() => loaded);
+        GameObject prefab = Singleton<AssetBundleLibrary>.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_map", "Settings");
+        return Object.Instantiate(prefab.GetComponent<SettingsView>(), canvas);
     }
 
     /// <summary>What every hatch animation shows: the reward (animated) with its name and description, the backgrounds

@@ -88,11 +88,7 @@ public class GameSceneTests
     public void SettingsTogglesPersistAndMuteTheAudioAndItsLinksOpenPastTheParentalGate()
     {
         GameController game = GameScene.Start();
-        bool loaded = false;
-        Singleton<AssetBundleManager>.Instance.LoadIndividualBundle(AssetBundleType.SCENES, "shared_map", () => loaded = true);
-        Engine.RunUntil(() => loaded);
-        GameObject prefab = Singleton<AssetBundleLibrary>.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_map", "Settings");
-        SettingsView settings = UnityEngine.Object.Instantiate(prefab.GetComponent<SettingsView>(), game.GetPopUpCanvas().transform);
+        SettingsView settings = GameScene.Settings(game.GetPopUpCanvas().transform);
         bool closed = false;
         settings.Setup(game.GameModel, "ADOPTED", () => closed = true, game.GetPopUpConstantRatioCanvas());
 

@@ -92,12 +92,25 @@ public static class InventoryScene
     /// <summary>A finger taps the object where it is on screen.</summary>
     public static void Tap(Component target)
     {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
+        TapAt(Camera.main.WorldToScreenPoint(target.transform.position));
+        Input.mousePosition = Lifted;
+    }
+
+    /// <summary>A finger pressed on a point of the screen and lifted the next frame (where it stays).</summary>
+    public static void TapAt(Vector3 screen)
+    {
+        Input.mousePosition = screen;
         Input.SetMouseButton(0, true);
         Engine.Step();
         Input.SetMouseButton(0, false);
         Engine.Step();
-        Input.mousePosition = Lifted;
+    }
+
+    /// <summary>The inventory's tab of that kind tapped, and its page shown.</summary>
+    public static void OpenTab<T>() where T : InventoryTab
+    {
+        Object.FindObjectOfType<T>().GetComponent<Button>().onClick.Invoke();
+        Engine.Run(20);
     }
 
     /// <summary>A finger presses the object, drags it to a point of the world over a few frames and lifts.</summary>

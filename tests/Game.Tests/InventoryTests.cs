@@ -27,12 +27,6 @@ public class InventoryTests
         Engine.Run(10);
     }
 
-    private static void OpenTab<T>() where T : InventoryTab
-    {
-        Object.FindObjectOfType<T>().GetComponent<Button>().onClick.Invoke();
-        Engine.Run(20);
-    }
-
     private static int[] Shown()
     {
         return InventoryScene.Icons().Select(i => i.itemModel.itemID).ToArray();
@@ -47,7 +41,7 @@ public class InventoryTests
     public void TheRoomInventoryListsATabPageByPageAndPutsAWallpaperUpReturningTheOldOne()
     {
         OpenRoom(model => { for (int id = 2; id < 12; id++) model.InventoryModel.AddItem(ItemType.FOOD, id); });
-        OpenTab<FoodTab>();
+        InventoryScene.OpenTab<FoodTab>();
         int[] foods = _model.InventoryModel.items[ItemType.FOOD].Select(i => i.itemID).ToArray();
         Assert.Equal(12, foods.Length);
         Assert.Equal(foods.Take(8), Shown());
@@ -64,7 +58,7 @@ public class InventoryTests
         Assert.NotNull(PageButton("Previous"));
         Assert.Equal(new[] { Color.white, Color.black }, pages.Select(p => p.GetComponent<Image>().color));
 
-        OpenTab<WallpapersTab>();
+        InventoryScene.OpenTab<WallpapersTab>();
         TreehouseRoomModel roomModel = _model.TreehouseModel.GetTreehouseRoomModel(0);
         int oldWall = roomModel.GetBackground();
         int[] walls = Shown();
@@ -79,7 +73,7 @@ public class InventoryTests
     public void FurniturePutInTheRoomAndDraggedBackOverTheInventoryReturnsToItAfterItsOpenTabIsTapped()
     {
         OpenRoom();
-        OpenTab<FurnitureTab>();
+        InventoryScene.OpenTab<FurnitureTab>();
         int[] furniture = Shown();
         ItemModel chair = InventoryScene.Icons()[0].itemModel;
         InventoryScene.Tap(InventoryScene.Icons()[0]);
@@ -89,7 +83,7 @@ public class InventoryTests
         Assert.Equal(furniture.Skip(1), Shown());
         Assert.Contains(chair.Serialize(), _model.TreehouseModel.GetTreehouseRoomModel(0).GetRoomFurniture());
 
-        OpenTab<FurnitureTab>();
+        InventoryScene.OpenTab<FurnitureTab>();
         InventoryScene.Drag(placed, Object.FindObjectOfType<InventoryView>().transform.position);
         Engine.Run(25);
         Assert.Empty(Object.FindObjectsOfType<TreehouseRoomItem>());
@@ -131,7 +125,7 @@ public class InventoryTests
         Assert.Equal(new[] { 2, 3, 4 }, _model.InventoryModel.items[ItemType.MOSHLING].Select(m => m.itemID).OrderBy(i => i));
         Assert.Equal(new[] { 2, 3 }, Shown().OrderBy(i => i));
 
-        OpenTab<FurnitureTab>();
+        InventoryScene.OpenTab<FurnitureTab>();
         Assert.Equal(new[] { 1, 4 }, Shown());
     }
 
@@ -146,14 +140,14 @@ public class InventoryTests
         Assert.Equal("ui_inventory_no_moshlings", label.Key);
         Assert.False(noItems.transform.Find("Visit").gameObject.activeSelf);
 
-        OpenTab<PotionTab>();
+        InventoryScene.OpenTab<PotionTab>();
         Assert.Empty(Shown());
         Assert.Equal("ui_inventory_no_potions", label.Key);
         Assert.Equal(LocalizationManager.GetText("ui_inventory_no_potions"), label.text);
-        OpenTab<MoshlingTab>();
+        InventoryScene.OpenTab<MoshlingTab>();
         Assert.Equal("ui_gift_inventory_no_moshlings", label.Key);
 
-        OpenTab<PotionTab>();
+        InventoryScene.OpenTab<PotionTab>();
         noItems.transform.Find("Visit").GetComponent<Button>().onClick.Invoke();
         Assert.Equal("PotionCommotion", GameScene.Loading());
     }

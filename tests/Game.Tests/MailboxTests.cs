@@ -448,8 +448,7 @@ public class MailboxTests
         Tap(room.transform.Find("ConfirmFriend"), "selectButton");
         Engine.RunUntil(() => !room.transform.Find("FriendPicker").gameObject.activeSelf, 100);
 
-        UnityEngine.Object.FindObjectOfType<FoodTab>().GetComponent<Button>().onClick.Invoke();
-        Engine.Run(20);
+        InventoryScene.OpenTab<FoodTab>();
         InventoryScene.Tap(InventoryScene.Icons().Find(icon => icon.itemModel.itemID == 6));
         AnimationEnds(room, "giftAnimator", "PackageGift", "complete");
         AnimationEnds(room, "roomAnimator", "PanDown", "PanDownComplete");

@@ -27,8 +27,7 @@ public static class MapScene
         GameHost.Server.WriteDatabase("artcompetition", "{\"info\":{\"topic\":\"Space\"}}");
         if (GameHost.Server.MailFolder == null || !File.Exists(Path.Combine(GameHost.Server.MailFolder, "moshimail.json")))
         {
-            GameHost.Server.MailFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", "map-mail")).FullName;
-            File.WriteAllText(Path.Combine(GameHost.Server.MailFolder, "moshimail.json"), "{\"mails\": []}");
+            GameScene.ServeMail();
         }
         RegisterEggsFoundBar();
     }
@@ -65,11 +64,7 @@ public static class MapScene
     public static void TapTree(int id)
     {
         RoxTree tree = Object.FindObjectsOfType<RoxTree>().Single(t => t.id == id);
-        Input.mousePosition = Camera.main.WorldToScreenPoint(tree.transform.position);
-        Input.SetMouseButton(0, true);
-        Engine.Step();
-        Input.SetMouseButton(0, false);
-        Engine.Step();
+        InventoryScene.TapAt(Camera.main.WorldToScreenPoint(tree.transform.position));
     }
 
     private static void Build()
@@ -128,10 +123,7 @@ public static class MapScene
         Set(home, "_homeOverlay", home.gameObject.AddComponent<Image>());
         Set(home, "_homeSprites", new[] { "home_red", "home_blue", "home_green", "home_yellow" });
         Set(playArea, "_mapHomeButton", home);
-        EggHatchTimer timer = Add<EggHatchTimer>(canvas, "EggTimer");
-        Set(timer, "_timerGroup", Child(timer.gameObject, "Group"));
-        Set(timer, "_timeLabel", Add<Text>(timer.gameObject, "Time"));
-        Set(playArea, "_eggHatchTimer", timer);
+        Set(playArea, "_eggHatchTimer", GameScene.EggTimer(canvas));
 
         GameObject mail = Child(canvas, "MailNotification");
         mail.AddComponent<Button>();

@@ -36,30 +36,12 @@ public class MoshlingsTests : System.IDisposable
 
     private static void PlayAnimations(int frames = 10)
     {
-        for (int frame = 0; frame < frames; frame++)
-        {
-            foreach (Animator animator in Object.FindObjectsOfType<Animator>())
-            {
-                foreach (string trigger in animator.SetTriggers.ToList())
-                {
-                    animator.ResetTrigger(trigger);
-                    AnimationEventReciever reciever = animator.GetComponent<AnimationEventReciever>();
-                    string[] events;
-                    if (reciever != null && ClipEvents.TryGetValue(trigger, out events))
-                        foreach (string clipEvent in events) reciever.OnAnimationEvent(clipEvent);
-                }
-            }
-            Engine.Step();
-        }
+        GameScene.PlayAnimations(ClipEvents, frames);
     }
 
     private static void TapAt(Vector3 worldPosition)
     {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(worldPosition);
-        Input.SetMouseButton(0, true);
-        Engine.Step();
-        Input.SetMouseButton(0, false);
-        Engine.Step();
+        InventoryScene.TapAt(Camera.main.WorldToScreenPoint(worldPosition));
     }
 
     private static AudioClip Clip(string name)
@@ -128,8 +110,7 @@ public class MoshlingsTests : System.IDisposable
     public void AnEggWonIsHatchedTheNextDayIntoAMoshlingAddedToTheCollection()
     {
         RegisterEggPrefabs();
-        ServeCollectionBundles();
-        Engine.RegisterScene("MoshlingCollection", BuildMoshlingCollectionScene);
+        RegisterCollectionScene();
         GameModel model = GameScene.Start(GameScene.ReturningPlayer).GameModel;
         GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
         Singleton<EventManager>.Instance.TriggerEvent(new AwardEggEvent());
@@ -233,15 +214,7 @@ public class MoshlingsTests : System.IDisposable
 
     private static void RegisterEggPrefabs()
     {
-        Prefab("shared_eggcontroller", "MoshlingEgg", prefab =>
-        {
-            EggView egg = prefab.AddComponent<EggView>();
-            GameObject body = Child(prefab, "Body", false);
-            Set(egg, "_body", body);
-            Set(egg, "_bodyRenderer", body.AddComponent<SpriteRenderer>());
-            Set(egg, "_colourSprites", new Sprite[EggInventory.EGG_COLOURS]);
-            Set(egg, "_outline", Child(prefab, "Outline", false));
-        });
+        GameScene.RegisterEggPrefab();
         RegisterKeepDuplicatePopup();
     }
 
@@ -272,8 +245,7 @@ public class MoshlingsTests : System.IDisposable
     [Fact]
     public void TheCollectionListsTheLibrarysSetsAndItsInfoPopupMakesAMoshlingTheFavourite()
     {
-        ServeCollectionBundles();
-        Engine.RegisterScene("MoshlingCollection", BuildMoshlingCollectionScene);
+        RegisterCollectionScene();
         GameModel model = GameScene.Start(() => ReturningPlayerWith(2)).GameModel;
         MoshlingLibrary library = model.MoshlingLibrary;
         SanctuaryPlayAreaController sanctuary = GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
@@ -385,11 +357,11 @@ public class MoshlingsTests : System.IDisposable
         Assert.True(superSnoodle.Find("Eggs/CleanedEgg").gameObject.activeSelf);
         Assert.Equal("9#True#False", PersistanceSystem.GetValueFor(PersistanceKey.SUPER_MOSHLING_EGGS));
 
-        EventLog spoons = new EventLog(typeof(ShowSpoonsPopupEvent).ToString());
+        List<IEvent> spoons = Recorder.Listen(typeof(ShowSpoonsPopupEvent).ToString());
         superSnoodle.Find("EggButton").GetComponent<Button>().onClick.Invoke();
         PlayAnimations(40);
-        Assert.True(Engine.RunUntil(() => spoons.events.Count > 0, 200));
-        Assert.False(((ShowSpoonsPopupEvent)Assert.Single(spoons.events)).useSpoon);
+        Assert.True(Engine.RunUntil(() => spoons.Count > 0, 200));
+        Assert.False(((ShowSpoonsPopupEvent)Assert.Single(spoons)).useSpoon);
         Assert.Null(GameScene.Loading());
         Assert.False(model.MoshlingLibrary.HasUnlockedMoshling(9));
     }
@@ -397,12 +369,10 @@ public class MoshlingsTests : System.IDisposable
     /// <summary>The collection and Bumbletron scenes, the Bumbletron's video, and an empty mail feed (the game online).</summary>
     private static void SetUpBumbletron()
     {
-        ServeCollectionBundles();
-        Engine.RegisterScene("MoshlingCollection", BuildMoshlingCollectionScene);
+        RegisterCollectionScene();
         Engine.RegisterScene("Bumbletron", BuildBumbletronScene);
         System.IO.File.WriteAllBytes(System.IO.Path.Combine(GameHost.Server.VideoFolder, "Bumbletron.mp4"), new byte[] { 0, 0, 0, 24, 102, 116, 121, 112 });
-        GameHost.Server.MailFolder = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(GameHost.Server.BundleFolder, "..", "mails")).FullName;
-        System.IO.File.WriteAllText(System.IO.Path.Combine(GameHost.Server.MailFolder, "moshimail.json"), "{\"mails\": []}");
+        GameScene.ServeMail();
     }
 
     private static void BuildBumbletronScene()
@@ -421,14 +391,7 @@ public class MoshlingsTests : System.IDisposable
         Set(area, "_bumbletronAnimator", machine.Item2);
         Set(area, "_bumbletronAnimationEventReciever", machine.Item3);
         GameObject egg = Child(machine.Item1, "Egg", false);
-        egg.AddComponent<PolygonCollider2D>();
-        SuperMoshlingEggHatchController hatch = egg.AddComponent<SuperMoshlingEggHatchController>();
-        Set(hatch, "_midSectionCollider", Child(egg, "MidSection", false).AddComponent<PolygonCollider2D>());
-        GameObject crack = Engine.CreatePrefab("Crack");
-        crack.AddComponent<SpriteRenderer>();
-        Set(hatch, "_centralCrackPrefabs", new[] { crack });
-        Set(hatch, "_edgeCrackPrefabs", new[] { crack });
-        Set(hatch, "_crackSounds", new[] { Clip("crack") });
+        SuperMoshlingEggHatchController hatch = GameScene.HatchController<SuperMoshlingEggHatchController>(egg);
         Set(hatch, "_eggMaskMaterial", new Material((Shader)null) { name = "EggMask" });
         Set(area, "_hatchController", hatch);
         Set(area, "_tapsToCrack", 8);
@@ -442,12 +405,14 @@ public class MoshlingsTests : System.IDisposable
         Activate(root);
     }
 
-    internal static void ServeCollectionBundles()
+    /// <summary>The MoshlingCollection scene, with its sets bundle on the bundle server.</summary>
+    internal static void RegisterCollectionScene()
     {
         GameScene.ServeBundle("sets");
+        Engine.RegisterScene("MoshlingCollection", BuildMoshlingCollectionScene);
     }
 
-    internal static void BuildMoshlingCollectionScene()
+    private static void BuildMoshlingCollectionScene()
     {
         GameObject canvas = Root("GameCanvas", true);
         canvas.AddComponent<Canvas>();
@@ -599,8 +564,8 @@ public class MoshlingsTests : System.IDisposable
         Set(popup, "_closeButton", Add<Button>(go, "Close"));
         Set(popup, "_moshlingHolder", Child(go, "MoshlingHolder").transform);
         Set(popup, "_lockedMoshlingImage", Add<Image>(go, "LockedMoshling"));
-        Set(popup, "_favouriteImage", Placeholder("favourite"));
-        Set(popup, "_unfavouriteImage", Placeholder("unfavourite"));
+        Set(popup, "_favouriteImage", TreehouseRoomScene.Placeholder("favourite"));
+        Set(popup, "_unfavouriteImage", TreehouseRoomScene.Placeholder("unfavourite"));
         Button favourite = Add<Button>(go, "Favourite");
         favourite.image = favourite.gameObject.AddComponent<Image>();
         Set(popup, "_favouriteButton", favourite);
@@ -645,35 +610,12 @@ public class MoshlingsTests : System.IDisposable
         return popup;
     }
 
-    private static Sprite Placeholder(string name)
-    {
-        Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-        sprite.name = name;
-        return sprite;
-    }
-
-    private class EventLog : IEventListener
-    {
-        public readonly List<IEvent> events = new List<IEvent>();
-
-        public EventLog(params string[] names)
-        {
-            foreach (string name in names) Singleton<EventManager>.Instance.AddListener(this, name);
-        }
-
-        public bool HandleEvent(IEvent evt)
-        {
-            events.Add(evt);
-            return true;
-        }
-    }
-
     [Fact]
     public void AMoshlingNotRegisteredOfflineIsRegisteredOnRetryUnderACodeAFriendCanLookUp()
     {
         GameHost.BootstrapBehindTheLicence();
         MoshlingLibrary library = new GameModel().MoshlingLibrary;
-        EventLog registered = new EventLog(MoshlingRegisteredEvent.NAME);
+        List<IEvent> registered = Recorder.Listen(MoshlingRegisteredEvent.NAME);
         CodeGenerator generator = new GameObject("Intro").AddComponent<CodeGenerator>();
         bool? success = null;
         string server = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL");
@@ -683,14 +625,14 @@ public class MoshlingsTests : System.IDisposable
         System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
         Assert.False(success);
         Assert.Null(library.GetAdoptedMoshling());
-        Assert.Empty(registered.events);
+        Assert.Empty(registered);
 
         success = null;
         generator.Retry();
         Engine.RunUntil(() => success != null, 400);
         Assert.True(success);
         CustomMoshlingInfo adopted = (CustomMoshlingInfo)library.GetAdoptedMoshling().moshlingInfo;
-        Assert.Equal(adopted.moshlingID, ((MoshlingRegisteredEvent)Assert.Single(registered.events)).moshlingID);
+        Assert.Equal(adopted.moshlingID, ((MoshlingRegisteredEvent)Assert.Single(registered)).moshlingID);
         Assert.Equal("custom5-3", adopted.filename);
         Assert.NotEqual(adopted.likesID, adopted.dislikesID);
         Assert.Contains(adopted.moshlingID.ToString(), PersistanceSystem.GetValueFor(PersistanceKey.CUSTOM_MOSHLINGS));
@@ -784,12 +726,7 @@ public class MoshlingsTests : System.IDisposable
         {
             var egg = Animated(screen, sides[i] + "Egg");
             egg.Item1.transform.position = new Vector3(-3f + 3f * i, -1f, 0f);
-            egg.Item1.AddComponent<PolygonCollider2D>();
-            IntroEggHatchController hatch = egg.Item1.AddComponent<IntroEggHatchController>();
-            Set(hatch, "_midSectionCollider", Child(egg.Item1, "MidSection", false).AddComponent<PolygonCollider2D>());
-            Set(hatch, "_centralCrackPrefabs", new[] { crack });
-            Set(hatch, "_edgeCrackPrefabs", new[] { crack });
-            Set(hatch, "_crackSounds", new[] { Clip("crack") });
+            IntroEggHatchController hatch = GameScene.HatchController<IntroEggHatchController>(egg.Item1, crack);
             Set(hatch, "_eggSpawnPoints", Child(egg.Item1, "SpawnPoint", false).transform);
             controllers.Add(hatch);
             holders.Add(Animated(screen, sides[i] + "Holder").Item1.transform);

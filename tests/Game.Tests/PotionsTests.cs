@@ -42,8 +42,7 @@ public class PotionsTests
         _moshling = Object.FindObjectsOfType<WanderingMoshlingController>().Single(m => m.isFavorite);
         new TutorialLog(_tutorials);
         Object.FindObjectOfType<ChestInventoryButton>().Button.onClick.Invoke();
-        Object.FindObjectOfType<PotionTab>().GetComponent<Button>().onClick.Invoke();
-        Engine.Run(20);
+        InventoryScene.OpenTab<PotionTab>();
     }
 
     private int Potions(int id)

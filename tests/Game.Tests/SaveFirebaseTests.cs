@@ -39,7 +39,7 @@ public class SaveFirebaseTests
         return game;
     }
 
-    private static void Tap(Component root, string path)
+    internal static void Tap(Component root, string path)
     {
         root.transform.Find(path).GetComponent<Button>().onClick.Invoke();
         Engine.Run(2);
@@ -50,9 +50,9 @@ public class SaveFirebaseTests
         root.transform.Find(path).GetComponent<InputField>().text = text;
     }
 
-    private static T WaitFor<T>() where T : UnityEngine.Object
+    internal static T WaitFor<T>(int frames = 400) where T : UnityEngine.Object
     {
-        Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 400);
+        Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, frames);
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
@@ -62,20 +62,16 @@ public class SaveFirebaseTests
         SettingsView settings = UnityEngine.Object.FindObjectOfType<SettingsView>();
         if (settings == null)
         {
-            bool loaded = false;
-            Singleton<AssetBundleManager>.Instance.LoadIndividualBundle(AssetBundleType.SCENES, "shared_map", () => loaded = true);
-            Engine.RunUntil(() => loaded);
-            SettingsView prefab = AssetBundleLibrary.Instance.LoadGameObject(AssetBundleType.SCENES, "shared_map", "Settings").GetComponent<SettingsView>();
-            settings = UnityEngine.Object.Instantiate(prefab, game.GetPopUpConstantRatioCanvas().transform);
+            settings = GameScene.Settings(game.GetPopUpConstantRatioCanvas().transform);
             settings.Setup(game.GameModel, game.GameModel.MoshlingLibrary.GetAdoptedMoshling().moshlingInfo.code, () => { }, game.GetPopUpConstantRatioCanvas());
         }
         Tap(settings, "_saveButton");
         return WaitFor<SaveBackupOptInController>();
     }
 
-    private static string ErrorShown()
+    internal static string ErrorShown(int frames = 400)
     {
-        ErrorPopUpView error = WaitFor<ErrorPopUpView>();
+        ErrorPopUpView error = WaitFor<ErrorPopUpView>(frames);
         return error == null ? null : error.transform.Find("Message").GetComponent<Text>().text;
     }
 

@@ -36,12 +36,6 @@ public class SeasonalHubTests : IDisposable
         SeasonalEventManager.Instance.InitComponents(new GameModel());
     }
 
-    private class Recorder : IEventListener
-    {
-        public readonly List<IEvent> events = new List<IEvent>();
-        public bool HandleEvent(IEvent evt) { events.Add(evt); return true; }
-    }
-
     /// <summary>The Game scene started on a December server date of this year for a returning player; the season's
     /// treehouse prefab created as PlayAreaController creates it once the Treehouse loads.</summary>
     private static SeasonalTreehouse TwistmasTreehouse(int day, Action beforeGame = null)
@@ -55,16 +49,9 @@ public class SeasonalHubTests : IDisposable
         return UnityEngine.Object.FindObjectOfType<SeasonalTreehouse>();
     }
 
-    private static Recorder Record(string eventName)
+    private static List<string> TutorialIds(List<IEvent> tutorials)
     {
-        Recorder recorder = new Recorder();
-        EventManager.Instance.AddListener(recorder, eventName);
-        return recorder;
-    }
-
-    private static List<string> TutorialIds(Recorder recorder)
-    {
-        return recorder.events.ConvertAll(e => ((TutorialEvent)e).Request.TutorialID);
+        return tutorials.ConvertAll(e => ((TutorialEvent)e).Request.TutorialID);
     }
 
     [Fact]
@@ -88,9 +75,9 @@ public class SeasonalHubTests : IDisposable
         TwistmasTreeItem tree = hall.GetComponentInChildren<TwistmasTreeItem>(true);
         SpriteRenderer[] baubles = tree.GetComponentsInChildren<SpriteRenderer>(true);
         Assert.Equal(new[] { "bauble_002", null, "bauble_001" }, Array.ConvertAll(baubles, b => b.sprite == null ? null : b.sprite.name));
-        Recorder recorder = Record(typeof(LoadPlayAreaEvent).ToString());
+        List<IEvent> loads = Recorder.Listen(typeof(LoadPlayAreaEvent).ToString());
         tree.GetComponentInChildren<Button>().onClick.Invoke();
-        Assert.Equal("TwistmasTree", ((LoadPlayAreaEvent)Assert.Single(recorder.events)).sceneName);
+        Assert.Equal("TwistmasTree", ((LoadPlayAreaEvent)Assert.Single(loads)).sceneName);
 
         EventManager.Instance.TriggerEvent(new TreehouseTapOnRoomEvent(TreehouseRoomType.KITCHEN));
         Assert.False(hall.activeSelf || house.activeSelf);
@@ -103,7 +90,7 @@ public class SeasonalHubTests : IDisposable
     {
         TwistmasTreehouse(26);
         GameModel model = UnityEngine.Object.FindObjectOfType<GameController>().GameModel;
-        Recorder tutorials = Record(TutorialEvent.NAME);
+        List<IEvent> tutorials = Recorder.Listen(TutorialEvent.NAME);
         EventManager.Instance.TriggerEvent(new TreehouseTapOnRoomEvent(TreehouseRoomType.ENTRANCE_HALL));
         TwistmasGiftsView gifts = UnityEngine.Object.FindObjectOfType<TwistmasGiftsView>();
         Button potionsGift = gifts.transform.Find("NonMemberGift").GetComponent<Button>();

@@ -117,8 +117,7 @@ public class ShopMapTests : System.IDisposable
     [Fact]
     public void HatchingTheMoshlingThatCompletesASetUnlocksItsWallpaperInTheShop()
     {
-        MoshlingsTests.ServeCollectionBundles();
-        Engine.RegisterScene("MoshlingCollection", MoshlingsTests.BuildMoshlingCollectionScene);
+        MoshlingsTests.RegisterCollectionScene();
         GameModel model = ReturningPlayerWithRox(0).GameModel;
         foreach (int moshling in new[] { 5, 6, 7 }) model.MoshlingLibrary.UnlockNewMoshling(moshling, model, false);
         Assert.DoesNotContain(ShopItemParser.Parse(VersionID.decorations, model).shopItems, item => item.id == 36);
@@ -141,9 +140,7 @@ public class ShopMapTests : System.IDisposable
         TreehouseScene.Register();
         GameScene.Start(() =>
         {
-            MapScene.Register();
-            TreehouseScene.ReturningPlayer();
-            PersistanceSystem.PersistData(PersistanceKey.UNLOCKED_CONTENT, LockedContentType.Map.ToString());
+            ReturningPlayerWithTheMap(TreehouseScene.ReturningPlayer);
             // asked to back the game up today: the map does not ask again
             PersistanceSystem.PersistData(PersistanceKey.SAVE_BACKUP_LAST_PROMPTED, System.DateTime.Now.ToShortDateString());
         });
@@ -285,8 +282,14 @@ public class ShopMapTests : System.IDisposable
 
     internal static void ReturningPlayerWithTheMap()
     {
+        ReturningPlayerWithTheMap(GameScene.ReturningPlayer);
+    }
+
+    /// <summary>The map registered, that returning player (GameScene's, TreehouseScene's), who has unlocked the map.</summary>
+    internal static void ReturningPlayerWithTheMap(System.Action player)
+    {
         MapScene.Register();
-        GameScene.ReturningPlayer();
+        player();
         PersistanceSystem.PersistData(PersistanceKey.UNLOCKED_CONTENT, LockedContentType.Map.ToString());
     }
 

@@ -2,7 +2,6 @@
 // a slide puzzle chosen, scrambled and solved by taps, scored and rewarded through the game's events, then the way out to
 // the Arcade; the memory puzzle lost by too many moves, retried and won; the scene's tile game alone: a slide tile's
 // taps and drags, a swap puzzle scrambled and solved. The egg slide (job 41), loaded by its name, solved for its egg.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -26,21 +25,13 @@ public class SlideSwapTests
         Random.InitState(35);
     }
 
-    private class Recorder : IEventListener
-    {
-        public readonly List<IEvent> Events = new List<IEvent>();
-        public bool HandleEvent(IEvent evt) { Events.Add(evt); return true; }
-    }
-
     [Fact]
     public void ASlidePuzzleChosenInMoshiSlideAndSolvedByTapsIsScoredRewardedAndLeavesForTheArcade()
     {
         Engine.RegisterScene("MoshiSlide", () => BuildScene(false));
         GameController game = GameScene.Start(GameScene.ReturningPlayer);
         GameScene.WaitForPlayArea<SanctuaryPlayAreaController>();
-        Recorder recorder = new Recorder();
-        foreach (Type award in new[] { typeof(AwardRoxEvent), typeof(HappinessIncreasedEvent), typeof(LoadPlayAreaEvent) })
-            Singleton<EventManager>.Instance.AddListener(recorder, award.ToString());
+        List<IEvent> events = Recorder.Listen(typeof(AwardRoxEvent).ToString(), typeof(HappinessIncreasedEvent).ToString(), typeof(LoadPlayAreaEvent).ToString());
         MoshiSlideMiniGameController moshiSlide = GameScene.LoadPlayArea<MoshiSlideMiniGameController>("MoshiSlide");
         Assert.Equal(2, moshiSlide.GetComponentsInChildren<MoshlingView>(true).Length);
         int rox = game.GameModel.CurrencyModelRox.totalCurrency;
@@ -58,12 +49,12 @@ public class SlideSwapTests
         Assert.All(_slide.GetComponentsInChildren<Tile>(), t => Assert.True(t.IsInCorrectPosition));
         Assert.Equal(1f, _slide.EmptyTile.GetComponent<RawImage>().color.a);
         Assert.Equal((moves * 4).ToString(), GameObject.Find("RoxWon").GetComponent<Text>().text);
-        Assert.Single(recorder.Events.OfType<HappinessIncreasedEvent>());
+        Assert.Single(events.OfType<HappinessIncreasedEvent>());
         GameObject.Find("Ok").GetComponent<Button>().onClick.Invoke();
         Assert.True(GameObject.Find("BlackOverlay").activeSelf);
-        Assert.Equal(moves * 4, recorder.Events.OfType<AwardRoxEvent>().Single().amount);
+        Assert.Equal(moves * 4, events.OfType<AwardRoxEvent>().Single().amount);
         Assert.Equal(rox + moves * 4, game.GameModel.CurrencyModelRox.totalCurrency);
-        Assert.True(Engine.RunUntil(() => recorder.Events.OfType<LoadPlayAreaEvent>().Any(e => e.sceneName == "Arcade"), 100));
+        Assert.True(Engine.RunUntil(() => events.OfType<LoadPlayAreaEvent>().Any(e => e.sceneName == "Arcade"), 100));
         Assert.True(Engine.RunUntil(() => moshiSlide == null, 100));
         Assert.Empty(GameObject.Find("CanvasConstantRatio").GetComponentsInChildren<MinigameSettingsView>(true));
     }
@@ -162,11 +153,8 @@ public class SlideSwapTests
     /// grid) and the snapshot renderer whose camera pictures what is put under "Snapshot".</summary>
     private static GameObject TileGameCanvas(Camera camera)
     {
-        GameObject canvasRoot = Root("Canvas", true);
-        Canvas canvas = canvasRoot.AddComponent<Canvas>();
-        canvas.renderMode = RenderMode.ScreenSpaceCamera;
-        canvas.worldCamera = camera;
-        canvasRoot.AddComponent<GraphicRaycaster>();
+        GameObject canvasRoot = InventoryScene.Canvas("Canvas");
+        canvasRoot.GetComponent<Canvas>().worldCamera = camera;
         GameObject tileGame = Child(canvasRoot, "TileGame");
         GridLayoutGroup grid = Add<GridLayoutGroup>(tileGame, "Grid");
         ((RectTransform)grid.transform).sizeDelta = new Vector2(556, 556);

@@ -14,7 +14,6 @@
 // (InventoryScene.Canvas: 1024 x 768 units, 76.8 to a world unit) holding the inventory panels as InventoryScene
 // builds them; moshlings and the cleaning sponge live in world units.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -36,8 +35,7 @@ public static class TreehouseScene
         foreach (string items in new[] { "items-floorthumbnails", "items-wallthumbnails", "items-floorplaced", "items-wallplaced" }) GameScene.ServeBundle(items);
         GameScene.ServeBundle("glumps");
         // the MoshiMail feed (empty): with it the online services are up and the treehouse counts itself online
-        GameHost.Server.MailFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-tests", System.Guid.NewGuid().ToString("N"))).FullName;
-        File.WriteAllText(Path.Combine(GameHost.Server.MailFolder, "moshimail.json"), "{\"mails\": []}");
+        GameScene.ServeMail();
         RegisterHouse("house_colored", "House_Colored");
         RegisterRoomPrefabs();
         RegisterKitchen();
@@ -55,14 +53,7 @@ public static class TreehouseScene
     /// favourite, and Cutie Pie, Pookie and Honey in the collection.</summary>
     public static void ReturningPlayer()
     {
-        GameModel model = new GameModel();
-        MoshlingLibrary moshlings = model.MoshlingLibrary;
-        int adopted = moshlings.AddCustomMoshling("Bubbles", 1, 2, 1, 0, 1, 2, AdoptedCode);
-        moshlings.UnlockNewMoshling(adopted, model, false);
-        foreach (int id in new[] { GameScene.FavouriteMoshling, 2, 3, 4 }) moshlings.UnlockNewMoshling(id, model, false);
-        moshlings.ChangeFavouriteMoshling(moshlings.GetMoshlingInfo(GameScene.FavouriteMoshling));
-        GameHost.Restart();
-        PersistanceSystem.LoadAllData();
+        GameScene.ReturningPlayer(AdoptedCode, 2, 3, 4);
     }
 
     public static TreehousePlayAreaController Open(System.Action beforeGame = null)
@@ -125,11 +116,7 @@ public static class TreehouseScene
     /// <summary>A finger pressed on a world point and lifted the next frame.</summary>
     public static void Press(Vector3 world)
     {
-        Input.mousePosition = Screen(world);
-        Input.SetMouseButton(0, true);
-        Engine.Step();
-        Input.SetMouseButton(0, false);
-        Engine.Step();
+        InventoryScene.TapAt(Screen(world));
         PlayAnimations();
     }
 
