@@ -123,7 +123,7 @@ public class AssetBundleLoader : MonoBehaviour {
             _webRequest.disposeDownloadHandlerOnDispose = true;
             yield return _webRequest.SendWebRequest();
 
-            if (_webRequest.isNetworkError)
+            if (_webRequest.isNetworkError || _webRequest.isHttpError)
             {
                 Debug.LogErrorFormat("Error downloading file {0}, error is {1}", videoName, _webRequest.error);
                 ShowOffLinePopUp(()=> {
