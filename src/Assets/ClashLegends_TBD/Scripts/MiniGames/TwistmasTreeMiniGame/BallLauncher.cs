@@ -52,7 +52,10 @@ public class BallLauncher : MonoBehaviour
 
 		_springCollider.enabled = true;
 		_ballInstance = Instantiate(_ballPrefab, _treeBallContainer.transform, true);
-		_ballInstance.SetBallSprite(decorationSprite);
+		if (decorationSprite != null)
+		{
+			_ballInstance.SetBallSprite(decorationSprite);
+		}
 		_ballInstance.gameObject.SetActive(true);
 		_minigameTransform.parent = null;
 		_scrollRect.enabled = false;
@@ -111,7 +114,7 @@ public class BallLauncher : MonoBehaviour
 		Singleton<EventManager>.Instance.TriggerEvent(new PlayAudioEvent(AudioEventTypeEnum.SFX, _lever_releaseSound, 1));
 
 		_dragEndPosition = Input.mousePosition.y;
-		var dragDifference = _dragStartPosition - _dragEndPosition;
+		var dragDifference = Mathf.Min(_dragStartPosition - _dragEndPosition, MAX_DRAG_DISTANCE);
 		var dragAmount = _powerRange * (dragDifference / MAX_DRAG_DISTANCE);
 		_ballInstance.Launch(_powerMin + dragAmount);
 		ShowItemFiredTutorial();
