@@ -112,6 +112,7 @@ public class SeasonalHubTests : IDisposable
         EventManager.Instance.TriggerEvent(new ExitRoomEvent());
         EventManager.Instance.TriggerEvent(new TreehouseTapOnRoomEvent(TreehouseRoomType.ENTRANCE_HALL));
         Assert.False(potionsGift.gameObject.activeSelf || memberGift.gameObject.activeSelf);
+        Assert.DoesNotContain("tutorial_tree_home_early_present", TutorialIds(tutorials));
     }
 
     [Fact]

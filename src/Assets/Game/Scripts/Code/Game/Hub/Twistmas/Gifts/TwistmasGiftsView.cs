@@ -110,7 +110,7 @@ public class TwistmasGiftsView : MonoBehaviour
 				_potionsGiftAwardController.SetGiftAsReady();
 
 			_nonMemberGift.onClick.AddListener(OnNonMemberGiftClicked);
-		} else
+		} else if (!_hasCollectedNonMemberGift)
 			ComeBackLaterToOpenGift();
 	}
 
