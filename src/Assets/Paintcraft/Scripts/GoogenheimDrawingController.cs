@@ -339,7 +339,7 @@ public class GoogenheimDrawingController : MonoBehaviour
             _zoomPickerButton.SetZoomButtonUp();
             _isInZoomMode = false;
 
-            SetBrush(_savedBrush);
+            SetBrush(_isInEraserMode ? _eraserBrush : _savedBrush);
 
             _zoomModeDisplay.SetActive(false);
         }
