@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using SimpleJSON;
 
@@ -29,8 +30,8 @@ namespace Seasonal {
                 string id = seasons[i]["id"].Value;
                 Debug.LogError("[SeasonalEventManifestParser] " + id);
                 int currentYear = DateTime.Now.Year;
-                DateTime startDate = DateTime.Parse(string.Format("{0}/{1}", seasons[i]["start"].Value, currentYear));
-                DateTime endDate = DateTime.Parse(string.Format("{0}/{1}", seasons[i]["end"].Value, currentYear));
+                DateTime startDate = DateTime.Parse(string.Format("{0}/{1}", seasons[i]["start"].Value, currentYear), CultureInfo.InvariantCulture);
+                DateTime endDate = DateTime.Parse(string.Format("{0}/{1}", seasons[i]["end"].Value, currentYear), CultureInfo.InvariantCulture);
 
                 Debug.LogWarning("[SeasonalEventManifestParser] startDate : " + startDate);
                 Debug.LogWarning("[SeasonalEventManifestParser] endDate : " + endDate);
