@@ -102,6 +102,16 @@ public class BootstrapModelTests
         bool ended = false;
         EventManager.Instance.TriggerEvent(new PlayFullScreenVideoEvent("Intro.mp4", () => ended = true));
         Assert.True(Engine.RunUntil(() => ended, 400));
+
+        // a track played once gives the music back at its volume
+        AudioClip theme = new AudioClip { name = "theme" }, jingle = new AudioClip { name = "jingle" };
+        EventManager.Instance.TriggerEvent(new PlayAudioEvent(AudioEventTypeEnum.MUSIC, theme, 0.6f));
+        Engine.Run(20);
+        EventManager.Instance.TriggerEvent(new PlayAudioEvent(AudioEventTypeEnum.MUSIC_ONCE, jingle, 0.8f));
+        Engine.Run(20);
+        System.Array.Find(sources, s => s.clip == jingle).Stop();
+        Engine.Run(20);
+        Assert.Equal(0.6f, System.Array.Find(sources, s => s.clip == theme).volume, 3);
     }
 
     [Fact]

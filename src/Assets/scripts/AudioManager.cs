@@ -313,10 +313,12 @@ public class AudioManager : MonoBehaviour
 
     private IEnumerator WaitForMusicClipToEnd(int playingIndex, int notPlayingIndex)
     {
+        float restoreVolume = _musicSource[notPlayingIndex].volume;
+
         while (_musicSource[playingIndex].isPlaying || _musicPaused)
             yield return null;
 
-        ChangeMusic(_musicSource[notPlayingIndex].clip, _musicSource[notPlayingIndex].volume, false);
+        ChangeMusic(_musicSource[notPlayingIndex].clip, restoreVolume, false);
     }
 
     public void AdjustCurrentMusicVolume(float newVolume, float fadeSpeed)
