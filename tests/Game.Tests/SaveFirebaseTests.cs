@@ -127,6 +127,7 @@ public class SaveFirebaseTests
 
         Register(game, email);
         SaveBackupConfirmationScreen registered = WaitFor<SaveBackupConfirmationScreen>();
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CredentialsView>());
         Assert.Equal(LocalizationManager.GetText("ui_save_registration_complete"), registered.transform.Find("Status").GetComponent<Text>().text);
         Assert.True(GameHost.Server.HasAccount(email));
         SentEmail verification = GameHost.Server.SentEmails.Last(e => e.Email == email);

@@ -179,7 +179,6 @@ public class SaveBackupOptInController : MonoBehaviour
 	private SaveBackupConfirmationScreen CreateConfirmationView()
 	{
 		Debug.Log("[SaveBackupOptInController] CreateConfirmationView");
-		_credentialsView = null;
 		if (_credentialsView != null) {
 			_credentialsView.Close();
 			_credentialsView = null;
