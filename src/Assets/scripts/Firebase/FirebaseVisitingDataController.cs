@@ -38,7 +38,13 @@ public class FirebaseVisitingDataController : MonoBehaviour
 
         if (!_cachedPreviewResponses.ContainsKey(_visitingMoshlingCode))
         {
-            ReadDataRequestREST readRequest = new ReadDataRequestREST(this, FirebaseUtil.AuthController.credentials, OnReadVisitingPreviewDataResult, onFail);
+            ReadDataRequestREST readRequest = new ReadDataRequestREST(this, FirebaseUtil.AuthController.credentials, rawJsonValue =>
+            {
+                _visitingMoshlingCode = visitingMoshlingCode;
+                _onPreviewSuccess = onSuccess;
+                _onFail = onFail;
+                OnReadVisitingPreviewDataResult(rawJsonValue);
+            }, onFail);
             readRequest.SetPath("moshlingdata/" + visitingMoshlingCode + "/preview");
             readRequest.PerformRequest();
         }
@@ -64,7 +70,7 @@ public class FirebaseVisitingDataController : MonoBehaviour
                        
             if (visitingPreviewDataCloudResult.IsReceivedDataValid())
             {
-                _cachedPreviewResponses.Add(_visitingMoshlingCode, visitingPreviewDataCloudResult);
+                _cachedPreviewResponses[_visitingMoshlingCode] = visitingPreviewDataCloudResult;
                 _onPreviewSuccess(visitingPreviewDataCloudResult);
             }
             else
