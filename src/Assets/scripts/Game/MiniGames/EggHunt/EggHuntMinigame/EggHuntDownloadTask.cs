@@ -46,8 +46,9 @@ public class EggHuntDownloadTask : BundleDownloadTask
       if (_iterator.MoveNext() == false)
       {
         UnityWebRequestAsyncOperation request = (UnityWebRequestAsyncOperation)_iterator.Current;
-        if (request.webRequest.isNetworkError == true)
+        if (request.webRequest.isNetworkError == true || request.webRequest.isHttpError == true)
         {
+          _iterator = null;
           Debug.LogErrorFormat("[EggHuntDownloadTask] Error downloading file {0}, error is {1}", _bkgName, request.webRequest.error);
           DownloadedFailed();
         }
@@ -92,6 +93,8 @@ public class EggHuntDownloadTask : BundleDownloadTask
   protected void DownloadedFailed()
   {
     Debug.Log("[EggHuntDownloadTask] DownloadedFailed");
+    _complete = true;
+    _onComplete();
   }
 
   protected override void DownloadedSuccess()
