@@ -122,6 +122,7 @@ public class EggHuntMiniGameController : AbstractMinigameInterface
   public override void DisposeArea()
   {
     BackButtonManager.Instance.RemoveReceiver(HandlePausePressed);
+    BackButtonManager.Instance.RemoveReceiver(HandleTutorialDismissed);
 
     Destroy(_levelInstance);
     base.DisposeArea();
