@@ -75,6 +75,7 @@ public class GrabberUI : MonoBehaviour
     _dragButton.onPointerDown.AddListener(delegate () { ToggleDragging(DragMode.BUTTON); });
     _dragButton.onPointerUp.AddListener(delegate () { ToggleDragging(DragMode.NONE); });
     _barButton.onPointerDown.AddListener(delegate () { ToggleDragging(DragMode.BUTTON); });
+    _barButton.onPointerUp.AddListener(delegate () { ToggleDragging(DragMode.NONE); });
 
     _buttonRects = new RectTransform[] {
       _clawButton.GetComponent<RectTransform>(),
