@@ -47,6 +47,7 @@ public class GiftRoomFriendPicker : MonoBehaviour
 
     public void UpdateLimits(int giftSendLimit)
     {
+        _giftSendLimit = giftSendLimit;
         for (int i = 0; i < _friendEntries.Count; ++i)
         {
             _friendEntries[i].UpdateLimits(giftSendLimit);
