@@ -80,6 +80,10 @@ namespace Tutorials
 				{
 					_pendingRequests.Add(request);
 				}
+				else if (!isRepeat)
+				{
+					request.Complete();
+				}
 				return;
 			}
 
