@@ -105,6 +105,15 @@ namespace DG.Tweening
             return count;
         }
 
+        /// <summary>Kills the top-level tweens on the target, completing them first with complete; returns how many.</summary>
+        internal static int Kill(object target, bool complete)
+        {
+            int count = 0;
+            foreach (Tween t in _tweens.ToArray())
+                if (t.active && Equals(t.target, target)) { t.Kill(complete); count++; }
+            return count;
+        }
+
         internal static void UpdateAll()
         {
             float dt = Time.deltaTime, unscaledDt = Time.unscaledDeltaTime;

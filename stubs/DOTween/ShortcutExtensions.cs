@@ -163,6 +163,8 @@ namespace DG.Tweening
 
         /// <summary>Completes the tweens whose target is this component; returns how many.</summary>
         public static int DOComplete(this Component target, bool withCallbacks = false) { return DOTween.Complete(target, withCallbacks); }
+        /// <summary>Kills the tweens whose target is this component, with complete first sending them to their end; returns how many.</summary>
+        public static int DOKill(this Component target, bool complete = false) { return DOTween.Kill(target, complete); }
 
         private static Vector3 WithX(Vector3 v, float x) { v.x = x; return v; }
         private static Vector3 WithY(Vector3 v, float y) { v.y = y; return v; }

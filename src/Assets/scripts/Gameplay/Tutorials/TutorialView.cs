@@ -75,6 +75,7 @@ namespace Tutorials
 			{
 				StopCoroutine(_autoProgressRoutine);
 				_autoProgressRoutine = null;
+				_autoProgress = false;
 			}
 
 			StopAnimatingObject();
@@ -87,6 +88,7 @@ namespace Tutorials
 
 		private void ShowImage(TutorialImage tutorialImage, RectTransform imageGroup)
 		{
+			imageGroup.transform.DOKill(true);
 			imageGroup.gameObject.SetActive(true);
 
 			imageGroup.anchorMin = tutorialImage.PositionRect.min;
@@ -365,10 +367,9 @@ namespace Tutorials
 					textTime = 3.0f;
 				}
 
-				_hideTextRoutine = HideText(textTime);
-
 				if (!currentStep.HasTimedProgression)
 				{
+					_hideTextRoutine = HideText(textTime);
 					StartCoroutine(_hideTextRoutine);
 				}
 			}
@@ -412,7 +413,8 @@ namespace Tutorials
 
 		private IEnumerator AutoProgressAfterDelay(float delay)
 		{
-			StartCoroutine(HideText(delay));
+			_hideTextRoutine = HideText(delay);
+			StartCoroutine(_hideTextRoutine);
 
 			// Show GIF a little longer than the text if it exists
 			if (_currentStep.HasGAFAnimation)
