@@ -25,7 +25,7 @@ namespace Tutorials
 			BoxCollider2D targetCollider = GameObject.Find(targetName).GetComponent<BoxCollider2D>();
 			if(targetCollider == null)
 			{
-				targetCollider = gameObject.AddComponent<BoxCollider2D>();
+				targetCollider = GameObject.Find(targetName).AddComponent<BoxCollider2D>();
 			}
 
 			var bounds = targetCollider.bounds;
