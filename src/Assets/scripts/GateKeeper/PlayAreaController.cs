@@ -557,11 +557,11 @@ public class PlayAreaController : MonoBehaviour
       
       AsyncOperation loadSceneAsyncOperation = SceneManager.LoadSceneAsync("EmptyScene");
 
-      yield return loadSceneAsyncOperation.isDone;
+      yield return loadSceneAsyncOperation;
       Debug.LogWarning ("[PlayAreaController] EmptyScene Loaded");
 
       AsyncOperation unloadOperation = Resources.UnloadUnusedAssets();
-      yield return unloadOperation.isDone;
+      yield return unloadOperation;
       Debug.LogWarning ("[PlayAreaController] UnloadUnusedAssets done");
       
       _gameModel.AssetBundleManager.UnloadAllUnusedBundles();
