@@ -125,6 +125,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
                 {
                     Debug.LogErrorFormat("Could not find a reference to {0} in the bundles manifest! Error: {1}",
                         nextBundle.bundleName, e.Message);
+                    LoadNextBundle();
                 }
             }
         }
