@@ -36,7 +36,12 @@ public class Colourizer
 
             texture.name = string.Format("{0}_copy", originalTexture.name);
             texture.Apply();
+            Texture previousTexture = material.mainTexture;
             material.mainTexture = texture;
+            if (previousTexture != null && previousTexture != originalTexture && previousTexture.name == texture.name)
+            {
+                Object.Destroy(previousTexture);
+            }
         }
     }
 
