@@ -312,6 +312,7 @@ public class FlickNMixMiniGame : MonoBehaviour {
 				_glumpsPool.ReturnObject(_activeGlumps[i]);
 				_activeGlumps.RemoveAt(i);
 				_glumpMoves.RemoveAt(i);
+				continue;
 			}
             if(_glumpMoves.Count > 0 && i < _glumpMoves.Count) {
                 _glumpMoves[i] ++;
