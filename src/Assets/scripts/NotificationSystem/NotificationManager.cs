@@ -132,9 +132,9 @@ public class NotificationManager
         for (int i = _pendingNotifications.Count - 1; i >= 0; i--)
         {
             NotificationDetails notification = FindNotificationByID(int.Parse(_pendingNotifications[i]));
-            if (HasSeenNotification(notification))
+            if (notification == null || HasSeenNotification(notification))
             {
-                if (!notification.isRepeatable)
+                if (notification != null && !notification.isRepeatable)
                 {
                     _seenNotifications.Add(notification.id.ToString());
                     PersistanceSystem.PersistData(PersistanceKey.NOTIFICATIONS_VIEWED, _seenNotifications.ToArray(), ",");
