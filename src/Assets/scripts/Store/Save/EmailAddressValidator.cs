@@ -6,7 +6,7 @@ public class EmailAddressValidator
 
 	public EmailAddressValidator()
 	{
-		_emailRegex = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,3})+)$", RegexOptions.IgnoreCase);
+		_emailRegex = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,})+)$", RegexOptions.IgnoreCase);
 	}
 
 	public bool IsValid(string emailAddress)
