@@ -375,6 +375,7 @@ public class PersistanceSystem
     {
         var mainUserId = _userId;
         _userId = userId;
+        InitEncryptedPersistanceKey();
 
         foreach (PersistanceKey saveKey in _registeredKeys.Keys)
         {
@@ -385,6 +386,7 @@ public class PersistanceSystem
         }
 
         _userId = mainUserId;
+        InitEncryptedPersistanceKey();
     }
 
     #region ENCRYPTED PLAYERPREF SETTERS AND GETTERS
