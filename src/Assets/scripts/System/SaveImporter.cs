@@ -13,7 +13,7 @@ public class SaveImporter : MonoBehaviour
     {
         UnityWebRequest request = UnityWebRequest.Get(string.Format(UrlValues.SAVE_URL, filename));
         yield return request.SendWebRequest();
-        if (request.isNetworkError)
+        if (request.isNetworkError || request.isHttpError)
         {
             Debug.LogErrorFormat("Error downloading save file {0}, error is {1}", filename, request.error);
         }
