@@ -48,7 +48,7 @@ public class TreehouseDirt : MonoBehaviour
 
 	private void Update()
 	{
-		if (Input.GetMouseButtonDown(0) && AppUtils.IsPositionOverTarget(Input.mousePosition, gameObject))
+		if (_dirt.enabled && Input.GetMouseButtonDown(0) && AppUtils.IsPositionOverTarget(Input.mousePosition, gameObject))
 		{
 			_smokePuff.Play();
 			_dirt.enabled = false;
