@@ -88,7 +88,14 @@ public class TreehouseUI : MonoBehaviour
 	{
 		if (_returnToHouseButton.isActiveAndEnabled)
 		{
-			Singleton<EventManager>.Instance.TriggerEvent(new ExitRoomEvent());
+			if (string.IsNullOrEmpty(_previousScene))
+			{
+				Singleton<EventManager>.Instance.TriggerEvent(new ExitRoomEvent());
+			}
+			else
+			{
+				Singleton<EventManager>.Instance.TriggerEvent(new LoadPlayAreaEvent(_previousScene));
+			}
 		}
 		else if (_returnToMapButton.isActiveAndEnabled)
 		{
