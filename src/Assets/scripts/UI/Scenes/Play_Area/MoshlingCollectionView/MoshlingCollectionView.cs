@@ -305,7 +305,10 @@ public class MoshlingCollectionView : MonoBehaviour
     private IEnumerator DelayScrollSounds()
     {
         yield return new WaitForSeconds(0.2f);
-        Singleton<EventManager>.Instance.TriggerEvent(new PlayLoopingSfxEvent(_scrollLoop, 0.2f));
+        if (_playingScrollSFX)
+        {
+            Singleton<EventManager>.Instance.TriggerEvent(new PlayLoopingSfxEvent(_scrollLoop, 0.2f));
+        }
     }
 
     private void StopPlayingScrollSFX()
