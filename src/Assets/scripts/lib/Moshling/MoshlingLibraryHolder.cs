@@ -392,7 +392,7 @@ public class MoshlingLibrary {
 
 	public void InitFavouriteMoshling( MoshlingModel adoptedMoshling) {
 		int favouriteID = -1;
-		int.TryParse( GetFavouriteStringData(), out favouriteID );
+		if( !int.TryParse( GetFavouriteStringData(), out favouriteID ) ) { favouriteID = -1; }
 
 		if (favouriteID != -1) {
 			favouriteMoshling = GetMoshlingModel (favouriteID);
