@@ -91,11 +91,16 @@ namespace PaintCraft.Controllers
             string path = pageConfig.GetImageSavePath();
             if (!File.Exists(path) || !picture.LoadImage(File.ReadAllBytes(path)))
             {
+                Destroy(picture);
                 picture = null;
             }
 
             if (picture != null && CanvasSize == CanvasSizeType.OutlineImageSize)
             {
+                if (_texture != null)
+                {
+                    Destroy(_texture);
+                }
                 _texture = new Texture2D(picture.width, picture.height);
             }
             ClearCanvas();
@@ -107,6 +112,7 @@ namespace PaintCraft.Controllers
                 }
                 _texture.SetPixels(picture.GetPixels());
                 _texture.Apply();
+                Destroy(picture);
             }
 
             if (UndoManager != null)
@@ -169,6 +175,7 @@ namespace PaintCraft.Controllers
             icon.SetPixels(texture.GetPixels());
             TextureScale.Bilinear(icon, (int)PageConfig.IconSize.x, (int)PageConfig.IconSize.y);
             WriteFile(PageConfig.GetIconSavePath(), icon.EncodeToJPG(JPG_QUALITY));
+            Destroy(icon);
         }
 
         static void WriteFile(string path, byte[] data)
