@@ -56,6 +56,14 @@ namespace UnityEngine.EventSystems
         /// <summary>True when the mouse pointer is over something that receives pointer events (a UI graphic or a 2D collider).</summary>
         public bool IsPointerOverGameObject() { return RaycastTop(Input.mousePosition) != null; }
 
+        /// <summary>The same for the touch of that finger (for -1, the mouse pointer).</summary>
+        public bool IsPointerOverGameObject(int pointerId)
+        {
+            if (pointerId == MousePointerId) return IsPointerOverGameObject();
+            foreach (Touch touch in Input.touches) if (touch.fingerId == pointerId) return RaycastTop(touch.position) != null;
+            return false;
+        }
+
         /// <summary>Unity's input module: touches when there are any, else the left mouse button.</summary>
         protected virtual void Update()
         {

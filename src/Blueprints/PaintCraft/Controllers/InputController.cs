@@ -29,7 +29,7 @@ namespace PaintCraft.Controllers
         {
             if (!_isDrawing)
             {
-                if (Input.GetMouseButtonDown(0) && (EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject()))
+                if (Input.GetMouseButtonDown(0) && !IsPointerOverUI())
                 {
                     _isDrawing = true;
                     if (_onBeginLine != null)
@@ -47,6 +47,19 @@ namespace PaintCraft.Controllers
             {
                 FinishLine();
             }
+        }
+
+        bool IsPointerOverUI()
+        {
+            if (EventSystem.current == null)
+            {
+                return false;
+            }
+            if (Input.touchCount > 0)
+            {
+                return EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId);
+            }
+            return EventSystem.current.IsPointerOverGameObject();
         }
 
         void OnDisable()
