@@ -40,7 +40,7 @@ public class PuzzleQuestions
 
         PuzzleQuestions questions = new PuzzleQuestions()
         {
-            easyQuestions = easyQuestions.GetRange(0, easyAmount),
+            easyQuestions = easyQuestions.GetRange(0, Mathf.Min(easyAmount, easyQuestions.Count)),
             mediumQuestions = mediumQuestions.GetRange(0, mediumAmount),
             hardQuestions = hardQuestions.GetRange(0, hardAmount)
         };
