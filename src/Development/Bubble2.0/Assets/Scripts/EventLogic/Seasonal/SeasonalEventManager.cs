@@ -45,7 +45,7 @@ public class SeasonalEventManager
             }
         }
         
-        if (!IsSeasonActive && !string.IsNullOrEmpty(PersistanceSystem.GetValueFor(PersistanceKey.CURRENT_SEASONAL_EVENT)))
+        if (string.IsNullOrEmpty(_seasonID) && !string.IsNullOrEmpty(PersistanceSystem.GetValueFor(PersistanceKey.CURRENT_SEASONAL_EVENT)))
         {
             PersistanceSystem.PersistData(PersistanceKey.CURRENT_SEASONAL_EVENT, "");
         }
