@@ -53,7 +53,7 @@ namespace Fenletec
                 }
                 Vector2 velVector = body.velocity;
                 velVector.x = mul * minVelocity;
-                velVector.y = Mathf.Sqrt(velocity * velocity - velVector.x * velVector.x);
+                velVector.y = (body.velocity.y < 0 ? -1f : 1f) * Mathf.Sqrt(velocity * velocity - velVector.x * velVector.x);
                 if (float.IsNaN(velVector.y)) {
                     velVector.y = 0;
                 }
