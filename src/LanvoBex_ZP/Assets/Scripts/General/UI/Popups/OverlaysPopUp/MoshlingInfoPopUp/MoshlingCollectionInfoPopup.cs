@@ -235,13 +235,18 @@ public class MoshlingCollectionInfoPopup : MonoBehaviour
 		_loadingSpinner.SetActive(true);
 
 		_lockedMoshlingImage.gameObject.SetActive(false);
+		var requestedInfo = _moshlingInfo;
 		MoshlingLoader.LoadAsynch(_moshlingInfo, _moshlingHolder, .6f, moshlingView =>
 		{
-			if (gameObject.activeInHierarchy)
+			if (gameObject.activeInHierarchy && _moshlingInfo == requestedInfo)
 			{
 				_moshlingView = moshlingView;
 				_loadingSpinner.SetActive(false);
 				_moshlingView.SetLayer(-2, "UI-PopUp");
+			}
+			else if (moshlingView != null)
+			{
+				Destroy(moshlingView.gameObject);
 			}
 		});
 		
