@@ -155,10 +155,12 @@ public class IngredientDragHandler
         {
             Debug.Log("CustomerTappedComplete");
             UnityEngine.Object.Destroy(animatedIceCream.gameObject);
-            _onIceCreamGivenToCustomer(_iceCreamModel);
-            _iceCreamView.ResetView();
+            if (_onIceCreamGivenToCustomer(_iceCreamModel))
+            {
+                _iceCreamView.ResetView();
+                _iceCreamModel.Reset();
+            }
             AnimateNewConeAppear();
-            _iceCreamModel.Reset();
         });
         
         //Make new cone appear on dispenser
