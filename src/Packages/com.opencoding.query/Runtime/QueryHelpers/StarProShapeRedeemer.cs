@@ -27,9 +27,9 @@ public class ShapeCodeRedeemer : MonoBehaviour
 
         RedemptionResult redemptionResult = new RedemptionResult();
 
-        if (request.isNetworkError)
+        if (request.isNetworkError || request.isHttpError)
         {
-            Debug.LogError("[ShapeCodeRedeemer] isNetworkError " +request.error);
+            Debug.LogError("[ShapeCodeRedeemer] request error " +request.error);
         }
         else
         {
