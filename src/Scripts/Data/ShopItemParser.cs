@@ -86,7 +86,7 @@ public class ShopItemParser
     {
         bool meetsDependencyRequirements = true;
 
-        if (dependencyNode != null)
+        if (dependencyNode != null && gameModel != null)
         {
             string dependencyType = dependencyNode["type"].Value;
 
@@ -115,7 +115,7 @@ public class ShopItemParser
     {
         bool meetsQuantityRestrictions = true;
 
-        if (shopItemData.buyOnceOnly)
+        if (shopItemData.buyOnceOnly && gameModel != null)
         {
             ItemModel itemModel = gameModel.InventoryModel.GetItemModel(shopItemData.itemType, shopItemData.id);
             bool hasItem = gameModel.InventoryModel.HasItem(itemModel);
@@ -130,7 +130,7 @@ public class ShopItemParser
     {
         bool hasBeenPaidFor = false;
 
-        if (shopItemData.payOnceOnly)
+        if (shopItemData.payOnceOnly && gameModel != null)
         {
             ItemModel itemModel = gameModel.InventoryModel.GetItemModel(shopItemData.itemType, shopItemData.id);
             hasBeenPaidFor = gameModel.InventoryModel.HasItem(itemModel);
