@@ -98,7 +98,10 @@ public class InventoryModel
                                 if (!string.IsNullOrEmpty(itemId))
                                 {
                                     int parsedItemId = int.Parse(itemId);
-                                    itemsByType.Add(_library.items[type][parsedItemId]);
+                                    if (parsedItemId >= 0 && parsedItemId < _library.items[type].Count)
+                                        itemsByType.Add(_library.items[type][parsedItemId]);
+                                    else
+                                        _hasErrorCorrection = true;
                                 }
                                 else
                                     _hasErrorCorrection = true;
