@@ -155,13 +155,13 @@ public class SuperMoshlingEggFoundAnimation : MonoBehaviour {
 
             egg.transform.SetParent(_moshlingView.GetEggHolder(), true);
         
-            sequence.Append(egg.transform.DOLocalMoveY(55, 0.15f)
+            egg.transform.DOLocalMoveY(55, 0.15f)
                 .SetEase(Ease.InExpo)
                 .OnComplete(() => 
                 {
                     EventManager.Instance.TriggerEvent(new PlayAudioEvent(AudioEventTypeEnum.SFX, _eggDrop, 1));
                     _animator.SetTrigger("CameraShake");
-                }));
+                });
         });
         sequence.Append(transform.DOLocalMoveY(290, 2));
         sequence.AppendCallback(PlayClawExit);
@@ -192,8 +192,6 @@ public class SuperMoshlingEggFoundAnimation : MonoBehaviour {
             _onComplete();
 
             Destroy(gameObject);
-
-            _onComplete();
         });
 
         sequence.Play();
