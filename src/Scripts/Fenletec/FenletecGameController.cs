@@ -431,7 +431,7 @@ namespace Fenletec
             }
             else if (gameState == GameState.WaitingForInput)
             {
-                if (Input.GetMouseButtonDown(0))
+                if (Input.GetMouseButton(0))
                 {
                     gameState = GameState.Aiming;
                 }
@@ -457,7 +457,7 @@ namespace Fenletec
 
         private bool IsValidInput()
         {
-            return (Input.touches.Length > 0 && _mouseMin.localPosition.x < Camera.main.ScreenToWorldPoint(Input.touches[0].position).x);
+            return (_mouseMin.localPosition.x < Camera.main.ScreenToWorldPoint(Input.mousePosition).x);
         }
 
         private void ResetComboMeter()
