@@ -134,10 +134,10 @@ public class CloudGalleryController : MonoBehaviour
         UnityWebRequest request = UnityWebRequest.Get($"{baseUrl}{filename}");
         request.disposeDownloadHandlerOnDispose = true;
         yield return request.SendWebRequest();
-        if (request.isNetworkError)
+        if (request.isNetworkError || request.isHttpError)
         {
             Debug.LogErrorFormat("Error downloading file {0}, error is {1}", filename, request.error);
-            SyncCompleted();
+            UpdateDowloadProgress(isIcon);
         }
         else
         {
