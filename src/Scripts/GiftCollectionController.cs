@@ -156,7 +156,7 @@ public class GiftCollectionController : MonoBehaviour
     private IEnumerator DelayOnGiftCollected(bool success)
     {
         yield return new WaitForFixedUpdate(); // if I remove this frame the Unlock Screen shows on top of this one.
-        _onGiftCollected(true);
+        _onGiftCollected(success);
     }
 
     private void CollectionError()
