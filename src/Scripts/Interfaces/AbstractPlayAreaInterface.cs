@@ -93,7 +93,9 @@ public abstract class AbstractPlayAreaInterface : AbstractEnvironmentInterface {
     public virtual void SetupArea() {
         Debug.LogWarning("[AbstractPlayAreaInterface] SetupArea");
         AddSetupTask(new OffLineTask ());
-        _loadingScreenView.InitProgress("Rounding up Moshlings", _setupTasks.Count, OnSetupTasksCompletedProgress, false);
+        if(_loadingScreenView != null) {
+            _loadingScreenView.InitProgress("Rounding up Moshlings", _setupTasks.Count, OnSetupTasksCompletedProgress, false);
+        }
         _setupTaskIndex = 0;
         if(_setupTasks.Count > 0) {
             ProcessSetupTasks();
@@ -109,7 +111,9 @@ public abstract class AbstractPlayAreaInterface : AbstractEnvironmentInterface {
     }
 
     protected void OnSetupTasksCompleted() {
-        _loadingScreenView.AddTaskCompleted();
+        if(_loadingScreenView != null) {
+            _loadingScreenView.AddTaskCompleted();
+        }
         if(_setupTaskIndex < _setupTasks.Count) {
             ProcessSetupTasks();
         } else {
