@@ -41,7 +41,7 @@ public class MapButton : MonoBehaviour
     private void OnButtonClicked()
     {
         var conditionWhenPlayerIsOffLineDuringGameplay = OffLineController.previousIsOnlineStatus && OffLineController.isOnline;
-        var conditionWhenPlayerIsOffLineDuringHomeOrNavigateToMap = _availableOffLine;
+        var conditionWhenPlayerIsOffLineDuringHomeOrNavigateToMap = _availableOffLine && HasSceneBundleInCache();
         if (conditionWhenPlayerIsOffLineDuringHomeOrNavigateToMap || conditionWhenPlayerIsOffLineDuringGameplay)
         {
             _onClickCallback.Invoke();
