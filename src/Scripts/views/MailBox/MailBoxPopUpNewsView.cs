@@ -216,7 +216,7 @@ public class MailBoxPopUpNewsView : MonoBehaviour
 
         yield return request.SendWebRequest();
 
-        if (request.isNetworkError)
+        if (request.isNetworkError || request.isHttpError)
         {
             Debug.LogErrorFormat("Error downloading file {0}, error is {1}", filename, request.error);
             DownloadErrors();
