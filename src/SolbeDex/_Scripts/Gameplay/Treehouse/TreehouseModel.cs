@@ -79,9 +79,9 @@ public class TreehouseModel
         _favouriteMoshlingID = favouriteID;
 
         //First of all, initialize the rooms.
+        rooms = new List<TreehouseRoomModel>();
         if (!string.IsNullOrEmpty(serializedTreehouseData))
         {
-            rooms = new List<TreehouseRoomModel>();
             string[] serializedRooms = serializedTreehouseData.Split(',');
 
             for(int i = 0; i < serializedRooms.Length; i++)
@@ -160,6 +160,7 @@ public class TreehouseModel
         {
             Debug.LogWarning("Missing some Room data (coming from a previous version or addind extra floor), so creating empty room : "+roomAmount);
             rooms.Add(new TreehouseRoomModel(roomAmount, 1, 1, 1, false, 1, 0, "", 0, null));
+            rooms[rooms.Count - 1].onChanged.AddListener(Serialize);
             roomAmount++;
         }
     }
