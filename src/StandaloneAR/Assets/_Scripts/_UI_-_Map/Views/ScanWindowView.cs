@@ -58,24 +58,15 @@ public class ScanWindowView : MonoBehaviour
             return;
         }
 
+        Action onDeny = () =>
+        {
+            EventManager.Instance.TriggerEvent(new TutorialEvent("tutorial_no_camera"));
+            HandleNoCameraAccess();
+        };
         UniAndroidPermission.RequestPremission(AndroidPermission.CAMERA, () =>
         {
-        }, () =>
-        {
-        });
-
-        StartCoroutine(DelayActionBy(0.1f, () =>
-        {
-            if (UniAndroidPermission.IsPermitted(AndroidPermission.CAMERA))
-            {
-                ShowScanCodeView();
-            }
-            else
-            {
-                EventManager.Instance.TriggerEvent(new TutorialEvent("tutorial_no_camera"));
-                HandleNoCameraAccess();
-            }
-        }));
+            ShowScanCodeView();
+        }, onDeny, onDeny);
     }
 
     private IEnumerator DelayActionBy(float seconds, Action action)
