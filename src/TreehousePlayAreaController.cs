@@ -404,7 +404,7 @@ public class TreehousePlayAreaController : AbstractPlayAreaInterface, IEventList
 
         yield return new WaitForSeconds(0.05f);
 
-        _kitchenView.Setup(_gameModel.MonstarModel, _treehouseModel, _treehouseUI);
+        _kitchenView.Setup(_monstarModel, _treehouseModel, _treehouseUI);
 
         EventManager.Instance.TriggerEvent(new FacebookAnalyticEvent(AnalyticNames.KitchenEntered, new Dictionary<string, object>(), null));
 
