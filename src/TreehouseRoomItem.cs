@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,7 +34,7 @@ public class TreehouseRoomItem : DraggableObject
 
     public string Serialize()
     {
-        return string.Format("{1}{0}{2}{0}{3}", "@", itemModel.Serialize(),
+        return string.Format(CultureInfo.InvariantCulture, "{1}{0}{2}{0}{3}", "@", itemModel.Serialize(),
             transform.localPosition.x, transform.localPosition.y);
     }
 
@@ -50,7 +51,7 @@ public class TreehouseRoomItem : DraggableObject
             gameObject.GetComponent<Image>().sprite = ItemLoader.GetSprite(itemModel.GetSpriteFilePath());
             Setup(itemModel, false, isVisiting);
 
-            Vector3 position = new Vector3(float.Parse(dataLevels[1]), float.Parse(dataLevels[2]), 0);
+            Vector3 position = new Vector3(float.Parse(dataLevels[1], CultureInfo.InvariantCulture), float.Parse(dataLevels[2], CultureInfo.InvariantCulture), 0);
             transform.localPosition = position;
         }
     }
