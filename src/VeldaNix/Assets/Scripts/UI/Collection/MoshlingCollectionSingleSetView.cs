@@ -23,6 +23,7 @@ public class MoshlingCollectionSingleSetView : MoshlingCollectionSetView
 	protected AudioClip _setCompletedSound;
 
 	int _superMoshlingID;
+	string _setName;
 
 	MoshlingCollectionSuperMoshlingView _moshlingCollectionSuperMoshlingView;
 
@@ -31,6 +32,7 @@ public class MoshlingCollectionSingleSetView : MoshlingCollectionSetView
 					  bool isFriendlies, MonstarModel monstarModel, SuperMoshlingEggModel eggModel, Action onOnlineRetry)
 	{
 		_setColour = setColour;
+		_setName = setName;
 
 		_setLabel.text = LocalizationManager.GetText("moshling_set_" + setName.ToLower()).ToUpper();
 
@@ -93,7 +95,7 @@ public class MoshlingCollectionSingleSetView : MoshlingCollectionSetView
 	private void PlayCompletedSetAnimation(ItemUnlockedInShopPopUp itemUnlockedInShopPopUp, ItemModel wallpaperItem, SuperMoshlingEggFoundAnimation animationPrefab, Action onComplete)
 	{
 		_setBackgroundAnimation.fillAmount = 0;
-		_setBackgroundAnimation.sprite = MoshlingLoader.GetSetBackground(_setLabel.text);
+		_setBackgroundAnimation.sprite = MoshlingLoader.GetSetBackground(_setName);
 		_setBackgroundAnimation.gameObject.SetActive(true);
 
 		Singleton<EventManager>.Instance.TriggerEvent(new PlayAudioEvent(AudioEventTypeEnum.SFX, _setCompletedSound, 1f));
