@@ -223,6 +223,13 @@ public class GameSceneTests
         rating.OnLevelUpAnimFinished();
         Engine.Run(1);
         Assert.True(completed);
+
+        // the points of the last level reach it from the level before
+        int lastLevel = level;
+        while (monstars.GetMonstarPointsForLevel(lastLevel + 1) > monstars.GetMonstarPointsForLevel(lastLevel)) lastLevel++;
+        monstars.AddMonstars(monstars.GetMonstarPointsForLevel(lastLevel - 1) - monstars.monstars);
+        monstars.AddMonstars(monstars.GetMonstarPointsForLevel(lastLevel) - monstars.monstars);
+        Assert.Equal(lastLevel, monstars.monstarsLevel);
         Assert.False(monstars.showTutorialPopUp);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<MonstarTutorialPopUpView>());
         Assert.Null(UnityEngine.Object.FindObjectOfType<MonstarRatingView>());

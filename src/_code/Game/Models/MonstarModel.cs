@@ -98,7 +98,7 @@ public class MonstarModel
     {
         bool levelUp = false;
 
-        if(monstarsLevel < _levelPoints.Count - 2)
+        if(monstarsLevel < _levelPoints.Count - 1)
         {
             while (monstars >= _levelPoints[monstarsLevel + 1])
             {
