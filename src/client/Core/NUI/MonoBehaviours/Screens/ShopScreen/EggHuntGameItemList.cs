@@ -72,6 +72,7 @@ public class EggSlideMiniGameController : AbstractMinigameInterface {
 
     public override void DisposeArea() {
         BackButtonManager.Instance.RemoveReceiver(HandlePausePressed);
+        BackButtonManager.Instance.RemoveReceiver(HandleTutorialDismissed);
         GameObject.Destroy(_tutorialInstance);
         _eggSlideMinigame.Dispose();
         base.DisposeArea();
