@@ -69,6 +69,7 @@ public class GrabberMiniGameController : AbstractMinigameInterface
     public override void DisposeArea()
     {
         BackButtonManager.Instance.RemoveReceiver(OnPausePressed);
+        BackButtonManager.Instance.RemoveReceiver(HandleTutorialDismissed);
         base.DisposeArea();
         Destroy(gameObject);
     }
