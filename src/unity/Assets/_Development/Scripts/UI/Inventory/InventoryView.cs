@@ -766,6 +766,11 @@ public class InventoryView : MonoBehaviour, IEventListener
                     newPos = itemPos;
                 }
             }
+
+            if (numberOfItemMoved == 0)
+            {
+                AddItemIconAtEndIfPossible();
+            }
         }
     }
 
