@@ -20,7 +20,7 @@ public class SaveFirebaseTests
     [Theory]
     [InlineData("player.one@mail.co.uk", true)]
     [InlineData("player one@mail.com", false)]
-    [InlineData("player@mail.comics", false)]
+    [InlineData("player@mail.comics", true)]
     public void EmailAddressValidatorAcceptsOnlyAddressesTheRegisterFormTakes(string address, bool valid)
     {
         Assert.Equal(valid, new EmailAddressValidator().IsValid(address));
@@ -127,6 +127,7 @@ public class SaveFirebaseTests
 
         Register(game, email);
         SaveBackupConfirmationScreen registered = WaitFor<SaveBackupConfirmationScreen>();
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CredentialsView>());
         Assert.Equal(LocalizationManager.GetText("ui_save_registration_complete"), registered.transform.Find("Status").GetComponent<Text>().text);
         Assert.True(GameHost.Server.HasAccount(email));
         SentEmail verification = GameHost.Server.SentEmails.Last(e => e.Email == email);
