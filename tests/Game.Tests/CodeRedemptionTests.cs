@@ -55,7 +55,7 @@ public class CodeRedemptionTests
         return message.text;
     }
 
-    // Job 21: a star-pro-shape code cracked gives its moshling; cracked again, it is refused
+    // A star-pro-shape code cracked gives its moshling; cracked again, it is refused
 
     [Fact]
     public void AStarProShapeCodeGivesItsMoshlingOnceAndIsRefusedThen()
@@ -76,7 +76,7 @@ public class CodeRedemptionTests
         Assert.Equal(1, moshlings.MoshlingObtained.Count(id => moshlings.GetMoshlingInfo(id).code == code));
     }
 
-    // Job 21: a retailer's code opens its treasure chest, whose prizes are given; used again, it is refused
+    // A retailer's code opens its treasure chest, whose prizes are given; used again, it is refused
 
     [Fact]
     public void ARetailerCodeOpensItsChestOnceAndGivesItsPrizes()
@@ -111,7 +111,7 @@ public class CodeRedemptionTests
         chest.GetComponent<AnimationEventReciever>().OnAnimationEvent(animationEvent);
     }
 
-    // Job 21: a trading card's QR code read by the scanner's camera with ZXing, redeemed once for anyone
+    // A trading card's QR code read by the scanner's camera with ZXing, redeemed once for anyone
 
     /// <summary>The scanner opened as the map opens it, the camera pointed at a blank wall until the tutorial video ends.</summary>
     private static ScanWindowView OpenScanner()

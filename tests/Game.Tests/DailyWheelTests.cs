@@ -1,4 +1,4 @@
-// Daily wheel (job 27): the day's prizes parsed from the wheel config, a spin of the game's own wheel popup giving
+// Daily wheel: the day's prizes parsed from the wheel config, a spin of the game's own wheel popup giving
 // the prize it stops on, one daily spin a day by the server's date.
 using System.Collections.Generic;
 using System.Linq;

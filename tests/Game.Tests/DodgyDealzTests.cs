@@ -1,4 +1,4 @@
-// Dodgy Dealz (job 39): the play area loaded as the game loads one, an item tapped in its inventory priced by the
+// Dodgy Dealz: the play area loaded as the game loads one, an item tapped in its inventory priced by the
 // sell pop-up and sold for rox (AwardRoxEvent through the Game scene's listener), the inventory updated.
 using System.Linq;
 using TMPro;

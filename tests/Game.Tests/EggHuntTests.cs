@@ -1,4 +1,4 @@
-// Egg hunt and hidden eggs (job 33): the egg hunt started from the Sanctuary's button in the Game scene, its egg
+// Egg hunt and hidden eggs: the egg hunt started from the Sanctuary's button in the Game scene, its egg
 // found by a tap once the tutorial is dismissed, celebrated and awarded as the daily egg, and the way back to the
 // Sanctuary, which disposes the hunt; then the eggs hidden on the map found by taps, the views set up as
 // MapPlayAreaController sets them up, the rewards caught as the game's award events.

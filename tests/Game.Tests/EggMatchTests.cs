@@ -1,4 +1,4 @@
-// Egg match (job 32): EggMatchMiniGameController loaded in the Game scene as the game loads it, a mode chosen by
+// Egg match: EggMatchMiniGameController loaded in the Game scene as the game loads it, a mode chosen by
 // taps, classic and survival rounds played by taps on the eggs, rewarded through the game's events (rox, happiness)
 // and, once the reward is shown, the way out to the Arcade, which disposes the minigame.
 using System;

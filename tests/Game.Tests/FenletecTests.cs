@@ -1,4 +1,4 @@
-// Fenletec (job 36): the minigame loaded in the Game scene by its name, as a mail's link loads it (LoadPlayAreaEvent),
+// Fenletec: the minigame loaded in the Game scene by its name, as a mail's link loads it (LoadPlayAreaEvent),
 // levels played by taps (press, drag to aim, release to fire), scored, rewarded into the game's model, ended and disposed.
 using System.Collections.Generic;
 using System.Linq;

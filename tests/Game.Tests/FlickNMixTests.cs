@@ -1,4 +1,4 @@
-// Flick'n'Mix (job 30): the minigame loaded as the game loads one, a recipe chosen in its book (a missing ingredient
+// Flick'n'Mix: the minigame loaded as the game loads one, a recipe chosen in its book (a missing ingredient
 // bought with rox), a round on the belt played by taps, scored, its dish awarded, ended and disposed; and recipes' stars.
 using System.Collections.Generic;
 using System.IO;

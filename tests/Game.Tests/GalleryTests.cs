@@ -32,7 +32,7 @@ public class GalleryTests
         Engine.RegisterScene("Googenheim", BuildGoogenheim);
     }
 
-    // ---- Job 22: painting ----------------------------------------------------------------------------------------
+    // ---- Painting ------------------------------------------------------------------------------------------------
 
     [Fact]
     public void ALinePaintedWithTheToolsPickedIsErasedUndoneRedoneAndSavedInTheFramePicked()
@@ -164,7 +164,7 @@ public class GalleryTests
         Assert.True(Field<GameObject>(_area, "_mainMenu").activeSelf);
     }
 
-    // ---- Job 23: the gallery -------------------------------------------------------------------------------------
+    // ---- The gallery ---------------------------------------------------------------------------------------------
 
     [Fact]
     public void TheGalleryHangsTheServersArtFourToAPageAndTheHallShowsThePictureOfTheWeek()

@@ -29,7 +29,7 @@ public class GameSceneTests
         return volume;
     }
 
-    // Job 5: the Game scene on a fresh save
+    // The Game scene on a fresh save
 
     [Fact]
     public void GameControllerBuildsTheModelRegistersItsListenersAndAsksForTheIntroOnAFreshSave()

@@ -1,4 +1,4 @@
-// The grabber (job 34): GrabberMiniGameController loaded as the game loads a minigame, the eggs shuffled into the
+// The grabber: GrabberMiniGameController loaded as the game loads a minigame, the eggs shuffled into the
 // prizes, the claw moved by a finger on the machine and by the drag button, dropped by its button onto the prize
 // holding an egg (the grab clip lowers it, the physics stand-in sends the trigger messages, the clip's end event
 // raises it), the celebration's AwardEggEvent making the won egg the daily egg, and the way back to the Sanctuary.

@@ -1,4 +1,4 @@
-// Ice cream (job 29): the minigame's own controller loaded from the Game scene, a day played by drags (scoops and
+// Ice cream: the minigame's own controller loaded from the Game scene, a day played by drags (scoops and
 // sauces onto the cone, the cone to a customer), scored, rewarded through the game's events (rox, happiness), ended.
 using UnityEngine;
 using UnityEngine.UI;

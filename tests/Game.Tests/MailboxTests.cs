@@ -180,7 +180,7 @@ public class MailboxTests
         view.transform.Find(path).GetComponent<Button>().onClick.Invoke();
     }
 
-    // ---- Job 17: the mailbox ----------------------------------------------------------------------------------------
+    // ---- The mailbox ------------------------------------------------------------------------------------------------
 
     [Fact]
     public void TheMailboxListsTheServersNewsAndPlaysAMailVideo()
@@ -281,7 +281,7 @@ public class MailboxTests
         Assert.Equal(1, GameHost.Server.GetRedemptionCount("PAL"));
     }
 
-    // ---- Job 18: friends and gifts ----------------------------------------------------------------------------------
+    // ---- Friends and gifts ------------------------------------------------------------------------------------------
 
     [Fact]
     public void AFriendWhoAddedThePlayerIsListedAndTheirMonstarsClaimed()

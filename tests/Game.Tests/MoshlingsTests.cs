@@ -49,7 +49,7 @@ public class MoshlingsTests : System.IDisposable
         return new AudioClip { name = name };
     }
 
-    // Job 6: the new user intro
+    // The new user intro
 
     [Fact]
     public void NewUserChoosesEggsHatchesThemPicksColoursAndNamesAMoshlingThatBecomesTheAdoptedFavourite()
@@ -104,7 +104,7 @@ public class MoshlingsTests : System.IDisposable
         Assert.Equal(GameServer.CustomCodeLength, adopted.code.Length);
     }
 
-    // Job 7: eggs
+    // Eggs
 
     [Fact]
     public void AnEggWonIsHatchedTheNextDayIntoAMoshlingAddedToTheCollection()
@@ -240,7 +240,7 @@ public class MoshlingsTests : System.IDisposable
         });
     }
 
-    // Job 8: the moshling collection
+    // The moshling collection
 
     [Fact]
     public void TheCollectionListsTheLibrarysSetsAndItsInfoPopupMakesAMoshlingTheFavourite()

@@ -1,4 +1,4 @@
-// Potion commotion (job 31): the minigame loaded as the game loads one, a discovered recipe chosen in its book, the
+// Potion commotion: the minigame loaded as the game loads one, a discovered recipe chosen in its book, the
 // cauldron shaken by drags, the potion awarded, ended and disposed; and the recipes two foods make and the discoveries kept.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Puzzle palace (job 37): PuzzlePalaceController loaded in the Game scene as the game loads it, its menu, rounds
+// Puzzle palace: PuzzlePalaceController loaded in the Game scene as the game loads it, its menu, rounds
 // played by taps on the answers until time runs out (or the back button), scored, rewarded through the game's
 // events, and the daily challenge's way back to the menu through a reload of the palace; then the palace's views
 // and models on their own, in the PuzzlePalace scene built from the game's own components.

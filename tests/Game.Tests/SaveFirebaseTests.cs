@@ -114,7 +114,7 @@ public class SaveFirebaseTests
         };
     }
 
-    // Job 19: register, email checked, backup written; logged in on another device, the backup is read back and restored
+    // Register, email checked, backup written; logged in on another device, the backup is read back and restored
 
     [Fact]
     public void RegisteringBacksUpTheGameOnceTheEmailIsCheckedAndLoggingInElsewhereRestoresIt()
@@ -215,7 +215,7 @@ public class SaveFirebaseTests
         Assert.Equal(SaveBackupStatus.DISABLED, FirebaseUtil.AuthController.saveBackupStatus);
     }
 
-    // Job 20: a friend's treehouse, as their game saved it, read for a visit
+    // A friend's treehouse, as their game saved it, read for a visit
 
     private static T Visit<T>(Action<string, Action<T>, Action<string>> load, string friendCode, out string error) where T : class
     {

@@ -33,7 +33,7 @@ public class ShopMapTests : System.IDisposable
         return game;
     }
 
-    // Job 14: the shop
+    // The shop
 
     [Fact]
     public void AnItemAndASpoonAreBoughtWithRox()
@@ -132,7 +132,7 @@ public class ShopMapTests : System.IDisposable
         Assert.Contains(ShopItemParser.Parse(VersionID.decorations, model).shopItems, item => item.id == 36 && item.itemType == ItemType.DECORATION_WALL);
     }
 
-    // Job 16: the map's buttons, the monstars and the content they lock
+    // The map's buttons, the monstars and the content they lock
 
     [Fact]
     public void TheMapsTreehouseButtonLoadsTheTreehouse()
@@ -240,7 +240,7 @@ public class ShopMapTests : System.IDisposable
         Assert.Null(Object.FindObjectOfType<MonstarLockedPopUp>());
     }
 
-    // Job 15: rox trees and currency
+    // Rox trees and currency
 
     [Fact]
     public void RoxArePickedFromARipeTreeWhichThenWaitsForTheNextDay()

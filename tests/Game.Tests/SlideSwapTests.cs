@@ -1,7 +1,7 @@
-// Sliding, swap and memory puzzles (job 35): MoshiSlideMiniGameController loaded in the Game scene as the game loads it,
+// Sliding, swap and memory puzzles: MoshiSlideMiniGameController loaded in the Game scene as the game loads it,
 // a slide puzzle chosen, scrambled and solved by taps, scored and rewarded through the game's events, then the way out to
 // the Arcade; the memory puzzle lost by too many moves, retried and won; the scene's tile game alone: a slide tile's
-// taps and drags, a swap puzzle scrambled and solved. The egg slide (job 41), loaded by its name, solved for its egg.
+// taps and drags, a swap puzzle scrambled and solved. The egg slide, loaded by its name, solved for its egg.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -99,7 +99,7 @@ public class SlideSwapTests
         Assert.Equal(rox + moves * 2, model.CurrencyModelRox.totalCurrency);
     }
 
-    // Job 41: the egg slide
+    // The egg slide
 
     [Fact]
     public void TheEggSlideLoadedByNameIsSolvedByTapsAndItsEggBecomesTheDailyEgg()

@@ -1,6 +1,6 @@
-// The minigame template (job 38): MinigameTemplateGameController loaded as the game loads a minigame, its settings
+// The minigame template: MinigameTemplateGameController loaded as the game loads a minigame, its settings
 // (MinigameSettingsView) opened by its exit button or the back key, the game paused and resumed, retried and left,
-// the area disposed. The tile games' TilesMinigame rounds are played in SlideSwapTests (job 35).
+// the area disposed. The tile games' TilesMinigame rounds are played in SlideSwapTests.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

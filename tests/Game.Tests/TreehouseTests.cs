@@ -57,7 +57,7 @@ public class TreehouseTests
         PersistanceSystem.LoadAllData();
     }
 
-    // Job 9: rooms set up from the TreehouseModel, moshlings placed, dragged and removed, locked rooms
+    // Rooms set up from the TreehouseModel, moshlings placed, dragged and removed, locked rooms
 
     [Fact]
     public void RoomsShowTheirMoshlingsAndAMoshlingPlacedFromTheInventoryIsDraggedBackOut()
@@ -176,7 +176,7 @@ public class TreehouseTests
         Assert.Null(Object.FindObjectOfType<EntranceHallView>());
     }
 
-    // Job 10: decorating
+    // Decorating
 
     [Fact]
     public void FurnitureTappedIntoTheRoomIsSavedWithItAndDraggedBackToTheInventory()
@@ -270,7 +270,7 @@ public class TreehouseTests
         return ((SpriteRenderer)Field(floor, "_wallSprite")).color;
     }
 
-    // Job 11: care
+    // Care
 
     [Fact]
     public void FoodFedToTheFavouriteRaisesHappinessTwiceItsWorthAndTheHappinessIsSaved()

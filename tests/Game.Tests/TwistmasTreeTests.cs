@@ -1,4 +1,4 @@
-// Twistmas tree (job 28): the minigame's own controller loaded from the Game scene, a bauble tapped out of the
+// Twistmas tree: the minigame's own controller loaded from the Game scene, a bauble tapped out of the
 // inventory, pulled back on the spring and shot onto the tree, rewarded through the game's events (rox to the player,
 // the bauble kept on the tree and saved), ended by the back button and disposed.
 using System.Linq;
