@@ -497,8 +497,7 @@ public class PersistanceSystem
 
     private static void SetDailyWheelValuesAfterCloudLoad()
     {
-        int dailyWheelAvailableKey = (int)PersistanceKey.DAILY_WHEEL_AVAILABLE;
-        PersistData((PersistanceKey)dailyWheelAvailableKey, (DateTimeController.ServerTime.AddDays(DailyWheelPlayAreaController.DAYS_UNTIL_FREE_SPOONS)).ToShortDateString());
+        PersistData(PersistanceKey.DAILY_WHEEL_AVAILABLE, (DateTimeController.ServerTime.AddDays(DailyWheelPlayAreaController.DAYS_UNTIL_FREE_SPOONS)).ToShortDateString());
         PersistData(PersistanceKey.DAILY_WHEEL_DATE, DateTimeController.ServerTime.AddDays(1).ToString());
     }
 
