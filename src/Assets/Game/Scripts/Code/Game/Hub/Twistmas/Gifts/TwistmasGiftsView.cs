@@ -110,8 +110,7 @@ public class TwistmasGiftsView : MonoBehaviour
 				_potionsGiftAwardController.SetGiftAsReady();
 
 			_nonMemberGift.onClick.AddListener(OnNonMemberGiftClicked);
-		} else if (!_hasCollectedNonMemberGift)
-			ComeBackLaterToOpenGift();
+		}
 	}
 
 	private void OnNonMemberGiftClicked()
