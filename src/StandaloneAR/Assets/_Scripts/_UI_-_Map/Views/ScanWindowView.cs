@@ -69,13 +69,6 @@ public class ScanWindowView : MonoBehaviour
         }, onDeny, onDeny);
     }
 
-    private IEnumerator DelayActionBy(float seconds, Action action)
-    {
-        yield return new WaitForSeconds(seconds);
-
-        action();
-    }
-
     private IEnumerator RequestCameraAccess()
     {
         Debug.Log("[ScanWindowView] RequestCameraAccess");
