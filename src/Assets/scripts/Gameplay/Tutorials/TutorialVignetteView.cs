@@ -22,10 +22,11 @@ namespace Tutorials
 
 		public void HighlightRegion(string targetName, bool fadeIn)
 		{
-			BoxCollider2D targetCollider = GameObject.Find(targetName).GetComponent<BoxCollider2D>();
+			GameObject target = GameObject.Find(targetName);
+			BoxCollider2D targetCollider = target.GetComponent<BoxCollider2D>();
 			if(targetCollider == null)
 			{
-				targetCollider = GameObject.Find(targetName).AddComponent<BoxCollider2D>();
+				targetCollider = target.AddComponent<BoxCollider2D>();
 			}
 
 			var bounds = targetCollider.bounds;
