@@ -143,6 +143,8 @@ public class MoshlingsTests : System.IDisposable
         Assert.False(scroll.enabled);
         Assert.True(entry.GetComponent<Animator>().enabled);
         entry.GetComponent<AnimationEventReciever>().OnAnimationEvent("complete");
+        Assert.Equal(Color.white, entry.Find("Moshling").GetComponent<Image>().color);
+        Assert.False(entry.Find("CodeLocation").gameObject.activeSelf);
         Assert.Equal(monstars + (int)MonstarAwards.THEEGG, model.MonstarModel.monstars);
     }
 

@@ -46,7 +46,7 @@ public abstract class MoshlingCollectionAbstractView : MonoBehaviour
         _favouriteImage.gameObject.SetActive(_moshlingModel.moshlingInfo.moshlingID == _moshlingLibrary.favouriteMoshling.moshlingInfo.moshlingID);
     }
 
-    public void PlayUnlockAnimation(AnimationEventReciever.AnimationEventHandler animationEventReciever)
+    public virtual void PlayUnlockAnimation(AnimationEventReciever.AnimationEventHandler animationEventReciever)
     {
         _animator.GetComponent<AnimationEventReciever>().AddEventListener("complete", animationEventReciever);
         _animator.enabled = true;

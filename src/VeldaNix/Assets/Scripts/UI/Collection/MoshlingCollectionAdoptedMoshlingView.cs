@@ -35,11 +35,11 @@ public class MoshlingCollectionAdoptedMoshlingView : MoshlingCollectionAbstractV
 		}
 	}
 
-    public void PlayUnlockAnimation(Action onComplete)
+    public override void PlayUnlockAnimation(AnimationEventReciever.AnimationEventHandler onComplete)
     {
         _codeLocationImage.gameObject.SetActive(false);
 
-        PlayUnlockAnimation(new AnimationEventReciever.AnimationEventHandler(AdoptedMoshlingHatched));
+        base.PlayUnlockAnimation(new AnimationEventReciever.AnimationEventHandler(AdoptedMoshlingHatched));
 
         void AdoptedMoshlingHatched()
         {

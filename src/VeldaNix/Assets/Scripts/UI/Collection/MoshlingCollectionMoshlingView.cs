@@ -49,11 +49,11 @@ public class MoshlingCollectionMoshlingView : MoshlingCollectionAbstractView
 		}
 	}
 
-    public void PlayUnlockAnimation(Action onComplete)
+    public override void PlayUnlockAnimation(AnimationEventReciever.AnimationEventHandler onComplete)
     {
         _codeLocationImage.gameObject.SetActive(false);
 
-        PlayUnlockAnimation(new AnimationEventReciever.AnimationEventHandler(MoshlingHatched));
+        base.PlayUnlockAnimation(new AnimationEventReciever.AnimationEventHandler(MoshlingHatched));
 
         void MoshlingHatched()
         {
