@@ -246,6 +246,15 @@ public class GalleryTests
         Tap(Field<Button>(gallery, "_backButton"));
         string second = SaveDrawing(StartDrawing(), 2);
         gallery = ShowMyArt();
+        string server = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+        System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+        Tap(Find<Component>(FrameOf(gallery, second), "EditTools/Submit"));
+        Tap(Find<Component>(gallery, "SubmitChoicePopUp/PicOfWeek"));
+        Tap(Find<Component>(gallery, "ConfirmationPopUp/Ok"));
+        bool uploadFailed = Engine.RunUntil(() => !Find<Component>(gallery, "Loading").gameObject.activeSelf, 200);
+        System.Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
+        Assert.True(uploadFailed);
+        Assert.False(new GoogenheimModel(null).IsArtAlreadySubmitted(second));
         Tap(Find<Component>(FrameOf(gallery, second), "EditTools/Submit"));
         Tap(Find<Component>(gallery, "SubmitChoicePopUp/PicOfWeek"));
         Tap(Find<Component>(gallery, "ConfirmationPopUp/Ok"));

@@ -56,7 +56,7 @@ public class SaveArtController : MonoBehaviour{
 		File.Delete(_googenheimModel.myCreationIconDirPath + editFileName);
 	}
 
-	public void SubmitDrawingToCloud(string fileName, bool isForCompetition, Action<string> onSubmitSuccess)
+	public void SubmitDrawingToCloud(string fileName, bool isForCompetition, Action<string> onSubmitSuccess, Action onSubmitFailed)
 	{
 		string fullSubmitPath = _googenheimModel.submissionUrlSubFolder;
 		if (isForCompetition)
@@ -68,6 +68,6 @@ public class SaveArtController : MonoBehaviour{
 		var bytes = File.ReadAllBytes(path);
 		UploadableAsset uploadableAsset = new UploadableAsset(fileName, bytes);
 
-		_s3Uploader.UploadAsset(uploadableAsset, fullSubmitPath, onSubmitSuccess);
+		_s3Uploader.UploadAsset(uploadableAsset, fullSubmitPath, onSubmitSuccess, onSubmitFailed);
 	}
 }

@@ -558,7 +558,8 @@ public class GoogenheimGalleryController : MonoBehaviour
     {
         Debug.LogWarning("[GoogenheimGalleryController] SubmitArtwork " + fileName);
         _loadingScreen.gameObject.SetActive(true);
-        _saveArtController.SubmitDrawingToCloud(fileName, isForCompetition, OnSubmissionSuccess);
+        _saveArtController.SubmitDrawingToCloud(fileName, isForCompetition, OnSubmissionSuccess,
+            () => _loadingScreen.gameObject.SetActive(false));
     }
 
     // Upon success, show an info popup to the user
