@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using UnityEngine;
-using System;
 using System.Collections.Generic;
 
 public class MoshlingCollectionMoshlingView : MoshlingCollectionAbstractView
